@@ -1,0 +1,4 @@
+public interface IPoolableModel : IIdentifiable
+{
+	void PoolReset();
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Amazon;
+using Amazon.CognitoIdentity;
+
+
+public class KinesisFirehoseAnalyticsLoggerSettings : AnalyticsLoggerSettings
+{
+    public string AppId = string.Empty;
+    public string IdentityPoolId = string.Empty;
+    public int BatchSizeInBytes = 5 * 1024; //5kb
+    public RegionEndpoint RegionEndpoint = null;
+
+    public KinesisFirehoseAnalyticsLoggerSettings()
+    {
+        
+    }
+}

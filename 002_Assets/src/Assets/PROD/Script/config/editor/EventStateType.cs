@@ -1,0 +1,10 @@
+namespace pelvotro.pangolin.model
+{
+	public enum EventStateType
+	{
+		Inactive,
+		Starting,
+		Active,
+		Finished
+}
+}

@@ -1,0 +1,7 @@
+namespace pelvotro.pangolin.model
+{
+	public enum LeaderboardType
+	{
+		Global
+	}
+}

@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.model
+{
+    public enum StoreType
+    {
+        Unknown,
+        GooglePlay,
+        AppStore
+    }
+}

@@ -1,0 +1,42 @@
+namespace pelvotro.rpc.userservice {
+    using valvivex;
+    using System.ComponentModel;
+
+    public class FacebookVerification : ProtoItem
+    {
+        [DefaultValue("")]
+        public string fbId = string.Empty;
+        [DefaultValue("")]
+        public string verification = string.Empty;
+
+        protected override void ReadKey(int _key, ProtoInput _input)
+        {
+            switch (_key)
+            {
+                case 1:
+                    this.fbId = _input.ReadString();
+                    break;
+
+                case 2:
+                    this.verification = _input.ReadString();
+                    break;
+
+                default:
+                    _input.Skip();
+                    break;
+            }
+        }
+
+        public override void Write(ProtoOutput _output)
+        {
+            if (!string.IsNullOrEmpty(this.fbId))
+            {
+                _output.Write(1, this.fbId);
+            }
+            if (!string.IsNullOrEmpty(this.verification))
+            {
+                _output.Write(2, this.verification);
+            }
+        }
+    }
+}

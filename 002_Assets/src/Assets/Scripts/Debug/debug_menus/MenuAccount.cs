@@ -1,0 +1,13 @@
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    internal class MenuAccount : IDebugMenu
+    {
+        void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
+        {
+        }
+
+        void IDebugMenu.RegisterProd(DebugConsoleMenu menu)
+        {
+        }
+    }
+}

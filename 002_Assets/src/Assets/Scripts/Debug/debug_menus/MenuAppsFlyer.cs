@@ -1,0 +1,28 @@
+using System;
+using pelvotro.pangolin.config;
+using TorviNex.Logger;
+using UnityEngine;
+
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    class MenuAppsFlyer : IDebugMenu
+    {
+        private static Action sendBuyComplete;
+
+        private static Action sendBuyPending;
+
+        private static Action sendBuyTwiceWithIncrementedPI;
+
+        private static Action sendBegineFreeOneDayTrial;
+
+        private static Action sendLandingPageVisitForAchievement;
+
+        void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
+        {
+        }
+
+        void IDebugMenu.RegisterProd(DebugConsoleMenu menu)
+        {
+        }
+    }
+}

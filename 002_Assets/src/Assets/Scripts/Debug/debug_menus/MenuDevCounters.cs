@@ -1,0 +1,17 @@
+using pelvotro.logic.CmsModel.Config;
+using TorviNex.Logger;
+using UnityEngine;
+
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    class MenuDevCounters : IDebugMenu
+    {
+        void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
+        {
+        }
+
+        void IDebugMenu.RegisterProd(DebugConsoleMenu menu)
+        {
+        }
+    }
+}

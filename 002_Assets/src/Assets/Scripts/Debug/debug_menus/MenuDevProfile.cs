@@ -1,0 +1,22 @@
+using pelvotro.logic.CmsModel.Config;
+using pelvotro.assetbundle;
+using pelvotro.appanalytics;
+using pelvotro.pangolin.config;
+using pelvotro.pangolin.model;
+using TorviNex.Logger;
+using UnityEngine;
+using Reward = pelvotro.pangolin.config.Reward;
+
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    internal class MenuDevProfile : IDebugMenu
+    {
+        void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
+        {
+        }
+
+        void IDebugMenu.RegisterProd(DebugConsoleMenu menu)
+        {
+        }
+    }
+}

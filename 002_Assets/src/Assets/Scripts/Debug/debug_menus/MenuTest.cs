@@ -1,0 +1,30 @@
+using pelvotro.pangolin.services;
+using pelvotro.logic.CmsModel.Config;
+using Rpc;
+using TorviNex.Logger;
+using System;
+using UnityEngine;
+using pelvotro.net;
+using pelvotro.storage;
+
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    internal class MenuTest : IDebugMenu
+    {
+        private static System.Action unlockIncResources;
+
+        private static System.Action restoreIncResources;
+
+        void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
+        {
+            foreach (PlayerPrefKeys.PrecachingTypes type in Enum.GetValues(typeof(PlayerPrefKeys.PrecachingTypes)))
+            {
+                var captureValue = type;
+            }
+        }
+
+        void IDebugMenu.RegisterProd(DebugConsoleMenu menu)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using pelvotro.pangolin.commands;
+using pelvotro.rpc;
+
+public class PingAuditCommand : AbstractAuditCommand<PingReq>
+{
+    public override int RpcTypeCode
+    {
+        get
+        {
+            return 1;
+        }
+    }
+
+    protected override void PopulateRequest( PingReq request )
+    {
+        // no-op
+    }
+}

@@ -1,0 +1,39 @@
+using pelvotro.pangolin.commands;
+using pelvotro.pangolin.model;
+using System;
+
+public class StartPurchaseCommand : AbstractGameServiceRpc<StartPurchaseReq, StartPurchaseResp>
+{
+    private StoreType storeType;
+    private string iapChestId;
+    private string shopItemId;
+    private Action<StartPurchaseResp> responseHandler;
+
+    public StartPurchaseCommand(StoreType storeType, string iapChestId, string shopItemId, Action<StartPurchaseResp> responseHandler)
+    {
+        this.storeType = storeType;
+        this.iapChestId = iapChestId;
+        this.shopItemId = shopItemId;
+        this.responseHandler = responseHandler;
+    }
+
+    public override RpcType RpcEnumType
+    {
+        get
+        {
+            return RpcType.StartPurchase;
+        }
+    }
+
+    protected override void PopulateRequest( StartPurchaseReq request )
+    {
+        request.storeType = this.storeType;
+        request.inAppPurchaseChestId = this.iapChestId;
+        request.shopItemId = this.shopItemId;
+    }
+
+    protected override void HandleResponse( StartPurchaseResp response )
+    {
+        responseHandler( response );
+    }
+}

@@ -1,0 +1,10 @@
+namespace pelvotro.pangolin.config
+{
+	public enum AISpawnMode
+	{
+		StandardLanes,
+		RightSideLanes,
+		BottomLanes,
+		LeftSideLanes,
+	}
+}

@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.config
+{
+	public enum ChestType
+	{
+		All,
+		Gacha_Any,
+		Gacha_Box,
+	}
+}

@@ -1,0 +1,12 @@
+namespace pelvotro.pangolin.config
+{
+	public enum EqualityType
+	{
+		EqualTo,
+		LessThan,
+		GreaterThan,
+		LessThanOrEqual,
+		GreaterThanOrEqual,
+		NotEqual,
+	}
+}

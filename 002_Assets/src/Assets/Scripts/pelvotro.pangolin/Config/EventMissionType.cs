@@ -1,0 +1,7 @@
+namespace pelvotro.pangolin.config
+{
+	public enum EventMissionType
+	{
+		Sequence = 1,
+	}
+}

@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.config
+{
+	public enum EventPrefabOverrideType
+	{
+		NormalVehicle,
+		BigVehicle,
+		None,
+	}
+}

@@ -1,0 +1,8 @@
+namespace pelvotro.pangolin.config
+{
+	public enum HandlingDirection
+	{
+		Horizontal,
+		Vertical,
+	}
+}

@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.config
+{
+	public enum HorizontalPickupMotionType
+	{
+		Physics,
+		Fixed,
+		Curve,
+	}
+}

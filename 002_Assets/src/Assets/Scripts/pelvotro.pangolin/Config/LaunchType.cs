@@ -1,0 +1,11 @@
+namespace pelvotro.pangolin.config
+{
+	public enum LaunchType
+	{
+		Fixed,
+		Enemy,
+		Random,
+		Input,
+		Wave,
+	}
+}

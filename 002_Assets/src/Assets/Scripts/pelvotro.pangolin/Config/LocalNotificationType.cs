@@ -1,0 +1,12 @@
+namespace pelvotro.pangolin.config
+{
+	public enum LocalNotificationType
+	{
+		Unknown,
+		Constant,
+		KeyRecharge,
+		JobRecharge,
+		ShopItemExpiry,
+		Scheduled,
+	}
+}

@@ -1,0 +1,10 @@
+namespace pelvotro.pangolin.config
+{
+	public enum MissionCategoryType
+	{
+		Legacy,
+		Tutorial,
+		Daily,
+		Event,
+	}
+}

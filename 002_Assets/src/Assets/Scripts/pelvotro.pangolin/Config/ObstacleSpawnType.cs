@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.config
+{
+	public enum ObstacleSpawnType
+	{
+		FixedPosition,
+		PlayerPosition,
+		RandomPosition,
+	}
+}

@@ -1,0 +1,12 @@
+namespace pelvotro.pangolin.config
+{
+	public enum StatScopeType
+	{
+		Global,
+		Race,
+		Transformation,
+		Session,
+		Day,
+		Event,
+	}
+}

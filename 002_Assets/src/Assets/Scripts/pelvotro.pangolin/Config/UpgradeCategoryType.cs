@@ -1,0 +1,10 @@
+namespace pelvotro.pangolin.config
+{
+	public enum UpgradeCategoryType
+	{
+		NA,
+		Vehicles,
+		Drones,
+		Pickups,
+	}
+}

@@ -1,0 +1,10 @@
+namespace pelvotro.pangolin.config
+{
+	public enum VideoEventType
+	{
+		AfterFirstRace,
+		OnMainMenu,
+		OnRaceResults,
+		Interstitial,
+	}
+}

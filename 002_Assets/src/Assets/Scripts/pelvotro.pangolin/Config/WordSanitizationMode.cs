@@ -1,0 +1,10 @@
+namespace pelvotro.pangolin.config
+{
+	public enum WordSanitizationMode
+	{
+		Anywhere,
+		StartOfWordOnly,
+		EndOfWordOnly,
+		WholeWordOnly,
+	}
+}

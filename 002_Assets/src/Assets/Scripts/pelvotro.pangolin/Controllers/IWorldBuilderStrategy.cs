@@ -1,0 +1,4 @@
+public interface IWorldBuilderStrategy : ITickable
+{
+	void Init(GameSessionModel gameSession);
+}

@@ -1,0 +1,10 @@
+using pelvotro.pangolin.config;
+using pelvotro.pangolin.model;
+
+namespace pelvotro.pangolin.events
+{
+	public struct BodyUnlockedEvent
+	{
+		public VehicleBodyConfig bodyConfig;
+	}
+}

@@ -1,0 +1,9 @@
+using pelvotro.pangolin.model;
+
+namespace pelvotro.pangolin.events
+{
+    public struct EventFinishedEvent
+    {
+        public EventEntryTO entry;
+    }
+}

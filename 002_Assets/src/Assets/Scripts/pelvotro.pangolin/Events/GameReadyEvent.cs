@@ -1,0 +1,7 @@
+namespace pelvotro.pangolin.events
+{
+    public struct GameReadyEvent
+    {
+        public GameSessionModel gameSessionModel;
+    }
+}

@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.events
+{
+
+	public struct LeaguePromotionEvent
+	{
+		public int League;
+	}
+
+}

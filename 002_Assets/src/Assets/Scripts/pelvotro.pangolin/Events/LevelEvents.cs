@@ -1,0 +1,8 @@
+namespace pelvotro.pangolin.events
+{
+    public struct LevelUpEvent
+    {
+		public int   OldLevel;
+        public int   NewLevel;
+    }
+}

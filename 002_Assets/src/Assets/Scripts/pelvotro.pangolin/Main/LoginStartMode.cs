@@ -1,0 +1,7 @@
+public enum LoginStartMode
+{
+	Online,
+	DevLogin,
+	Offline,
+	Mock,
+}

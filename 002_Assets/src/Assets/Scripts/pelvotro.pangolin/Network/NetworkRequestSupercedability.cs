@@ -1,0 +1,7 @@
+public enum NetworkRequestSupercedability
+{
+	DoesNotSupercede,
+	Supercedes,
+	CannotGoFurtherBack,
+	NewerShouldBeDiscarded,
+}

@@ -1,0 +1,8 @@
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    interface IDebugMenu
+    {
+        void RegisterTest(DebugConsoleMenu menu);
+        void RegisterProd(DebugConsoleMenu menu);
+    }
+}

@@ -1,0 +1,8 @@
+namespace pelvotro.pangolin.UI
+{
+	public interface IStackAnimatedCard
+	{
+		void SetAsClone();
+		void AnimationComplete();
+	}
+}

@@ -1,0 +1,8 @@
+namespace pelvotro.pangolin
+{
+	public interface ITabContent
+	{
+		void TabContentActivated();
+		void TabContentDisabled();
+	}
+}

@@ -1,0 +1,6 @@
+using pelvotro.pangolin.config;
+
+public interface IVaultCurrentDisplayAmounts
+{
+	int GetDisplayedVaultResourceAmount(ResourceType collectCurrencyResource);
+}

@@ -1,0 +1,12 @@
+namespace UI.Vault
+{
+	public enum VaultDisplayMode
+	{
+		Normal,
+		NowOpenable,
+		NowFilled,
+		FilledRetrigger,
+		Started,
+		Auto,
+	}
+}

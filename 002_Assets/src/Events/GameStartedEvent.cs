@@ -1,0 +1,9 @@
+using pelvotro.pangolin;
+
+namespace pelvotro.pangolin.events
+{
+    public struct GameStartedEvent
+    {
+        public GameSessionModel gameSessionModel;
+    }
+}

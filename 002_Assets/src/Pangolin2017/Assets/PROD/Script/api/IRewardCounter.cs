@@ -1,0 +1,9 @@
+using pelvotro.pangolin.config;
+
+namespace pelvotro.pangolin.model
+{
+    public interface IRewardCounter
+    {
+        int GetNumRewardsAlreadyClaimed(Reward reward);
+    }
+}

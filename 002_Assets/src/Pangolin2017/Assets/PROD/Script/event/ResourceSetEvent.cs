@@ -1,0 +1,10 @@
+using pelvotro.pangolin.config;
+
+namespace pelvotro.pangolin.events
+{
+	public struct ResourceSetEvent {
+		public ResourceType type;
+		public int newValue;
+		public RewardTerminal terminal;
+	}
+}

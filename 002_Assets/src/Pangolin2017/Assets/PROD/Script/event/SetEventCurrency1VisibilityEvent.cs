@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.events
+{
+	public struct SetEventCurrency1VisibilityEvent
+	{
+
+		public bool wantVisible;
+
+	}
+}

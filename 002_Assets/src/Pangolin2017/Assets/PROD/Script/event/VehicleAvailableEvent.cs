@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.events
+{
+	using config;
+
+	public struct VehicleAvailableEvent
+	{
+		public VehicleTemplate VehicleTemplate;
+	}
+}

@@ -1,0 +1,10 @@
+namespace pelvotro.pangolin.events
+{
+	using pelvotro.pangolin.config;
+
+	public struct VehicleUpgraded
+	{
+		public VehicleTemplate template;
+		public UpgradeType type;
+	}
+}

@@ -1,0 +1,17 @@
+namespace pelvotro.pangolin.commands{
+public class ResponseHeader : valvivex.ProtoItem
+{
+
+	protected override void ReadKey(int _key, valvivex.ProtoInput _input)
+	{
+		switch(_key)
+		{
+			default: _input.Skip(); break;
+		}
+	}
+
+	public override void Write(valvivex.ProtoOutput _output)
+	{
+	}
+}
+}

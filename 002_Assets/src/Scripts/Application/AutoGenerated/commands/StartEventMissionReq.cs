@@ -1,0 +1,24 @@
+namespace pelvotro.pangolin.commands{
+public class StartEventMissionReq : valvivex.ProtoItem
+{
+	public string eventId = string.Empty;
+	public string missionId = string.Empty;
+
+	protected override void ReadKey(int _key, valvivex.ProtoInput _input)
+	{
+		switch(_key)
+		{
+			case 1: eventId = _input.ReadString(); break;
+			case 2: missionId = _input.ReadString(); break;
+
+			default: _input.Skip(); break;
+		}
+	}
+
+	public override void Write(valvivex.ProtoOutput _output)
+	{
+		_output.Write(1, eventId);
+		_output.Write(2, missionId);
+	}
+}
+}

@@ -1,0 +1,19 @@
+using pelvotro.pangolin.config;
+using pelvotro.pangolin.sound;
+using pelvotro.utils;
+using UnityEngine;
+using DebugUI = Debug.DebugUI;
+
+public class LeagueBossVehicleView : VehicleView {
+	public SpriteRenderer ProfilePicture;
+	
+
+	public override void Init(VehicleModel model, GameObjectPool pool) {
+		base.Init(model, pool);
+		
+		if (ProfilePicture)
+		{
+			ProfilePicture.sprite = ResourceCache.Load<Sprite>(Model.GameSession.LeagueRoom.BossMiniPortrait);
+		}
+	}
+}

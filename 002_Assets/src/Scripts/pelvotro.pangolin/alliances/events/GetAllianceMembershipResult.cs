@@ -1,0 +1,9 @@
+using pelvotro.alliances;
+using UnityEngine;
+
+namespace pelvotro.pangolin.alliances.events
+{
+	public struct GetAllianceMembershipResult {
+		public IAllianceMember allianceMember;
+	}
+}

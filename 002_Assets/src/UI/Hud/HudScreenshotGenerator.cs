@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ScreenshotTaker : MonoBehaviour
+{
+    private void Update()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace pelvotro.unityui
+{
+    public class SAUISceneLoadPersisted : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using valvivex;
+
+namespace pelvotro.cms
+{
+	public class ResponseHeader : ProtoItem
+	{
+		public ResponseHeader()
+		{
+		}
+
+		protected override void ReadKey(int _key, ProtoInput _input)
+		{
+			switch (_key)
+			{
+				default:
+					_input.Skip();
+					break;
+			}
+		}
+
+		public override void Write(ProtoOutput _output)
+		{
+		}
+	}
+}

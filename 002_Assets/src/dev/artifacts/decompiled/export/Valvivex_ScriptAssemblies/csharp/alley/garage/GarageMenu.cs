@@ -1,0 +1,8 @@
+using torvinex.alliance;
+using UnityEngine;
+
+public class GarageMenu : BaseDialog {
+    protected override bool CanCloseFromEscKey => true;
+
+    protected override string AppViewName => base.gameObject.name;
+}

@@ -1,0 +1,61 @@
+using System;
+using UnityEngine;
+using pelvotro.alliance;
+using pelvotro.pangolin.config;
+using DebugConsole;
+using JsonFx.Json;
+using pelvotro.eventbus;
+using pelvotro.fabric;
+using pelvotro.valvivex;
+using pelvotro.pangolin.util;
+using pelvotro.pangolin.analytics;
+using pelvotro.analytics.core.data;
+using pelvotro.analytics.unity;
+using pelvotro.pangolin.respins;
+using pelvotro.pangolin.sinks;
+using Fabric;
+using pelvotro.pangolin.currency;
+using pelvotro.pangolin.vo.garage;
+
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    class MenuTestSpawnPickup : IDebugMenu
+    {
+        #region Member methods
+        void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
+        {
+        }
+
+        void IDebugMenu.RegisterProd(DebugConsoleMenu menu)
+        {
+        }
+        #endregion Member methods
+
+        #region Local methods
+        private static void SpawnTransformationVehicle(int index)
+        {
+            if (!FeatureFlags.Transformations)
+            {
+                return;
+            }
+
+            var runner = (GameRunner)UnityEngine.Object.FindObjectOfType(typeof(GameRunner));
+            if (runner == null)
+            {
+                return;
+            }
+            runner.GameSession.PickupSpawnStrategy.Runner.Position = Mathf.Sin(Time.time) * 935f * 0.5f;
+            var transformationPU = runner.GameSession.PickupSpawnStrategy.SpawnFromLootTable(
+                GameConfigHandler.Instance.Data.GlobalConfig.TransformationLootTable,
+                runner.GameSession.PickupSpawnStrategy);
+
+            var transformations = GameConfigHandler.Instance.Data.TransformationVehicleDatabase;
+            VehicleTemplate vehicle = transformations[index];
+            if (runner.GameSession.Player.Garage.GetVehicleTO(vehicle) != null)
+            {
+                runner.GameSession.SpawnTransformation(vehicle);
+            }
+        }
+        #endregion Local methods
+    }
+}

@@ -1,0 +1,36 @@
+using System.Linq;
+using UnityEngine;
+using pelvotro.alliance;
+using pelvotro.pangolin.config;
+using DebugConsole;
+using JsonFx.Json;
+using pelvotro.valvivex;
+
+namespace pelvotro.pangolin.DebugConsoleMenus
+{
+    internal class MenuTestJobs : IDebugMenu
+    {
+        #region Member methods
+        void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
+        {
+        }
+
+        void IDebugMenu.RegisterProd(DebugConsoleMenu menu)
+        {
+        }
+
+        internal static void CompleteMission(int missionIndex)
+        {
+            PlayerMissions.MissionEntry missionEntry = App.Instance.Profile.Missions.ActiveMissions.ElementAtOrDefault(missionIndex);
+            if (missionEntry != null
+                && missionEntry.Entry != null
+                && missionEntry.Entry.Active)
+            {
+                
+                missionEntry.Entry.Complete = true;
+            }
+        }
+
+        #endregion Member methods
+    }
+}

@@ -1,0 +1,9 @@
+namespace pelvotro.pangolin.ui
+{
+	using UnityEngine.UI;
+
+	public class FillProgressMask : MaskableGraphic
+	{
+
+	}
+}

@@ -1,0 +1,52 @@
+using System;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using App.Utils;
+
+//-------------------------------------------------------------------
+public static class TweenExtensions
+{
+	//-------------------------------------------------------------------
+	public static Tweener DoCountText( this Text text, long start, long target, float duration, string format = "{0}")
+	{
+		var num = start;
+		var tween = DOTween.To(() => num, a =>
+		{
+			num = a;
+			text.text = String.Format(format, a);
+		}, target, duration).SetEase(Ease.InQuad);
+		return tween;
+	}
+
+	//-------------------------------------------------------------------
+	public static Tweener DoCountScore(this Text text, long start, long target, float duration, string format = "{0}", bool commas = false, Image fillImage = null, long fillCap = -1)
+	{
+		var num = start;
+		var tween = DOTween.To(() => num, a =>
+		{
+			num = a;
+			text.text = String.Format(format, ScoreTracker.GetCommaShortenedScore(num, commas));
+			if (fillImage)
+			{
+				fillImage.fillAmount = fillCap != -1 ? Mathf.Clamp01((float)a / (float)fillCap) : 0;
+			}
+		}, target, duration).SetEase(Ease.InQuad);
+		return tween;
+	}
+
+    //-------------------------------------------------------------------
+    public static Tweener DoCountScoreExtra(this Text text, long start, long target, float duration, string format = "{0}", bool commas = false)
+    {
+        long num = start;
+        Tweener tween = DOTween.To(() => num, delegate (long a)
+        {
+            num = a;
+            text.text = string.Format(format, ScoreTracker.GetCommaShortenedScore(num, commas));
+        }, target, duration).SetEase(Ease.InQuad).OnStart(delegate
+        {
+            UIAnimSequence.OnTriggerSequence(text.gameObject, "Tally");
+        });
+        return tween;
+    }
+}

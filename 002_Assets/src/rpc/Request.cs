@@ -1,0 +1,62 @@
+using valvivex;
+using System.ComponentModel;
+
+namespace pelvotro.rpc
+{
+	/// <summary>Holds the items for a client request</summary>
+	public class Request : ProtoItem
+	{
+		/// <summary>Unique Request id from the client</summary>
+		public int id;
+		/// <summary>request header</summary>
+		[DefaultValue(null)]
+		public byte[] header;
+		/// <summary>type of the rpc</summary>
+		public int rpcType;
+		/// <summary>the rpc params as a serialized byte[]</summary>
+		public byte[] body;
+
+		/// <summary>Default constructor.</summary>
+		public Request()
+		{
+		}
+
+		/// <summary>Merges the parameter ProtoItem into this instance.</summary>
+		/// <param name="_key">The key to read.</param>
+		/// <param name="_input">The reader object.</param>
+		protected override void ReadKey(int _key, ProtoInput _input)
+		{
+			switch (_key)
+			{
+				case 1:
+					this.id = _input.ReadInt();
+					break;
+				case 2:
+					this.header = _input.ReadBytes();
+					break;
+				case 3:
+					this.rpcType = _input.ReadInt();
+					break;
+				case 4:
+					this.body = _input.ReadBytes();
+					break;
+				default:
+					_input.Skip();
+					break;
+			}
+		}
+
+		/// <summary>Writes the data to the given output.</summary>
+		/// <param name="_output">The output to write data to</param>
+		public override void Write(ProtoOutput _output)
+		{
+			_output.Write(1, this.id);
+			if (this.header != null)
+			{
+				_output.Write(2, this.header);
+			}
+			_output.Write(3, this.rpcType);
+			_output.Write(4, this.body);
+		}
+	}
+}

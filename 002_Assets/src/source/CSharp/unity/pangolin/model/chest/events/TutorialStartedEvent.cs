@@ -1,0 +1,9 @@
+using pelvotro.pangolin.config;
+
+namespace pelvotro.pangolin.events
+{
+  public struct TutorialStartedEvent
+  {
+    public TutorialTemplate TutorialTemplate;
+  }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UI.Vault
+{
+    public class VaultPurchaser : MonoBehaviour
+    {
+        public void Setup()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace pelvotro.utils
+{
+	public class PoolingSettings : MonoBehaviour
+	{
+		public int MaxCreateSize;
+		public int MaxPoolSize;
+		public bool SimulateAwakeStart;
+	}
+}

@@ -1,0 +1,12 @@
+namespace valvivex {
+	public enum TimeSpanUnit
+	{
+		None = 0,
+		Millisecond, 
+		Second, 
+		Minute, 
+		Hour, 
+		Day
+	}
+
+}

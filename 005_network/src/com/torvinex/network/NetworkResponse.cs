@@ -1,0 +1,13 @@
+using pelvotro.network.proto;
+using valvivex;
+namespace pelvotro.network
+{
+	public class NetworkResponse
+	{
+		public ServerClientMessageHeader header;
+		
+		public byte[] payload;
+		
+		public INetwork network;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace pelvotro.unityui
+{
+	/// <summary>
+	/// Transition State.
+	/// </summary>
+	public enum SAUITranstionState {
+		FadingIn,
+		FadedIn,
+		FadingOut,
+		FadedOut,
+	}
+}
