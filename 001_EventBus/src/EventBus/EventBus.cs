@@ -173,6 +173,7 @@ namespace pelvotro.eventbus
             if (childBuses.Contains(child))
             {
                 Debug.LogWarning("Bus already has child bus listener " + child);
+                return;
             }
             childBuses.Add(child);
         }

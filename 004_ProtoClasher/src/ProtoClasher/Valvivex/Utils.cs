@@ -3,11 +3,11 @@ using System.Text.RegularExpressions;
 
 namespace valvivex {
     public static class Utils {
-        public static string LowerInitial( string name ) {
+        public static string LowerInitial( this string name ) {
             return Char.ToLowerInvariant( name[ 0 ] ) + name.Substring( 1 );
         }
 
-        public static string UpperInitial( string name ) {
+        public static string UpperInitial( this string name ) {
             return Char.ToUpperInvariant( name[ 0 ] ) + name.Substring( 1 );
         }
 
@@ -21,7 +21,7 @@ namespace valvivex {
             }
         }
 
-        public static string ToSingular( string name ) {
+        public static string ToSingular( this string name ) {
             if ( name.EndsWith( "ies" ) ) {
                 return name.Substring( 0, name.Length - 3 ) + "y";
             } else if ( name.EndsWith( "s" ) ) {

@@ -1,5 +1,5 @@
 namespace valvivex {
-	public partial class ValvivexDatabase : ValvivexItem {
+	public abstract partial class ValvivexDatabase : ValvivexItem {
 		
 		public ValvivexDatabase () : base(new ValvivexRoot()) {}
         

@@ -9,6 +9,7 @@ namespace pelvotro.pangolin.model
 		WINDOWS_PHONE = 4,
 		UNUSED5 = 5,
 		UNUSED6 = 6,
+		UNITY = 7,
 	}
 
 }

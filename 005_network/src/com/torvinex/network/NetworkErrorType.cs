@@ -1,0 +1,7 @@
+namespace pelvotro.network
+{
+	/// <summary>Why the connection failed for good (INetwork.OnFatalError).</summary>
+	public enum NetworkErrorType
+	{
+	}
+}

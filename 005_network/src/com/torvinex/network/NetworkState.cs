@@ -1,0 +1,8 @@
+namespace pelvotro.network
+{
+	public enum NetworkState
+	{
+		NONE,
+		CONNECTED
+	}
+}
