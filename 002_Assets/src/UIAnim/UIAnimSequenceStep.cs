@@ -6,7 +6,7 @@ using UnityEngine.Events;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 
-using pelvotro.pangolin.UI.Garage;
+using pelvotro.pangolin.ui.Garage;
 using UnityEngine.Assertions;
 
 [Serializable]

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.UI;
-using pelvotro.pangolin.UI.Garage;
+using pelvotro.pangolin.ui;
+using pelvotro.pangolin.ui.Garage;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using View;
 
-namespace pelvotro.pangolin.UI
+namespace pelvotro.pangolin.ui
 {
 	public class CardStackAnimator : MonoBehaviour
 	{

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace pelvotro.pangolin.UI
+namespace pelvotro.pangolin.ui
 {
 	public class CheekyCameraBlur : MonoBehaviour
 	{

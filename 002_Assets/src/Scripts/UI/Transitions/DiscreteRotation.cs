@@ -1,5 +1,5 @@
 using UnityEngine;
-namespace pelvotro.pangolin.UI.Transitions
+namespace pelvotro.pangolin.ui.transitions
 {
     /// <summary>
     /// A work around to counter the fact that the UI rotation gizmo isn't animated

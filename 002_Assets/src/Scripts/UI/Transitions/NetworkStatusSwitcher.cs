@@ -1,7 +1,7 @@
 using pelvotro.pangolin.events;
 using UnityEngine;
 
-namespace pelvotro.pangolin.UI.Transitions
+namespace pelvotro.pangolin.ui.transitions
 {
 	/// <summary>
 	/// Class to handle switching UI according to whether the device is currently connected to the internet.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace pelvotro.pangolin.UI
+namespace pelvotro.pangolin.ui
 {
     public class OverlayHidable : MonoBehaviour
     {

@@ -32,7 +32,7 @@ public class LeaderboardElement : MonoBehaviour, IPoolableGameObject
     [SerializeField] private UIAnimSequence endMoving;
     [SerializeField] private UIAnimSequence showRank;
     
-    [SerializeField] private pelvotro.pangolin.UI.VehicleDisplayUI vehicleDisplayUi;
+    [SerializeField] private pelvotro.pangolin.ui.VehicleDisplayUI vehicleDisplayUi;
     [SerializeField] private UIAnimSequence vehicleDisplayAnim;
     
     //Garage Display

@@ -1,7 +1,7 @@
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.UI;
+using pelvotro.pangolin.ui;
 using pelvotro.unityui;
 using DG.Tweening;
 using pangolin;

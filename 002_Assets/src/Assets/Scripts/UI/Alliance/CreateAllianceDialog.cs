@@ -7,7 +7,6 @@ using pelvotro.alliances;
 using pelvotro.alliances.commands;
 using pelvotro.alliances.model;
 using pelvotro.pangolin.ui.alliance;
-using pelvotro.pangolin.UI.Alliance;
 using System;
 
 namespace pelvotro.pangolin.ui.alliances

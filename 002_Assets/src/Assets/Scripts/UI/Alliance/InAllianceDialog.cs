@@ -1,5 +1,4 @@
 using UnityEngine;
-using pelvotro.pangolin.UI.Alliance;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.events;
 using pelvotro.alliances.commands;

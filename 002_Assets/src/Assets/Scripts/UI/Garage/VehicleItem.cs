@@ -1,7 +1,7 @@
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.UI;
+using pelvotro.pangolin.ui;
 using pelvotro.pangolin.Util;
 using UnityEngine;
 using UnityEngine.UI;

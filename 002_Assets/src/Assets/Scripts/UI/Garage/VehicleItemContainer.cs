@@ -1,4 +1,4 @@
-namespace pelvotro.pangolin.UI.Garage {
+namespace pelvotro.pangolin.ui.Garage {
     using System.Collections;
     using pelvotro.pangolin.config;
     using pelvotro.pangolin.events;

@@ -1,4 +1,4 @@
-namespace pelvotro.pangolin.UI
+namespace pelvotro.pangolin.ui
 {
 	public interface IStackAnimatedCard
 	{

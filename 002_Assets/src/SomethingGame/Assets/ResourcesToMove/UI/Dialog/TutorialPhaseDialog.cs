@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin;
-using pelvotro.pangolin.UI;
+using pelvotro.pangolin.ui;
 using pelvotro.pangolin.events;
 
 public class TutorialPhaseDialog : BaseDialog 

@@ -1,5 +1,5 @@
     using pelvotro.pangolin.config;
-    using pelvotro.pangolin.UI;
+    using pelvotro.pangolin.ui;
     using System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.UI.Garage;
+using pelvotro.pangolin.ui.Garage;
 using pelvotro.pangolin.ui;
 using pelvotro.pangolin.Util;
 using pelvotro.pangolin.View;
@@ -10,7 +10,7 @@ using Fabric.Core;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace pelvotro.pangolin.UI
+namespace pelvotro.pangolin.ui
 {
     public class VehicleDisplayUI : MonoBehaviour
     {

@@ -1,6 +1,6 @@
 using pelvotro.pangolin.config;
 
-namespace pelvotro.pangolin.UI.Garage
+namespace pelvotro.pangolin.ui.Garage
 {
 	public interface ISettableRenderSides
 	{

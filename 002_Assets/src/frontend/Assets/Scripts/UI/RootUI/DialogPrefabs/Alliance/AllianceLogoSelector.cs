@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-namespace pelvotro.pangolin.UI.Alliance
+namespace pelvotro.pangolin.ui.alliance
 {
 	public class AllianceLogoSelector : MonoBehaviour
 	{

@@ -1,7 +1,6 @@
 using pelvotro.alliances.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.UI.Alliance;
 using UI;
 using UnityEngine;
 using UnityEngine.Events;

@@ -2,7 +2,7 @@ using System.Collections;
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.UI;
+using pelvotro.pangolin.ui;
 using pelvotro.pangolin.View;
 using pelvotro.sharedlang;
 using DG.Tweening;
