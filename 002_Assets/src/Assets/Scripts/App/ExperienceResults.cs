@@ -463,7 +463,7 @@ public class ExperienceResults : BaseResults
     {
         IsSkipped = false;
         ResourceCache.LoadSpriteIntoImage(rivalProfile.EntryModel.PortraitSprite, RivalImage);
-        RivalName.text = pelvotro.pangolin.util.LeaderboardUtil.GetName(rivalProfile.EntryModel);
+        RivalName.text = pelvotro.pangolin.Util.LeaderboardUtil.GetName(rivalProfile.EntryModel);
         RivalSequence.OnTriggerSequence();
 
         if (!IsSkipped)

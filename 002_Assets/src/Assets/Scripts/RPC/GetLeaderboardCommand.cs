@@ -1,6 +1,6 @@
 using pelvotro.pangolin.commands;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using pelvotro.rpc;
 using System.Collections;
 

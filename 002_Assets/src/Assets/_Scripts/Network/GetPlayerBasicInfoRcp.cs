@@ -3,7 +3,7 @@ using pelvotro.pangolin.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.network;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 
 internal class GetPlayerBasicInfoCommand : AbstractGameServiceRpc<GetPlayerBasicInfoReq, GetPlayerBasicInfoResp> {
     private PangolinLoginConflict[] conflicts;

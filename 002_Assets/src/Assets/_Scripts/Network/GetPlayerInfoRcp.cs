@@ -1,7 +1,7 @@
 using pelvotro.pangolin.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 
 internal class GetPlayerInfoCommand : AbstractGameServiceRpc<GetPlayerInfoReq, GetPlayerInfoResp> {
     private string[] clides;

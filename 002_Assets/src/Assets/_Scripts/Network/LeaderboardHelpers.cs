@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using TorviNex;
 using UnityEngine;
 using Mathf = UnityEngine.Mathf;

@@ -1,7 +1,7 @@
 using System.Collections;
 using pelvotro.pangolin;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using pelvotro.utils;
 using DG.Tweening;
 using JetBrains.Annotations;

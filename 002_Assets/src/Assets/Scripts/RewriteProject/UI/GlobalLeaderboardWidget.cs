@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using pelvotro.utils;
 using DG.Tweening;
 using UnityEngine;

@@ -5,7 +5,7 @@ using pelvotro.pangolin.config;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using JetBrains.Annotations;
 using pelvotro.pangolin.events;
 

@@ -1,5 +1,5 @@
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using TorviNex.Linq;
 using pelvotro.pangolin.config;
 

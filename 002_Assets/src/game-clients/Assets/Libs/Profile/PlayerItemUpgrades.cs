@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using TorviNex.Linq;
 
 namespace pelvotro.pangolin.model.profile

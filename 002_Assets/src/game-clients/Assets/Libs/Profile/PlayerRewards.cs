@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using TorviNex.Containers;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -6,7 +6,7 @@ using JsonFx.Json;
 using pelvotro.eventbus;
 using pelvotro.fabric;
 using pelvotro.valvivex;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using pelvotro.pangolin.analytics;
 using pelvotro.analytics.core.data;
 using pelvotro.analytics.unity;

@@ -1,5 +1,5 @@
 using pelvotro.pangolin.config;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using TorviNex.JBConsole;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
