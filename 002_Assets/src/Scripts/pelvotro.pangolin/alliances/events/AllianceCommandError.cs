@@ -1,4 +1,4 @@
-namespace pelvotro.pangolin.alliances.events
+namespace pelvotro.pangolin.events
 {
 	public delegate void AllianceCommandError(int errorCode, string errorMessage);
 }

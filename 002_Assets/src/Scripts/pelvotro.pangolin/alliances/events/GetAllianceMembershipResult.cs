@@ -1,7 +1,7 @@
 using pelvotro.alliances;
 using UnityEngine;
 
-namespace pelvotro.pangolin.alliances.events
+namespace pelvotro.pangolin.events
 {
 	public struct GetAllianceMembershipResult {
 		public IAllianceMember allianceMember;

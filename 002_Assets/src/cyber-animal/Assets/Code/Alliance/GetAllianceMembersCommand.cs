@@ -1,5 +1,5 @@
 using System;
-using pelvotro.pangolin.alliances.events;
+using pelvotro.pangolin.events;
 using pelvotro.alliances;
 using pelvotro.alliances.rpc;
 using pelvotro.alliances.model;

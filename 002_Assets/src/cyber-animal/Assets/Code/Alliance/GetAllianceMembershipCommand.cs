@@ -1,4 +1,4 @@
-using pelvotro.pangolin.alliances.events;
+using pelvotro.pangolin.events;
 using pelvotro.alliances;
 using pelvotro.alliances.rpc;
 using pelvotro.alliances.model;
