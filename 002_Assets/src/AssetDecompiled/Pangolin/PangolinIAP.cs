@@ -12,7 +12,6 @@ using pelvotro.pangolin.protocol;
 using pelvotro.rpc;
 using pelvotro.eventbus;
 using pelvotro.network;
-using pelvotro.logger;
 using System;
 using System.Linq;
 using System.Text;
@@ -21,7 +20,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using valvivex;
-using pelvotro.api.logger;
 
 public static class PangolinIAP
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using Fabric.Core;
-using TorviNex.Logger;
 using TorviNex.NetLib.Utils;
 
 public class Authenticator {

@@ -9,8 +9,6 @@ using pelvotro.analytics;
 using pelvotro.app;
 using pelvotro.debug;
 using pelvotro.eventbus;
-using pelvotro.logger;
-using pelvotro.logger.logstash;
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using valvivex;
-using TorviNex.Logger;
 using pelvotro.message.time;
 using pelvotro.managers.mail;
 using pelvotro.sharedlang;

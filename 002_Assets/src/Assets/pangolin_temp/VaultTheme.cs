@@ -4,7 +4,6 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 using valvivex;
 using JsonFx.Json;
-using TorviNex.Logger;
 using pelvotro.message.time;
 using pelvotro.managers.mail;
 using pelvotro.sharedlang;

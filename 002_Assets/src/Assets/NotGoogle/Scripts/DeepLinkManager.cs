@@ -8,7 +8,6 @@ using DG.Tweening;
 using SpaceApe.CmsService;
 using SpaceApe.ApeSocial;
 using SpaceApe.Linq;
-using SpaceApe.Logger;
 using UnityEngine;
 
 #endregion

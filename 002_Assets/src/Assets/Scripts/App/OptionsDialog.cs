@@ -5,7 +5,6 @@ using pelvotro.pangolin.config;
 using System.Collections;
 using System.Collections.Generic;
 using TorviNex.Unity;
-using pelvotro.logger.logstash;
 
 public class OptionsDialog : BaseDialog
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.DebugConsoleMenus;
 using UnityEngine;
-using Logger = TorviNex.Logger.Logger;
 
 public class DebugConsoleMenu
 {

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using Logger = SpaceApe.Logger.Logger;
 
 namespace pelvotro.pangolin.model
 {

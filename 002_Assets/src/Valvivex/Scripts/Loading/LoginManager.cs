@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using JsonFx.Json;
-using TorviNex.Logger;
 
 public class LoginManager : IEnvLogins {
 	public QuickLogin[] QuickLogins = new QuickLogin[0];

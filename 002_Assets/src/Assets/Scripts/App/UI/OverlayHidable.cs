@@ -112,7 +112,7 @@ namespace pelvotro.pangolin.ui
 
         private void LogStatus()
         {
-            var logger = TorviNex.Logger.Start();
+            var logger = Logger.Start();
             var hiders = hidersByChannel[channel];
 
             logger.Write(name);
@@ -150,7 +150,7 @@ namespace pelvotro.pangolin.ui
                 logger.Write(" and hideAnim is playing");
             }
 
-            TorviNex.Logger.Info(logger, LogCh);
+            Logger.Info(logger, LogCh);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using pelvotro.pangolin.config;
-using TorviNex.Logger;
 using UnityEngine;
 
 namespace pelvotro.pangolin.DebugConsoleMenus

@@ -1,5 +1,4 @@
 using pelvotro.logic.CmsModel.Config;
-using TorviNex.Logger;
 using UnityEngine;
 
 namespace pelvotro.pangolin.DebugConsoleMenus

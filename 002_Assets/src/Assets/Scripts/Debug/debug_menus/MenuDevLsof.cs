@@ -39,7 +39,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
         {
             while (true)
             {
-                TorviNex.Logger.Logger.InfoCh("lsof", "Number of open descriptors", CountOpenFileDescriptors());
+                Logger.InfoCh("lsof", "Number of open descriptors", CountOpenFileDescriptors());
                 yield return new WaitForSecondsRealtime(10);
             }
         }

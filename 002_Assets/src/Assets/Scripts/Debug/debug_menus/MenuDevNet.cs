@@ -1,4 +1,3 @@
-using TorviNex.Logger;
 using MessageTypes = Rpc.MessageTypes;
 using STriplet = pangolin.sharedclasses.STriplet;
 using sdc = pangolin.sharedclasses.sdc;

@@ -3,7 +3,6 @@ using pelvotro.assetbundle;
 using pelvotro.appanalytics;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using TorviNex.Logger;
 using UnityEngine;
 using Reward = pelvotro.pangolin.config.Reward;
 

@@ -1,7 +1,6 @@
 using pelvotro.pangolin.services;
 using pelvotro.logic.CmsModel.Config;
 using Rpc;
-using TorviNex.Logger;
 using System;
 using UnityEngine;
 using pelvotro.net;

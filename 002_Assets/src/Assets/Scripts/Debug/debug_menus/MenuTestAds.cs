@@ -2,7 +2,6 @@ using TorviNex.Alliance.AdService;
 using pelvotro.pangolin.config;
 using Reward = pelvotro.pangolin.config.Reward;
 using pelvotro.sharedlang;
-using TorviNex.Logger;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
 {

@@ -2,7 +2,6 @@ using pelvotro.logic.CmsModel.Config;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.config;
 using pangolin.Utility;
-using TorviNex.Logger;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using TorviNex.Logger;
 using BigNumber = sdc.BigNumber;
 using System;
 using pelvotro.logic.CmsModel.Config;

@@ -15,7 +15,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Logger = JBConsole.Logger;
 using Random = System.Random;
 
 public class RewardEffects : MonoBehaviour

@@ -1,6 +1,5 @@
 using System.Text;
 using pelvotro.bugreport;
-using pelvotro.logger;
 using JsonFx.Json;
 using TorviNex.JBConsole;
 using UnityEngine;

@@ -1,6 +1,5 @@
 namespace pelvotro.pangolin.time
 {
-	using Logger = TorviNex.Logger.Logger;
 
 	/// <summary>
 	/// Interface that wraps up the necessary time methods we need for the monotonic clock

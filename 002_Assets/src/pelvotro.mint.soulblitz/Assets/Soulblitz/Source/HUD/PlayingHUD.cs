@@ -10,7 +10,6 @@ using pangolin.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Logger = SpaceApe.Logger.Logger;
 using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using pelvotro.eventbus;
-using pelvotro.logger;
 using pelvotro.pangolin.common;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
