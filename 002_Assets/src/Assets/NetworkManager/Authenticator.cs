@@ -9,7 +9,7 @@ public class Authenticator {
     public event System.Action<string> OnAuthenticated;
     public event System.Action OnAuthFailure;
     public const string LOG_CH = "auth";
-    pelvotro.rpc.UserService UserService;
+    UserService UserService;
 
     public CintaProvider CintaProvider;
     public UsernameProvider UsernameProvider;
@@ -18,7 +18,7 @@ public class Authenticator {
 
     AllInOneLoginCommand loginCommand;
 
-    public Authenticator(pelvotro.rpc.UserService userService) {
+    public Authenticator(UserService userService) {
         UserService = userService;
 
         CintaProvider = new CintaProvider();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using pelvotro.network;
 using pelvotro.network.proto;
+using pelvotro.pangolin.model;
 using UnityEngine;
 
 namespace pelvotro.rpc

@@ -3,6 +3,7 @@ using pelvotro.alliances.commands;
 using pelvotro.alliances.model;
 using pelvotro.alliances.rpc;
 using pelvotro.pangolin.commands;
+using pelvotro.pangolin.alliances;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.rpc;

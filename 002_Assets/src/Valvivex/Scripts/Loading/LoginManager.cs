@@ -22,7 +22,7 @@ public class LoginManager : IEnvLogins {
 
 	private const int MAX_LOGINS = 100;
 
-	public LoginManager(IConnectionProvider connectionProvider, IEnvLogins envLogins, pelvotro.rpc.UserService userService) {
+	public LoginManager(IConnectionProvider connectionProvider, IEnvLogins envLogins, UserService userService) {
 		ConnectionProvider = connectionProvider;
 		EnvLoginDelegate = envLogins;
 		_authenticator = new Authenticator(userService);

@@ -1,4 +1,4 @@
-using __Pgr = pelvotro.pangolin.valvivex;
+using __Pgr = valvivex;
 namespace pelvotro.pangolin.config {
     public class ZoneTemplate : valvivex.ValvivexItem {
         public string id = string.Empty;

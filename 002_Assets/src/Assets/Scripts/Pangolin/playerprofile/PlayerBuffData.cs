@@ -1,5 +1,6 @@
 using System;
 using pelvotro.pangolin.config;
+using pelvotro.pangolin.model;
 using pangolin.Utility;
 
 public class PlayerBuff

@@ -64,7 +64,7 @@ namespace pelvotro.pangolin.ui.alliances
             }
             else
             {
-                pelvotro.pangolin.Logic.Requirements.Requirements.ShowCantAffordDialog("crew-creation");
+                global::Logic.Requirements.Requirements.ShowCantAffordDialog("crew-creation");
             }
         }
         

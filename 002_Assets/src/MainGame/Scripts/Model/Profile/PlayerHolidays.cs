@@ -99,7 +99,7 @@ namespace pelvotro.pangolin.model
                 return HolidayState.Unknown;
             }
 
-            if (!Logic.Requirements.Requirements.AreValid(config.mechanics.entryRequirements, Profile))
+            if (!global::Logic.Requirements.Requirements.AreValid(config.mechanics.entryRequirements, Profile))
             {
                 return HolidayState.Inactive;
             }
@@ -291,7 +291,7 @@ namespace pelvotro.pangolin.model
             HolidayConfig holiday = gameConfigHandler.GetHolidayAt(Profile.Time.GetUtcNow());
             if (holiday != null)
             {
-                if (!Logic.Requirements.Requirements.AreValid(holiday.mechanics.entryRequirements, Profile))
+                if (!global::Logic.Requirements.Requirements.AreValid(holiday.mechanics.entryRequirements, Profile))
                 {
                     holiday = null;
                 }

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Security;
 using valvivex;
+using pelvotro.pangolin.model;
 namespace pelvotro.network.proto
 {
 	public class ClientServerMessageHeader : ProtoItem

@@ -239,7 +239,7 @@ public class UpgradePanel : MonoBehaviour
         }
     }
 
-    public void Set(VehicleProfileTO vehicle)
+    public void Set(pelvotro.pangolin.model.VehicleProfileTO vehicle)
     {
         gameObject.SetActive(true);
 
@@ -258,7 +258,7 @@ public class UpgradePanel : MonoBehaviour
             UpgradeItems.Add(newUpgrade);
         }
 
-        App.Instance.Profile.Garage.SetCurrentVehicle(vehicle, pelvotro.FabricCore.Core.OpTypes.Real);
+        App.Instance.Profile.Garage.SetCurrentVehicle(vehicle, OpTypes.Real);
         if (Pop)
         {
             Pop.PopBegin(true);

@@ -95,7 +95,7 @@ public class AutoPlayVehicleController : BaseVehicleController {
 
                     // shoot
                     int upgradeLevel = Model.GetUpgradeLevel(Model.Template.weaponSystem.weaponHardpoints[i].upgradeRef);
-                    pelvotro.pangolin.config.Buffable buffs = Model.Template.weaponSystem.weaponHardpoints[i].affectedByBuffs ? Model.Buffs : null;
+                    Buffable buffs = Model.Template.weaponSystem.weaponHardpoints[i].affectedByBuffs ? Model.Buffs : null;
 
                     pelvotro.pangolin.config.WeaponSystemHardpointOverride ov = pelvotro.pangolin.Util.VehicleUtil.GetHardpointOverride(bodyConfig, i);
 
@@ -116,7 +116,7 @@ public class AutoPlayVehicleController : BaseVehicleController {
 
                     for(int i = 0; i < drone.Template.weaponHardpoints.Length; i++) {
                         int upgradeLevel = drone.GetUpgradeLevel(drone.Template.weaponHardpoints[i].upgradeRef);
-                        pelvotro.pangolin.config.Buffable buffs = drone.Template.weaponHardpoints[i].affectedByBuffs ? Model.Buffs : null;
+                        Buffable buffs = drone.Template.weaponHardpoints[i].affectedByBuffs ? Model.Buffs : null;
 
                         drone.Weapons.TryShoot(
                             GameSession,

@@ -12,7 +12,6 @@ using pelvotro.pangolin.Utility;
 using pangolin.Util;
 using pangolin.Utility;
 using UnityEngine;
-using FeatureFlags = pelvotro.airlock.FeatureFlags;
 
 // Events are things that modulate the missions over time. Can have multiple Events.
 public class PlayerEvents : IProfileComponent, System.IDisposable

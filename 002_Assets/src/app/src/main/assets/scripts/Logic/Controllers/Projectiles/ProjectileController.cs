@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.config;
 using UnityEngine;
-using IEventBus = Fabric.Core.IEventBus;
+using IEventBus = pelvotro.eventbus.IEventBus;
 
 public class ProjectileController : IPoolableModel, IController, ICollidable, IIdentifiable, ITickableDestroyable, ITickable {
 	public GameSessionModel GameSession;
