@@ -333,11 +333,11 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 			return null;
 		}
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(vehicleTemplate.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(vehicleTemplate.upgradeOptions, s => s.upgradeType == type);
 		if (upgradeItem == null)
 			return null;
 
-		UpgradeItem upgradeConfigItem = ArrayUtils.Find(vehicleTemplate.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeConfigItem = ArrayUtils.Find(vehicleTemplate.upgradeOptions, s => s.upgradeType == type);
 		if (upgradeConfigItem == null)
 			return null;
 
@@ -366,7 +366,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (template == null)
 			return level;
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
 		if (upgradeItem == null)
 			return level;
 
@@ -382,7 +382,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 			return UpgradeVehicleResult.Error_InvalidTemplate;
 		}
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
 
 		if (upgradeItem == null)
 			return UpgradeVehicleResult.Error_InvalidUpgradeType;
@@ -391,7 +391,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (vehicleProfileTO == null)
 			return UpgradeVehicleResult.Error_VehicleNotOwned;
 
-		UpgradeItem upgradeItemTO = ArrayUtils.Find(vehicleProfileTO.Upgrades, s => s.upgradeType == type);
+		pelvotro.pangolin.model.UpgradeItem upgradeItemTO = ArrayUtils.Find(vehicleProfileTO.Upgrades, s => s.upgradeType == type);
 		if (upgradeItemTO == null)
 			return UpgradeVehicleResult.Error_UpgradeFeatureNotUnlocked;
 
@@ -451,13 +451,13 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		{
 			return UnlockVehicleUpgradeResult.Error_InvalidTemplate;
 		}
-		UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
 		if (upgradeItem == null)
 			return UnlockVehicleUpgradeResult.Error_InvalidUpgradeType;
 		VehicleProfileTO vehicleProfileTO = Vehicles.Find(s => s.Template == template.id);
 		if (vehicleProfileTO == null)
 			return UnlockVehicleUpgradeResult.Error_VehicleNotOwned;
-		UpgradeItem upgradeItemTO = ArrayUtils.Find(vehicleProfileTO.Upgrades, s => s.upgradeType == type);
+		pelvotro.pangolin.model.UpgradeItem upgradeItemTO = ArrayUtils.Find(vehicleProfileTO.Upgrades, s => s.upgradeType == type);
 		if (upgradeItemTO != null)
 			return UnlockVehicleUpgradeResult.Error_UpgradeFeatureAlreadyUnlocked;
 		Resource unlockCost = upgradeItem.unlockCost;
@@ -476,7 +476,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 
 			Array.Resize(ref vehicleProfileTO.Upgrades, vehicleProfileTO.Upgrades.Length + 1);
 
-			vehicleProfileTO.Upgrades[vehicleProfileTO.Upgrades.Length - 1] = new UpgradeItem()
+			vehicleProfileTO.Upgrades[vehicleProfileTO.Upgrades.Length - 1] = new pelvotro.pangolin.model.UpgradeItem()
 			{
 				level = 0,
 				upgradeType = type,
@@ -516,7 +516,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 				return UpgradeVehicleStarsResult.Error_UpgradeHasNoStarLimit;
 			}
 
-			UpgradeItem upgradeItemTO = ArrayUtils.Find(vehicleProfileTO.Upgrades, s => s.upgradeType == template.upgradeOptions[i].upgradeType);
+			pelvotro.pangolin.model.UpgradeItem upgradeItemTO = ArrayUtils.Find(vehicleProfileTO.Upgrades, s => s.upgradeType == template.upgradeOptions[i].upgradeType);
 			if (upgradeItemTO == null)
 				return UpgradeVehicleStarsResult.Error_UpgradeNotUnlocked;
 			if(upgradeItemTO.stars >= template.upgradeOptions[i].stars)
@@ -725,7 +725,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (profile == null)
 			return level;
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(profile.Upgrades, s => s.upgradeType == type);
+		pelvotro.pangolin.model.UpgradeItem upgradeItem = ArrayUtils.Find(profile.Upgrades, s => s.upgradeType == type);
 		if (upgradeItem == null)
 			return level;
 
@@ -747,7 +747,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 			return null;
 		}
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(droneTemplate.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(droneTemplate.upgradeOptions, s => s.upgradeType == type);
 		if (upgradeItem == null)
 			return null;
 
@@ -759,7 +759,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (droneTO == null)
 			return false;
 
-		UpgradeItem upgrade = ArrayUtils.Find (droneTO.Upgrades, s => s.upgradeType == type);
+		pelvotro.pangolin.model.UpgradeItem upgrade = ArrayUtils.Find (droneTO.Upgrades, s => s.upgradeType == type);
 		if (upgrade == null)
 		{
 			return false;
@@ -773,7 +773,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (tpl == null)
 			return level;
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(tpl.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(tpl.upgradeOptions, s => s.upgradeType == type);
 		if (upgradeItem == null)
 			return level;
 
@@ -786,7 +786,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (template == null)
 			return UpgradeDroneResult.Error_InvalidTemplate;
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
 		if (upgradeItem == null)
 			return UpgradeDroneResult.Error_InvalidUpgradeType;
 
@@ -794,7 +794,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (droneTO == null)
 			return UpgradeDroneResult.Error_DroneNotOwned;
 
-		UpgradeItem upgradeItemTO = ArrayUtils.Find(droneTO.Upgrades, s => s.upgradeType == type);
+		pelvotro.pangolin.model.UpgradeItem upgradeItemTO = ArrayUtils.Find(droneTO.Upgrades, s => s.upgradeType == type);
 		if (upgradeItemTO == null)
 			return UpgradeDroneResult.Error_UpgradeFeatureNotUnlocked;
 
@@ -855,7 +855,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 			return UnlockDroneUpgradeResult.Error_InvalidTemplate;
 		}
 
-		UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
+		pelvotro.pangolin.config.UpgradeItem upgradeItem = ArrayUtils.Find(template.upgradeOptions, s => s.upgradeType == type);
 
 		if (upgradeItem == null)
 			return UnlockDroneUpgradeResult.Error_InvalidUpgradeType;
@@ -864,7 +864,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		if (droneTO == null)
 			return UnlockDroneUpgradeResult.Error_DroneNotOwned;
 
-		UpgradeItem upgradeItemTO = ArrayUtils.Find(droneTO.Upgrades, s => s.upgradeType == type);
+		pelvotro.pangolin.model.UpgradeItem upgradeItemTO = ArrayUtils.Find(droneTO.Upgrades, s => s.upgradeType == type);
 		if (upgradeItemTO != null)
 			return UnlockDroneUpgradeResult.Error_UpgradeFeatureAlreadyUnlocked;
 
@@ -888,7 +888,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 
 			Array.Resize(ref droneTO.Upgrades, droneTO.Upgrades.Length + 1);
 
-			droneTO.Upgrades[droneTO.Upgrades.Length - 1] = new UpgradeItem()
+			droneTO.Upgrades[droneTO.Upgrades.Length - 1] = new pelvotro.pangolin.model.UpgradeItem()
 			{
 				level = 0,
 				upgradeType = type,
@@ -1024,7 +1024,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 				return UpgradeDroneStarsResult.Error_UpgradeHasNoStarLimit;
 			}
 
-			UpgradeItem upgradeItemTO = ArrayUtils.Find(droneTO.Upgrades, s => s.upgradeType == template.upgradeOptions[i].upgradeType);
+			pelvotro.pangolin.model.UpgradeItem upgradeItemTO = ArrayUtils.Find(droneTO.Upgrades, s => s.upgradeType == template.upgradeOptions[i].upgradeType);
 			if (upgradeItemTO == null)
 				return UpgradeDroneStarsResult.Error_UpgradeNotUnlocked;
 			if(upgradeItemTO.stars >= template.upgradeOptions[i].stars)
@@ -1039,7 +1039,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 			int highestUpgradeStars = -1;
 			for (int i = 0; i < droneTO.Upgrades.Length; i++)
 			{
-				UpgradeItem upgrade = droneTO.Upgrades[i];
+				pelvotro.pangolin.model.UpgradeItem upgrade = droneTO.Upgrades[i];
 				upgrade.stars++;
 				
 				if (upgrade.stars > highestUpgradeStars)

@@ -21,7 +21,7 @@ namespace pelvotro.pangolin
         public int MaxContinues = -1;
         public int NumRivalsAbove = -1;
         public int NumRivalsBelow = -1;
-        public List<UpgradeItem> UpgradeLevels;
+        public List<pelvotro.pangolin.model.UpgradeItem> UpgradeLevels;
         public HolidayConfig HolidayConfig;
         public ResourceType SoftCurrencyResource = ResourceType.COINS;
         public StatType GamesPlayedStat = StatType.GamesPlayed;
