@@ -4,25 +4,6 @@ using pelvotro.rpc;
 using System;
 using System.Collections.Generic;
 
-public enum LoginStartMode
-{
-    /// <summary>
-    /// User login
-    /// </summary>
-    LOGIN,
-    /// <summary>
-    /// User pressed SERVICE PROVIDER button login
-    /// </summary>
-    SERVICE_PROVIDER,
-    /// <summary>
-    /// Bypass MetaService
-    /// </summary>
-    GATEWAY_DIRECT,
-    /// <summary>
-    /// Bypass MetaService and GW
-    /// </summary>
-    CS_DIRECT
-}
 public interface IEnvLogins
 {
     LoginStartMode StartMode { get; set; }
