@@ -5,22 +5,15 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.IO;
-using pelvotro.analytics;
-using pelvotro.app;
-using pelvotro.debug;
 using pelvotro.eventbus;
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.iap;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.server.cms;
 using pelvotro.pangolin.ui;
 using pelvotro.pangolin.ui.transitions;
 using pelvotro.unityui;
-using pelvotro.util;
-using pelvotro.serialization;
-using pelvotro.alliance.model;
 using pangolin.Utility;
 
 public class App : MonoBehaviour

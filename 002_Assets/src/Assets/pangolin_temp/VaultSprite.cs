@@ -3,10 +3,7 @@ using System.ComponentModel;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using valvivex;
-using pelvotro.message.time;
-using pelvotro.managers.mail;
 using pelvotro.sharedlang;
-using TorviNex.Containers;
 
 namespace pelvotro.pangolin.config
 {

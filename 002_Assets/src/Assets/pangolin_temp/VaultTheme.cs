@@ -4,10 +4,7 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 using valvivex;
 using JsonFx.Json;
-using pelvotro.message.time;
-using pelvotro.managers.mail;
 using pelvotro.sharedlang;
-using TorviNex.Containers;
 
 namespace pelvotro.pangolin.config
 {

@@ -1,4 +1,3 @@
-using pangolin.AssetManagement;
 using pelvotro.pangolin.config;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using pangolin;
-using pangolin.AssetManagement;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

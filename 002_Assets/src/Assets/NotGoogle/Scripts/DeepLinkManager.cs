@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.config;
 using DG.Tweening;
-using SpaceApe.CmsService;
 using SpaceApe.ApeSocial;
 using SpaceApe.Linq;
 using UnityEngine;

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using UI.Vault;
-using Analytics.Values;
 
 public class ExperienceResults : BaseResults
 {

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using pelvotro.pangolin.config;
 using System.Collections;
 using System.Collections.Generic;
-using TorviNex.Unity;
 
 public class OptionsDialog : BaseDialog
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using System.Globalization;
-using Pangolin.Config;
 using pelvotro.sharedlang;
 using pelvotro.pangolin.ui;
 

@@ -1,5 +1,4 @@
 using Logic.Requirements;
-using Pangolin.Config;
 using valvivex;
 using pelvotro.pangolin.config;
 

@@ -1,7 +1,5 @@
 using System;
-using Pangolin.Model;
 using valvivex;
-using valvivex.Data;
 using UnityEngine;
 
 /* Dynamic Client and Version Data

@@ -1,8 +1,6 @@
-using pangolin.AssetManagement;
 using pangolin.Utility;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.model.logic.race;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

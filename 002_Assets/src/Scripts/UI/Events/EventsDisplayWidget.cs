@@ -1,4 +1,3 @@
-using pangolin.AssetManagement;
 using pangolin.Utility;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;

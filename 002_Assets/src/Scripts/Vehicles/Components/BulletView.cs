@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using UnityEngine;
 using pelvotro.pangolin.config;
-using pelvotro.pangolin.fx;
-using pelvotro.pangolin.sound;
 using pelvotro.utils;
 using debug = UnityEngine.Debug;
 using pelvotro.pangolin;

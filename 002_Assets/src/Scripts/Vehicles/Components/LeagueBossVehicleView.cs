@@ -1,5 +1,4 @@
 using pelvotro.pangolin.config;
-using pelvotro.pangolin.sound;
 using pelvotro.utils;
 using UnityEngine;
 using DebugUI = Debug.DebugUI;

@@ -1,10 +1,8 @@
 using System.Linq;
 using UnityEngine;
-using pelvotro.alliance;
 using pelvotro.pangolin.config;
 using DebugConsole;
 using JsonFx.Json;
-using pelvotro.valvivex;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
 {

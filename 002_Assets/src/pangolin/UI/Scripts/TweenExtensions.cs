@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using App.Utils;
 
 //-------------------------------------------------------------------
 public static class TweenExtensions

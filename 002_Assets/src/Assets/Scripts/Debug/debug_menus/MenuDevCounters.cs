@@ -1,4 +1,3 @@
-using pelvotro.logic.CmsModel.Config;
 using UnityEngine;
 
 namespace pelvotro.pangolin.DebugConsoleMenus

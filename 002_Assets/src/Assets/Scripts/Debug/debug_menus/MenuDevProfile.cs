@@ -1,6 +1,3 @@
-using pelvotro.logic.CmsModel.Config;
-using pelvotro.assetbundle;
-using pelvotro.appanalytics;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using sharedlang;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
 {

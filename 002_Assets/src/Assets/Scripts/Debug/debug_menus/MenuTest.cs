@@ -1,10 +1,5 @@
-using pelvotro.pangolin.services;
-using pelvotro.logic.CmsModel.Config;
-using Rpc;
 using System;
 using UnityEngine;
-using pelvotro.net;
-using pelvotro.storage;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
 {

@@ -1,4 +1,3 @@
-using TorviNex.Alliance.AdService;
 using pelvotro.pangolin.config;
 using Reward = pelvotro.pangolin.config.Reward;
 using pelvotro.sharedlang;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using pelvotro.pangolin.glvl;
-using pelvotro.logic.CmsModel.Config;
 using pelvotro.pangolin.config;
 using pangolin;
 using Reward = pelvotro.pangolin.config.Reward;

@@ -1,4 +1,3 @@
-using pelvotro.pangolin.services;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
 {

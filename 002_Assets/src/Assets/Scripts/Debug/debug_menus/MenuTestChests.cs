@@ -4,7 +4,6 @@ using System.Linq;
 using pangolin;
 using pelvotro.pangolin.DebugConsoleMenus;
 using pelvotro.pangolin.config;
-using pelvotro.logic.CmsModel.Config;
 using pelvotro.sharedlang;
 using sdc;
 using UnityEngine;

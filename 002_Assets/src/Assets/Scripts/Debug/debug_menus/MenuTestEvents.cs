@@ -1,4 +1,3 @@
-using pelvotro.logic.CmsModel.Config;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.config;
 using pangolin.Utility;

@@ -1,6 +1,5 @@
 using BigNumber = sdc.BigNumber;
 using System;
-using pelvotro.logic.CmsModel.Config;
 using System.Linq;
 using UnityEngine;
 

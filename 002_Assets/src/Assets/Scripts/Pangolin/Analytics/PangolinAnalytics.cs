@@ -8,7 +8,6 @@ using UnityEngine.Advertisements;
 using UnityEngine.SocialPlatforms;
 
 using pelvotro.pangolin.config;
-using pelvotro.pangolin.inventory;
 using pelvotro.pangolin.model;
 
 public class PangolinAnalytics {

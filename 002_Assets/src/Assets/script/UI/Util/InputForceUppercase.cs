@@ -1,4 +1,3 @@
-using TorviNex.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using pelvotro.eventbus;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pangolin;
-using pangolin.Util;
 using SpaceApe.Linq;
 
 namespace pelvotro.pangolin.model.profile

@@ -1,10 +1,6 @@
 using System;
-using pelvotro.abilitysystem;
-using pelvotro.gauntlet;
-using pelvotro.moba;
 using pelvotro.prefs;
 using pelvotro.rpc;
-using pelvotro.util;
 using UnityEngine;
 
 namespace pelvotro.animal.alliances

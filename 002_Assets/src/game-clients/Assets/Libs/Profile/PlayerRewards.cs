@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.Util;
-using TorviNex.Containers;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -10,9 +10,7 @@ using pelvotro.pangolin.network;
 using pelvotro.pangolin.ui.holiday;
 using pelvotro.pangolin.Util;
 using pelvotro.unityui;
-using TorviNex.ModelCodeGen;
 using UnityEngine;
-using unityui;
 
 namespace pelvotro.pangolin
 {

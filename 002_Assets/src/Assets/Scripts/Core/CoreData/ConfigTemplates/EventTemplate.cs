@@ -2,7 +2,6 @@ using System;
 using valvivex;
 using JsonFx.Json;
 using pelvotro.sharedlang;
-using pelvotro.pangolin.utils;
 using System.ComponentModel;
 
 namespace pelvotro.pangolin.config

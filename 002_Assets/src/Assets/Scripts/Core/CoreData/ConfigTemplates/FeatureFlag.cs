@@ -1,6 +1,5 @@
 using valvivex;
 using JsonFx.Json;
-using pelvotro.pangolin.db;
 using System.ComponentModel;
 
 namespace pelvotro.pangolin.config

@@ -1,7 +1,6 @@
 using System.Collections;
 using pelvotro.pangolin;
 using JetBrains.Annotations;
-using TorviNex.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using pelvotro.pangolin.config;

@@ -1,5 +1,4 @@
 using System;
-using Game.Utils;
 using JsonFx.Json;
 using valvivex;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Game.Utils;
 using JsonFx.Json;
 using valvivex;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Game.Utils;
 using valvivex;
 
 namespace pelvotro.pangolin.config

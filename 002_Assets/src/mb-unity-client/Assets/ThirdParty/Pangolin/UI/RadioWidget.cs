@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using static Radio;
-using pelvotro.containers;
 using pelvotro.pangolin.events;
 using pelvotro.unityui;
 

@@ -2,7 +2,6 @@ using System;
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.server;
 using pelvotro.utils;
 using DG.Tweening;
 using JetBrains.Annotations;

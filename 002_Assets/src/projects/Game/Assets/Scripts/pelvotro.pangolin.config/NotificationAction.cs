@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using valvivex;
-using shared_unity_common;
 
 namespace pelvotro.pangolin.config {
 	public class NotificationAction : ValvivexItem {

@@ -9,7 +9,6 @@ using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.Utility;
-using pangolin.Util;
 using pangolin.Utility;
 using UnityEngine;
 

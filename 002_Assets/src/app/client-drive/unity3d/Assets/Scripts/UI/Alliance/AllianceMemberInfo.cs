@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.net;
 using pelvotro.alliances;
 using pelvotro.alliances.commands;
 using pelvotro.alliances.model;

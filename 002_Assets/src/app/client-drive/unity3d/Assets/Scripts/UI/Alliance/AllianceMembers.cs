@@ -1,7 +1,6 @@
 using UnityEngine;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.net;
 using pelvotro.alliances.commands;
 using pelvotro.alliances.model;
 using System.Collections.Generic;

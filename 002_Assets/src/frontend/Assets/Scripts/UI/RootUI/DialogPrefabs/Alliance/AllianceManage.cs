@@ -1,6 +1,5 @@
 using pelvotro.alliances.commands;
 using pelvotro.pangolin.model;
-using pelvotro.storage.local;
 using pelvotro.unityui;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using torvinex.alliance;
 using UnityEngine;
 
 public class GarageMenu : BaseDialog {
