@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.config;
 using DG.Tweening;
-using SpaceApe.CmsService;
 using SpaceApe.ApeSocial;
 using SpaceApe.Linq;
-using SpaceApe.Logger;
 using UnityEngine;
 
 #endregion

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using UI.Vault;
-using Analytics.Values;
 
 public class ExperienceResults : BaseResults
 {
@@ -463,7 +462,7 @@ public class ExperienceResults : BaseResults
     {
         IsSkipped = false;
         ResourceCache.LoadSpriteIntoImage(rivalProfile.EntryModel.PortraitSprite, RivalImage);
-        RivalName.text = pelvotro.pangolin.util.LeaderboardUtil.GetName(rivalProfile.EntryModel);
+        RivalName.text = pelvotro.pangolin.Util.LeaderboardUtil.GetName(rivalProfile.EntryModel);
         RivalSequence.OnTriggerSequence();
 
         if (!IsSkipped)

@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using pelvotro.pangolin.config;
 using System.Collections;
 using System.Collections.Generic;
-using TorviNex.Unity;
-using pelvotro.logger.logstash;
 
 public class OptionsDialog : BaseDialog
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using JsonFx.Json;
-using TorviNex.Logger;
 
 public class LoginManager : IEnvLogins {
 	public QuickLogin[] QuickLogins = new QuickLogin[0];
@@ -23,7 +22,7 @@ public class LoginManager : IEnvLogins {
 
 	private const int MAX_LOGINS = 100;
 
-	public LoginManager(IConnectionProvider connectionProvider, IEnvLogins envLogins, pelvotro.rpc.UserService userService) {
+	public LoginManager(IConnectionProvider connectionProvider, IEnvLogins envLogins, UserService userService) {
 		ConnectionProvider = connectionProvider;
 		EnvLoginDelegate = envLogins;
 		_authenticator = new Authenticator(userService);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace pelvotro.pangolin.UI
+namespace pelvotro.pangolin.ui
 {
     public class OverlayHidable : MonoBehaviour
     {
@@ -112,7 +112,7 @@ namespace pelvotro.pangolin.UI
 
         private void LogStatus()
         {
-            var logger = TorviNex.Logger.Start();
+            var logger = Logger.Start();
             var hiders = hidersByChannel[channel];
 
             logger.Write(name);
@@ -150,7 +150,7 @@ namespace pelvotro.pangolin.UI
                 logger.Write(" and hideAnim is playing");
             }
 
-            TorviNex.Logger.Info(logger, LogCh);
+            Logger.Info(logger, LogCh);
         }
     }
 }

@@ -1,9 +1,5 @@
-using pelvotro.logic.CmsModel.Config;
-using pelvotro.assetbundle;
-using pelvotro.appanalytics;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
-using TorviNex.Logger;
 using UnityEngine;
 using Reward = pelvotro.pangolin.config.Reward;
 

@@ -1,7 +1,5 @@
-using TorviNex.Logger;
 using BigNumber = sdc.BigNumber;
 using System;
-using pelvotro.logic.CmsModel.Config;
 using System.Linq;
 using UnityEngine;
 

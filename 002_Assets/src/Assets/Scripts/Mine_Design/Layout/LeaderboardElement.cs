@@ -1,7 +1,7 @@
 using System.Collections;
 using pelvotro.pangolin;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.util;
+using pelvotro.pangolin.Util;
 using pelvotro.utils;
 using DG.Tweening;
 using JetBrains.Annotations;
@@ -32,7 +32,7 @@ public class LeaderboardElement : MonoBehaviour, IPoolableGameObject
     [SerializeField] private UIAnimSequence endMoving;
     [SerializeField] private UIAnimSequence showRank;
     
-    [SerializeField] private pelvotro.pangolin.UI.VehicleDisplayUI vehicleDisplayUi;
+    [SerializeField] private pelvotro.pangolin.ui.VehicleDisplayUI vehicleDisplayUi;
     [SerializeField] private UIAnimSequence vehicleDisplayAnim;
     
     //Garage Display

@@ -1,7 +1,7 @@
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.UI;
+using pelvotro.pangolin.ui;
 using pelvotro.unityui;
 using DG.Tweening;
 using pangolin;
@@ -15,7 +15,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Logger = JBConsole.Logger;
 using Random = System.Random;
 
 public class RewardEffects : MonoBehaviour

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.util;
-using TorviNex.Containers;
+using pelvotro.pangolin.Util;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Radio;
-using pelvotro.containers;
+using static Radio;
 using pelvotro.pangolin.events;
 using pelvotro.unityui;
 

@@ -2,7 +2,6 @@ using System;
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.server;
 using pelvotro.utils;
 using DG.Tweening;
 using JetBrains.Annotations;
@@ -10,7 +9,6 @@ using pangolin.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Logger = SpaceApe.Logger.Logger;
 using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;
 

@@ -9,10 +9,8 @@ using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.Utility;
-using pangolin.Util;
 using pangolin.Utility;
 using UnityEngine;
-using FeatureFlags = pelvotro.airlock.FeatureFlags;
 
 // Events are things that modulate the missions over time. Can have multiple Events.
 public class PlayerEvents : IProfileComponent, System.IDisposable
