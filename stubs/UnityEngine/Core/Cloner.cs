@@ -71,7 +71,10 @@ namespace UnityEngine
                     if (t == typeof(string)) v = "";
                     else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                     else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
-                    else if (IsPlainClass(t) && depth < MaxDepth) v = NewInstance(t);
+                    else if (IsPlainClass(t) && depth < MaxDepth)
+                    {
+                        try { v = NewInstance(t); } catch (Exception) { continue; }
+                    }
                     else continue;
                     f.SetValue(obj, v);
                 }

@@ -300,7 +300,7 @@ namespace UnityEngine
             else if (obj is Component c) DestroyComponent(c);
             else
             {
-                if (obj is ScriptableObject so && scriptables.Remove(so)) { Send(so, Msg.OnDisable); Send(so, Msg.OnDestroy); }
+                if (obj is ScriptableObject so && scriptables.RemoveAll(x => ReferenceEquals(x, so)) > 0) { Send(so, Msg.OnDisable); Send(so, Msg.OnDestroy); }
                 obj.destroyed = true;
             }
         }
@@ -314,12 +314,12 @@ namespace UnityEngine
             foreach (var b in bs) if (b.isOn) { b.isOn = false; Send(b, Msg.OnDisable); }
             foreach (var b in bs) if (b.awoken && !b.destroyed) Send(b, Msg.OnDestroy);
             foreach (var b in bs) Coroutine.StopWhere(c => c.owner == b);
-            if (g.tr.parentTr != null) { g.tr.parentTr.children.Remove(g.tr); g.tr.parentTr = null; }
+            if (g.tr.parentTr != null) { g.tr.parentTr.children.RemoveAll(x => ReferenceEquals(x, g.tr)); g.tr.parentTr = null; }
             foreach (var t in tree)
             {
                 foreach (var c in t.go.components) c.destroyed = true;
                 t.go.destroyed = true;
-                gameObjects.Remove(t.go);
+                gameObjects.RemoveAll(x => ReferenceEquals(x, t.go));
             }
             behaviours.RemoveAll(b => b.destroyed);
         }
@@ -331,9 +331,9 @@ namespace UnityEngine
                 if (b.isOn) { b.isOn = false; Send(b, Msg.OnDisable); }
                 Coroutine.StopWhere(x => x.owner == b);
                 if (b.awoken && !b.destroyed) Send(b, Msg.OnDestroy);
-                behaviours.Remove(b);
+                behaviours.RemoveAll(x => ReferenceEquals(x, b));
             }
-            c.go.components.Remove(c);
+            c.go.components.RemoveAll(x => ReferenceEquals(x, c));
             c.destroyed = true;
         }
 

@@ -144,6 +144,7 @@ namespace UnityEngine
             Object asset;
             if (typeof(ScriptableObject).IsAssignableFrom(type)) asset = ScriptableObject.CreateInstance(type);
             else if (type == typeof(Sprite)) asset = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            else if (type == typeof(Texture2D) || type == typeof(Texture)) asset = new Texture2D(1, 1);
             else if (type == typeof(Material)) asset = new Material((Shader)null);
             else if (type.GetConstructor(Type.EmptyTypes) != null) asset = (Object)Activator.CreateInstance(type);
             else return null;

@@ -82,7 +82,7 @@ namespace UnityEngine
             Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
             bool was = go.activeInHierarchy;
-            if (parentTr != null) parentTr.children.Remove(this);
+            if (parentTr != null) parentTr.children.RemoveAll(x => ReferenceEquals(x, this));
             parentTr = p;
             if (p != null) p.children.Add(this);
             if (worldPositionStays)
@@ -102,7 +102,7 @@ namespace UnityEngine
         {
             if (parentTr == null) return;
             var list = parentTr.children;
-            list.Remove(this);
+            list.RemoveAll(x => ReferenceEquals(x, this));
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
