@@ -177,7 +177,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material shared, instance;
+        Material shared;
+        [NonSerialized] Material instance;
         public bool enabled { get; set; } = true;
         public bool isVisible { get { return false; } }
         public int sortingOrder { get; set; }
