@@ -45,7 +45,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        [NonSerialized] internal bool awoken, started, isOn;
+        [NonSerialized] internal bool awoken, started, isLive;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

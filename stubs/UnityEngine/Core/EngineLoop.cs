@@ -38,11 +38,11 @@ namespace UnityEngine
             Time.Advance(deltaSeconds);
             if (pendingScene != null) LoadPendingScene();
             RunStarts();
-            foreach (var b in behaviours.ToArray()) if (b.isOn && b.started && !b.destroyed) Send(b, Msg.Update);
+            foreach (var b in behaviours.ToArray()) if (b.isLive && b.started && !b.destroyed) Send(b, Msg.Update);
             Hook(OnUpdate);
             Coroutine.RunFrame();
             RunStarts();
-            foreach (var b in behaviours.ToArray()) if (b.isOn && b.started && !b.destroyed) Send(b, Msg.LateUpdate);
+            foreach (var b in behaviours.ToArray()) if (b.isLive && b.started && !b.destroyed) Send(b, Msg.LateUpdate);
             Hook(OnLateUpdate);
             Coroutine.RunEndOfFrame();
             ProcessDestroys();
@@ -131,10 +131,10 @@ namespace UnityEngine
                 bool any = false;
                 foreach (var b in behaviours.ToArray())
                 {
-                    if (!b.isOn || b.started || b.destroyed) continue;
+                    if (!b.isLive || b.started || b.destroyed) continue;
                     b.started = true;
                     any = true;
-                    if (Send(b, Msg.Start) is IEnumerator routine && b.isOn) b.StartCoroutine(routine);
+                    if (Send(b, Msg.Start) is IEnumerator routine && b.isLive) b.StartCoroutine(routine);
                 }
                 if (!any) break;
             }
@@ -158,7 +158,7 @@ namespace UnityEngine
             Action build;
             if (Scenes.TryGetValue(name, out build)) build();
             SceneManagement.SceneManager.RaiseLoaded(scene);
-            foreach (var b in behaviours.ToArray()) if (b.isOn) Send(b, Msg.OnLevelWasLoaded, scene.buildIndex);
+            foreach (var b in behaviours.ToArray()) if (b.isLive) Send(b, Msg.OnLevelWasLoaded, scene.buildIndex);
         }
 
         // ---- Registry ----
@@ -265,8 +265,8 @@ namespace UnityEngine
                 if (b.destroyed) return;
             }
             bool on = b.awoken && b.enabled && b.go.activeInHierarchy && !b.go.destroyed;
-            if (on && !b.isOn) { b.isOn = true; Send(b, Msg.OnEnable); }
-            else if (!on && b.isOn) { b.isOn = false; Send(b, Msg.OnDisable); }
+            if (on && !b.isLive) { b.isLive = true; Send(b, Msg.OnEnable); }
+            else if (!on && b.isLive) { b.isLive = false; Send(b, Msg.OnDisable); }
         }
 
         internal static void ActivationChanged(GameObject g, bool was)
@@ -283,7 +283,7 @@ namespace UnityEngine
         internal static void ParentChanged(Transform t)
         {
             if (t.go.isAsset) return;
-            foreach (var b in BehavioursIn(Subtree(t))) if (b.isOn) Send(b, Msg.OnTransformParentChanged);
+            foreach (var b in BehavioursIn(Subtree(t))) if (b.isLive) Send(b, Msg.OnTransformParentChanged);
         }
 
         // ---- Destroying ----
@@ -311,7 +311,7 @@ namespace UnityEngine
             var tree = Subtree(g.tr);
             foreach (var t in tree) t.go.dying = true;
             var bs = BehavioursIn(tree).ToList();
-            foreach (var b in bs) if (b.isOn) { b.isOn = false; Send(b, Msg.OnDisable); }
+            foreach (var b in bs) if (b.isLive) { b.isLive = false; Send(b, Msg.OnDisable); }
             foreach (var b in bs) if (b.awoken && !b.destroyed) Send(b, Msg.OnDestroy);
             foreach (var b in bs) Coroutine.StopWhere(c => c.owner == b);
             if (g.tr.parentTr != null) { g.tr.parentTr.children.RemoveAll(x => ReferenceEquals(x, g.tr)); g.tr.parentTr = null; }
@@ -328,7 +328,7 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour b)
             {
-                if (b.isOn) { b.isOn = false; Send(b, Msg.OnDisable); }
+                if (b.isLive) { b.isLive = false; Send(b, Msg.OnDisable); }
                 Coroutine.StopWhere(x => x.owner == b);
                 if (b.awoken && !b.destroyed) Send(b, Msg.OnDestroy);
                 behaviours.RemoveAll(x => ReferenceEquals(x, b));

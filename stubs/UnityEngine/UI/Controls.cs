@@ -56,7 +56,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public new bool isOn // hides the engine's own internal flag of the same name
+        public bool isOn
         {
             get { return m_IsOn; }
             set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(m_IsOn); }
