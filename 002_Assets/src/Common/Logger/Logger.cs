@@ -117,6 +117,10 @@ public static class Logger
         }
     }
 
+    public static void WarningCh(string channel, params object[] objects) { WarnCh(channel, objects); }
+
+    public static CharArray Start() { return new CharArray(); }
+
     public static void ErrorCh(string channel, int errorCode, params object[] objects)
     {
         for (int i = 0, count = loggers.Length; i < count; i++)

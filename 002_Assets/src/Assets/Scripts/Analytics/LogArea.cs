@@ -1,0 +1,7 @@
+/// <summary>
+/// Error codes of the game's areas, for Logger.Error.
+/// </summary>
+public static class LogArea
+{
+    public const int Analytics = (int)ErrorCode.ANALYTIC_ERROR;
+}
