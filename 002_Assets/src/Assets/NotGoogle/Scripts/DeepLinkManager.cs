@@ -6,7 +6,7 @@ using System.Linq;
 using pelvotro.pangolin.config;
 using DG.Tweening;
 using SpaceApe.ApeSocial;
-using SpaceApe.Linq;
+using TorviNex.Linq;
 using UnityEngine;
 
 #endregion

@@ -1,6 +1,6 @@
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using SpaceApe.Linq;
+using TorviNex.Linq;
 using System.Linq;
 using UnityEngine;
 

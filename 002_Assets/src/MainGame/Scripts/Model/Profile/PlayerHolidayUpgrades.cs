@@ -3,7 +3,7 @@ using pelvotro.eventbus;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pangolin;
-using SpaceApe.Linq;
+using TorviNex.Linq;
 
 namespace pelvotro.pangolin.model.profile
 {

@@ -8,7 +8,7 @@ using pelvotro.pangolin.Util;
 using pelvotro.rpc;
 using JetBrains.Annotations;
 using pangolin.Utility;
-using SpaceApe.Linq;
+using TorviNex.Linq;
 using UnityEngine;
 using Debug = pangolin.Debug;
 

@@ -5,6 +5,7 @@ using pelvotro.pangolin.model;
 using UnityEngine;
 using UnityEngine.Serialization;
 using System.Linq;
+using TorviNex.Linq;
 
 namespace pelvotro.pangolin.ui.holiday
 {

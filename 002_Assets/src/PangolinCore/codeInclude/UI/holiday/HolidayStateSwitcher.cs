@@ -3,7 +3,7 @@ using System.Linq;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
-using SpaceApe.Linq;
+using TorviNex.Linq;
 using UnityEngine;
 using UnityEngine.Serialization;
 

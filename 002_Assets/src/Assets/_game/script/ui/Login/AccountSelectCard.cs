@@ -1,7 +1,7 @@
 using pelvotro.pangolin.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.network;
-using SpaceApe.Linq;
+using TorviNex.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 

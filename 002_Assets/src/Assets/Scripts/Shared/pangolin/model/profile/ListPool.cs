@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SpaceApe.Linq;
+using TorviNex.Linq;
 using pelvotro.pangolin.model;
 
 namespace pelvotro.pangolin.model {

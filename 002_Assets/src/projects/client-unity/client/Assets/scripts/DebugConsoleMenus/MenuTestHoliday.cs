@@ -1,5 +1,6 @@
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.Util;
+using TorviNex.Linq;
 using TorviNex.JBConsole;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
