@@ -169,7 +169,7 @@ using System;
 
 					if(!string.IsNullOrEmpty(data.DecalTint))
 					{
-						LeagueDecal.color = UnityStringUtils.GetColorFromHexString(data.DecalTint);
+						LeagueDecal.color = StringUtils.GetColorFromHexString(data.DecalTint);
 					}
 				}
 				else 

@@ -116,7 +116,7 @@ public class PangolinNotifications
 			notificationParameters.iosBody = Lang.Tran(payload.iosBody);
 			notificationParameters.icon = payload.icon;
 			notificationParameters.image = payload.icon;
-			notificationParameters.backgroundColour = UnityStringUtils.GetColor32FromHexString(payload.backgroundColour);
+			notificationParameters.backgroundColour = StringUtils.GetColor32FromHexString(payload.backgroundColour);
 			notificationParameters.actions = payload.actions;
 
 			Notifications.EnqueueNotification(notificationParameters);

@@ -113,7 +113,7 @@ public class EventStateElement : MonoBehaviour
                 VehicleDecal.gameObject.SetActive(true);
                 if (!string.IsNullOrEmpty(template.DecalTint))
                 {
-                    VehicleDecal.color = UnityStringUtils.GetColorFromHexString(template.DecalTint);
+                    VehicleDecal.color = StringUtils.GetColorFromHexString(template.DecalTint);
                 }
             }
             else
@@ -125,8 +125,8 @@ public class EventStateElement : MonoBehaviour
         if (!string.IsNullOrEmpty(template.CarTexture))
         {
             TextureUtils.UpdateCustomMaterial(Vehicle.material,
-                ResourceCache.Load<Texture>(template.CarTexture), UnityStringUtils.GetColorFromHexString(template.Colour1),
-                UnityStringUtils.GetColorFromHexString(template.Colour2), UnityStringUtils.GetColorFromHexString(template.Colour3));
+                ResourceCache.Load<Texture>(template.CarTexture), StringUtils.GetColorFromHexString(template.Colour1),
+                StringUtils.GetColorFromHexString(template.Colour2), StringUtils.GetColorFromHexString(template.Colour3));
         }
     }
 
@@ -143,9 +143,9 @@ public class EventStateElement : MonoBehaviour
 
         Texture   carT = ResourceCache.Load<Texture>(template.CarTexture);
         Texture specT = mat.GetTexture("_SpecTex");
-        Color   col1  = UnityStringUtils.GetColorFromHexString(template.Colour1);
-        Color   col2  = UnityStringUtils.GetColorFromHexString(template.Colour2);
-        Color   col3  = UnityStringUtils.GetColorFromHexString(template.Colour3);
+        Color   col1  = StringUtils.GetColorFromHexString(template.Colour1);
+        Color   col2  = StringUtils.GetColorFromHexString(template.Colour2);
+        Color   col3  = StringUtils.GetColorFromHexString(template.Colour3);
 
         // Set colours and textures for cute images
         VehicleSpriteUtil.SetupColours(VehicleCustomImage.material, carT, specT, col1, col2, col3, 1.0f);
@@ -170,7 +170,7 @@ public class EventStateElement : MonoBehaviour
             SetElement(this.JobTitle, Lang.Tran(template.Name));
             SetElement(this.JobDesc, string.Format(Lang.Tran(template.Desc), template.GetAmountAsText()));
             SetElement(this.JobProgress, string.Format("<color=#{0}>{1}/</color>{2}",
-                                       UnityStringUtils.GetHexFromColor(this.TrackerColor), template.GetAmountAsText(entry.Current - entry.Start), template.GetAmountAsText()));
+                                       StringUtils.GetHexFromColor(this.TrackerColor), template.GetAmountAsText(entry.Current - entry.Start), template.GetAmountAsText()));
             SetElementFill(this.JobFiller, Mathf.Clamp01((float)(entry.Current - entry.Start) / template.Amount));
 
             for (int i = 0; i < ResourceRewards.Length; i++)

@@ -440,7 +440,7 @@ public class GameRunner : MonoBehaviour
 		var spriteRenderer = ResourceCache.Load<SpriteRenderer>(activeEvent.EventVehiclePrefab);
 		if (!String.IsNullOrEmpty(activeEvent.CarTexture))
 		{
-			TextureUtils.UpdateCustomMaterial(spriteRenderer.sharedMaterial, ResourceCache.Load<Texture>(activeEvent.CarTexture), UnityStringUtils.GetColorFromHexString(activeEvent.Colour1), UnityStringUtils.GetColorFromHexString(activeEvent.Colour2), UnityStringUtils.GetColorFromHexString(activeEvent.Colour3));
+			TextureUtils.UpdateCustomMaterial(spriteRenderer.sharedMaterial, ResourceCache.Load<Texture>(activeEvent.CarTexture), StringUtils.GetColorFromHexString(activeEvent.Colour1), StringUtils.GetColorFromHexString(activeEvent.Colour2), StringUtils.GetColorFromHexString(activeEvent.Colour3));
 		}
 	}
 

@@ -208,7 +208,7 @@ public class PlayingHUD : BaseHUD
             if (eventStat != PrevEventStat)
             {
                 PickupCurrencyLabel.text = string.Format(Lang.Tran("mission-progress-of-total", "<color=#{0}>{1}</color>/{2}"),
-                    UnityStringUtils.GetHexFromColor(PickupCurrencyTrackerColor),
+                    StringUtils.GetHexFromColor(PickupCurrencyTrackerColor),
                     activeEventMission.Template.GetAmountAsText(activeEventMission.Entry.Current - activeEventMission.Entry.Start),
                     activeEventMission.Template.GetAmountAsText());
 		        

@@ -169,7 +169,7 @@ public class MissionDisplayElement : MonoBehaviour
         if (Tracker != null && Mission != null && Mission.Entry != null)
         {
             Tracker.enabled = !Mission.Entry.Complete;
-			Tracker.text = string.Format(Lang.Tran("mission-progress-of-total", "<color=#{0}>{1}</color>/{2}"), UnityStringUtils.GetHexFromColor(TrackerColor), Mission.Template.GetAmountAsText(Mission.Entry.Current - Mission.Entry.Start), Mission.Template.GetAmountAsText());
+			Tracker.text = string.Format(Lang.Tran("mission-progress-of-total", "<color=#{0}>{1}</color>/{2}"), StringUtils.GetHexFromColor(TrackerColor), Mission.Template.GetAmountAsText(Mission.Entry.Current - Mission.Entry.Start), Mission.Template.GetAmountAsText());
             if (MissionProgressFiller != null)
             {
                 MissionProgressFiller.fillAmount = ((float) (Mission.Entry.Current - Mission.Entry.Start))/Mission.Template.Amount;
