@@ -592,7 +592,7 @@ public class App : MonoBehaviour
 
     private void PrecacheCommonResources()
     {
-        if (PlayerPrefKeys.PrecachingValueCached == PrecachingValue.None)
+        if (PlayerPrefKeys.PrecachingValueCached == PlayerPrefKeys.PrecachingTypes.Off)
             return;
 
         GameConfigHandler data = GameConfigHandler.Instance;
