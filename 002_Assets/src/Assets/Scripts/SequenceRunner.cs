@@ -35,13 +35,10 @@ public class SequenceRunner
         this.name = name;
     }
 
+    // (Re)starts the runner's loop: a runner's coroutines end when its object is disabled, so every
+    // activation starts afresh; a step cut off that way is dropped.
     public void Activate(ICoroutineRunner coroutineRunner)
     {
-        if (runner == coroutineRunner && loop != null)
-        {
-            return;
-        }
-
         Deactivate();
         runner = coroutineRunner;
         loop = runner.StartCoroutine(Run());
