@@ -23,6 +23,12 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
     }
 
+    /// <summary>No screen to capture: a screenshot is never written.</summary>
+    public static class ScreenCapture
+    {
+        public static void CaptureScreenshot(string filename) { Debug.LogWarning("No screen to capture for " + filename); }
+    }
+
     public sealed class SystemInfo
     {
         SystemInfo() { }
