@@ -1,0 +1,64 @@
+// Stand-in for the Fabric audio engine (Fabric, Fabric.Core): FabricManager and EventManager are components of
+// the audio object, found through Instance once awake. Events are taken and nothing plays, as on a device with
+// no audio output: posting succeeds and no notification ever comes (no sound starts, so none completes).
+using UnityEngine;
+
+namespace Fabric
+{
+    public enum EventAction { PlaySound, StopSound, PauseSound, ResumeSound, SetSwitch }
+
+    public enum EventNotificationType { OnComplete }
+
+    public delegate void OnEventNotify(EventNotificationType type, string eventName, object info, GameObject gameObject);
+
+    public class FabricManager : MonoBehaviour
+    {
+        static FabricManager instance;
+
+        public static FabricManager Instance { get { return instance; } }
+
+        void Awake()
+        {
+            if (instance == null) instance = this;
+            if (GetComponent<EventManager>() == null) gameObject.AddComponent<EventManager>();
+        }
+
+        void OnDestroy()
+        {
+            if (ReferenceEquals(instance, this)) instance = null;
+        }
+    }
+
+    public class EventManager : MonoBehaviour
+    {
+        static EventManager instance;
+
+        public static EventManager Instance { get { return instance; } }
+
+        void Awake()
+        {
+            if (instance == null) instance = this;
+        }
+
+        void OnDestroy()
+        {
+            if (ReferenceEquals(instance, this)) instance = null;
+        }
+
+        public bool PostEvent(string eventName) { return PostEvent(eventName, EventAction.PlaySound, null); }
+
+        public bool PostEvent(string eventName, EventAction eventAction) { return PostEvent(eventName, eventAction, null); }
+
+        public bool PostEvent(string eventName, EventAction eventAction, object parameter) { return !string.IsNullOrEmpty(eventName); }
+
+        public bool PostEventNotify(string eventName, OnEventNotify notify) { return PostEvent(eventName, EventAction.PlaySound, null); }
+
+        public bool PostEventNotify(string eventName, EventAction eventAction, OnEventNotify notify) { return PostEvent(eventName, eventAction, null); }
+    }
+}
+
+namespace Fabric.Core
+{
+    // The namespace is imported by the game's files; nothing in it is used.
+    internal static class Marker { }
+}
