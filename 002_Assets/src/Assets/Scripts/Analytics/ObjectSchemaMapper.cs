@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CommonAnalyticEvents.Config;
 
 public class ObjectSchemaMapper : AnalyticsMapper
 {

@@ -37,4 +37,20 @@ public class BaseApplicationAnalytics
     {
         return true;
     }
+
+    /// <summary>
+    /// Gets the device's language.
+    /// </summary>
+    public virtual string GetLanguageID()
+    {
+        return Application.systemLanguage.ToString();
+    }
+
+    /// <summary>
+    /// Gets the device's region.
+    /// </summary>
+    public virtual string GetRegion()
+    {
+        return "Unknown";
+    }
 }

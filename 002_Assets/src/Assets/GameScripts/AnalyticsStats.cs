@@ -1,0 +1,6 @@
+/// <summary>
+/// Counts kept by a debug analytics logger.
+/// </summary>
+public class AnalyticsStats
+{
+}
