@@ -69,6 +69,7 @@ public static class CommonAnalyticEvents
         public const string AppVersion = GROUP_ID + "app_version";
         public const string ConfigVersion = GROUP_ID + "config_version";
         public const string UnityVersion = GROUP_ID + "unity_version";
+        public const string app_id = AppId, app_version = AppVersion, config_version = ConfigVersion;
 
         public override string Name { get { return Application; } }
         public override string[] All {
@@ -142,6 +143,7 @@ public static class CommonAnalyticEvents
         public const string EndTime = GROUP_ID + "end_time";
         public const string Duration = GROUP_ID + "duration";
         public const string GameConfigVersion = GROUP_ID + "config_version";
+        public const string session_id = SessionId, start_time = StartTime;
 
         public override string Name { get { return Session; } }
         public override string[] All {

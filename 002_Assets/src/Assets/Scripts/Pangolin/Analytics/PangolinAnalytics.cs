@@ -13,6 +13,10 @@ using pelvotro.pangolin.model;
 public class PangolinAnalytics {
 	public static DateTime SessionStartTime;
 
+	public const string EVENT_NAME_REWARD_RECEIVE = "reward.receive";
+	public const string EVENT_NAME_BUNDLE_START = "bundle.start";
+	public const string EVENT_INTERUPT = "music.interrupt";
+
 	public PangolinAnalytics() {}
 	
 	public static void Init() {
@@ -680,4 +684,39 @@ public class PangolinAnalytics {
 		AddClientParameters(parameters);
 		Analytics.TrackEvent(action, parameters);
     }
+
+	public static void TrackAccountMigration(string fromClide, pelvotro.rpc.userservice.LoginBy loginBy) {
+		var action = "account.migration";
+		var parameters = new Dictionary<string, object>();
+
+		parameters["attributes:migration_from_clide"] = fromClide;
+		parameters["attributes:migration_login_by"] = loginBy.ToString();
+
+		AddApplicationParameters(parameters);
+		AddClientParameters(parameters);
+		Analytics.TrackEvent(action, parameters);
+	}
+
+	public static void TrackHolidayRegistration(HolidayConfig holiday) {
+		var action = "holiday.registration";
+		var parameters = new Dictionary<string, object>();
+
+		parameters["attributes:holiday_id"] = holiday.id;
+
+		AddApplicationParameters(parameters);
+		AddClientParameters(parameters);
+		Analytics.TrackEvent(action, parameters);
+	}
+
+	public static void TrackHolidayUpgradePurchase(HolidayVehicleUpgrade upgrade) {
+		var parameters = new Dictionary<string, object>();
+		parameters["attributes:ig_item"] = string.Format("{0}|{1}|{2}", upgrade.upgradeType, upgrade.stars, upgrade.level);
+		parameters["attributes:ig_item_group"] = "Holiday|Upgrade";
+		parameters["attributes:ig_item_quantity"] = "1";
+		if( upgrade.cost != null ) {
+			parameters["attributes:ig_currency_type_spend"] = upgrade.cost.type.ToString();
+			parameters["attributes:ig_currency_quantity_spend"] = upgrade.cost.amount.ToString();
+		}
+		TrackIGPurchase(parameters);
+	}
 }
