@@ -90,6 +90,7 @@ namespace pelvotro.pangolin.model {
 		public uint[] UnlockedBodies = new uint[0];
 		public uint[] UnlockedSkins = new uint[0];
 		public uint[] UnseenSkins = new uint[0];
+		public AccountMigrationRecord[] AccountMigrationRecords = new AccountMigrationRecord[0];
 	
 		public UserProfileTO() {}
 
@@ -265,6 +266,9 @@ namespace pelvotro.pangolin.model {
 			case 64:
 				this.UnseenSkins = _input.ReadUints();
 				break;
+			case 65:
+				this.AccountMigrationRecords = (AccountMigrationRecord[])_input.ReadObjects(typeof(AccountMigrationRecord));
+				break;
 			default:
 				_input.Skip();
 				break;
@@ -328,6 +332,7 @@ namespace pelvotro.pangolin.model {
 			_output.Write(62, this.UnlockedBodies);
 			_output.Write(63, this.UnlockedSkins);
 			_output.Write(64, this.UnseenSkins);
+			if (this.AccountMigrationRecords != null) _output.Write(65, this.AccountMigrationRecords);
 		}
 	}
 }

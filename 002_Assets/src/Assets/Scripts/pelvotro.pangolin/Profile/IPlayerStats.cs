@@ -9,7 +9,7 @@ public interface IPlayerStats : IProfileComponent
 	DateTime LastPurchaseDay { get; }
 
 	void Add(StatType stat, long amount, Predicate<long> predicate = null);
-	void Set(StatType stat, long amount, Predicate<long> predicate = null, bool additive = false);
+	void Set(StatType stat, long amount, Predicate<long> predicate = null, bool additive = false, bool track = true);
 	long Get(StatType stat, StatScopeType scope = StatScopeType.Global);
 	bool CheckConditions(StatCondition[] conditions, PlayerStats.TestTypes testTypes = PlayerStats.TestTypes.And);
 	void AddScope(StatScopeType scope);

@@ -4,7 +4,7 @@ using valvivex;
 
 namespace pelvotro.pangolin.config
 {
-    public class Reward : ValvivexItem, DerivedValvivexItem
+    public partial class Reward : ValvivexItem, DerivedValvivexItem
     {
         [DefaultValue("")]
         public string Id = string.Empty;
@@ -153,7 +153,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class SkinReward : Reward
+    public partial class SkinReward : Reward
     {
         [DefaultValue("")]
         public string OldSkinId = string.Empty;
@@ -281,7 +281,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class StatReward : Reward
+    public partial class StatReward : Reward
     {
         public StatType stat = StatType.None;
         [DefaultValue(0L)]
@@ -352,7 +352,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class SubscriptionReward : Reward
+    public partial class SubscriptionReward : Reward
     {
         [DefaultValue("")]
         public string orderId = string.Empty;
@@ -514,7 +514,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class PlayerBuffReward : Reward
+    public partial class PlayerBuffReward : Reward
     {
         [DefaultValue("")]
         public string PlayerBuff_id = string.Empty;
@@ -588,7 +588,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class DroneReward : Reward
+    public partial class DroneReward : Reward
     {
         [DefaultValue("")]
         public string Drone_id = string.Empty;
@@ -662,7 +662,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class VehicleBodyReward : Reward
+    public partial class VehicleBodyReward : Reward
     {
         [DefaultValue(0)]
         public uint? body_id;

@@ -1,0 +1,7 @@
+namespace pelvotro.pangolin.common
+{
+	public interface ILeagueTierProvider
+	{
+		int LeagueTier { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace pelvotro.pangolin.config
+{
+	public interface IPlayerBuffReward
+	{
+		string PlayerBuffId { get; }
+		PlayerBuffTemplate PlayerBuff { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace pelvotro.pangolin.config
+{
+	public interface ISkinReward
+	{
+		uint? SkinId { get; }
+		SkinConfig Skin { get; }
+	}
+}
