@@ -91,6 +91,7 @@ namespace pelvotro.pangolin.model {
 		public uint[] UnlockedSkins = new uint[0];
 		public uint[] UnseenSkins = new uint[0];
 		public AccountMigrationRecord[] AccountMigrationRecords = new AccountMigrationRecord[0];
+		public BoxedGachaRecordTO[] BoxedGachaRecords = new BoxedGachaRecordTO[0];
 	
 		public UserProfileTO() {}
 
@@ -269,6 +270,9 @@ namespace pelvotro.pangolin.model {
 			case 65:
 				this.AccountMigrationRecords = (AccountMigrationRecord[])_input.ReadObjects(typeof(AccountMigrationRecord));
 				break;
+			case 66:
+				this.BoxedGachaRecords = (BoxedGachaRecordTO[])_input.ReadObjects(typeof(BoxedGachaRecordTO));
+				break;
 			default:
 				_input.Skip();
 				break;
@@ -333,6 +337,7 @@ namespace pelvotro.pangolin.model {
 			_output.Write(63, this.UnlockedSkins);
 			_output.Write(64, this.UnseenSkins);
 			if (this.AccountMigrationRecords != null) _output.Write(65, this.AccountMigrationRecords);
+			if (this.BoxedGachaRecords != null) _output.Write(66, this.BoxedGachaRecords);
 		}
 	}
 }

@@ -21,6 +21,10 @@ namespace pelvotro.pangolin.model {
 		public VehicleProfileTO() {}
 
 		public VehicleProfileTO(ValvivexRoot root) : base(root) {}
+
+		public uint GetCurrentSkinId() {
+			return CurrentSkin;
+		}
 	
 		protected override void ReadKey(int _key, ProtoInput _input) {
 			switch (_key) {
