@@ -91,7 +91,7 @@ public class PlayerStats : IPlayerStats
 		return entries.ToArray();
 	}
 
-	public void Add(StatType stat, long amount, Predicate<long> predicate = null)
+	public void Add(StatType stat, long amount = 1, Predicate<long> predicate = null)
 	{
 		Set(stat, amount, predicate, true);
 	}

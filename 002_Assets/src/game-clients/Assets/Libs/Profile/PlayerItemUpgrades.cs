@@ -167,7 +167,7 @@ namespace pelvotro.pangolin.model.profile
 			if (!profile.Resources.CanAfford(cost)) {
 				if (opType == OpTypes.Real) {
 					int credits = cost.amount - App.Instance.Profile.Resources.Get(cost.type);
-					PangolinAnalytics.TrackInGameInsufficientPurchase(template.id, cost.type, credits);
+					PangolinAnalytics.TrackInGameInsufficientPurchase(template.id, cost, credits);
 				}
 				return UpgradeResult.Error_CantAffordUpgrade;
 			}

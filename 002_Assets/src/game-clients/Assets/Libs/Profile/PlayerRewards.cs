@@ -179,7 +179,7 @@ namespace pelvotro.pangolin.model.profile
 			else if (reward.AsSubscriptionReward() != null) {
 				config.ISubscriptionReward subscriptionReward = reward.AsSubscriptionReward();
 				Logger.InfoCh("reward", "PlayerProfile.ApplySingleReward subscription", subscriptionReward.SubscriptionConfig, subscriptionReward.OrderId);
-				profile.Subscriptions.AddSubscription(subscriptionReward);
+				profile.Subscriptions.AddSubscription((SubscriptionReward)subscriptionReward);
 				trackedName = subscriptionReward.SubscriptionConfigId;
 			}
 			else if (reward.AsStatReward() != null) {
@@ -217,7 +217,7 @@ namespace pelvotro.pangolin.model.profile
 			// This is to avoid awarding "offer bundle" items are awarded (like gold rush offers). 
 			// Analytics offerings are tracked separately when offerings are claimed 
 			if (profile == App.Instance.Profile) {
-				PangolinAnalytics.TrackReward(reward, source, trackedName, trackedQuantity);
+				PangolinAnalytics.TrackReward(reward as Reward, source, trackedName, trackedQuantity);
 			}
 		}
 
