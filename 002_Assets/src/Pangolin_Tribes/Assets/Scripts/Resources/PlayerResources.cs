@@ -84,9 +84,10 @@ public class PlayerResources : IProfileComponent, IResourceSource
 		return amount;
 	}
 
+	/// <summary>The most of a resource the player can hold: MaxKeys for keys, -1 (no cap) for the others.</summary>
 	public int GetCap(ResourceType type)
 	{
-		return type == KeyResource ? MaxKeys : int.MaxValue;
+		return type == KeyResource ? MaxKeys : -1;
 	}
 
 	public void SetMaxKeys(int maxKeys)
