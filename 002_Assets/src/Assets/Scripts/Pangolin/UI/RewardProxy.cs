@@ -1,5 +1,6 @@
 using System;
 using pelvotro.pangolin.config;
+using pelvotro.utils;
 using UnityEngine;
 
 /// <summary>

@@ -56,7 +56,7 @@ public static class VehicleSpriteUtil
 
 	private static Color ToColour(string hex)
 	{
-		return string.IsNullOrEmpty(hex) ? Color.white : UnityStringUtils.GetColorFromHexString(hex);
+		return string.IsNullOrEmpty(hex) ? Color.white : StringUtils.GetColorFromHexString(hex);
 	}
 
 	private static Material SetupColours(Material material, string maskPath, string specularPath, SkinConfig skin, Material target)
