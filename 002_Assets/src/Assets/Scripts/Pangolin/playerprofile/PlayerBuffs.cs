@@ -170,9 +170,7 @@ public class PlayerBuffs : IProfileComponent
 
         foreach (var buff in buffs)
         {
-            if (!buff.IsEndOfRaceBuff())
-                continue;
-            if (!buff.IsValidAtTime(now) && !(buff.BuffType == PlayerBuff.PlayerBuffType.Timed && buff.IsValidAtTime(now.AddSeconds(-graceSeconds))))
+            if (!buff.IsEndOfRaceBuff() || !CountsAtRaceEnd(buff, now, graceSeconds))
                 continue;
 
             var template = buff.BuffTemplate;
@@ -182,6 +180,13 @@ public class PlayerBuffs : IProfileComponent
         }
 
         return bonus;
+    }
+
+    private static bool CountsAtRaceEnd(PlayerBuff buff, DateTime now, int graceSeconds)
+    {
+        if (buff.BuffType == PlayerBuff.PlayerBuffType.RaceLimited)
+            return buff.RacesRemaining > 0;
+        return buff.StartTime <= now && (!buff.HasEndTime || buff.EndTime > now.AddSeconds(-graceSeconds));
     }
 
     private static void AddBonus(ResourcesCollection bonus, ResourcesCollection sessionResources, ResourceType type, int percent)
