@@ -60,7 +60,8 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 		Counters = Add(new PlayerCounters(EventBus, this, this, Resources, Stats));
 		Holidays = Add(new PlayerHolidays(this, GameConfigHandler.Instance));
 		HolidayUpgrades = Add(new PlayerHolidayUpgrades(this));
-		HolidayShop = Add(new PlayerShop(this, GetHolidayShopItems));
+		// The holiday races' shop offers what the config's shop does; it keeps no records of its own in the TO.
+		HolidayShop = new PlayerShop(this, () => GameConfigHandler.Instance.Data.ShopItems);
 		Alliance = Add(new PlayerAlliance(this));
 	}
 
@@ -388,11 +389,5 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 	{
 		DeepLink.SetDeeplinkRef(refId);
 		MarkDirty();
-	}
-
-	private IEnumerable<ShopItemTemplate> GetHolidayShopItems()
-	{
-		var holiday = Holidays.GetLatestHoliday();
-		return holiday != null ? holiday.mechanics.shopItems : new ShopItemTemplate[0];
 	}
 }

@@ -263,6 +263,15 @@ public class PlayerResources : IProfileComponent, IResourceSource
 		return true;
 	}
 
+	/// <summary>
+	/// Spends the fuel a race costs: a key (as SpendKey) when the race costs keys, otherwise one of its currency.
+	/// Buff boosts don't change what a race costs.
+	/// </summary>
+	public bool SpendFuel(ResourceType fuel, bool useBuffBoosts)
+	{
+		return fuel == KeyResource ? SpendKey() : Spend(fuel, 1, RewardTerminal.RaceCost);
+	}
+
 	private float GetCurrentKeyChargeProgress()
 	{
 		var now = ServerTime.Instance.GetCurrentTime();
