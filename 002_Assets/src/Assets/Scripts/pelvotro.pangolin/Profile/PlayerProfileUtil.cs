@@ -105,17 +105,12 @@ public class PlayerProfileUtil
 			return;
 
 		bool sendSoon = Profile.NeedsSendingSoon;
-		var userProfile = Save();
+		Save();
 
+		// The network attaches the profile as it stands to the command, and drops older profile sends it supersedes.
 		var network = App.Instance != null ? App.Instance.Network : null;
-		if (network == null)
-			return;
-
-		var command = new UpdateProfileAuditCommand();
-		command.SetProfile(userProfile);
-		network.EnqueueRequest(command, false);
-		if (sendSoon)
-			network.ForceFlushAllPending();
+		if (network != null)
+			network.EnqueueRequest(new UpdateProfileAuditCommand(), sendSoon);
 	}
 
 	private void HandleUserProfileReceived(UserProfileReceived received)
