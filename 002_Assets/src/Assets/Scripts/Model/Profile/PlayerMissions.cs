@@ -157,7 +157,7 @@ public class PlayerMissions : IProfileComponent
         Error_CantAfford
     }
 
-    public IEnumerable<MissionEntry> ResolveMissions(MissionCategoryType resolveCategory, bool refillResolved, OpTypes op = OpTypes.Real)
+    public IEnumerable<MissionEntry> ResolveMissions(MissionCategoryType resolveCategory, bool refillResolved = false, OpTypes op = OpTypes.Real)
     {
         var count = 0;
         for (int i = 0; i < ActiveMissionCount; i++)

@@ -348,7 +348,7 @@ namespace pelvotro.pangolin.model.profile
 					.Write("\n\tref5=").WriteRaw(cc.accum5).Write(" prof5=").WriteRaw(counters.accum5)
 					.Write("\n\tref6=").WriteRaw(cc.accum6).Write(" prof6=").WriteRaw(counters.accum6)
 					.Write("\n\tref7=").WriteRaw(cc.accum7).Write(" prof7=").WriteRaw(counters.accum7);
-				Logger.Error(log, "count");
+				Logger.ErrorCh("count", ErrorCodes.CounterFail, log);
 			} else if (lastFailed) {
 				Logger.InfoCh("count", "Counters ok again from", type);
 			}
