@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.config;
 using DG.Tweening;
-using SpaceApe.ApeSocial;
 using TorviNex.Linq;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
 using pangolin.Utility;
-using JBConsole;
 
 /// <summary>
 /// Keeps track of all user cosmetic unlockables.

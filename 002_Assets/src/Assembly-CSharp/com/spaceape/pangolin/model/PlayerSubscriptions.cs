@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using SpaceApe.JBConsole.Reflection;
 using UnityEngine;
 
 namespace pelvotro.pangolin.model

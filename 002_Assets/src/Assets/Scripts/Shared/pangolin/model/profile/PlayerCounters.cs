@@ -7,7 +7,6 @@ using pelvotro.eventbus;
 using pelvotro.pangolin.common;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using SpaceApe;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
