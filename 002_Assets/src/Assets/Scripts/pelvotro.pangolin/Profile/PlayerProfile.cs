@@ -186,14 +186,16 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 	}
 
 	/// <summary>
-	/// A profile for a player who has none yet: a local id and the starting resources of the config.
+	/// A profile for a player who has none yet: a local id, the starting resources and the first mission rank of the config.
 	/// </summary>
 	public void InitNewProfile()
 	{
-		var globalConfig = GameConfigHandler.Instance.Data.GlobalConfig;
+		var config = GameConfigHandler.Instance.Data;
+		var globalConfig = config.GlobalConfig;
 		var to = new UserProfileTO
 		{
 			LocalClide = Guid.NewGuid().ToString(),
+			MissionRank = config.MissionRankDatabase.Length > 0 ? config.MissionRankDatabase[0].id : null,
 			RegistrationDateTs = DateUtils.DateTimeToUnixMs(DateTime.UtcNow),
 			MaxKeys = globalConfig.StartingMaxSoftCurrency2,
 			Resources = new[]
