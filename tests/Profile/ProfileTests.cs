@@ -20,9 +20,7 @@ namespace Pangolin.Tests.Profile
 
         public ProfileTests()
         {
-            var dataPath = Path.Combine(Path.GetTempPath(), "pangolin-profile-tests");
-            Environment.SetEnvironmentVariable(Application.DataPathVariable, dataPath);
-            Directory.CreateDirectory(dataPath);
+            Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(Path.GetTempPath(), "pangolin-profile-tests"));
             File.Delete(PlayerProfileUtil.ProfilePath);
             ServerTime.Instance = new BasicServerTime();
             SetNow(Start);
