@@ -49,7 +49,7 @@ public class ObstacleController : IController, IPoolableModel, ITickableDestroya
         for (int w = 0; w < Model.Definition.weaponHardpoints.Length; w++)
         {
             var buffable = Model.Definition.weaponHardpoints[w].affectedByBuffs ? Buffs : null;
-            Model.Weapons.TryShoot(GameSession, Model.Definition.weaponHardpoints[w], Model.Weapons.GetWeapon(w), null, buffable, Model.Runner.Distance, Model.Runner.Position);
+            Model.Weapons.TryShoot(GameSession, Model.Definition.weaponHardpoints[w], Model.Weapons.GetWeapon(w, 0), null, buffable, Model.Runner.Distance, Model.Runner.Position);
         }
 
         if (Model.Definition.speedRelativeToRoad)

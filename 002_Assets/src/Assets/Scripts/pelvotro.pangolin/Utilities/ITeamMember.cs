@@ -11,5 +11,5 @@ public interface ITeamMember
 
 public enum Teams
 {
-	Friendly, Enemy
+	Friendly, Enemy, Player = Friendly
 }

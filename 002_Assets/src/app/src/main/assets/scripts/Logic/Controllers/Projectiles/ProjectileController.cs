@@ -49,7 +49,7 @@ public class ProjectileController : IPoolableModel, IController, ICollidable, II
 			case TargetType.Fixed:
 				break;
 			case TargetType.Input: {
-					Vector3 targetPosition = this.Model.Definition.speed * 0.5f * ((this.Model.Team == Team.Player) ? Vector3.up : -Vector3.up);
+					Vector3 targetPosition = this.Model.Definition.speed * 0.5f * ((this.Model.Team == Teams.Player) ? Vector3.up : -Vector3.up);
 
 					targetPosition.x = PlayerInput.Runner.Position - this.Model.Runner.Position;
 
@@ -74,7 +74,7 @@ public class ProjectileController : IPoolableModel, IController, ICollidable, II
 				}
 				break;
 			case TargetType.Random: {
-					Vector3 targetPosition = this.Model.Definition.speed * 0.5f * ((this.Model.Team == Team.Player) ? Vector3.up : -Vector3.up);
+					Vector3 targetPosition = this.Model.Definition.speed * 0.5f * ((this.Model.Team == Teams.Player) ? Vector3.up : -Vector3.up);
 
 					float position = this.Model.RandomNumber * 935f * 0.5f;
 
