@@ -17,7 +17,7 @@ public class NextZoneOverlay : OverlayWidget
 
     private void OnPortalActivated(pelvotro.pangolin.config.ZoneTemplate zone, WorldBuilderStrategy.ZoneNotifyTypes notify)
     {
-        if (notify == WorldBuilderStrategy.ZoneNotifyTypes.StaticOrRandom)
+        if (notify == WorldBuilderStrategy.ZoneNotifyTypes.Difficulty)
         {
             ShowOverlay();
         }

@@ -340,7 +340,7 @@ public class GameRunner : MonoBehaviour
 		else
 		{
 			// enemy health
-			if (zoneTemplate.enemyDifficulty == DifficultyType.Linear)
+			if (zoneTemplate.enemyDifficulty == DifficultyType.Scaling)
 			{
 				GameSession.EnemyDifficultyScaling += tickTime;
 				GameSession.EnemyPowerMultiplier = Mathf.Pow(zoneTemplate.enemyDifficultyFactor, 1f + GameSession.EnemyDifficultyScaling);
@@ -350,7 +350,7 @@ public class GameRunner : MonoBehaviour
 				GameSession.EnemyPowerMultiplier = zoneTemplate.enemyDifficultyFixed;
 			}
 
-			if (zoneTemplate.speedDifficulty == DifficultyType.Linear)
+			if (zoneTemplate.speedDifficulty == DifficultyType.Scaling)
 			{
 				GameSession.SpeedDifficultyScaling += tickTime;
 				GameSession.SpeedDifficultyMultiplier = 1f + Mathf.Min(zoneTemplate.speedDifficultyIncreaseFactor * GameSession.EnemyDifficultyScaling, speedDifficultyMaxIncrease);
