@@ -1,7 +1,6 @@
 using pelvotro.pangolin.config;
 using pelvotro.utils;
 using UnityEngine;
-using DebugUI = Debug.DebugUI;
 
 public class LeagueBossVehicleView : VehicleView {
 	public SpriteRenderer ProfilePicture;
