@@ -96,6 +96,8 @@ public class App : MonoBehaviour
     public static float DPI { get; private set; }
     public const int MaxResolutionHeight = 1920;
     public RaceSettingOverrides RaceOverrides { get; set; }
+    public AppRace Race { get { return gameObject.AddMissingComponent<AppRace>(); } }
+    public GameRunner GameRunner { get { return gameRunner ? gameRunner : Race.GameRunner; } }
     
     public SplashDialog SplashScreen { get; private set; }
 
@@ -1004,6 +1006,11 @@ public class App : MonoBehaviour
 	{
         return false;
     }
+
+	public void LoadRaceScene()
+	{
+		LoadBlank();
+	}
 
 	void LoadBlank()
 	{        

@@ -73,7 +73,7 @@ namespace pelvotro.pangolin
                 isStartingGame = true;
                 if (raceSetting == null)
                 {
-                    raceSetting = app.RaceOverrides ?? new RaceSettings();
+                    raceSetting = app.RaceOverrides as RaceSettings ?? new RaceSettings();
                 }
 
                 startNewGameStarted = Time.realtimeSinceStartup;
@@ -95,9 +95,9 @@ namespace pelvotro.pangolin
             if (!app.Profile.Resources.SpendFuel(raceCostCurrency, raceSetting.UseBuffBoosts))
             {
                 //cant buy any fuel
-                if (raceCostCurrency == ResourceType.FuelTime)
+                if (raceCostCurrency == ResourceType.SoftCurrency2)
                 {
-                    raceCostCurrency = ResourceType.FuelRaw;
+                    raceCostCurrency = ResourceType.SoftCurrency2;
                 }
 
                 PlayerShop playerShop = raceSetting.GetPlayerShop();
@@ -215,15 +215,15 @@ namespace pelvotro.pangolin
             if (@event.oldState == GameSessionModel.GameState.Starting && 
                 @event.newState == GameSessionModel.GameState.Playing)
             {
-                Profile.Stats.AddScope(StatScopeType.Game);
+                Profile.Stats.AddScope(StatScopeType.Race);
 
                 var constants = GameConfigHandler.Instance.BalanceConstants;
 
-                Profile.Stats.Set(StatType.TimeToNextBoss,
+                Profile.Stats.Set(StatType.DistanceToBoss,
                     (long)UnityEngine.Random.Range((float)constants.BossMinSpawnInterval, (float)constants.BossMaxSpawnInterval),
                     current => current <= 0);
 
-                Profile.Stats.Set(StatType.TimeToNextTransformation,
+                Profile.Stats.Set(StatType.DistanceToTransformation,
                     (long)UnityEngine.Random.Range((float)constants.TransformationMinSpawnInterval,
                         (float)constants.TransformationMaxSpawnInterval), current => current <= 0);
             }
@@ -235,7 +235,7 @@ namespace pelvotro.pangolin
                 return;
 
             var resources = Profile.Buffs.GetBonusResources(@event.gameSessionModel.SessionResources);
-            Profile.Rewards.ApplyResources(resources, true, false, true, RewardTerminal.Race);
+            Profile.Rewards.ApplyResources(resources, true, false, true, RewardTerminal.RaceResources);
 
             if (@event.gameSessionModel.Settings.UseBuffBoosts)
             {
@@ -243,16 +243,16 @@ namespace pelvotro.pangolin
                 Profile.Buffs.PruneRaceAmountLimitedBuffs();
             }
 
-            Profile.Stats.RemoveScope(StatScopeType.Game);
+            Profile.Stats.RemoveScope(StatScopeType.Race);
 
             foreach (var stash in @event.gameSessionModel.SessionResources.ResourcesByType)
             {
                 Profile.Resources.Add(stash.Key, stash.Value,
-                    terminal: RewardTerminal.Race);
+                    terminal: RewardTerminal.RaceResources);
             }
 
             app.ProfileUtil.SaveAndSend();
-            app.GotoMainMenu(@event.gameSessionModel.Settings);
+            app.GotoMainMenu();
 
             gameRunner = null;
         }

@@ -6,10 +6,9 @@ using UnityEngine;
 
 namespace pelvotro.pangolin
 {
-	public class RaceSettings
+	public class RaceSettings : App.RaceSettingOverrides
 	{
-        public ZoneTemplate ZoneTemplate; 
-        public ResourceType RaceCostCurrency = ResourceType.GOLD;
+        public ResourceType RaceCostCurrency = ResourceType.SoftCurrency2;
         public VehicleProfileTO PlayerVehicle = null;
         public bool BossesEnabled = true;
         public bool TransformationsEnabled = true;
@@ -23,7 +22,7 @@ namespace pelvotro.pangolin
         public int NumRivalsBelow = -1;
         public List<pelvotro.pangolin.model.UpgradeItem> UpgradeLevels;
         public HolidayConfig HolidayConfig;
-        public ResourceType SoftCurrencyResource = ResourceType.COINS;
+        public ResourceType SoftCurrencyResource = ResourceType.SoftCurrency1;
         public StatType GamesPlayedStat = StatType.GamesPlayed;
         public StatType ScoreStat;
         public bool ProgressMissions = true;
