@@ -751,7 +751,7 @@ public class GameSessionModel
 
 		if (beaten == tracker.PlayerLeagueEntry)
 		{
-			if (XPRival.EntryModel == null)
+			if (XPRival.EntryModel == null && beaten.Score > 0)
 			{
 				XPRival = new RivalBeaten { EntryModel = beaten, XP = GetRivalXP(beaten) };
 				SessionResources.Add(ResourceType.Xp, XPRival.XP, RewardTerminal.RaceResources);
