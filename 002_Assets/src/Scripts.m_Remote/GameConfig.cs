@@ -156,6 +156,7 @@ namespace pelvotro.pangolin.config
 		public VaultTheme[] VaultThemes = new VaultTheme[0];
 		public VehicleBodyConfig[] VehicleBodyConfigs = new VehicleBodyConfig[0];
 		public NewsConfig[] NewsConfigs = new NewsConfig[0];
+		public HolidayConfig[] holidays = new HolidayConfig[0];
 
 		#endregion
 
@@ -2402,6 +2403,16 @@ namespace pelvotro.pangolin.config
 			return result;
 		}
 
+		public HolidayConfig GetHolidayById(string id)
+		{
+			foreach (var item in holidays) {
+				if (item != null && id != null && item.id == id) {
+					return item;
+				}
+			}
+			return null;
+		}
+
 		#endregion
 
 		#region Extensions
@@ -2489,6 +2500,7 @@ namespace pelvotro.pangolin.config
 			case 50: VaultThemes = (VaultTheme[])_input.ReadObjects(typeof(VaultTheme)); break;
 			case 51: VehicleBodyConfigs = (VehicleBodyConfig[])_input.ReadObjects(typeof(VehicleBodyConfig)); break;
 			case 52: NewsConfigs = (NewsConfig[])_input.ReadObjects(typeof(NewsConfig)); break;
+			case 53: holidays = (HolidayConfig[])_input.ReadObjects(typeof(HolidayConfig)); break;
 
 			case 101: NewsConfig = (NewsConfig)_input.ReadObject(typeof(NewsConfig)); break;
 			case 102: AllianceConfig = (AllianceConfig)_input.ReadObject(typeof(AllianceConfig)); break;
@@ -2562,6 +2574,7 @@ namespace pelvotro.pangolin.config
 			if (VaultThemes != null) { _output.Write((uint)50, VaultThemes); }
 			if (VehicleBodyConfigs != null) { _output.Write((uint)51, VehicleBodyConfigs); }
 			if (NewsConfigs != null) { _output.Write((uint)52, NewsConfigs); }
+			if (holidays != null) { _output.Write((uint)53, holidays); }
 
 			if (NewsConfig != null) { _output.Write((uint)101, NewsConfig, true); }
 			if (AllianceConfig != null) { _output.Write((uint)102, AllianceConfig, true); }

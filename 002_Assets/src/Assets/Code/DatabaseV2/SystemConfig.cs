@@ -22,6 +22,7 @@ namespace pelvotro.pangolin.config
 		public int[] ignoredErrorCodes = new int[]{};
 		public StackTraceFrameMatcher[] ignoredStackTraceMatches = new StackTraceFrameMatcher[]{};
 		public StringMatcher[] ignoredMessageMatches = new StringMatcher[]{};
+		public EnvironmentDuration[] holidayLeaderboardTimeToLive = new EnvironmentDuration[]{};
 		public SystemConfig () : base() {
 		}
 		public SystemConfig (ValvivexRoot root) : base(root) {
@@ -58,6 +59,9 @@ namespace pelvotro.pangolin.config
 				case 10: // ignoredMessageMatches
 				ignoredMessageMatches = (StringMatcher[])_input.ReadObjects(typeof(StringMatcher));
 				break;
+				case 11: // holidayLeaderboardTimeToLive
+				holidayLeaderboardTimeToLive = (EnvironmentDuration[])_input.ReadObjects(typeof(EnvironmentDuration));
+				break;
 				default:
 				_input.Skip();
 				break;
@@ -89,6 +93,9 @@ namespace pelvotro.pangolin.config
 			}
 			if (ignoredMessageMatches != null) {
 				_output.Write(10U, (ProtoItem[])ignoredMessageMatches);
+			}
+			if (holidayLeaderboardTimeToLive != null) {
+				_output.Write(11U, (ProtoItem[])holidayLeaderboardTimeToLive);
 			}
 		}
 	}

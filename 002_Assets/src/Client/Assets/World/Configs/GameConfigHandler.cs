@@ -395,4 +395,50 @@ public class GameConfigHandler : ConfigHandle<GameConfig>
         }
         return null;
     }
+
+    // The holiday showing at this time (from its show date until it hides), if any.
+    public HolidayConfig GetHolidayAt(DateTime time)
+    {
+        foreach (HolidayConfig holiday in Data.holidays)
+        {
+            if (holiday != null && time >= holiday.GetShowDate() && time < holiday.GetHolidayHide())
+            {
+                return holiday;
+            }
+        }
+        return null;
+    }
+
+    // The first holiday to show after this time, if any.
+    public HolidayConfig GetNextHolidayFrom(DateTime time)
+    {
+        HolidayConfig next = null;
+        foreach (HolidayConfig holiday in Data.holidays)
+        {
+            if (holiday != null && holiday.GetShowDate() > time && (next == null || holiday.GetShowDate() < next.GetShowDate()))
+            {
+                next = holiday;
+            }
+        }
+        return next;
+    }
+
+    // The last holiday to have shown before this time, if any.
+    public HolidayConfig GetNearestHolidayBefore(DateTime time)
+    {
+        HolidayConfig nearest = null;
+        foreach (HolidayConfig holiday in Data.holidays)
+        {
+            if (holiday != null && holiday.GetShowDate() <= time && (nearest == null || holiday.GetShowDate() > nearest.GetShowDate()))
+            {
+                nearest = holiday;
+            }
+        }
+        return nearest;
+    }
+
+    public HolidayConfig GetCurrentHoliday()
+    {
+        return GetHolidayAt(pelvotro.pangolin.Util.UtcDateTimeProvider.Instance.GetUtcNow());
+    }
 }

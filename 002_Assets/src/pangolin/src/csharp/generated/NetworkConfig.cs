@@ -31,6 +31,12 @@ namespace pelvotro.pangolin.config {
 		public int timeTravelTolerance = 500;
 		[DefaultValue(10000)]
 		public int reconnectAttemptInterval = 10000;
+		[DefaultValue(5000)]
+		public int holidayLeaderboardErrorRetry = 5000;
+		[DefaultValue(2f)]
+		public float holidayLeaderboardErrorRetryBackoffIncrement = 2f;
+		[DefaultValue(60000)]
+		public int holidayLeaderboardRefreshInterval = 60000;
 		public NetworkConfig() {
 		}
 		public NetworkConfig(valvivex.ValvivexRoot root) : base(root) {
@@ -76,6 +82,15 @@ namespace pelvotro.pangolin.config {
 			case 22:
 				this.reconnectAttemptInterval = _input.ReadInt();
 				break;
+			case 23:
+				this.holidayLeaderboardErrorRetry = _input.ReadInt();
+				break;
+			case 24:
+				this.holidayLeaderboardErrorRetryBackoffIncrement = _input.ReadFloat();
+				break;
+			case 25:
+				this.holidayLeaderboardRefreshInterval = _input.ReadInt();
+				break;
 			default:
 				_input.Skip();
 				break;
@@ -118,6 +133,15 @@ namespace pelvotro.pangolin.config {
 			}
 			if (this.reconnectAttemptInterval != 10000) {
 				_output.Write(22, this.reconnectAttemptInterval);
+			}
+			if (this.holidayLeaderboardErrorRetry != 5000) {
+				_output.Write(23, this.holidayLeaderboardErrorRetry);
+			}
+			if (this.holidayLeaderboardErrorRetryBackoffIncrement != 2f) {
+				_output.Write(24, this.holidayLeaderboardErrorRetryBackoffIncrement);
+			}
+			if (this.holidayLeaderboardRefreshInterval != 60000) {
+				_output.Write(25, this.holidayLeaderboardRefreshInterval);
 			}
 		}
 	}
