@@ -92,6 +92,8 @@ namespace pelvotro.pangolin.model {
 		public uint[] UnseenSkins = new uint[0];
 		public AccountMigrationRecord[] AccountMigrationRecords = new AccountMigrationRecord[0];
 		public BoxedGachaRecordTO[] BoxedGachaRecords = new BoxedGachaRecordTO[0];
+		/// <remarks>Defaults to: null.</remarks>
+		[DefaultValue(null)] public UserHolidayModel holidayModel = null;
 	
 		public UserProfileTO() {}
 
@@ -273,6 +275,9 @@ namespace pelvotro.pangolin.model {
 			case 66:
 				this.BoxedGachaRecords = (BoxedGachaRecordTO[])_input.ReadObjects(typeof(BoxedGachaRecordTO));
 				break;
+			case 67:
+				this.holidayModel = (UserHolidayModel)_input.ReadObject(typeof(UserHolidayModel));
+				break;
 			default:
 				_input.Skip();
 				break;
@@ -338,6 +343,7 @@ namespace pelvotro.pangolin.model {
 			_output.Write(64, this.UnseenSkins);
 			if (this.AccountMigrationRecords != null) _output.Write(65, this.AccountMigrationRecords);
 			if (this.BoxedGachaRecords != null) _output.Write(66, this.BoxedGachaRecords);
+			if (this.holidayModel != null) _output.Write(67, this.holidayModel, true);
 		}
 	}
 }

@@ -18,4 +18,5 @@ public interface IPlayerStats : IProfileComponent
 	void RegisterLoginTime(DateTime dt);
 	long[] GetLastLoginTimes();
 	void AddToPurchaseDayStat(int usdCentsValue);
+	void SetupHolidayState(HolidayState state);
 }

@@ -35,6 +35,8 @@ public class PlayerStats : IPlayerStats
 	private readonly Dictionary<StatScopeType, Dictionary<StatType, long>> scopes = new Dictionary<StatScopeType, Dictionary<StatType, long>>();
 	private readonly List<long> lastLoginTimes = new List<long>();
 	private readonly List<PurchaseDayStat> purchaseDayStats = new List<PurchaseDayStat>();
+	// The current holiday's state when the profile was loaded (PlayerHolidays.PostLoadInit).
+	private HolidayState holidayState;
 
 	public PlayerStats(IEventBus eventBus)
 	{
@@ -220,6 +222,11 @@ public class PlayerStats : IPlayerStats
 		dayStat.UsdCentsSpent += usdCentsValue;
 		dayStat.PurchasesCount++;
 		SetLastPurchaseStat();
+	}
+
+	public void SetupHolidayState(HolidayState state)
+	{
+		holidayState = state;
 	}
 
 	private void SetLastPurchaseStat()

@@ -1,0 +1,6 @@
+namespace pelvotro.pangolin.events
+{
+    public struct HolidayRewardsClaimDone
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace pelvotro.pangolin.events
+{
+    public struct SetHolidayMode
+    {
+        public bool inHolidayMode;
+    }
+}
