@@ -10,5 +10,7 @@ namespace pelvotro.unityui
 		FadedIn,
 		FadingOut,
 		FadedOut,
+		FADING_IN = FadingIn,
+		FADING_OUT = FadingOut,
 	}
 }

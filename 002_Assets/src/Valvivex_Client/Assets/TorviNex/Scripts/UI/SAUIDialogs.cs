@@ -140,7 +140,7 @@ namespace pelvotro.unityui
 
         protected virtual void MoveCurrentDialogToQueue(SABaseDialog.QueueBehaviours queueBehaviour)
         {
-            if((queueBehaviour == SABaseDialog.QueueBehaviours.QueueCurrent || queueBehaviour == SABaseDialog.QueueBehaviours.QueueShowCurrent))
+            if((queueBehaviour == SABaseDialog.QueueBehaviours.QueueCurrent || queueBehaviour == SABaseDialog.QueueBehaviours.QueueShowCurrent || queueBehaviour == SABaseDialog.QueueBehaviours.QueueHideCurrent))
                 queuedDialogs.Add(currentDialog);
 
             //pause any already queued dialog, except ones waiting to be force-closed
