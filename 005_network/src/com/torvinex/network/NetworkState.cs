@@ -3,6 +3,7 @@ namespace pelvotro.network
 	public enum NetworkState
 	{
 		NONE,
+		CONNECTING,
 		CONNECTED
 	}
 }
