@@ -8,7 +8,7 @@ using UnityEngine;
 namespace pelvotro.rpc
 {
     public interface IRpcServicesHandler {
-        int AppVersion { get; }
+        string AppVersion { get; }
         void OnNetworkConnected();
         void OnNetworkDisconnected();
         void OnNetworkError(NetworkErrorType errorType);

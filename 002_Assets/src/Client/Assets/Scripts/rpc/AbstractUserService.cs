@@ -34,6 +34,14 @@ namespace pelvotro.rpc
 
 		}
 
+		// The user service sends one BaseReq per command, not batches of game-service commands.
+		public string ServiceName { get { return "userservice"; } }
+		public void PopulateBatchRequest(BatchRequest batch) { }
+		public void ReceivedBatchRespError(RpcError error) { Parent.Handler.ReceivedUnhandledError(error); }
+		public void Queue(IAuditCommand cmd) { throw new System.NotSupportedException("userservice: " + cmd); }
+		public void Execute(IRpcCommand cmd) { throw new System.NotSupportedException("userservice: " + cmd); }
+		public Coroutine ExecuteCoroutine(IRpcCommand cmd) { throw new System.NotSupportedException("userservice: " + cmd); }
+
 		/// <summary>
 		/// Overriden methods shold populate the header
 		/// </summary>
