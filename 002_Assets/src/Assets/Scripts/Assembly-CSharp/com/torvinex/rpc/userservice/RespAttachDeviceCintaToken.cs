@@ -1,0 +1,16 @@
+namespace pelvotro.rpc.userservice {
+    using valvivex;
+
+    /// <summary>The user service's AttachDeviceCintaToken response body (BaseReq/BaseResp); the client sets and reads none of its fields.</summary>
+    public class RespAttachDeviceCintaToken : ProtoItem
+    {
+        protected override void ReadKey(int _key, ProtoInput _input)
+        {
+            _input.Skip();
+        }
+
+        public override void Write(ProtoOutput _output)
+        {
+        }
+    }
+}
