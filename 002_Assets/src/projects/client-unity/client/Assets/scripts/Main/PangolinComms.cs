@@ -57,10 +57,10 @@ namespace pelvotro.pangolin
 
         public void StartLogin(LoginPrefs.StartMode startMode, AuthProvider[] authProviders)
         {
-            loginManager = new LoginManager(this, AppConfig.EnvLogins, authProviders);
+            loginManager = new LoginManager(this, AppConfig.EnvLogins, UserService);
             LoginPrefs.Start = startMode;
-            loginManager.OnShowDevLogin += HandleShowDevLogin;
-            loginManager.StartLogin();
+            Authenticator = loginManager.Authenticator;
+            loginManager.Login(result => { if (result == LoginResult.ShowDevLogin) HandleShowDevLogin(); });
         }
 
         private void HandleShowDevLogin()
