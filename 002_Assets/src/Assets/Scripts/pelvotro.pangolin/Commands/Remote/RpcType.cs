@@ -36,7 +36,9 @@ namespace pelvotro.pangolin.commands
 		UpdateAllianceLang = 30,
 		UpdateAllianceName = 31,
 		UpdateAllianceTopic = 32,
-		KickAllianceMember = 33
+		KickAllianceMember = 33,
+		GET_PLAYER_INFO = 34,
+		GET_PLAYER_BASIC_INFO = 35
 	}
 
 }
