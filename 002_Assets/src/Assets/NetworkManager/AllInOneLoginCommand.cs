@@ -35,7 +35,7 @@ namespace TorviNex.NetLib.Utils
             RespAllInOneLogin login = response.respAllInOneLogin;
             if (login == null || string.IsNullOrEmpty(login.authenticationTicket))
             {
-                Logger.WarnCh(Authenticator.LOG_CH, "login answered without a ticket", response.clide);
+                Logger.WarnCh("auth", "login answered without a ticket", response.clide);
                 return;
             }
 

@@ -25,7 +25,7 @@ public class UserService : AbstractUserService
 		}
 		else
 		{
-			Logger.Error("Gateway error: " + header.status);
+			Logger.Error(ErrorCodes.SocketGatewayError, "Gateway error: " + header.status);
 		}
 
 		return false;
@@ -39,7 +39,7 @@ public class UserService : AbstractUserService
 		}
 		else
 		{
-			Logger.Error("Userservice.ReceivedResponseHeader error " + header.status);
+			Logger.Error(ErrorCodes.Network, "Userservice.ReceivedResponseHeader error " + header.status);
 
 			return false;
 		}

@@ -1,4 +1,4 @@
-namespace pangolin
+namespace DevHelpers
 {
     /// <summary>
     /// The developer's login choice. Without a console to pick from, it takes the quick login used last, or a

@@ -120,6 +120,9 @@ namespace pangolin
         /// <summary>The gateway's word on a reply: only an OK reply is handed to the service.</summary>
         public bool ReceiveServerClientHeader(ServerClientMessageHeader header)
         {
+            if (header.timestamp > 0)
+                ServerTime.Instance.SetCurrentTime(header.timestamp);
+
             if (header.status == GatewayStatus.GW_OK)
             {
                 if (App.HasProfile)
@@ -136,7 +139,7 @@ namespace pangolin
             }
             else
             {
-                Logger.ErrorCh(RpcServices.LOG_CH, (int)header.status, "Gateway error", header.status);
+                Logger.ErrorCh(RpcServices.LOG_CH, ErrorCodes.SocketGatewayError, "Gateway error", header.status);
             }
 
             return false;
@@ -144,7 +147,7 @@ namespace pangolin
 
         public void ReceivedUnhandledError(RpcError error)
         {
-            Logger.ErrorCh(RpcServices.LOG_CH, error.code, "Unhandled rpc error", error.code, error.message);
+            Logger.ErrorCh(RpcServices.LOG_CH, ErrorCodes.Network, "Unhandled rpc error", error.code, error.message);
         }
     }
 }
