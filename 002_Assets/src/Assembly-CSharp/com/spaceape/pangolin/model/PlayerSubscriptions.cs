@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using SpaceApe.JBConsole.Reflection;
 using UnityEngine;
 
 namespace pelvotro.pangolin.model
@@ -142,7 +141,7 @@ namespace pelvotro.pangolin.model
                 {
                     foreach (var playerBuff in existing.ToArray())
                     {
-                        if(playerBuff.BuffType == PlayerBuff.PlayerBuffType.Item && playerBuff.EndTime < newEndTime)
+                        if(playerBuff.BuffType == PlayerBuff.PlayerBuffType.Timed && playerBuff.EndTime < newEndTime)
                         {
                             //any items that are buffing, dont allow alongside subscription. Only the subscription buff is allowed to buff in this case,
                             profile.Buffs.RemoveBuff(playerBuff);
