@@ -8,6 +8,7 @@ using pelvotro.network;
 using pelvotro.pangolin;
 using pelvotro.pangolin.commands;
 using pelvotro.pangolin.events;
+using pelvotro.pangolin.model;
 using pelvotro.pangolin.network;
 using pelvotro.rpc;
 using pelvotro.rpc.userservice;
@@ -317,21 +318,24 @@ public class NetworkManager
         if (OnBanInfo != null)
             OnBanInfo(false);
 
-        bus.Fire(new UserProfileReceived() { profileTo = response.userProfile });
+        // A player the server does not know yet starts from the profile this device has; either way the profile
+        // is the identity this login has.
+        UserProfileTO profile = response.userProfile;
+        bool upload = profile == null && App.HasProfile;
+        if (upload)
+            profile = App.Instance.Profile.PopulateToTO();
+        if (profile != null)
+            profile.ServerClide = Comms.Services.Authentication.Clide;
+        bus.Fire(new UserProfileReceived() { profileTo = profile });
+
         if (response.leagueRoom != null)
             LeagueRoom.SetLeagueRoom(response.leagueRoom);
         if (response.rewards != null && response.rewards.Length > 0 && App.HasProfile)
             App.Instance.Profile.EventBus.Fire(new ServerRewardClaimStartEvent() { Rewards = response.rewards, UserInitiated = false });
 
         HaveDoneInitialSync = true;
-
-        // A player the server does not know yet starts from the profile this device has.
-        if (response.userProfile == null && App.HasProfile)
-        {
-            var upload = new UpdateProfileAuditCommand();
-            upload.SetProfile(App.Instance.Profile.PopulateToTO());
-            EnqueueRequest(upload, true);
-        }
+        if (upload)
+            EnqueueRequest(new UpdateProfileAuditCommand(), true);
     }
 
     // Hands queued commands to the game service, in order, while online and synced.

@@ -37,7 +37,7 @@ namespace pangolin
         /// <summary>Connected to the gateway and logged in.</summary>
         public bool IsOnline
         {
-            get { return Services != null && Services.Connected && Services.Authentication != null && Services.Authentication.Authorised; }
+            get { return Services != null && Services.Connected && !LoginInProgress && Services.Authentication != null && Services.Authentication.Authorised; }
         }
 
         public void Connect(LoginConfig loginConfig, Action<LoginResult> loginCallback)
@@ -56,6 +56,8 @@ namespace pangolin
                 netConfig.useSsl = false;
             }
 
+            // A new login gets a new ticket: until then, nothing goes out on the old one.
+            Services.Authentication = null;
             LoginInProgress = true;
             Services.StartCoroutine(ConnectAndAuthenticate(loginConfig.loginBy, loginCallback));
         }
