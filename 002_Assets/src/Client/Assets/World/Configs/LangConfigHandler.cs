@@ -51,7 +51,7 @@ public class LangConfigHandler : ConfigHandle<LangConfig>, ITranslator
 
     public bool HasTran(string id)
     {
-        return SALang.HasTran(id);
+        return Lang.HasTran(id);
     }
 
     public override string GetBakedResourcePath()

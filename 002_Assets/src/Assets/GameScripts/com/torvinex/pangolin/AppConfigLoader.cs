@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using TorviNex.Lang;
 using UnityEngine;
 
 namespace pelvotro.pangolin
@@ -63,7 +62,7 @@ namespace pelvotro.pangolin
             Logger.InfoCh("config", $"Running Config Data:\n - GameConfig {gameConfigHandler.Data.version} {gameConfigHandler.Checksum} (baked: {gameConfigHandler.BakedConfig.version})\n - LangConfig {langConfigHandler.Data.version} {langConfigHandler.Checksum} (baked: {langConfigHandler.BakedConfig.version})");
 
             DeviceSettings.UpdateCulture();
-            Logger.InfoCh("startup", "Updating SALang.Culture to", TorviNex.Lang.Lang.Culture.Name);
+            Logger.InfoCh("startup", "Updating SALang.Culture to", Lang.Culture.Name);
         }
     }
 }

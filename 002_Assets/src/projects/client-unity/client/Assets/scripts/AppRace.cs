@@ -9,7 +9,6 @@ using pangolin.Utility;
 using pelvotro.pangolin.config;
 using TorviNex.Common;
 using TorviNex.JBConsole;
-using TorviNex.Lang;
 using UnityEngine;
 using EventBus = pelvotro.eventbus.EventBus;
 using GameStartingEvent = pelvotro.pangolin.events.GameStartingEvent;

@@ -2,7 +2,6 @@ using pelvotro.social;
 using GooglePlayGames;
 using pangolin.UI;
 using pangolin.Utility;
-using TorviNex.Lang;
 
 class PangolinSocial: IApeSocialHandler
 {
@@ -25,7 +24,7 @@ class PangolinSocial: IApeSocialHandler
         }
         else if(interactive)
         {
-            BasicDialog.AppendSequence(TorviNex.Lang.Lang.Tran("social-login-failed"),
+            BasicDialog.AppendSequence(Lang.Tran("social-login-failed"),
                 true);
         }
     }
