@@ -281,6 +281,13 @@ public class DeviceSettings
 	public static PlayerPrefsBool IAP_ConsumePurchaseAlwaysRetry = new PlayerPrefsBool("pangolin.IAP_ConsumePurchaseAlwaysRetry");
 	public static PlayerPrefsBool IAP_ConsumePurchaseRetryOnce = new PlayerPrefsBool("pangolin.IAP_ConsumePurchaseRetryOnce");
 
+	// Google Play Games sign-in switches.
+	public static PlayerPrefsBool UseClientAsServerClientIdToken = new PlayerPrefsBool("pangolin.UseClientAsServerClientIdToken");
+	public static PlayerPrefsBool ShouldRequestIdToken = new PlayerPrefsBool("pangolin.ShouldRequestIdToken");
+	public static PlayerPrefsBool ShouldRequestAuthCode = new PlayerPrefsBool("pangolin.ShouldRequestAuthCode");
+	public static PlayerPrefsBool ShouldRequestEmail = new PlayerPrefsBool("pangolin.ShouldRequestEmail");
+	public static PlayerPrefsBool ShouldRequestProfile = new PlayerPrefsBool("pangolin.ShouldRequestProfile");
+
 
 	// keeps a list of the most recently used usernames, up to maxRecentUsernames
 	
