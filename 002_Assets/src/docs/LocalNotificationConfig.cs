@@ -74,7 +74,7 @@ namespace pelvotro.pangolin.config {
                 _output.Write(2, (UInt32)this.eventType);
             }
             if (this.offset != 0) {
-                _output.WriteZ<Int32>(3, this.offset);
+                _output.WriteZ(3, this.offset);
             }
             if (this.payloads != null) {
                 _output.Write(4, this.payloads);

@@ -5,5 +5,9 @@ namespace pelvotro.pangolin.config
 		All,
 		Gacha_Any,
 		Gacha_Box,
+		Invalid,
+		ApplyAll = All,
+		WeightedRandom = Gacha_Any,
+		SpecifiedIndex = Gacha_Box,
 	}
 }

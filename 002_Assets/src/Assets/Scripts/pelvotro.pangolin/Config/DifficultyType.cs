@@ -4,5 +4,6 @@ namespace pelvotro.pangolin.config
 	{
 		Scaling,
 		Fixed,
+		Linear = Scaling,
 	}
 }

@@ -14,5 +14,6 @@ namespace pelvotro.pangolin.config
 		ThreeTone3,
 		ThreeTone4,
 		ThreeTone5,
+		Normal = None,
 	}
 }

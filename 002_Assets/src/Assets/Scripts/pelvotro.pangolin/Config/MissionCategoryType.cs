@@ -6,5 +6,6 @@ namespace pelvotro.pangolin.config
 		Tutorial,
 		Daily,
 		Event,
+		Storyline,
 	}
 }

@@ -30,5 +30,6 @@ namespace pelvotro.pangolin.config
 		InLane03 = 152,
 		InLane04 = 153,
 		InLane05 = 154,
+		NONE = NA,
 	}
 }

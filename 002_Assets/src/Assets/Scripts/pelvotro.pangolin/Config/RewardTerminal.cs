@@ -26,5 +26,14 @@ namespace pelvotro.pangolin.config
 		Subscription = 22,
 		Vault = 23,
 		Cheat = 1024,
+		holiday_start = 24,
+		HolidayRewardClaimed = 25,
+		HolidayVehicleUpgrade = 26,
+		Upgrade = 27,
+		Race = RaceResources,
+		MissionResolved = Mission,
+		EventMissionResolved = EventMission,
+		Server_Unspecified = Server,
+		AppleMusicSync = AppleMusic,
 	}
 }

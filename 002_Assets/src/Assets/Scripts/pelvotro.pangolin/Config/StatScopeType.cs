@@ -8,5 +8,7 @@ namespace pelvotro.pangolin.config
 		Session,
 		Day,
 		Event,
+		Game = Race,
+		Permanent = Global,
 	}
 }

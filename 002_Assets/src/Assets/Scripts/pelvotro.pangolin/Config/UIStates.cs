@@ -15,5 +15,6 @@ namespace pelvotro.pangolin.config
 		Tutorial,
 		LevelUp,
 		BasicDialog,
+		Menu = MainMenu,
 	}
 }

@@ -6,5 +6,7 @@ namespace pelvotro.pangolin.config
 		Vehicles,
 		Drones,
 		Pickups,
+		Drone = Drones,
+		Pickup = Pickups,
 	}
 }

@@ -6,5 +6,6 @@ namespace pelvotro.pangolin.config
 		OnMainMenu,
 		OnRaceResults,
 		Interstitial,
+		Token,
 	}
 }

@@ -234,6 +234,11 @@ public class GameConfigHandler : ConfigHandle<GameConfig>
         return Data.GetBossVehicleDatabaseById(id);
     }
 
+    public DroneTemplate GetDroneById(string id)
+    {
+        return Data.GetDroneDatabaseById(id);
+    }
+
     internal MissionRankTemplate GetNextMissionRank(MissionRankTemplate missionRank)
     {
         int index = ArrayUtils.IndexOf(Data.MissionRankDatabase, missionRank);

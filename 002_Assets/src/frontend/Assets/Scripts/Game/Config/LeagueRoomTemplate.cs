@@ -146,7 +146,7 @@ namespace pelvotro.pangolin.config {
         public override void Write(ProtoOutput _output) {
             _output.Write(1, this.id);
             if (this.Tier != 0) {
-                _output.WriteZ<Int32>(2, this.Tier);
+                _output.WriteZ(2, this.Tier);
             }
             if (!String.IsNullOrEmpty(this.Name)) {
                 _output.Write(3, this.Name);
@@ -155,7 +155,7 @@ namespace pelvotro.pangolin.config {
                 _output.Write(4, this.Entries);
             }
             if (this.BossScoreToBeat != 0L) {
-                _output.WriteZ<Int64>(5, this.BossScoreToBeat);
+                _output.WriteZ(5, this.BossScoreToBeat);
             }
             if (!String.IsNullOrEmpty(this.BossName)) {
                 _output.Write(6, this.BossName);
@@ -182,7 +182,7 @@ namespace pelvotro.pangolin.config {
                 _output.Write(13, this.Rewards);
             }
             if (this.RivalLevel != 0) {
-                _output.WriteZ<Int32>(14, this.RivalLevel);
+                _output.WriteZ(14, this.RivalLevel);
             }
             _output.Write(15, this.Zones_id);
             if (this.CityPath != 0) {

@@ -32,7 +32,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._chest, (object)this.chest_id))
+                if (this._IsPropertyDirty((object)this._chest, this.chest_id))
                     this._chest = this.GetDb<GameConfig>().GetChestDatabaseById(this.chest_id);
                 return this._chest;
             }
@@ -178,7 +178,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._Skin, (object)this.Skin_id))
+                if (this._IsPropertyDirty((object)this._Skin, this.Skin_id))
                     this._Skin = this.Skin_id.HasValue ? this.GetDb<GameConfig>().GetSkinConfigById(this.Skin_id.Value) : (SkinConfig)null;
                 return this._Skin;
             }
@@ -381,7 +381,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._subscriptionConfig, (object)this.subscriptionConfig_id))
+                if (this._IsPropertyDirty((object)this._subscriptionConfig, this.subscriptionConfig_id))
                     this._subscriptionConfig = this.GetDb<GameConfig>().GetSubscriptionConfigById(this.subscriptionConfig_id);
                 return this._subscriptionConfig;
             }
@@ -537,7 +537,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._PlayerBuff, (object)this.PlayerBuff_id))
+                if (this._IsPropertyDirty((object)this._PlayerBuff, this.PlayerBuff_id))
                     this._PlayerBuff = this.GetDb<GameConfig>().GetPlayerBuffTemplateById(this.PlayerBuff_id);
                 return this._PlayerBuff;
             }
@@ -611,7 +611,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._Drone, (object)this.Drone_id))
+                if (this._IsPropertyDirty((object)this._Drone, this.Drone_id))
                     this._Drone = this.GetDb<GameConfig>().GetDroneDatabaseById(this.Drone_id);
                 return this._Drone;
             }
@@ -685,7 +685,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._body, (object)this.body_id))
+                if (this._IsPropertyDirty((object)this._body, this.body_id))
                     this._body = this.body_id.HasValue ? this.GetDb<GameConfig>().GetVehicleBodyConfigById(this.body_id.Value) : (VehicleBodyConfig)null;
                 return this._body;
             }

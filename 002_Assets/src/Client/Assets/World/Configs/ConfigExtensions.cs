@@ -1,0 +1,78 @@
+using Logic.Requirements;
+using pelvotro.pangolin.config;
+using pelvotro.sharedlang;
+
+namespace pangolin.Utility
+{
+    /// <summary>
+    /// Helpers on the generated config templates.
+    /// </summary>
+    public static class ConfigExtensions
+    {
+        public static bool IsConfigCompatibleWithApp(GameConfig config)
+        {
+            return AppConfig.IsConfigCompatibleWithApp(config);
+        }
+
+        public static bool IsConfigCompatibleWithApp(LangConfig config)
+        {
+            return AppConfig.IsConfigCompatibleWithApp(config);
+        }
+
+        // The skin a vehicle comes with: its default skin, else the one its old skin id maps to (0: none).
+        public static uint GetDefaultSkinId(this VehicleTemplate template)
+        {
+            if (template.defaultSkin != null)
+                return template.defaultSkin.id;
+
+            SkinConfig skin = GameConfigHandler.Instance.GetSkinConfigByOldId(template.defaultSkinOld);
+            return skin != null ? skin.id : 0;
+        }
+
+        public static int GetLiveryRank(this LiverySlot livery)
+        {
+            return (int)livery;
+        }
+
+        public static bool CheckRequirements(this OnboardingFlowTemplate flow, IPlayerProfile profile)
+        {
+            if (!profile.Stats.CheckConditions(flow.conditions))
+                return false;
+
+            return Requirements.AreValid(flow.requirements, profile, null);
+        }
+
+        public static string GetAmountAsText(this MissionTemplate template)
+        {
+            return template.GetAmountAsText(template.Amount);
+        }
+
+        public static string GetAmountAsText(this MissionTemplate template, long amount)
+        {
+            return StringUtils.AddCommasToNumber((float)amount);
+        }
+
+        // No config field moves an event's start: it starts at StartDateMsecs.
+        public static long GetEventStartOffset(this EventTemplate template)
+        {
+            return 0L;
+        }
+
+        public static long GetStartDate(this EventTemplate template)
+        {
+            return template.StartDateMsecs + template.GetEventStartOffset();
+        }
+
+        public static bool IsRaceAmountLimitedBuff(this PlayerBuffTemplate template)
+        {
+            return template.RaceAmountLimit > 0;
+        }
+
+        public static bool IsEndOfRaceBuff(this PlayerBuffTemplate template)
+        {
+            return template.EndOfRaceSoftCurrency1BonusPercent > 0
+                || template.EndOfRacePremiumBonusPercent > 0
+                || template.EndOfRaceXPBonusPercent > 0;
+        }
+    }
+}
