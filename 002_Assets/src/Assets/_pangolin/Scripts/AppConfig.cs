@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pangolin.Utility;
+using pangolin.Utility;
 
 public static class AppConfig
 {

@@ -74,6 +74,10 @@ public static class EnvironmentPrefs
 		public bool HasKey(string key) { return EnvironmentPrefs.HasKey(key); }
 		public string GetString(string key, string defaultValue) { return EnvironmentPrefs.GetString(key, defaultValue); }
 		public void SetString(string key, string value) { EnvironmentPrefs.SetString(key, value); }
+		public int GetInt(string key, int defaultValue) { return EnvironmentPrefs.GetInt(key, defaultValue); }
+		public void SetInt(string key, int value) { EnvironmentPrefs.SetInt(key, value); }
+		public long GetLong(string key, long defaultValue) { return EnvironmentPrefs.GetLong(key, defaultValue); }
+		public void SetLong(string key, long value) { EnvironmentPrefs.SetLong(key, value); }
 		public void Save() { EnvironmentPrefs.Save(); }
 	}
 }

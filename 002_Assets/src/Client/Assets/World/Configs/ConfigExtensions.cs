@@ -1,4 +1,3 @@
-using Logic.Requirements;
 using pelvotro.pangolin.config;
 using pelvotro.sharedlang;
 
@@ -32,14 +31,6 @@ namespace pangolin.Utility
         public static int GetLiveryRank(this LiverySlot livery)
         {
             return (int)livery;
-        }
-
-        public static bool CheckRequirements(this OnboardingFlowTemplate flow, IPlayerProfile profile)
-        {
-            if (!profile.Stats.CheckConditions(flow.conditions))
-                return false;
-
-            return Requirements.AreValid(flow.requirements, profile, null);
         }
 
         public static string GetAmountAsText(this MissionTemplate template)

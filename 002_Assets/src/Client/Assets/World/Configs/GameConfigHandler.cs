@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using pelvotro.pangolin.config;
-using Pangolin.Utility;
+using pangolin.Utility;
 using valvivex;
 using Random = UnityEngine.Random;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using pelvotro.sharedlang;
-using Pangolin.Utility;
+using pangolin.Utility;
 using valvivex;
 
 //-------------------------------------------------------------------------------------------------
