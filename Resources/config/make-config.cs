@@ -1,0 +1,49 @@
+#:project ../../Assembly-CSharp.csproj
+// Writes the baked GameConfig and LangConfig that ConfigHandle reads from Resources/config/ (Valvivex bytes),
+// from the game's own config classes. Run from the repository root: dotnet run --file Resources/config/make-config.cs
+using System.IO;
+using pelvotro.pangolin.config;
+using pelvotro.sharedlang;
+
+const string Version = "1";
+// The app versions these configs serve: AppConfig.IsConfigCompatibleWithApp wants min <= APP_VERSION < max.
+const string MinClient = AppConfig.APP_VERSION;
+const string MaxClient = "1.40";
+
+var game = new GameConfig
+{
+    version = Version,
+    minimumClientVersion = MinClient,
+    maximumClientVersion = MaxClient,
+    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants() },
+    SystemConfig = new SystemConfig(),
+    NetworkConfig = new NetworkConfig(),
+    PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
+    ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1" } },
+};
+
+// English strings: the texts the code itself falls back to for these ids.
+Translation En(string id, string text)
+{
+    return new Translation { id = id, translations = new[] { new LangStrings { key = "en", value = text } } };
+}
+
+var lang = new LangConfig
+{
+    version = Version,
+    minimumClientVersion = MinClient,
+    maximumClientVersion = MaxClient,
+    languages = new[] { new LanguageConfig { id = "en", nativeName = "English", enabled = true, defaultCulture = "en-US" } },
+    translations = new[]
+    {
+        En("CallToAction_OK", "OK"),
+        En("quit-prompt", "Do you really want to exit the app?"),
+        En("quit-confirm", "Yes, exit"),
+        En("quit-cancel", "No, stay"),
+    },
+};
+
+string dir = Path.Combine("Resources", "config");
+File.WriteAllBytes(Path.Combine(dir, "GameConfig.bytes"), game.ToBytes());
+File.WriteAllBytes(Path.Combine(dir, "LangConfig.bytes"), lang.ToBytes());
+System.Console.WriteLine("Wrote " + dir + "/GameConfig.bytes and LangConfig.bytes");
