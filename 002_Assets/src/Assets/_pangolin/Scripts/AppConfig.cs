@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using pangolin.Utility;
 
 public static class AppConfig
 {

@@ -18,16 +18,6 @@ namespace pangolin.Utility
             return AppConfig.IsConfigCompatibleWithApp(config);
         }
 
-        // The skin a vehicle comes with: its default skin, else the one its old skin id maps to (0: none).
-        public static uint GetDefaultSkinId(this VehicleTemplate template)
-        {
-            if (template.defaultSkin != null)
-                return template.defaultSkin.id;
-
-            SkinConfig skin = GameConfigHandler.Instance.GetSkinConfigByOldId(template.defaultSkinOld);
-            return skin != null ? skin.id : 0;
-        }
-
         public static int GetLiveryRank(this LiverySlot livery)
         {
             return (int)livery;

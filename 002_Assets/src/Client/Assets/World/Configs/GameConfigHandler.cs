@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using pelvotro.pangolin.config;
-using pangolin.Utility;
 using valvivex;
 using Random = UnityEngine.Random;
 

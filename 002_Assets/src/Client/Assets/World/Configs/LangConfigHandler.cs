@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using pelvotro.sharedlang;
-using pangolin.Utility;
 using valvivex;
 
 //-------------------------------------------------------------------------------------------------
