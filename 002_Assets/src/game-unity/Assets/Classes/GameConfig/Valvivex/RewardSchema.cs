@@ -4,7 +4,7 @@ using valvivex;
 
 namespace pelvotro.pangolin.config
 {
-    public class Reward : ValvivexItem, DerivedValvivexItem
+    public partial class Reward : ValvivexItem, DerivedValvivexItem
     {
         [DefaultValue("")]
         public string Id = string.Empty;
@@ -32,7 +32,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._chest, (object)this.chest_id))
+                if (this._IsPropertyDirty((object)this._chest, this.chest_id))
                     this._chest = this.GetDb<GameConfig>().GetChestDatabaseById(this.chest_id);
                 return this._chest;
             }
@@ -153,7 +153,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class SkinReward : Reward
+    public partial class SkinReward : Reward
     {
         [DefaultValue("")]
         public string OldSkinId = string.Empty;
@@ -178,7 +178,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._Skin, (object)this.Skin_id))
+                if (this._IsPropertyDirty((object)this._Skin, this.Skin_id))
                     this._Skin = this.Skin_id.HasValue ? this.GetDb<GameConfig>().GetSkinConfigById(this.Skin_id.Value) : (SkinConfig)null;
                 return this._Skin;
             }
@@ -281,7 +281,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class StatReward : Reward
+    public partial class StatReward : Reward
     {
         public StatType stat = StatType.None;
         [DefaultValue(0L)]
@@ -352,7 +352,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class SubscriptionReward : Reward
+    public partial class SubscriptionReward : Reward
     {
         [DefaultValue("")]
         public string orderId = string.Empty;
@@ -381,7 +381,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._subscriptionConfig, (object)this.subscriptionConfig_id))
+                if (this._IsPropertyDirty((object)this._subscriptionConfig, this.subscriptionConfig_id))
                     this._subscriptionConfig = this.GetDb<GameConfig>().GetSubscriptionConfigById(this.subscriptionConfig_id);
                 return this._subscriptionConfig;
             }
@@ -514,7 +514,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class PlayerBuffReward : Reward
+    public partial class PlayerBuffReward : Reward
     {
         [DefaultValue("")]
         public string PlayerBuff_id = string.Empty;
@@ -537,7 +537,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._PlayerBuff, (object)this.PlayerBuff_id))
+                if (this._IsPropertyDirty((object)this._PlayerBuff, this.PlayerBuff_id))
                     this._PlayerBuff = this.GetDb<GameConfig>().GetPlayerBuffTemplateById(this.PlayerBuff_id);
                 return this._PlayerBuff;
             }
@@ -588,7 +588,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class DroneReward : Reward
+    public partial class DroneReward : Reward
     {
         [DefaultValue("")]
         public string Drone_id = string.Empty;
@@ -611,7 +611,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._Drone, (object)this.Drone_id))
+                if (this._IsPropertyDirty((object)this._Drone, this.Drone_id))
                     this._Drone = this.GetDb<GameConfig>().GetDroneDatabaseById(this.Drone_id);
                 return this._Drone;
             }
@@ -662,7 +662,7 @@ namespace pelvotro.pangolin.config
         }
     }
 
-    public class VehicleBodyReward : Reward
+    public partial class VehicleBodyReward : Reward
     {
         [DefaultValue(0)]
         public uint? body_id;
@@ -685,7 +685,7 @@ namespace pelvotro.pangolin.config
         {
             get
             {
-                if (this._IsPropertyDirty((object)this._body, (object)this.body_id))
+                if (this._IsPropertyDirty((object)this._body, this.body_id))
                     this._body = this.body_id.HasValue ? this.GetDb<GameConfig>().GetVehicleBodyConfigById(this.body_id.Value) : (VehicleBodyConfig)null;
                 return this._body;
             }
