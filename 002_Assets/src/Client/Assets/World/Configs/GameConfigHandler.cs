@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using pelvotro.pangolin.config;
-using Pangolin.Utility;
 using valvivex;
 using Random = UnityEngine.Random;
 
@@ -232,6 +231,11 @@ public class GameConfigHandler : ConfigHandle<GameConfig>
         }
 
         return Data.GetBossVehicleDatabaseById(id);
+    }
+
+    public DroneTemplate GetDroneById(string id)
+    {
+        return Data.GetDroneDatabaseById(id);
     }
 
     internal MissionRankTemplate GetNextMissionRank(MissionRankTemplate missionRank)
