@@ -38,7 +38,11 @@ namespace pelvotro.pangolin.commands
 		UpdateAllianceTopic = 32,
 		KickAllianceMember = 33,
 		GET_PLAYER_INFO = 34,
-		GET_PLAYER_BASIC_INFO = 35
+		GET_PLAYER_BASIC_INFO = 35,
+		START_HOLIDAY = 36,
+		CLAIM_HOLIDAY_REWARD = 37,
+		GET_FINAL_HOLIDAY_LEADERBOARD_POSITION = 38,
+		GET_HOLIDAY_LEADERBOARD = 39
 	}
 
 }
