@@ -10,7 +10,7 @@ using JetBrains.Annotations;
 using pangolin.Utility;
 using TorviNex.Linq;
 using UnityEngine;
-using Debug = pangolin.Debug;
+using Debug = UnityEngine.Debug;
 
 namespace pelvotro.pangolin.model
 {
@@ -99,7 +99,7 @@ namespace pelvotro.pangolin.model
                 return HolidayState.Unknown;
             }
 
-            if (!global::Logic.Requirements.Requirements.AreValid(config.mechanics.entryRequirements, Profile))
+            if (!global::Logic.Requirements.Requirements.AreValid(config.mechanics.entryRequirements, Profile, null))
             {
                 return HolidayState.Inactive;
             }
@@ -291,7 +291,7 @@ namespace pelvotro.pangolin.model
             HolidayConfig holiday = gameConfigHandler.GetHolidayAt(Profile.Time.GetUtcNow());
             if (holiday != null)
             {
-                if (!global::Logic.Requirements.Requirements.AreValid(holiday.mechanics.entryRequirements, Profile))
+                if (!global::Logic.Requirements.Requirements.AreValid(holiday.mechanics.entryRequirements, Profile, null))
                 {
                     holiday = null;
                 }
@@ -370,7 +370,7 @@ namespace pelvotro.pangolin.model
                         yield break;
                     }
 
-                    if (command.HasReceived())
+                    if (((IRpcCommand)command).HasReceived)
                     {
                         if (getCommand != null)
                         {

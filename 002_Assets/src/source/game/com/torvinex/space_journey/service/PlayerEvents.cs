@@ -8,7 +8,7 @@ using pelvotro.pangolin.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.Utility;
+using pelvotro.pangolin.Util;
 using pangolin.Utility;
 using UnityEngine;
 
