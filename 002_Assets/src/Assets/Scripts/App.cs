@@ -88,6 +88,7 @@ public class App : MonoBehaviour
     public Radio RadioManager { get; private set; }
     public Sound Sound { get; private set; }
     public NetworkManager Network { get; private set; }
+    public AppHolidays Holidays { get; private set; }
     public IAds Ads { get; set; }
     
     public bool IsGameActive { get { return gameRunner != null; } }
@@ -195,6 +196,8 @@ public class App : MonoBehaviour
         
         ProfileUtil = new PlayerProfileUtil(Bus);
         GlobalLeaderboard.SetupProfileUtilListeners();
+        Holidays = gameObject.AddComponent<AppHolidays>();
+        Holidays.Init(Bus, CoroutineRunner);
         
         if (FeatureFlags.MonotonicClock) {
             ServerTime.Instance = new pelvotro.pangolin.time.MonotonicServerTime();
