@@ -7,6 +7,7 @@ using pelvotro.unityui;
 using pelvotro.alliances.commands;
 using pelvotro.pangolin.ui.alliance;
 using pelvotro.pangolin.model;
+using Pangolin = pelvotro.pangolin.model;
 using pelvotro.pangolin.config;
 using pelvotro.alliances;
 using pelvotro.alliances.rpc;

@@ -12,9 +12,9 @@ namespace pelvotro.pangolin.alliances
         private readonly IAlliance alliance;
         private readonly IAllianceMember allianceMember;
         private readonly Action onSuccess;
-        private readonly AllianceCommandError onError;
+        private readonly AllianceCommandErrorHandle onError;
 
-        public CreateAllianceCommand(IAlliance alliance, IAllianceMember member, Action onSuccess, AllianceCommandError onError)
+        public CreateAllianceCommand(IAlliance alliance, IAllianceMember member, pelvotro.alliances.model.AllianceMemberDataTO memberData, Action onSuccess, AllianceCommandErrorHandle onError)
         {
             this.alliance = alliance;
             this.allianceMember = member;

@@ -3,6 +3,7 @@ using pelvotro.pangolin.events;
 using pelvotro.alliances;
 using pelvotro.alliances.rpc;
 using pelvotro.alliances.model;
+using pelvotro.pangolin.model;
 using pelvotro.rpc;
 
 namespace pelvotro.pangolin.alliances

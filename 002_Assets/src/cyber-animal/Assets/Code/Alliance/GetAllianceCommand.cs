@@ -12,9 +12,9 @@ namespace pelvotro.pangolin.alliances
         protected string allianceId;
         protected IAlliance resultAlliance;
         private readonly Action onSuccess;
-        private readonly AllianceCommandError onError;
+        private readonly AllianceCommandErrorHandle onError;
 
-        public GetAllianceCommand(string allianceId, IAlliance resultAlliance, Action onSuccess, AllianceCommandError onError)
+        public GetAllianceCommand(string allianceId, IAlliance resultAlliance, Action onSuccess, AllianceCommandErrorHandle onError)
         {
             this.allianceId = allianceId;
             this.resultAlliance = resultAlliance;

@@ -11,9 +11,9 @@ namespace pelvotro.pangolin.alliances
     {
         protected IAlliance alliance;
         private Action onSuccess;
-        private AllianceCommandError onError;
+        private AllianceCommandErrorHandle onError;
 
-        public GetAllianceMembersCommand(IAlliance alliance, Action onSuccess, AllianceCommandError onError)
+        public GetAllianceMembersCommand(IAlliance alliance, Action onSuccess, AllianceCommandErrorHandle onError)
         {
             this.alliance = alliance;
             this.onSuccess = onSuccess;

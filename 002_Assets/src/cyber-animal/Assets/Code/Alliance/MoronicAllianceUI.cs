@@ -1,6 +1,7 @@
 using System.Linq;
 using pelvotro.alliances;
 using pelvotro.pangolin.alliances;
+using pelvotro.pangolin.model;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,6 +2,7 @@ using pelvotro.alliances.commands;
 using pelvotro.alliances.model;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
+using Pangolin = pelvotro.pangolin.model;
 using pelvotro.unityui;
 using DG.Tweening;
 using UnityEngine;

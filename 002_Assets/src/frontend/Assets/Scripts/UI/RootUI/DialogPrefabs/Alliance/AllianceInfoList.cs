@@ -1,6 +1,7 @@
 using System.Collections;
 using pelvotro.alliances;
 using pelvotro.pangolin.model;
+using Pangolin = pelvotro.pangolin.model;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

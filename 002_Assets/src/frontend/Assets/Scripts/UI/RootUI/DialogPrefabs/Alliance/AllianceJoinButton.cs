@@ -2,6 +2,7 @@ using pelvotro.alliances.commands;
 using pelvotro.alliances.model;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
+using Pangolin = pelvotro.pangolin.model;
 using UnityEngine;
 
 namespace pelvotro.pangolin.ui.alliance

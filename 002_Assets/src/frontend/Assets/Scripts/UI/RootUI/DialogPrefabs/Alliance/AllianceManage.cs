@@ -1,5 +1,6 @@
 using pelvotro.alliances.commands;
 using pelvotro.pangolin.model;
+using Pangolin = pelvotro.pangolin.model;
 using pelvotro.unityui;
 using UnityEngine;
 
@@ -37,7 +38,7 @@ namespace pelvotro.pangolin.ui.alliance
 			(
 				(member) =>
 				{
-					bool isOwner = member.Role == AllianceRole.Owner;
+					bool isOwner = member.Role == AllianceRole.Leader;
 
 					if(allianceMemberContent)
 					{

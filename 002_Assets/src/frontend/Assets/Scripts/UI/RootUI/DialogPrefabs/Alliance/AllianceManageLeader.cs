@@ -1,6 +1,7 @@
 using pelvotro.alliances.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
+using Pangolin = pelvotro.pangolin.model;
 using UI;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,0 +1,7 @@
+namespace pelvotro.alliances.rpc
+{
+	public enum AcceptJoinAllianceResult
+	{
+		ACCEPTED = 0
+	}
+}

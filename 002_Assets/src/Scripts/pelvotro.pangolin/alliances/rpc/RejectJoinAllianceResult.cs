@@ -1,0 +1,7 @@
+namespace pelvotro.alliances.rpc
+{
+	public enum RejectJoinAllianceResult
+	{
+		REJECTED = 0
+	}
+}

@@ -1,0 +1,16 @@
+using valvivex;
+
+namespace pelvotro.alliances.rpc
+{
+	public class UpdateAllianceNameResponse : ProtoItem
+	{
+		protected override void ReadKey(int _key, ProtoInput _input)
+		{
+			_input.Skip();
+		}
+
+		public override void Write(ProtoOutput _output)
+		{
+		}
+	}
+}
