@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pangolin.Utility;
 
 public static class AppConfig
 {

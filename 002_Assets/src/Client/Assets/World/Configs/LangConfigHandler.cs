@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using pelvotro.sharedlang;
-using Pangolin.Utility;
 using valvivex;
 
 //-------------------------------------------------------------------------------------------------
@@ -51,7 +50,7 @@ public class LangConfigHandler : ConfigHandle<LangConfig>, ITranslator
 
     public bool HasTran(string id)
     {
-        return SALang.HasTran(id);
+        return Lang.HasTran(id);
     }
 
     public override string GetBakedResourcePath()
