@@ -67,6 +67,7 @@ namespace Pangolin.Server
             Handlers[(int)RpcType.StartPurchase] = (request, account) => new StartPurchaseResp { result = StartPurchaseResult.Ok }.ToBytes();
             Handlers[(int)RpcType.ConsumePurchase] = ConsumePurchase;
             Handlers[(int)RpcType.GET_PLAYER_BASIC_INFO] = PlayerBasicInfo;
+            new Alliances(this);
             new Thread(Accept) { IsBackground = true, Name = "GameServer" }.Start();
         }
 
