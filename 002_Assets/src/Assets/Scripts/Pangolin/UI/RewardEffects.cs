@@ -7,7 +7,7 @@ using DG.Tweening;
 using pangolin;
 using pangolin.Utility;
 using TorviNex.Modules.Containers;
-using TorviNex.Modules.JBConsole;
+using DebugConsole;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Text;
 using pelvotro.bugreport;
 using JsonFx.Json;
-using TorviNex.JBConsole;
+using DebugConsole;
 using UnityEngine;
 
 namespace pelvotro.pangolin.DebugConsoleMenus

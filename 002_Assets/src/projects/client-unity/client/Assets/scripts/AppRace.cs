@@ -8,7 +8,7 @@ using pangolin.UI;
 using pangolin.Utility;
 using pelvotro.pangolin.config;
 using TorviNex.Common;
-using TorviNex.JBConsole;
+using DebugConsole;
 using UnityEngine;
 using EventBus = pelvotro.eventbus.EventBus;
 using GameStartingEvent = pelvotro.pangolin.events.GameStartingEvent;

@@ -5,7 +5,7 @@ using DevHelpers;
 using pangolin.UI;
 using pangolin.Utility;
 using pelvotro.pangolin.ui;
-using TorviNex.JBConsole;
+using DebugConsole;
 using TorviNex.Linq;
 using UnityEngine;
 using EventBus = pelvotro.eventbus.EventBus;

@@ -1,7 +1,7 @@
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.Util;
 using TorviNex.Linq;
-using TorviNex.JBConsole;
+using DebugConsole;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
 {
