@@ -1,7 +1,3 @@
-using MessageTypes = Rpc.MessageTypes;
-using STriplet = pangolin.sharedclasses.STriplet;
-using sdc = pangolin.sharedclasses.sdc;
-using Vector2 = sdc.Vector2;
 
 namespace pelvotro.pangolin.DebugConsoleMenus
 {

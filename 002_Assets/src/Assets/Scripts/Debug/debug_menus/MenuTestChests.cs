@@ -5,7 +5,6 @@ using pangolin;
 using pelvotro.pangolin.DebugConsoleMenus;
 using pelvotro.pangolin.config;
 using pelvotro.sharedlang;
-using sdc;
 using UnityEngine;
 
 namespace pelvotro.pangolin.DebugConsoleMenus

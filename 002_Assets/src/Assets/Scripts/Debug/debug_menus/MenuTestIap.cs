@@ -1,4 +1,3 @@
-using BigNumber = sdc.BigNumber;
 using System;
 using System.Linq;
 using UnityEngine;
