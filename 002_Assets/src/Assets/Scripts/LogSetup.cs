@@ -5,8 +5,8 @@ using pelvotro.logstash;
 using UnityEngine;
 
 /// <summary>
-/// Sets up where the Logger's lines go: Unity's log, and logstash for errors (with the recent lines before
-/// them). Performance data goes to logstash with its fields.
+/// Sets up where the Logger's lines go: Unity's log, the debug console, and logstash for errors (with the recent
+/// lines before them). Performance data goes to logstash with its fields.
 /// </summary>
 public static class LogSetup
 {
@@ -22,6 +22,7 @@ public static class LogSetup
         Logger.Init(new Loggable[]
         {
             new LoggerToUnity(),
+            new DebugConsole.JBConsoleLogger(),
             new LogstashLogger(new LogstashLoggerSettings
             {
                 Host = LogstashHost,

@@ -35,6 +35,28 @@ public static class LogCollator
         return messageStr;
     }
 
+    /// <summary>
+    /// Appends the debug console's latest lines, oldest first, as many as fit in maxLength characters.
+    /// </summary>
+    public static void CollateLatestMessagesTo(StringBuilder str, int maxLength)
+    {
+        List<string> lines = new List<string>();
+        int length = 0;
+        lock (JBConsole.Logs)
+        {
+            for (int i = JBConsole.Logs.Count - 1; i >= 0; i--)
+            {
+                string line = DefaultFormatter(JBConsole.Logs[i]);
+                if (length + line.Length > maxLength)
+                    break;
+                length += line.Length;
+                lines.Add(line);
+            }
+        }
+        for (int i = lines.Count - 1; i >= 0; i--)
+            str.Append(lines[i]);
+    }
+
     private static string GetFullLog(List<IConsoleLog> logs, string commsLogChannel, bool forLogstash = false)
     {
         StringBuilder allLogsFormatted = new StringBuilder();
