@@ -207,6 +207,7 @@ public class App : MonoBehaviour
         if (DeviceSettings.RegistrationTimestamp <= 0) {
             DeviceSettings.RegistrationTimestamp = DateUtils.DateTimeToUnixMs(System.DateTime.UtcNow);
         }
+        new DebugConsoleMenu().Initialize();
 
         Ads = CreateVideoAds();
         if (FeatureFlags.VideoAds) {

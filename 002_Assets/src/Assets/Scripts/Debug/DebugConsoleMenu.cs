@@ -13,6 +13,7 @@ public class DebugConsoleMenu
     [System.Diagnostics.Conditional("JB_CONSOLE")]
     public void Initialize()
     {
+        RegisterMenus();
     }
 
     [System.Diagnostics.Conditional("JB_CONSOLE")]
