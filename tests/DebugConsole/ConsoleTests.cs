@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using DebugConsole;
+using pelvotro.pangolin.DebugConsoleMenus;
+using UnityEngine;
+using Xunit;
+
+namespace Pangolin.Tests.DebugConsole
+{
+    public class ConsoleTests : IDisposable
+    {
+        public ConsoleTests()
+        {
+            Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(Path.GetTempPath(), "pangolin-console-tests"));
+            EngineLoop.Reset();
+            Logger.Init(new Loggable[] { new JBConsoleLogger() });
+        }
+
+        public void Dispose()
+        {
+            Logger.Init(new Loggable[] { new LoggerToUnity() });
+            JBConsole.ShowChannel = false;
+        }
+
+        [Fact]
+        public void TheConsoleMenusToggleShowsChannelsAndIsKept()
+        {
+            PlayerPrefs.DeleteKey("JBCONSOLE_SHOW_CHANNELS");
+            IDebugMenu menu = new MenuConsole();
+            menu.RegisterProd(new DebugConsoleMenu());
+            Logger.InfoCh(DebugConsoleMenu.LogCh, 3, "queued network requests:");
+            var console = JBConsole.instance;
+            console.Select("console");
+            Assert.Equal(new[] { "Show Channels [off]" }, console.GetMenuEntries());
+            Assert.Equal("3 queued network requests:", console.GetLines().Last());
+
+            console.Select("console/Show Channels");
+
+            Assert.Equal(new[] { "Show Channels [on]" }, console.GetMenuEntries());
+            Assert.Equal("[DebugConsole] 3 queued network requests:", console.GetLines().Last());
+            JBConsole.ShowChannel = false;
+            EngineLoop.Reset();
+            menu.RegisterProd(new DebugConsoleMenu());
+            Assert.True(JBConsole.ShowChannel);
+        }
+
+        [Fact]
+        public void ABugReportTakesTheLatestLinesThatFitOldestFirst()
+        {
+            Logger.InfoCh("startup", "first");
+            Logger.WarnCh("startup", "second");
+            Logger.ErrorCh("network", 8, "third");
+
+            var report = new StringBuilder();
+            LogCollator.CollateLatestMessagesTo(report, 100);
+
+            var lines = report.ToString().Split('\n');
+            Assert.Equal(3, lines.Length);
+            Assert.EndsWith("</b> - startup Warn second", lines[0]);
+            Assert.EndsWith("</b> - network Error third (8)", lines[1]);
+            Assert.Equal("", lines[2]);
+        }
+    }
+}
