@@ -32,6 +32,8 @@ namespace Pangolin.Server
 
         /// <summary>Game-service handlers by rpc type: the answer's body (null for none); an exception answers an RpcError.</summary>
         public readonly Dictionary<int, Func<Request, Account, byte[]>> Handlers = new Dictionary<int, Func<Request, Account, byte[]>>();
+        /// <summary>The leaderboards, holidays and live events (Leaderboards.cs).</summary>
+        public readonly Leaderboards Leaderboards;
         /// <summary>Every request taken, as "service rpcType" ("userservice AllInOneLogin", "gameservice Sync").</summary>
         public readonly List<string> Received = new List<string>();
         /// <summary>Replies carry the gateway's maintenance status and no payload.</summary>
@@ -59,6 +61,7 @@ namespace Pangolin.Server
         {
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
+            Leaderboards = new Leaderboards(this);
             Handlers[(int)RpcType.Sync] = Sync;
             Handlers[(int)RpcType.UpdateProfileAudit] = (request, account) => { account.profile = Field(request.body, 2); return null; };
             Handlers[(int)RpcType.CompleteRestoreAudit] = (request, account) => null;
