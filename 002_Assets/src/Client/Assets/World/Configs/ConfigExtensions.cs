@@ -18,6 +18,12 @@ namespace pangolin.Utility
             return AppConfig.IsConfigCompatibleWithApp(config);
         }
 
+        // The sprite a chest shows as a reward: its value sprite, else its icon.
+        public static string GetChestResourceIcon(this ChestTemplate chest)
+        {
+            return !string.IsNullOrEmpty(chest.ChestValueSprite) ? chest.ChestValueSprite : chest.Icon;
+        }
+
         public static int GetLiveryRank(this LiverySlot livery)
         {
             return (int)livery;
