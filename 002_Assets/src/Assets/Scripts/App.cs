@@ -89,6 +89,7 @@ public class App : MonoBehaviour
     public Sound Sound { get; private set; }
     public NetworkManager Network { get; private set; }
     public AppHolidays Holidays { get; private set; }
+    public PangolinUITransitions Transitions { get { return RootUI.Transitions; } }
     public IAds Ads { get; set; }
     
     public bool IsGameActive { get { return gameRunner != null; } }
@@ -196,6 +197,7 @@ public class App : MonoBehaviour
         
         ProfileUtil = new PlayerProfileUtil(Bus);
         GlobalLeaderboard.SetupProfileUtilListeners();
+        gameObject.AddMissingComponent<AppRace>(); // AppHolidays takes the race from its object when it wakes
         Holidays = gameObject.AddComponent<AppHolidays>();
         Holidays.Init(Bus, CoroutineRunner);
         
