@@ -338,6 +338,7 @@ public class App : MonoBehaviour
             Network.OnBanInfo += OnBanInfo;
             Network.Init(CoroutineRunner, Bus, StartMode);
         }
+        pelvotro.social.ApeSocial.Init(new PangolinSocial(this), new PangolinSocial.Config());
 
         if (FeatureFlags.RandomLoadingScreens && gameConfigHandler.GlobalConfig.LoadingScreenConfig != null)
         {
@@ -1167,7 +1168,7 @@ public class App : MonoBehaviour
         ResourcesView.SetActive(true);
     }
 
-    static RuntimePlatform GetEffectiveRuntimePlatform()
+    public static RuntimePlatform GetEffectiveRuntimePlatform()
     {
         RuntimePlatform platform = Application.platform;
 

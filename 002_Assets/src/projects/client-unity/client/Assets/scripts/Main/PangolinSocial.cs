@@ -1,6 +1,5 @@
 using pelvotro.social;
 using GooglePlayGames;
-using pangolin.UI;
 using pangolin.Utility;
 
 class PangolinSocial: IApeSocialHandler
