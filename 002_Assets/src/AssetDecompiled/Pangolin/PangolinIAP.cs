@@ -8,7 +8,6 @@ using pelvotro.pangolin.events;
 using pelvotro.pangolin.commands;
 using pelvotro.pangolin.iap;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.protocol;
 using pelvotro.rpc;
 using pelvotro.eventbus;
 using pelvotro.network;

@@ -1,7 +1,7 @@
 namespace pelvotro.pangolin.commands{
 using System.ComponentModel;
 
-/// <summary>The server's verdict on one purchase: accepted (with the chest it buys), rejected (maybe to retry) or already consumed.</summary>
+/// <summary>The server's verdict on one purchase: accepted (with the chest it buys and the store's order id), rejected (maybe to retry) or already consumed.</summary>
 public class ConsumePurchaseResult : valvivex.ProtoItem
 {
 	public string skuId = string.Empty;
@@ -12,6 +12,8 @@ public class ConsumePurchaseResult : valvivex.ProtoItem
 	public string inAppPurchaseChestId = string.Empty;
 	[DefaultValue("")]
 	public string shopItemId = string.Empty;
+	[DefaultValue("")]
+	public string transactionId = string.Empty;
 
 	protected override void ReadKey(int _key, valvivex.ProtoInput _input)
 	{
@@ -22,6 +24,7 @@ public class ConsumePurchaseResult : valvivex.ProtoItem
 			case 3: retry = _input.ReadBool(); break;
 			case 4: inAppPurchaseChestId = _input.ReadString(); break;
 			case 5: shopItemId = _input.ReadString(); break;
+			case 6: transactionId = _input.ReadString(); break;
 
 			default: _input.Skip(); break;
 		}
@@ -34,6 +37,7 @@ public class ConsumePurchaseResult : valvivex.ProtoItem
 		if (retry) 		_output.Write(3, retry);
 		if (!string.IsNullOrEmpty(inAppPurchaseChestId)) 		_output.Write(4, inAppPurchaseChestId);
 		if (!string.IsNullOrEmpty(shopItemId)) 		_output.Write(5, shopItemId);
+		if (!string.IsNullOrEmpty(transactionId)) 		_output.Write(6, transactionId);
 	}
 }
 }

@@ -33,7 +33,7 @@ namespace pelvotro.pangolin.iap
 			Logger.InfoCh("iap", "Decoded receipts", JsonWriter.Serialize(iapReceipts, new JsonWriterSettings { PrettyPrint = true }));
 			
 			if (error != null) {
-				Logger.ErrorCh("iap", "Error decoding receipts ", error.GetType(), error.Message, error.StackTrace);
+				Logger.ErrorCh("iap", -1, "Error decoding receipts ", error.GetType(), error.Message, error.StackTrace);
 			}
 		}
 
