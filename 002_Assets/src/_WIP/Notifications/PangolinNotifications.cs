@@ -33,7 +33,7 @@ public class PangolinNotifications
 		for (int i = 0; i < notificationConfigs.Length; i++) {
 			LocalNotificationConfig config = notificationConfigs[i];
 
-			if (!Requirements.IsValid(config.requirement, App.Instance.Profile)) {
+			if (!Requirements.IsValid(config.requirement, App.Instance.Profile, null)) {
 				continue;
 			}
 
@@ -106,7 +106,7 @@ public class PangolinNotifications
 		var notificationParameters = new NotificationParameters();
 		notificationParameters.notificationTime = notificationTime;
 
-		var payload = config.payloads.GetRandomElement(p => Requirements.IsValid(p.requirement, App.Instance.Profile));
+		var payload = config.payloads.GetRandomElement(p => Requirements.IsValid(p.requirement, App.Instance.Profile, null));
 
 		if (payload != null) {
 			notificationParameters.androidBody = Lang.Tran(payload.androidBody);
