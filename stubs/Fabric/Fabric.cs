@@ -29,6 +29,12 @@ namespace Fabric
         }
     }
 
+    /// <summary>A group of the audio object's sounds (e.g. Audio/MUSIC); nothing plays, so a pitch changes nothing.</summary>
+    public class GroupComponent : MonoBehaviour
+    {
+        public void SetPitch(float pitch) { }
+    }
+
     public class EventManager : MonoBehaviour
     {
         static EventManager instance;

@@ -241,7 +241,7 @@ namespace SAAppleMusic_Unity
         {
 			OnAppleMusicStateChanged -= UpsellCallback;
 			var musicConfig = GameConfigHandler.Instance.Data.MusicConfig;
-			if (appleMusicStatus == eAppleMusicStatus.NOT_VERIFIED_AS_AVAILABLE
+			if (appleMusicStatus == eAppleMusicStatus.APPLE_MUSIC_NOT_AVAILABLE
 				&& musicConfig != null
 				&& !String.IsNullOrEmpty(musicConfig.AppleMusicUpsellUrl))
 			{

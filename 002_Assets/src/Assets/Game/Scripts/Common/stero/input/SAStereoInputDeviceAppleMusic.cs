@@ -27,7 +27,7 @@ namespace SAStereoNS
 
         public override string InputNameId()
         {
-            return devicePlayer == eDevicePlayer.APP_PLAYER ? "sastereo-music-library" : "sastereo-ipod";
+            return devicePlayer == eDevicePlayer.APPLICATION_PLAYER ? "sastereo-music-library" : "sastereo-ipod";
         }
 
         public override void Activate()
@@ -142,7 +142,7 @@ namespace SAStereoNS
             SAAppleMusic.OnAppleMusicInitialisationChanged -= this.AppleMusicInitialisationChanged;
             SAAppleMusic.OnAppleMusicStateChanged -= this.AppleMusicStateChanged;
             
-            if (devicePlayer == eDevicePlayer.APP_PLAYER)
+            if (devicePlayer == eDevicePlayer.APPLICATION_PLAYER)
                 SAAppleMusic.Pause();
             else if (devicePlayer == eDevicePlayer.SYSTEM_PLAYER)
                 SAAppleMusic.StopThirdPartyAudio();
