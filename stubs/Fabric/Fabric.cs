@@ -1,6 +1,7 @@
 // Stand-in for the Fabric audio engine (Fabric, Fabric.Core): FabricManager and EventManager are components of
-// the audio object, found through Instance once awake. Events are taken and nothing plays, as on a device with
-// no audio output: posting succeeds and no notification ever comes (no sound starts, so none completes).
+// the audio object, found through Instance once awake. Events are taken (the last ones kept) and nothing plays, as on
+// a device with no audio output: posting succeeds and no notification ever comes (no sound starts, so none completes).
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Fabric
@@ -51,11 +52,20 @@ namespace Fabric
             if (ReferenceEquals(instance, this)) instance = null;
         }
 
+        /// <summary>The last events posted, as "action event [parameter]", so a run can show what the game asked for.</summary>
+        public readonly List<string> Posted = new List<string>();
+
         public bool PostEvent(string eventName) { return PostEvent(eventName, EventAction.PlaySound, null); }
 
         public bool PostEvent(string eventName, EventAction eventAction) { return PostEvent(eventName, eventAction, null); }
 
-        public bool PostEvent(string eventName, EventAction eventAction, object parameter) { return !string.IsNullOrEmpty(eventName); }
+        public bool PostEvent(string eventName, EventAction eventAction, object parameter)
+        {
+            if (string.IsNullOrEmpty(eventName)) return false;
+            if (Posted.Count == 100) Posted.RemoveAt(0);
+            Posted.Add(eventAction + " " + eventName + (parameter != null ? " " + parameter : ""));
+            return true;
+        }
 
         public bool PostEventNotify(string eventName, OnEventNotify notify) { return PostEvent(eventName, EventAction.PlaySound, null); }
 
