@@ -286,7 +286,7 @@ public static class StringUtils
 	/// </summary>
 	/// <returns>The color from hex string.</returns>
 	/// <param name="colourStr">Colour string.</param>
-	public static Color GetColorFromHexString(string colourStr)
+	public static Color GetColorFromHexString(this string colourStr)
     {
         if (colourStr == null)
 		{

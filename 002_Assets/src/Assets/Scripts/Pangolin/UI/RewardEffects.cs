@@ -6,7 +6,6 @@ using pelvotro.unityui;
 using DG.Tweening;
 using pangolin;
 using pangolin.Utility;
-using TorviNex.Modules.Containers;
 using DebugConsole;
 using System;
 using System.Collections;

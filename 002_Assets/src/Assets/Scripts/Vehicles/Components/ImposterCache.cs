@@ -1,6 +1,5 @@
 using System;
 using pelvotro.pangolin.config;
-using UI.TrophyRoad;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DevHelpers;
-using pangolin.UI;
 using pangolin.Utility;
 using pelvotro.pangolin.ui;
 using DebugConsole;

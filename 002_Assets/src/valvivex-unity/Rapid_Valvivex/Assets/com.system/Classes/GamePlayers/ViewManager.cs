@@ -4,7 +4,6 @@ using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
 using pelvotro.utils;
 using UnityEngine;
-using WorkerThreads;
 
 public class ViewManager : MonoBehaviour, ITickable
 {

@@ -9,7 +9,6 @@ using pelvotro.pangolin.model;
 using DG.Tweening;
 using pangolin.Utility;
 using UnityEngine;
-using UnityUtils;
 
 public class PaintJobPanel : MonoBehaviour, ITabContent
 {
