@@ -88,6 +88,8 @@ public class App : MonoBehaviour
     public Radio RadioManager { get; private set; }
     public Sound Sound { get; private set; }
     public NetworkManager Network { get; private set; }
+    public AppHolidays Holidays { get; private set; }
+    public PangolinUITransitions Transitions { get { return RootUI.Transitions; } }
     public IAds Ads { get; set; }
     
     public bool IsGameActive { get { return gameRunner != null; } }
@@ -197,6 +199,9 @@ public class App : MonoBehaviour
         
         ProfileUtil = new PlayerProfileUtil(Bus);
         GlobalLeaderboard.SetupProfileUtilListeners();
+        gameObject.AddMissingComponent<AppRace>(); // AppHolidays takes the race from its object when it wakes
+        Holidays = gameObject.AddComponent<AppHolidays>();
+        Holidays.Init(Bus, CoroutineRunner);
         
         if (FeatureFlags.MonotonicClock) {
             ServerTime.Instance = new pelvotro.pangolin.time.MonotonicServerTime();
@@ -209,6 +214,7 @@ public class App : MonoBehaviour
         if (DeviceSettings.RegistrationTimestamp <= 0) {
             DeviceSettings.RegistrationTimestamp = DateUtils.DateTimeToUnixMs(System.DateTime.UtcNow);
         }
+        new DebugConsoleMenu().Initialize();
 
         Ads = CreateVideoAds();
         if (FeatureFlags.VideoAds) {
@@ -340,6 +346,7 @@ public class App : MonoBehaviour
             Network.OnBanInfo += OnBanInfo;
             Network.Init(CoroutineRunner, Bus, StartMode);
         }
+        pelvotro.social.ApeSocial.Init(new PangolinSocial(this), new PangolinSocial.Config());
 
         if (FeatureFlags.RandomLoadingScreens && gameConfigHandler.GlobalConfig.LoadingScreenConfig != null)
         {
@@ -1174,7 +1181,7 @@ public class App : MonoBehaviour
         ResourcesView.SetActive(true);
     }
 
-    static RuntimePlatform GetEffectiveRuntimePlatform()
+    public static RuntimePlatform GetEffectiveRuntimePlatform()
     {
         RuntimePlatform platform = Application.platform;
 
