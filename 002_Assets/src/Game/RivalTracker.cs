@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using pelvotro.pangolin.gameExtensions;
 using System.Linq;
 using pelvotro.pangolin;
 using pelvotro.pangolin.config;

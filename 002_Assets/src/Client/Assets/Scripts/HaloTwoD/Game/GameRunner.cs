@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using pelvotro.pangolin;
-using pelvotro.pangolin.animation;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using DG.Tweening;
 using UnityEngine;
-using Util;
 
 public class GameRunner : MonoBehaviour
 {

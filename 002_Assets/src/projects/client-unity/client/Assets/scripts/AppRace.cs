@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using DevHelpers;
 using Fabric;
 using JetBrains.Annotations;
-using pangolin.UI;
 using pangolin.Utility;
 using pelvotro.pangolin.config;
-using TorviNex.Common;
 using DebugConsole;
 using UnityEngine;
 using EventBus = pelvotro.eventbus.EventBus;
@@ -153,7 +151,7 @@ namespace pelvotro.pangolin
                 raceSetting.RaceMainSequenceLock = app.SequenceRunner.PauseLock();
             
             if (raceSetting.RaceTutorialLock == null)
-                raceSetting.RaceTutorialLock = app.Tutorial.PauseLock();
+                raceSetting.RaceTutorialLock = app.TutorialSequenceRunner.PauseLock();
             
             // Show transition
             var transition = app.Transitions.ShowRandomTransition();

@@ -1,5 +1,4 @@
 using pelvotro.pangolin.config;
-using pelvotro.pangolin.view.ui.resource;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.view.ui.resource;
 using UnityEngine;
 
 public class MissionHUD : BaseHUD
