@@ -23,7 +23,8 @@ namespace Pangolin.Tests.Race
         readonly List<string> states = new List<string>();
         readonly PlayerProfile profile;
         readonly App app;
-        readonly VehicleTemplate car = new VehicleTemplate { id = "car", health = 3, speed = 600, worldSize = 100, collisionDamage = 1 };
+        readonly VehicleTemplate car = new VehicleTemplate { id = "car", health = 3, speed = 600, worldSize = 100, collisionDamage = 1,
+            activeBuff = new BuffTemplate { id = "driving", scoreModifier = 1, lifeTimeType = BuffLifetimeType.Permanent } };
         readonly ZoneTemplate zone;
         GameSessionModel session;
 
@@ -230,17 +231,22 @@ namespace Pangolin.Tests.Race
         [Fact]
         public void ARivalTheScorePassesIsRecordedOnceWithItsXP()
         {
+            GameConfigHandler.Instance.Data.GlobalConfig.DistanceScoreMod = 1;
             GameConfigHandler.Instance.Data.GlobalConfig.BalanceConstants.XPBalanceTable = new[] { new XPBalanceTableItem { levelDifferential = 0, xpModifier = 0.25f } };
-            var player = new LeagueRoomEntryTO { Clide = profile.GetServerOrLocalClide(), Score = 0, PlayerInfo = new LeagueRoomPlayerInfoTO() };
-            var rival = new LeagueRoomEntryTO { Clide = "rival", Score = 0, PlayerInfo = new LeagueRoomPlayerInfoTO { Level = 1 } };
-            var below = new LeagueRoomEntryTO { Clide = "last", Score = 0, PlayerInfo = new LeagueRoomPlayerInfoTO { Level = 1 } };
-            var room = new LeagueRoomModel(new LeagueRoomTO { Entries = new[] { player, rival, below } });
+            var room = new LeagueRoomModel();
+            room.SetLeagueRoom(new LeagueRoomTO { Entries = new[]
+            {
+                new LeagueRoomEntryTO { Clide = "rival", Score = 50, PlayerInfo = new LeagueRoomPlayerInfoTO { Level = 1 } },
+                new LeagueRoomEntryTO { Clide = profile.GetServerOrLocalClide(), Score = 0, PlayerInfo = new LeagueRoomPlayerInfoTO() },
+            } });
 
             StartRace(new RivalTracker(), room);
-            EngineLoop.RunFrames(5);
+            Assert.Empty(session.RivalsBeaten);
+            EngineLoop.RunFrames(10);
 
             var beaten = Assert.Single(session.RivalsBeaten);
             Assert.Equal("rival", beaten.EntryModel.Clide);
+            Assert.True(session.TotalScore >= 50);
             Assert.Equal(50, beaten.XP);
             Assert.Equal(50, session.SessionResources.Get(ResourceType.Xp));
         }
