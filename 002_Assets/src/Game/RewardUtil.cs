@@ -1,6 +1,5 @@
 using System.Linq;
 using pelvotro.pangolin.config;
-using pelvotro.pangolin.gameExtensions;
 using UnityEngine;
 
 public static class RewardUtil {
