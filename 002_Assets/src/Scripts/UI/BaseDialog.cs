@@ -22,6 +22,16 @@ public class BaseDialog : SABaseDialog
 
     public RootUI RootUI { get; private set; }
 
+    // The dialog's own canvas group (e.g. to stop taps while it waits on something).
+    public CanvasGroup CanvasGroup
+    {
+        get
+        {
+            CanvasGroup group = GetComponent<CanvasGroup>();
+            return group != null ? group : gameObject.AddComponent<CanvasGroup>();
+        }
+    }
+
     protected GameObjectPool Pool
     {
         get { return RootUI != null ? RootUI.Pool : null; }

@@ -160,7 +160,7 @@ namespace pelvotro.pangolin.ui {
 				try {
 					newsConfigsSeen = JsonReader.Deserialize<Dictionary<string, long>>(json);
 				} catch (Exception ex) {
-					Logger.ErrorCh("NewsFeed", "Failed to parse", PREF_SEEN_ID_TIMES, json, ex);
+					Logger.ErrorCh("NewsFeed", -1, "Failed to parse", PREF_SEEN_ID_TIMES, json, ex);
 				}
 				if (newsConfigsSeen == null) {
 					newsConfigsSeen = new Dictionary<string, long>();

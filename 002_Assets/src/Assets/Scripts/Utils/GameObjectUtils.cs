@@ -50,7 +50,15 @@ public static class GameObjectUtils
 	}
 
 	// Destroys every child of parent, now when immediate, else at the end of the frame.
-	public static void DestroyChildren(Transform parent, bool immediate = false)
+	public static void DestroyChildren(this GameObject parent, bool immediate = false)
+	{
+		if (parent)
+		{
+			DestroyChildren(parent.transform, immediate);
+		}
+	}
+
+	public static void DestroyChildren(this Transform parent, bool immediate = false)
 	{
 		if (!parent)
 		{

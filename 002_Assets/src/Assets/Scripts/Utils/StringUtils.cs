@@ -54,6 +54,17 @@ public static class StringUtils
 	}
 	
 	
+	public static string AddCommasToInt(long num)
+	{
+		return num.ToString("n0", SALang.Culture);
+	}
+
+	public static string AddCommasToFloat(float num, int numDecimals = 0)
+	{
+		return AddCommasToNumber(num, numDecimals);
+	}
+
+	
 	public static string AddOrdinal(int num)
 	{
 		string suffix;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TorviNex.Linq;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.Util;

@@ -1,4 +1,5 @@
 using System.Collections;
+using DG.Tweening;
 using UnityEngine;
 using View;
 
@@ -79,9 +80,9 @@ namespace pelvotro.pangolin.ui
 
 			// temp hack to trigger animation completion on cards
 			// this will not be required once IStackAnimatedCard implements FlyCard behaviour itself.
-			IStackAnimatedCard card = GetComponent<IStackAnimatedCard>();
-			if (card != null) {
-				card.AnimationComplete();
+			IStackAnimatedCard animatedCard = GetComponent<IStackAnimatedCard>();
+			if (animatedCard != null) {
+				animatedCard.AnimationComplete();
 			}
 
 			App.Instance.Sound.Play(cardCollateSound);

@@ -46,7 +46,7 @@ public class BulletView : MonoBehaviour, ITickable, IPoolableGameObject {
 		if (!Sprite) { return; }
 
 		if (Model.Definition == null) {
-			Logger.Error("BulletView being accessed when released hash=", Model.GetHashCode());
+			Logger.Error(-1, "BulletView being accessed when released hash=", Model.GetHashCode());
 		}
 
 		float worldScale = ViewManager.CalculateWorldScale(Model.Definition.worldSize, Sprite.sprite.bounds.size.y);

@@ -58,12 +58,12 @@ public class DroneView : MonoBehaviour, ITickable {
 		Sprite = GetComponent<SpriteRenderer>();
 
 		if (Model.Template == null) {
-			Logger.ErrorCh("config", "Missing drone template");
+			Logger.ErrorCh("config", -1, "Missing drone template");
 			return;
 		}
 
 		if (Sprite == null || Sprite.sprite == null) {
-			Logger.ErrorCh("asset", "Missing drone sprite for template ", Model.Template.id);
+			Logger.ErrorCh("asset", -1, "Missing drone sprite for template ", Model.Template.id);
 			return;
 		}
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TorviNex.Linq;
 using pelvotro.pangolin.config;
 using pangolin;
 using Reward = pelvotro.pangolin.config.Reward;

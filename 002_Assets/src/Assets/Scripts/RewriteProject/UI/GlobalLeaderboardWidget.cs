@@ -546,10 +546,10 @@ namespace pelvotro.pangolin.ui
         private Rect GetScrollRect()
         {
             RectTransform t = (RectTransform) scrollRect.transform;
-            Rect scrollRect = t.rect;
-            scrollRect.center += t.anchoredPosition;
+            Rect rect = t.rect;
+            rect.center += t.anchoredPosition;
             
-            return scrollRect;
+            return rect;
         }
 
         private void Update()

@@ -23,7 +23,7 @@ public class ArmorView : MonoBehaviour, IPoolableGameObject {
 		var viewPrefab = ResourceCache.Load<ArmorView>(modelPrefab);
 		if (viewPrefab == null) {
 			if (!string.IsNullOrEmpty(modelPrefab)) {
-				Logger.ErrorCh("View", "Failed to load", modelPrefab);
+				Logger.ErrorCh("View", -1, "Failed to load", modelPrefab);
 			}
 			return null;
 		}

@@ -33,5 +33,26 @@ namespace TorviNex.Linq {
             }
             return list[Math.Max(0, Math.Min(index, list.Count - 1))];
         }
+
+        // Puts the list in a random order (Fisher-Yates, on the engine's random numbers).
+        public static void Shuffle<T>(this IList<T> list) {
+            for (int i = list.Count - 1; i > 0; i--) {
+                int j = UnityEngine.Random.Range(0, i + 1);
+                T swap = list[i];
+                list[i] = list[j];
+                list[j] = swap;
+            }
+        }
+
+        // The list as a stack: Push adds at the end, Pop takes the last one off.
+        public static void Push<T>(this List<T> list, T item) {
+            list.Add(item);
+        }
+
+        public static T Pop<T>(this List<T> list) {
+            T item = list[list.Count - 1];
+            list.RemoveAt(list.Count - 1);
+            return item;
+        }
     }
 }

@@ -60,7 +60,7 @@ public class LocaleKeyMap
         return key;
     }
 
-    public static string GetSystemIso6391Key(string fallback)
+    public static string GetSystemIso6391Key(string fallback = null)
     {
         SystemLanguage systemLanguage = Application.systemLanguage;
         string iso6391Key = GetIso6391Key(systemLanguage);

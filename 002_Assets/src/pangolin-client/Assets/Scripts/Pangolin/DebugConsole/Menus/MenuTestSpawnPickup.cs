@@ -36,7 +36,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
                 return;
             }
             runner.GameSession.PickupSpawnStrategy.Runner.Position = Mathf.Sin(Time.time) * 935f * 0.5f;
-            var transformationPU = runner.GameSession.PickupSpawnStrategy.SpawnFromLootTable(
+            runner.GameSession.PickupSpawnStrategy.SpawnFromLootTable(
                 GameConfigHandler.Instance.Data.GlobalConfig.TransformationLootTable,
                 runner.GameSession.PickupSpawnStrategy);
 
