@@ -169,7 +169,7 @@ public class GachaRewardDialog : BaseDialog, IChestRewardDialog
         App.Instance.Sound.Play("chest_carousel_opening");
         if (chestOpenAnim)
         {
-            chestOpenAnim.OnTriggerSequence(null);
+            chestOpenAnim.OnTriggerSequence();
         }
         openButton.gameObject.SetActive(false);
         float t = 0f;

@@ -283,7 +283,7 @@ public class EventsDisplayWidget : MonoBehaviour
 
             if (CompleteSequence != null)
             {
-                CompleteSequence.OnTriggerSequence(null);
+                CompleteSequence.OnTriggerSequence();
                 while (CompleteSequence != null && CompleteSequence.IsPlaying())
                 {
                     yield return null;
@@ -294,7 +294,7 @@ public class EventsDisplayWidget : MonoBehaviour
 
             if (IntroSequence != null)
             {
-                IntroSequence.OnTriggerSequence(null);
+                IntroSequence.OnTriggerSequence();
                 while (IntroSequence != null && IntroSequence.IsPlaying())
                 {
                     yield return null;

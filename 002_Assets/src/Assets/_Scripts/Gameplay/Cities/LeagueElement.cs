@@ -144,7 +144,7 @@ public class LeagueElement : MonoBehaviour
 	{
 		if (Promoted != null)
 		{
-			Promoted.OnTriggerSequence(null);
+			Promoted.OnTriggerSequence();
 		}
 	}
 
@@ -152,7 +152,7 @@ public class LeagueElement : MonoBehaviour
 	{
 		if (Defeat != null)
 		{
-			Defeat.OnTriggerSequence(null);
+			Defeat.OnTriggerSequence();
 		}
 	}
 }

@@ -16,7 +16,7 @@ public class HolidayOverHUD : BaseHUD
 	{
 		App.Instance.Sound.Stop("car_loop_01");
 		App.Instance.Sound.Play("player_death");
-		Sequence.OnTriggerSequence(null);
+		Sequence.OnTriggerSequence();
 	}
 
 	protected override void Update()

@@ -79,7 +79,7 @@ namespace pelvotro.pangolin.ui.holiday
 
                     if( claimingSeq )
                     {
-                        claimingSeq.OnTriggerSequence( null );
+                        claimingSeq.OnTriggerSequence();
                     }
                 }
                 );

@@ -142,7 +142,7 @@ namespace pelvotro.pangolin.ui.alliance
             App.Instance.Profile.Alliance.StartRejectAllianceRequest(MembershipRequest, delegate() {
                 if(this.RequestRejectAnimation)
                 {
-                    this.RequestRejectAnimation.OnTriggerSequence(null);
+                    this.RequestRejectAnimation.OnTriggerSequence();
                 }
                 if(this.OnRequestRejected != default(Action<AllianceMemberInfo>))
                 {
