@@ -21,7 +21,7 @@ public class HolidayButtons : MonoBehaviour {
         if (currHol != null) {
             // Eh, hardcoded type... but that is fine
             if (registrationCost) {
-                registrationCost.Set(currHol.mechanics.entryCost);
+                registrationCost.Set(currHol.mechanics.entryCost.type, currHol.mechanics.entryCost.amount);
             }
             if (raceCost) {
                 raceCost.Set(ResourceType.HolidayParticipationTicket, 1);

@@ -266,7 +266,7 @@ public class EventsDisplayWidget : MonoBehaviour
     {
         var playerLevelAtRewardTime = Profile.Resources.Level;
         var result = Profile.Missions.ResolveMission(mission);
-        if (result == PlayerMissions.ResolveMissionResult.OK)
+        if (result == PlayerMissions.ResolveMissionResult.Success)
         {
             if (mission.Template != null && mission.Template.Rewards != null)
             {

@@ -11,7 +11,7 @@ public class OverlayWidget : MonoBehaviour
     {
         GameSession = gameSession;
         AnimationSequence = GetComponent<UIAnimSequence>();
-        AnimationSequence.PreloadSequence(instanceIt: true);
+        AnimationSequence.PreloadSequence(true);
         this.gameObject.SetActive(false);
     }
 

@@ -219,16 +219,16 @@ public class PlayingHUD : BaseHUD
         // -------------------------------------------------
 
         RivalTracker tracking = GameSession.RivalTracking;
-        Player.Set(tracking.PlayerLeagueEntry, tracking.PlayerScore, animateScore: false, animatePlaceChange: false);
+        Player.Set(tracking.PlayerLeagueEntry, tracking.PlayerScore, updateName: false, updatePicture: false);
 
         // Display Score vs Rival, Score vs #1 if no rival is found.
         if (tracking.RivalsAvailable || tracking.CurrentRival != tracking.PlayerLeagueEntry)
         {
-            ActiveTarget.Set(tracking.CurrentRival, tracking.RivalScore - tracking.PlayerScore, animateScore: false, animatePlaceChange: false);
+            ActiveTarget.Set(tracking.CurrentRival, tracking.RivalScore - tracking.PlayerScore, updateName: false, updatePicture: false);
         }
         else
         {
-            ActiveTarget.Set(tracking.CurrentRival, tracking.RivalScore, animateScore: false, animatePlaceChange: false);
+            ActiveTarget.Set(tracking.CurrentRival, tracking.RivalScore, updateName: false, updatePicture: false);
         }
 
         // -------------------------------------------------
