@@ -95,9 +95,19 @@ public class LeaderboardElement : MonoBehaviour, IPoolableGameObject
             rank, false, newEntry.PlayerInfo.CarLevel, newEntry.PlayerInfo.BodyId, newEntry.PlayerInfo.PaintId, newEntry.PlayerInfo.LiverySlot);
     }
 
+    // A holiday is raced in the holiday's own vehicle, so its entry shows that vehicle.
+    public void Set(int rank, LeagueRoomEntryTO newEntry, pelvotro.pangolin.config.HolidayConfig holiday)
+    {
+        Set(rank, newEntry);
+        carLevel = (uint)holiday.mechanics.playerVehicle.level;
+        bodyId = holiday.flavour.playerVehicleBody_id.GetValueOrDefault(0U);
+        paintId = holiday.flavour.playerVehicleSkin_id.GetValueOrDefault(0U);
+        liverySlot = holiday.flavour.playerVehicleLivery;
+    }
+
     [UsedImplicitly]
     public void Set(int rank, long score, string name, string portrait, int level, bool isPlayer, int prevRank,
-        bool animatingRank, uint carLevel, uint bodyId, uint paintId, pelvotro.pangolin.config.LiverySlot liverySlot)
+        bool animate, uint carLevel, uint bodyId, uint paintId, pelvotro.pangolin.config.LiverySlot liverySlot)
     {
         this.carLevel = carLevel;
         this.paintId = paintId;
@@ -105,7 +115,7 @@ public class LeaderboardElement : MonoBehaviour, IPoolableGameObject
         this.liverySlot = liverySlot;
         this.isPlayer = isPlayer;
         
-        SetRank(animatingRank && prevRank > 0 ? prevRank : rank);
+        SetRank(animate && prevRank > 0 ? prevRank : rank);
         Name.text = name;
         Name.color = isPlayer ? Color.black : Color.white;
 
