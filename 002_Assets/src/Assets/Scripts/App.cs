@@ -1439,6 +1439,20 @@ public class App : MonoBehaviour
         RootUI.AddDialogPrefab<BaseDialog>(ResourceCache.Load<BaseDialog>("UIPrefabs/MissionsMenu"));
     }
 
+    /// <summary>
+    /// Opens the holiday menu after what the sequence runner already holds, as the shop deep link does
+    /// </summary>
+    public void OpenHolidayMenu()
+    {
+        SequenceRunner.QueueAppend(OpenHolidayMenuTask);
+    }
+
+    private IEnumerator OpenHolidayMenuTask()
+    {
+        RootUI.AddDialogPrefab(Resources.Load<pelvotro.pangolin.ui.holiday.HolidayMenu>("UIPrefabs/HolidayMenu"));
+        yield break;
+    }
+
     public bool IsOfflineBlocked()
     {
         if( Network == null )
