@@ -150,6 +150,12 @@ public class RewardEffects : MonoBehaviour
         this.activeEffects.Clear();
     }
 
+    public IEnumerator AddReward(IRewardProxy reward, int playerLevelAtTimeOfReward, bool useConfirmButton, bool autoDisappear)
+    {
+        var template = reward as RewardTemplate;
+        return AddReward(template != null ? template.reward : reward as Reward, playerLevelAtTimeOfReward, useConfirmButton, autoDisappear);
+    }
+
     // Spawns the reward prefab next to the UI origin which will play default animation and disappearing animation
     public IEnumerator AddReward(Reward reward, int playerLevelAtTimeOfReward, bool useConfirmButton, bool autoDisappear)
     {
