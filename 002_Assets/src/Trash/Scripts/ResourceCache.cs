@@ -117,6 +117,17 @@ public static class ResourceCache
 		}
 	}
 
+	public static void LoadSpriteIntoImage(string resourcePath, Image[] imgs, Scope scope)
+	{
+		if (imgs != null)
+		{
+			foreach (Image img in imgs)
+			{
+				LoadSpriteIntoImage(resourcePath, img, scope);
+			}
+		}
+	}
+
 	public static Texture2D LoadProcessedImage(string resourcePath, Material processor, Scope scope)
 	{
 		UnityEngine.Object value;

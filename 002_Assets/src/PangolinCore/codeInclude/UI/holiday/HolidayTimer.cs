@@ -1,4 +1,5 @@
 using System;
+using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
 using UnityEngine;
