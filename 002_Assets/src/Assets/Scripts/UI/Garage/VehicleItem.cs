@@ -35,8 +35,10 @@ public class VehicleItem : MonoBehaviour {
 
     private VehicleProfileTO vehicleProfile;
     private PlayerProfile profile;
-    internal void Init(VehicleTemplate template) {
+    private IVehicleProfileProvider vehicleProvider;
+    internal void Init(VehicleTemplate template, IVehicleProfileProvider vehicleProvider = null) {
         this.Template = template;
+        this.vehicleProvider = vehicleProvider;
 
         this.profile = App.Instance.Profile;
 
@@ -46,8 +48,9 @@ public class VehicleItem : MonoBehaviour {
         this.Refresh();
     }
 
-    internal void Init(VehicleProfileTO vehicleProfile) {
+    internal void Init(VehicleProfileTO vehicleProfile, IVehicleProfileProvider vehicleProvider = null) {
         this.vehicleProfile = vehicleProfile;
+        this.vehicleProvider = vehicleProvider;
         this.Template = GameConfigHandler.Instance.GetVehicleById(vehicleProfile.Template);
 
         this.profile = App.Instance.Profile;
@@ -56,6 +59,11 @@ public class VehicleItem : MonoBehaviour {
         this.profile.EventBus.AddListener<VehicleUpgraded>(this.VehicleUpgraded);
 
         this.Refresh();
+    }
+
+    // The vehicle's profile: the provider's when one was given (the holiday's vehicle is not in the garage).
+    private VehicleProfileTO GetVehicleTO() {
+        return this.vehicleProvider != null ? this.vehicleProvider.GetVehicleTo(this.Template) : this.profile.Garage.GetVehicleTO(this.Template);
     }
 
     private void OnDestroy() {
@@ -108,7 +116,7 @@ public class VehicleItem : MonoBehaviour {
         SetupWeaponImage(VehicleSideGun2Image, UpgradeType.SideWeapon1);
 
         if (Template.weaponSystem != null) {
-            var profile = App.Instance.Profile.Garage.GetVehicleTO(Template);
+            var profile = GetVehicleTO();
             var bodyConfig = VehicleUtil.GetVehicleBodyConfig(profile);
 
             var gunUnlocked = App.Instance.Profile.Garage.IsUpgradeUnlocked(profile, UpgradeType.MainWeapon1);
@@ -145,7 +153,7 @@ public class VehicleItem : MonoBehaviour {
 
     private void SetVehicleDisplay() {
         if (this.vehicleDisplay) {
-            var profileTO = this.profile.Garage.GetVehicleTO(this.Template);
+            var profileTO = GetVehicleTO();
             if (profileTO != null) {
                 this.vehicleDisplay.Set(profileTO);
             } else {
@@ -159,7 +167,7 @@ public class VehicleItem : MonoBehaviour {
             ArmorSections[i].SpriteUI.enabled = false;
         }
 
-        var profile = this.profile.Garage.GetVehicleTO(this.Template);
+        var profile = GetVehicleTO();
 
         var armorPath = VehicleUtil.GetCurrentArmorPrefabPath(Template, VehicleUtil.GetVehicleBodyConfig(profile));
         var armorView = ResourceCache.Load<ArmorView>(armorPath);
@@ -200,7 +208,7 @@ public class VehicleItem : MonoBehaviour {
         var weaponProgressions =
             ArrayUtils.Find(this.Template.weaponSystem.weaponHardpoints, s => s.upgradeRef == upgradeType).weaponProgression;
 
-        var profile = this.profile.Garage.GetVehicleTO(this.Template);
+        var profile = GetVehicleTO();
         bool upgradeUnlocked = this.profile.Garage.IsUpgradeUnlocked(profile, upgradeType);
         image.enabled = upgradeUnlocked;
 

@@ -15,22 +15,27 @@ namespace pelvotro.pangolin.ui.Garage {
         private VehicleTemplate Template;
         private Sequence transitioningSequence;
         private Sequence transitioningSequenceUnder;
-        internal void Init(VehicleTemplate template) {
-            this.Template = template;
+        private IVehicleProfileProvider vehicleProvider;
 
-            App.Instance.Bus.AddListener<CurrentVehicleSkinChanged>(this.HandleSkinChanged, this.gameObject);
+        // A vehicle that is not the garage's (the holiday's) comes with the provider that holds it and tells its skin changes.
+        internal void Init(VehicleTemplate template, IVehicleProfileProvider vehicleProvider = null) {
+            this.Template = template;
+            this.vehicleProvider = vehicleProvider;
+
+            (vehicleProvider != null ? vehicleProvider.UpgradeBus : App.Instance.Bus).AddListener<CurrentVehicleSkinChanged>(this.HandleSkinChanged, this.gameObject);
             App.Instance.Bus.AddListener<BodyAttachedEvent>(this.HandleBodyAttached, this.gameObject);
 
-            this.vehicleItem.Init(template);
+            this.vehicleItem.Init(template, vehicleProvider);
         }
 
-        internal void Init(VehicleProfileTO vehicleProfile) {
+        internal void Init(VehicleProfileTO vehicleProfile, IVehicleProfileProvider vehicleProvider = null) {
             this.Template = VehicleUtil.GetVehicleTemplate(vehicleProfile);
+            this.vehicleProvider = vehicleProvider;
 
-            App.Instance.Bus.AddListener<CurrentVehicleSkinChanged>(this.HandleSkinChanged, this.gameObject);
+            (vehicleProvider != null ? vehicleProvider.UpgradeBus : App.Instance.Bus).AddListener<CurrentVehicleSkinChanged>(this.HandleSkinChanged, this.gameObject);
             App.Instance.Bus.AddListener<BodyAttachedEvent>(this.HandleBodyAttached, this.gameObject);
 
-            this.vehicleItem.Init(vehicleProfile);
+            this.vehicleItem.Init(vehicleProfile, vehicleProvider);
         }
 
         private void HandleSkinChanged(CurrentVehicleSkinChanged change) {
@@ -44,7 +49,7 @@ namespace pelvotro.pangolin.ui.Garage {
                     Template.id + "_" + change.currentVehicle.CurrentLivery + "_" + change.currentVehicle.CurrentSkin;
                 this.vehicleItem = newCarToPaint;
 
-                newCarToPaint.Init(change.currentVehicle);
+                newCarToPaint.Init(change.currentVehicle, this.vehicleProvider);
 
                 if (change.prevBody != null) {
                     newCarToPaint.transform.SetSiblingIndex(0);
@@ -77,7 +82,7 @@ namespace pelvotro.pangolin.ui.Garage {
                 newCarToAttachBody.gameObject.name = attach.vehicleTemplate.id + "_" + attach.profileVehicleTo.CurrentBody;
                 this.vehicleItem = newCarToAttachBody;
 
-                newCarToAttachBody.Init(attach.profileVehicleTo);
+                newCarToAttachBody.Init(attach.profileVehicleTo, this.vehicleProvider);
 
                 if (attach.profileVehicleTo.CurrentBody != 0) {
                     StartCoroutine(this.TransitionTask(oldCarToDestroy, newCarToAttachBody, newCarToAttachBody.BodyChangeAnim,
