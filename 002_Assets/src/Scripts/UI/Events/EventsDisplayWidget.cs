@@ -266,7 +266,7 @@ public class EventsDisplayWidget : MonoBehaviour
     {
         var playerLevelAtRewardTime = Profile.Resources.Level;
         var result = Profile.Missions.ResolveMission(mission);
-        if (result == PlayerMissions.ResolveMissionResult.OK)
+        if (result == PlayerMissions.ResolveMissionResult.Success)
         {
             if (mission.Template != null && mission.Template.Rewards != null)
             {
@@ -283,7 +283,7 @@ public class EventsDisplayWidget : MonoBehaviour
 
             if (CompleteSequence != null)
             {
-                CompleteSequence.OnTriggerSequence(null);
+                CompleteSequence.OnTriggerSequence();
                 while (CompleteSequence != null && CompleteSequence.IsPlaying())
                 {
                     yield return null;
@@ -294,7 +294,7 @@ public class EventsDisplayWidget : MonoBehaviour
 
             if (IntroSequence != null)
             {
-                IntroSequence.OnTriggerSequence(null);
+                IntroSequence.OnTriggerSequence();
                 while (IntroSequence != null && IntroSequence.IsPlaying())
                 {
                     yield return null;
