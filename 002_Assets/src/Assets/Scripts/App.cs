@@ -1120,7 +1120,7 @@ public class App : MonoBehaviour
         #pragma warning disable 618
         BaseDialog dialog = RootUI.AddDialogPrefab<BaseDialog>(Resources.Load<BaseDialog>(prefab));
 
-        Profile.Missions.RefreshDailyMissions(forceScreenshotRefresh:true, silentRefresh:true);
+        Profile.Missions.RefreshDailyMissions();
 
         if (transition != null)
         {

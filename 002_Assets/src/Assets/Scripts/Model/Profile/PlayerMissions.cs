@@ -404,7 +404,7 @@ public class PlayerMissions : IProfileComponent
         return mission.Entry.Current >= mission.Entry.Start + mission.Template.Amount;
     }
 
-    public void RefreshDailyMissions(bool autoComplete = true, bool removeResolved = true, int restockMissions = 0, MissionCategoryType restockCategory = MissionCategoryType.Daily)
+    public void RefreshDailyMissions(bool autoComplete = true, bool removeResolved = true, int restockMissions = 0, MissionCategoryType missionCategoryTypes = MissionCategoryType.Daily)
     {
         if (autoComplete)
         {
@@ -439,7 +439,7 @@ public class PlayerMissions : IProfileComponent
             var level = Profile.Resources.Level;
             var missions =
                 ArrayUtils.FindAll(GameConfigHandler.Instance.Data.MissionDatabase,
-                    s => s.MissionCategory == restockCategory
+                    s => s.MissionCategory == missionCategoryTypes
                          && level >= s.MinLevel
                          && level <= s.MaxLevel
                          && (!s.CompleteOnce || !CompletedMissions.Contains(s.id))
