@@ -44,6 +44,8 @@ namespace pelvotro.pangolin.config
 		public bool ShowResources = true;
 		[DefaultValue(true)]
 		public bool ShowRadio = true;
+		[DefaultValue(false)]
+		public bool ShowSocialSignIn = false;
 		public TutorialPhaseTemplate () : base() {
 		}
 		public TutorialPhaseTemplate (ValvivexRoot root) : base(root) {
@@ -95,6 +97,9 @@ namespace pelvotro.pangolin.config
 				case 20: // ShowRadio
 				ShowRadio = _input.ReadBool();
 				break;
+				case 21: // ShowSocialSignIn
+				ShowSocialSignIn = _input.ReadBool();
+				break;
 				default:
 				_input.Skip();
 				break;
@@ -141,6 +146,9 @@ namespace pelvotro.pangolin.config
 			}
 			if (ShowRadio != true) {
 				_output.Write(20U, ShowRadio);
+			}
+			if (ShowSocialSignIn != false) {
+				_output.Write(21U, ShowSocialSignIn);
 			}
 		}
 	}

@@ -105,6 +105,9 @@ namespace pelvotro.pangolin.config
 		[DefaultValue(null)]
 		public NameConfig NameConfig;
 
+		[DefaultValue(null)]
+		public SocialConfig SocialConfig;
+
 		public WeaponTemplate[] WeaponDatabase = new WeaponTemplate[0];
 		public VehicleTemplate[] PlayerVehicleDatabase = new VehicleTemplate[0];
 		public RoadChunkTemplate[] RoadChunkDatabase = new RoadChunkTemplate[0];
@@ -2517,6 +2520,7 @@ namespace pelvotro.pangolin.config
 			case 1007: ShopConfig = (ShopConfig)_input.ReadObject(typeof(ShopConfig)); break;
 			case 1008: MusicConfig = (MusicConfig)_input.ReadObject(typeof(MusicConfig)); break;
 			case 1009: NameConfig = (NameConfig)_input.ReadObject(typeof(NameConfig)); break;
+			case 1010: SocialConfig = (SocialConfig)_input.ReadObject(typeof(SocialConfig)); break;
 			default: _input.Skip (); break;
 			}
 		}
@@ -2591,6 +2595,7 @@ namespace pelvotro.pangolin.config
 			if (ShopConfig != null) { _output.Write((uint)1007, ShopConfig, true); }
 			if (MusicConfig != null) { _output.Write((uint)1008, MusicConfig, true); }
 			if (NameConfig != null) { _output.Write((uint)1009, NameConfig, true); }
+			if (SocialConfig != null) { _output.Write((uint)1010, SocialConfig, true); }
 		}
 	}
 }

@@ -40,4 +40,5 @@ public interface IPlayerGarage : IProfileComponent
 	DroneProfileTO GetDrone(string droneId);
 	DroneProfileTO GetRandomDrone();
 	void ProcessAutoUnlocks();
+	int HowManyGarageUpgradesCanIDo();
 }

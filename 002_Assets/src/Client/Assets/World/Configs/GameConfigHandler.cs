@@ -238,6 +238,17 @@ public class GameConfigHandler : ConfigHandle<GameConfig>
         return Data.GetDroneDatabaseById(id);
     }
 
+    // The player's own drone of this template, or null if the drone is not owned (or none is given).
+    public pelvotro.pangolin.model.DroneProfileTO GetDroneIfOwned(IPlayerGarage garage, DroneTemplate drone)
+    {
+        return drone != null ? garage.GetDrone(drone) : null;
+    }
+
+    public float GetSocialLoginTimeout()
+    {
+        return Data.SocialConfig != null ? Data.SocialConfig.loginTimeoutSeconds : SocialConfig.DefaultLoginTimeoutSeconds;
+    }
+
     internal MissionRankTemplate GetNextMissionRank(MissionRankTemplate missionRank)
     {
         int index = ArrayUtils.IndexOf(Data.MissionRankDatabase, missionRank);

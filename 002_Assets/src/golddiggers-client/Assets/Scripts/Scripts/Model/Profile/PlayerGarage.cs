@@ -122,6 +122,8 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
     }
 
     public List<DroneProfileTO> Drones = new List<DroneProfileTO>();
+    // The drone in each of the drone screen's two slots (left, right), null for an empty slot; the profile keeps none.
+    public readonly DroneProfileTO[] EquippedDrones = new DroneProfileTO[2];
 
 	public readonly PlayerProfile Profile;
 	public readonly Command<VehicleProfileTO> OnVehicleSelected = new Command<VehicleProfileTO>();
@@ -168,6 +170,28 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 		}
 		int randomDroneIdx = UnityEngine.Random.Range(0, Drones.Count);
 		return Drones[randomDroneIdx];
+	}
+
+	// How many garage things the player can do now: vehicles to unlock, and upgrades of the current vehicle to unlock or buy.
+	public int HowManyGarageUpgradesCanIDo()
+	{
+		int result = 0;
+		foreach (VehicleTemplate vehicle in GameConfigHandler.Instance.Data.PlayerVehicleDatabase)
+		{
+			if (UnlockVehicle(vehicle, OpTypes.Fake) == UnlockVehicleResult.Success)
+				result++;
+
+			if (currentVehicle == null || currentVehicle.Template != vehicle.id)
+				continue;
+			foreach (var upgrade in vehicle.upgradeOptions)
+			{
+				if (UnlockVehicleUpgrade(vehicle, upgrade.upgradeType, OpTypes.Fake) == UnlockVehicleUpgradeResult.Success)
+					result++;
+				if (UpgradeVehicle(vehicle, upgrade.upgradeType, OpTypes.Fake) == UpgradeVehicleResult.Success)
+					result++;
+			}
+		}
+		return result;
 	}
 
 	public void ProcessAutoUnlocks()
