@@ -142,7 +142,7 @@ public class OptionsDialog : BaseDialog
             ["ServerClide"] = profile.ServerClide,
             ["LocalClide"] = profile.LocalClide,
             ["DeviceModel"] = SystemInfo.deviceModel,
-            ["AppVersion"] = TorviNex.Auth.AppVersion.Version,
+            ["AppVersion"] = AppConfig.APP_VERSION,
             ["Language"] = DeviceSettings.Language,
             ["LeagueTier"] = profile.LeagueTier.ToString(),
         };

@@ -30,9 +30,9 @@ public class ConfirmDialog : BaseDialog
 			this.DebugName = debugName;
 		}
 
-		public Parameters(string message, string button, Action confirmAction, Action cancelAction, string resourcePath = "UIPrefabs/ConfirmDialog", string debugName = "") {
+		public Parameters(string message, string button, Action confirmAction, Action cancelAction = null, string prefabPath = "UIPrefabs/ConfirmDialog", string debugName = "") {
 			this.Message = message;
-			this.ResourcePath = resourcePath;
+			this.ResourcePath = prefabPath;
 
 			this.Resource = null;
 			this.Button = button;
@@ -135,6 +135,11 @@ public class ConfirmDialog : BaseDialog
 	public static void AppendSequence(Parameters parameters, SequenceRunner sequence)
 	{
 		sequence.QueueAppend<Parameters>(Sequence, parameters);
+	}
+
+	// The can't-afford message with only an OK button (no way to the shop).
+	public static void ShowCannotAffordWithoutGoToShopButton () {
+		AppendSequence(new ConfirmDialog.Parameters(Lang.Tran("shop-cantafford-message", "You can't afford this item!"), Lang.Tran("shop-cantafford-button", "Ok"), null));
 	}
 
 	public static void DoConfirm (Resource cost, Action action, Action cantAffordAction = null, string itemName = "") {

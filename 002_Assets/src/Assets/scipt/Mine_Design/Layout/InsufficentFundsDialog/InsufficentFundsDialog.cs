@@ -15,6 +15,8 @@ public class InsufficentFundsDialog : BaseDialog
         public Action SuccessAction;
         public Action CancelAction;
         public string ResourcePath;
+        public PlayerShop Shop;
+        public string Source;
 
         public Parameters(Resource cost, Action successAction, Action cancelAction, string resourcePath = "UIPrefabs/InsufficentFundsDialog")
         {
@@ -22,6 +24,8 @@ public class InsufficentFundsDialog : BaseDialog
             SuccessAction = successAction;
             CancelAction = cancelAction;
             ResourcePath = resourcePath;
+            Shop = App.Instance.Profile.Shop;
+            Source = "insufficentFundsDialog";
         }
     }
 
@@ -41,7 +45,7 @@ public class InsufficentFundsDialog : BaseDialog
 
         var amount = data.Cost.amount - App.Instance.Profile.Resources.Get(data.Cost.type);
         shopItemTemplate =
-            App.Instance.Profile.Shop.GetFirstInsufficientFundsItem(data.Cost.type, amount);
+            data.Shop.GetFirstInsufficientFundsItem(data.Cost.type, amount);
 
         ChestTemplate chest = RewardUtil.GetChest(shopItemTemplate);
         PangolinAnalytics.TrackInGameInsufficientPurchase(chest.id, data.Cost, amount);
@@ -63,7 +67,7 @@ public class InsufficentFundsDialog : BaseDialog
         var trans = shopItem.transform as RectTransform;
         trans.anchorMax = trans.anchorMin = trans.pivot = Vector2.one/2;
         trans.localPosition = Vector3.zero;
-        shopItem.Setup(shopItemTemplate, App.Instance.Profile.Shop, "insufficentFundsDialog");
+        shopItem.Setup(shopItemTemplate, data.Shop, data.Source);
 
         bg.onClick.AddListener(() =>
         {
@@ -92,13 +96,33 @@ public class InsufficentFundsDialog : BaseDialog
         App.Instance.CoroutineRunner.StartProfiledCoroutine("InsufficentFundsDialog", Sequence(new Parameters(cost, successAction, cancelAction)));
     }
 
+    // Offers the top-up from this shop (a holiday's shop for a holiday); the purchase's source names the holiday.
+    public static void DoPromptPurchase(PlayerShop shop, ResourceType type, int amount, Action successAction, Action cancelAction, HolidayConfig holiday = null)
+    {
+        var parameters = new Parameters(new Resource { type = type, amount = amount }, successAction, cancelAction) { Shop = shop };
+        if (holiday != null)
+            parameters.Source += ":" + holiday.id;
+        App.Instance.CoroutineRunner.StartProfiledCoroutine("InsufficentFundsDialog", Sequence(parameters));
+    }
+
     public static bool CanPromptPurchase(Resource cost)
     {
-        var amount = cost.amount - App.Instance.Profile.Resources.Get(cost.type);
-        var shopItemTemplate =
-            App.Instance.Profile.Shop.GetFirstInsufficientFundsItem(cost.type, amount);
+        return CanPromptPurchase(App.Instance.Profile.Shop, cost.type, cost.amount);
+    }
 
-        return shopItemTemplate != null;
+    public static bool CanPromptPurchase(PlayerShop shop, ResourceType type, int amount)
+    {
+        var missing = amount - App.Instance.Profile.Resources.Get(type);
+        return shop.GetFirstInsufficientFundsItem(type, missing) != null;
+    }
+
+    // Prompts the top-up if the shop sells one, else runs cannotPromptAction.
+    public static void TryPromptPurchase(PlayerShop shop, Resource cost, Action successAction, Action cancelAction, Action cannotPromptAction, HolidayConfig holiday = null)
+    {
+        if (CanPromptPurchase(shop, cost.type, cost.amount))
+            DoPromptPurchase(shop, cost.type, cost.amount, successAction, cancelAction, holiday);
+        else if (cannotPromptAction != null)
+            cannotPromptAction();
     }
 
     private void HandlePurchase(ServerRewardClaimCompleteEvent e)

@@ -180,7 +180,7 @@ namespace pelvotro.pangolin.ui.Garage
 				InsufficentFundsDialog.TryPromptPurchase(
 					App.Instance.Profile.MainShop,
 					bodyConfig.attachmentCost,
-					() => profile.Garage.AttachBody(bodyConfig, OpTypes.Fake),
+					() => profile.Garage.AttachBody(bodyConfig, OpTypes.Real),
 					null,
 					ConfirmDialog.ShowCannotAffordWithoutGoToShopButton); break;
 			default:
