@@ -151,7 +151,7 @@ public class RewardEffects : MonoBehaviour
     }
 
     // Spawns the reward prefab next to the UI origin which will play default animation and disappearing animation
-    public IEnumerator AddReward(Reward reward, int playerLevelAtTimeOfReward, bool useConfirmButton, bool autoDisappear)
+    public IEnumerator AddReward(Reward reward, int playerLevelAtTimeOfReward, bool useConfirmButton = false, bool autoDisappear = true)
     {
         if (this.RewardProxy == null)
         {
@@ -274,7 +274,7 @@ public class RewardEffects : MonoBehaviour
         var sequences = rewardGameObject.GetComponent<RewardSequence>();
         if (cardStackAnimator)
         {
-            yield return cardStackAnimator.RunAnimator(reward.GetQuantity() - 1);
+            yield return cardStackAnimator.RunAnimator(reward.Quantity - 1);
         }
         else if (sequences)
         {

@@ -1,5 +1,6 @@
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
+using pelvotro.pangolin.model.profile;
 using TorviNex.Linq;
 using System.Linq;
 using UnityEngine;
@@ -86,12 +87,12 @@ namespace pelvotro.pangolin.ui
 					continue;
 				}
 
-				if (profile.ItemUpgrades.UnlockUpgrade(upgrades, upgrade.upgradeType, OpTypes.Fake) == PlayerUpgrades.UnlockUpgradeResult.Success)
+				if (profile.ItemUpgrades.UnlockUpgrade(upgrades, upgrade.upgradeType, OpTypes.Fake) == PlayerItemUpgrades.UnlockUpgradeResult.Success)
 				{
 					return true;
 				}
 
-				if (profile.ItemUpgrades.Upgrade(upgrades, upgrade.upgradeType, OpTypes.Fake) == PlayerUpgrades.UpgradeResult.Success)
+				if (profile.ItemUpgrades.Upgrade(upgrades, upgrade.upgradeType, OpTypes.Fake) == PlayerItemUpgrades.UpgradeResult.Success)
 				{
 					return true;
 				}
@@ -151,12 +152,12 @@ namespace pelvotro.pangolin.ui
 					continue;
 				}
 
-				if (profile.ItemUpgrades.UnlockUpgrade(upgradeSet, upgrade.upgradeType, OpTypes.Fake) == PlayerUpgrades.UnlockUpgradeResult.Success)
+				if (profile.ItemUpgrades.UnlockUpgrade(upgradeSet, upgrade.upgradeType, OpTypes.Fake) == PlayerItemUpgrades.UnlockUpgradeResult.Success)
 				{
 					return true;
 				}
 
-				if (profile.ItemUpgrades.Upgrade(upgradeSet, upgrade.upgradeType, OpTypes.Fake) == PlayerUpgrades.UpgradeResult.Success)
+				if (profile.ItemUpgrades.Upgrade(upgradeSet, upgrade.upgradeType, OpTypes.Fake) == PlayerItemUpgrades.UpgradeResult.Success)
 				{
 					return true;
 				}

@@ -22,7 +22,7 @@ public static class VehicleSpriteUtil
 		return System.Enum.GetValues(typeof(LiverySlot)).Cast<LiverySlot>().Where(l => l != LiverySlot.None && IsLiveryValid(skin, l)).ToArray();
 	}
 
-	public static bool IsLiveryValid(SkinConfig skin, LiverySlot livery)
+	public static bool IsLiveryValid(this SkinConfig skin, LiverySlot livery)
 	{
 		return skin != null && (skin.liveries & (1 << (int)livery)) != 0;
 	}

@@ -253,7 +253,7 @@ public class MissionDisplayElement : MonoBehaviour
                         RewardUtil.GetModifiedCurrencyAmount(currency, playerLevelAtRewardTime) : currency.amount;
                     
                     Profile.ProcessReward(Menu.RewardEffects, 
-                        new RewardEffects.RewardEffectParameters(currency.type, amount, 0, 0, rectTransform: transform as RectTransform));
+                        new RewardEffects.RewardEffectParameters(currency.type, amount, 0, 0, origin: transform as RectTransform));
                 }
             }
 
