@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-namespace Pangolin.Tests.Analytics
+namespace Pangolin.Tests.AnalyticsPipeline
 {
     public class AnalyticsTests : IDisposable
     {

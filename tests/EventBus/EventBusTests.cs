@@ -3,7 +3,7 @@ using pelvotro.eventbus;
 using UnityEngine;
 using Xunit;
 
-namespace Pangolin.Tests.EventBus
+namespace Pangolin.Tests.Bus
 {
     public class EventBusTests
     {
@@ -14,8 +14,8 @@ namespace Pangolin.Tests.EventBus
         [Fact]
         public void ListenersAndChildBusesGetWhatIsFired()
         {
-            var master = new pelvotro.eventbus.EventBus("Master");
-            var child = new pelvotro.eventbus.EventBus("Profile");
+            var master = new EventBus("Master");
+            var child = new EventBus("Profile");
             master.AddListener<Scored>(e => heard.Add("master " + e.points));
             child.AddListener<Scored>(e => heard.Add("child " + e.points));
             master.AddChildBusListener(child);
@@ -29,7 +29,7 @@ namespace Pangolin.Tests.EventBus
         [Fact]
         public void AOneShotListenerFiresOnceAndARemovedOneNotAtAll()
         {
-            var bus = new pelvotro.eventbus.EventBus();
+            var bus = new EventBus();
             System.Action<Scored> removed = e => heard.Add("removed");
             bus.AddListener(removed);
             bus.AddOneShotListener<Scored>(e => heard.Add("once " + e.points));
@@ -45,7 +45,7 @@ namespace Pangolin.Tests.EventBus
         public void AListenerTiedToAGameObjectIsDetachedWhenItIsDestroyed()
         {
             EngineLoop.Reset();
-            var bus = new pelvotro.eventbus.EventBus();
+            var bus = new EventBus();
             var screen = new GameObject("Screen");
             bus.AddListener<Scored>(e => heard.Add("screen " + e.points), screen);
             bus.Fire(new Scored { points = 1 });
