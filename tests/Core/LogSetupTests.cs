@@ -38,7 +38,7 @@ namespace Pangolin.Tests.Core
                 "Log [Holiday] In holiday mode 2",
                 "Warning [PreciseLocale] Unable to determine the device locale.",
                 "Log LoadImposter 1.50x3 Imposter",
-            }, unityLog);
+            }, unityLog.FindAll(line => !line.Contains("[logstash]"))); // the log shipper's own thread logs as it starts
         }
     }
 }
