@@ -15,11 +15,16 @@ var game = new GameConfig
     version = Version,
     minimumClientVersion = MinClient,
     maximumClientVersion = MaxClient,
-    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants() },
+    // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks).
+    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants(), StartingVehicle_id = "vehicle-1" },
     SystemConfig = new SystemConfig(),
     NetworkConfig = new NetworkConfig(),
     PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
     ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1" } },
+    // The first mission rank a new profile starts at (PlayerProfile.InitNewProfile; PlayerMissions saves its id).
+    // The name rules (3 to 12 characters by default) the name dialog checks a new player's name against.
+    NameConfig = new NameConfig(),
+    MissionRankDatabase = new[] { new MissionRankTemplate { id = "rank-1" } },
 };
 
 // English strings: the texts the code itself falls back to for these ids.
