@@ -277,6 +277,14 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 		components.Clear();
 	}
 
+	/// <summary>The name the player chose (NameChangeDialog): saved and sent soon.</summary>
+	public void SetName(string name)
+	{
+		Name = name;
+		MarkDirty(true, true);
+		EventBus.Fire(new PlayerDetailsChangedEvent { PlayerProfile = this });
+	}
+
 	public void StartMaintenanceMode()
 	{
 		if (!IsInMaintenanceMode)
