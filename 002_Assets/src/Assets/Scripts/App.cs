@@ -202,6 +202,7 @@ public class App : MonoBehaviour
         gameObject.AddMissingComponent<AppRace>(); // AppHolidays takes the race from its object when it wakes
         Holidays = gameObject.AddComponent<AppHolidays>();
         Holidays.Init(Bus, CoroutineRunner);
+        gameObject.AddComponent<AppTutorial>().InitWithBus(Bus); // shows the phases of the onboarding flows App starts
         
         if (FeatureFlags.MonotonicClock) {
             ServerTime.Instance = new pelvotro.pangolin.time.MonotonicServerTime();

@@ -11,6 +11,7 @@ using EventBus = pelvotro.eventbus.EventBus;
 using HolidayStateChange = pelvotro.pangolin.events.HolidayStateChange;
 using OnboardingFlowTemplate = pelvotro.pangolin.config.OnboardingFlowTemplate;
 using SAUITransitionLock = pelvotro.unityui.SAUITransitionLock;
+using TutorialPhaseEvent = pelvotro.pangolin.events.TutorialPhaseEvent;
 using TutorialPhaseFinished = pelvotro.pangolin.events.TutorialPhaseFinished;
 using TutorialPhaseShown = pelvotro.pangolin.events.TutorialPhaseShown;
 using TutorialPhaseTemplate = pelvotro.pangolin.config.TutorialPhaseTemplate;
@@ -23,17 +24,25 @@ namespace pelvotro.pangolin
     {
         App app;
 
-        readonly SequenceRunner sequenceRunner = new SequenceRunner("Tutorial");
+        SequenceRunner sequenceRunner; // App's tutorial runner, which App pauses in races and unpauses at the menu
         readonly List<OnboardingFlowTemplate> activeOnboardingFlows = new List<OnboardingFlowTemplate>();
 
         private void Awake()
         {
             app = GetComponent<App>();
+            sequenceRunner = app.TutorialSequenceRunner;
         }
 
         public void InitWithBus(EventBus bus)
         {
             bus.AddListener<HolidayStateChange>(HandleHolidayStateChange, (GameObject) null);
+            bus.AddListener<TutorialPhaseEvent>(HandleTutorialPhase, gameObject);
+        }
+
+        // App's onboarding flows fire their phases one by one: each is shown in its turn.
+        private void HandleTutorialPhase(TutorialPhaseEvent phase)
+        {
+            sequenceRunner.QueueAppend(OnTutorialPhase_Sequence, phase.OnboardingFlowTemplate, phase.TutorialPhaseTemplate, phase.Save);
         }
 
         public SALocker.LockToken ActivatePaused(IPangolinCoroutineRunner coroutineRunner)
