@@ -47,6 +47,7 @@ namespace pelvotro.pangolin
         private void Awake()
         {
             app = GetComponent<App>();
+            coroutineRunner = app.CoroutineRunner; // App's, until Init: App keeps the race listeners, so Init is not called
         }
 
         public void Init(EventBus bus, IPangolinCoroutineRunner coroutineRunner_)
