@@ -1,0 +1,198 @@
+// The start program: what the Unity player does for this game and no more. It builds what the first scene
+// (Startup) holds, registers the few prefabs whose loaders use more than a blank placeholder has, and drives the
+// engine stand-in's frame loop so that App boots as Unity would run it; the console stands in for the touches the
+// terms and name dialogs wait for. The game-server stand-in is started in-process on a free loopback port unless
+// PANGOLIN_GAME_SERVER already points at one. The run ends a few seconds after the main menu is up (or on Ctrl+C).
+using System;
+using Pangolin.Server;
+using pelvotro.pangolin.ui;
+using UnityEngine;
+
+namespace Pangolin.Start
+{
+    public static class Program
+    {
+        /// <summary>Seconds the run goes on once the main menu is up (the startup checks run in those frames).</summary>
+        public const float MenuSeconds = 3f;
+        /// <summary>Seconds after which a run that never reaches the menu ends.</summary>
+        public const float MaxSeconds = 60f;
+
+        static volatile bool asking, stop;
+
+        public static int Main(string[] args)
+        {
+            float maxSeconds = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : MaxSeconds;
+            // Ctrl+C ends the run as the player quits; while a question waits for its answer, at once.
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = !asking; stop = true; };
+
+            bool reached;
+            using (Setup(Console.In))
+            {
+                float menuAt = -1f;
+                EngineLoop.Run(() =>
+                {
+                    if (menuAt < 0f && ReachedMainMenu())
+                        menuAt = Time.realtimeSinceStartup;
+                    return stop || Time.realtimeSinceStartup > maxSeconds || menuAt >= 0f && Time.realtimeSinceStartup - menuAt > MenuSeconds;
+                });
+                reached = ReachedMainMenu();
+                Debug.Log(reached ? "Start: the main menu is up with a logged-in profile; quitting" : "Start: quitting before the main menu");
+                EngineLoop.Quit();
+            }
+            // The player's process ends on quit; LogstashSender's thread (a foreground thread) never returns by itself.
+            Environment.Exit(reached ? 0 : 1);
+            return 0;
+        }
+
+        /// <summary>What Setup started beside the game: disposing it stops the server stand-in and the console's answers.</summary>
+        public sealed class Started : IDisposable
+        {
+            /// <summary>The server stand-in it started, or null when PANGOLIN_GAME_SERVER already named one.</summary>
+            public GameServer Server { get; internal set; }
+            internal Action Answer;
+
+            public void Dispose()
+            {
+                EngineLoop.OnUpdate -= Answer;
+                EngineLoop.Scenes.Remove("Startup");
+                EngineLoop.Scenes.Remove("Blank");
+                if (Server != null)
+                {
+                    Server.Dispose();
+                    Environment.SetEnvironmentVariable(GameServer.ServerVariable, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts the server stand-in (when PANGOLIN_GAME_SERVER is not set, and then points the variable at it),
+        /// registers the scenes and prefabs and builds the Startup scene; the frame loop then boots App. The terms
+        /// and name dialogs take their answers from answers (the console).
+        /// </summary>
+        public static Started Setup(System.IO.TextReader answers)
+        {
+            var started = new Started();
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(GameServer.ServerVariable)))
+            {
+                started.Server = GameServer.Start(0);
+                Environment.SetEnvironmentVariable(GameServer.ServerVariable, "127.0.0.1:" + started.Server.Port);
+                Debug.Log("Start: game server stand-in on 127.0.0.1:" + started.Server.Port);
+            }
+
+            RegisterAssets();
+            started.Answer = AnswerFrom(answers);
+            EngineLoop.OnUpdate += started.Answer;
+            EngineLoop.Scenes["Startup"] = BuildStartup;
+            // App loads Blank before the menu and each race: an empty scene.
+            EngineLoop.Scenes["Blank"] = () => { };
+            BuildStartup();
+            return started;
+        }
+
+        /// <summary>The Startup scene: the App object and the AWS SDK's initializer that App waits for.</summary>
+        static void BuildStartup()
+        {
+            new GameObject("App").AddComponent<App>();
+            new GameObject("UnityInitializer").AddComponent<Amazon.UnityInitializer>();
+        }
+
+        /// <summary>
+        /// The prefabs whose blank placeholder would lack what their loader goes on to use (a component taken from a plain
+        /// GameObject, a field read at once, the dialog class a BaseDialog stands for): each carries just that.
+        /// </summary>
+        static void RegisterAssets()
+        {
+            // RootUI: App instantiates the plain GameObject and takes its RootUI; the root canvas holds the EventSystem
+            // that SARootUI looks for among its children.
+            Resources.Register("RootUI", Resources.CreatePrefab("RootUI", go =>
+            {
+                go.AddComponent<RectTransform>();
+                go.AddComponent<RootUI>();
+                new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)).transform.SetParent(go.transform, false);
+            }));
+            // The splash: App waits on its TransitionIn and, when it closes it, on its TransitionOut.
+            Resources.Register("Transitions/Transition_Splash", Resources.CreatePrefab("Transition_Splash", go =>
+            {
+                var splash = go.AddComponent<SplashDialog>();
+                splash.TransitionIn = go.AddComponent<UIAnimSequence>();
+                splash.TransitionOut = go.AddComponent<UIAnimSequence>();
+            }));
+            // The name dialog App forces while the profile has no name, loaded as a BaseDialog: its name field and Confirm.
+            Resources.Register("UIPrefabs/NameChange", Resources.CreatePrefab("NameChange", go =>
+            {
+                var dialog = go.AddComponent<NameChangeDialog>();
+                dialog.NameField = new GameObject("Name", typeof(UnityEngine.UI.InputField)).GetComponent<UnityEngine.UI.InputField>();
+                dialog.NameField.transform.SetParent(go.transform, false);
+            }));
+            // Audio: Sound.EnsureInitialized instantiates the plain GameObject and takes Fabric's manager and the Sound on it.
+            Resources.Register("Audio", Resources.CreatePrefab("Audio", go => { go.AddComponent<Fabric.FabricManager>(); go.AddComponent<Sound>(); }));
+            // Radio: its stations and tracks are music (missing art): one blank station with one blank track, which plays nothing.
+            Resources.Register("Radio", Resources.CreatePrefab("Radio", go =>
+                go.AddComponent<Radio>().Stations = new[] { new Radio.Station { Tracks = new[] { new Radio.Track() } } }));
+            // The terms dialog App loads as a BaseDialog: the startup terms dialog, whose buttons agree or quit.
+            Resources.Register("UIPrefabs/StartupTermsAcceptDialog",
+                Resources.CreatePrefab("StartupTermsAcceptDialog", go => go.AddComponent<StartupTermsAndConditionsDialog>()));
+        }
+
+        /// <summary>
+        /// The terms and name dialogs wait for taps and typing on a screen this device lacks: their questions go to the
+        /// console (this device's only input) and the answers press their buttons. Terms: y presses Agree, anything
+        /// else No (the game quits). Name: typed into the name field, then Confirm. No answer left: the run ends.
+        /// </summary>
+        static Action AnswerFrom(System.IO.TextReader answers)
+        {
+            return () =>
+            {
+                var terms = UnityEngine.Object.FindObjectOfType<StartupTermsAndConditionsDialog>();
+                var name = UnityEngine.Object.FindObjectOfType<NameChangeDialog>();
+                if (Waiting(terms))
+                {
+                    string answer = Ask("Do you accept the terms and conditions? [y/N] ", answers);
+                    if (answer != null && answer.StartsWith("y", StringComparison.OrdinalIgnoreCase))
+                        terms.HandleAgree();
+                    else
+                        terms.HandleNo();
+                }
+                else if (Waiting(name))
+                {
+                    string answer = Ask("Your name: ", answers);
+                    if (answer == null)
+                        Application.Quit();
+                    else
+                    {
+                        name.NameField.text = answer;
+                        name.Confirm();
+                    }
+                }
+            };
+        }
+
+        static bool Waiting(BaseDialog dialog)
+        {
+            return dialog != null && !dialog.IsClosed && !dialog.IsTransitioning;
+        }
+
+        static string Ask(string question, System.IO.TextReader answers)
+        {
+            Console.Write(question);
+            asking = true;
+            string answer = answers.ReadLine();
+            asking = false;
+            if (answers != Console.In || Console.IsInputRedirected)
+                Console.WriteLine(answer ?? "(no answer)");
+            return answer == null ? null : answer.Trim();
+        }
+
+        /// <summary>
+        /// The main menu (the dialog App adds from UIPrefabs/MainMenu, a blank placeholder named after its path) is the
+        /// current dialog, the splash is gone and the profile is logged in to the server.
+        /// </summary>
+        public static bool ReachedMainMenu()
+        {
+            var app = App.Instance;
+            var dialog = app != null && app.RootUI != null ? app.RootUI.Dialogs.CurrentDialog : null;
+            return dialog != null && dialog.name.StartsWith("MainMenu") && app.SplashScreen == null
+                && app.Network != null && app.Network.HaveDoneInitialSync && !string.IsNullOrEmpty(app.Profile.ServerClide);
+        }
+    }
+}
