@@ -1,9 +1,10 @@
-// Stand-in for the game's server (its gateway, user service and game service), for runs and tests on this machine:
-// it listens on 127.0.0.1 and speaks the client's own frames (see SANetwork: length-prefixed header and payload,
+// Stand-in for the game's server (its gateway, user service, game service and CMS service), for runs and tests on this
+// machine: it listens on 127.0.0.1 and speaks the client's own frames (see SANetwork: length-prefixed header and payload,
 // keep-alives, gzip) and Valvivex bodies. The user service logs a device in (a new identity for a device without a
 // cinta) and recovers an account by its clide; the game service syncs the profile the player last uploaded and
-// answers every other command plainly and successfully, from what was sent. Purchases are never accepted. Profiles
-// are kept as the bytes the client sent. Not the real server: no persistence, no game rules, no security.
+// answers every other command plainly and successfully, from what was sent; the CMS serves the configs put there
+// (Cms.cs). Purchases are never accepted. Profiles are kept as the bytes the client sent. Not the real server: no
+// persistence, no game rules, no security.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,6 +33,10 @@ namespace Pangolin.Server
 
         /// <summary>Game-service handlers by rpc type: the answer's body (null for none); an exception answers an RpcError.</summary>
         public readonly Dictionary<int, Func<Request, Account, byte[]>> Handlers = new Dictionary<int, Func<Request, Account, byte[]>>();
+        /// <summary>The CMS service's handlers by rpc type (CMSType), as Handlers.</summary>
+        public readonly Dictionary<int, Func<Request, Account, byte[]>> CmsHandlers = new Dictionary<int, Func<Request, Account, byte[]>>();
+        /// <summary>The configs the CMS service serves (Cms.cs).</summary>
+        public readonly Cms Cms;
         /// <summary>The leaderboards, holidays and live events (Leaderboards.cs).</summary>
         public readonly Leaderboards Leaderboards;
         /// <summary>Every request taken, as "service rpcType" ("userservice AllInOneLogin", "gameservice Sync").</summary>
@@ -71,6 +76,7 @@ namespace Pangolin.Server
             Handlers[(int)RpcType.ConsumePurchase] = ConsumePurchase;
             Handlers[(int)RpcType.GET_PLAYER_BASIC_INFO] = PlayerBasicInfo;
             new Alliances(this);
+            Cms = new Cms(this);
             new Thread(Accept) { IsBackground = true, Name = "GameServer" }.Start();
         }
 
@@ -180,12 +186,13 @@ namespace Pangolin.Server
             var responses = new List<Response>();
             foreach (var request in batch.requests)
             {
-                lock (Received) Received.Add(header.service + " " + (RpcType)request.rpcType);
+                bool cms = header.service == Cms.Service;
+                lock (Received) Received.Add(header.service + " " + (cms ? ((pelvotro.cms.CMSType)request.rpcType).ToString() : ((RpcType)request.rpcType).ToString()));
                 var answer = new Response { id = request.id, rpcType = request.rpcType };
                 try
                 {
                     Func<Request, Account, byte[]> handler;
-                    lock (Handlers) Handlers.TryGetValue(request.rpcType, out handler);
+                    lock (Handlers) (cms ? CmsHandlers : Handlers).TryGetValue(request.rpcType, out handler);
                     answer.body = handler != null ? handler(request, account) : new byte[0];
                 }
                 catch (Exception e)

@@ -334,6 +334,8 @@ public class NetworkManager
             App.Instance.Profile.EventBus.Fire(new ServerRewardClaimStartEvent() { Rewards = response.rewards, UserInitiated = false });
 
         HaveDoneInitialSync = true;
+        // The configs the CMS has newer are fetched now; App applies them at the next visit to the main menu.
+        runner.StartProfiledCoroutine("UpdateConfigs", Comms.CMSService.UpdateConfigs(App.Instance.PendingConfigLoaders, GameConfigHandler.Instance, LangConfigHandler.Instance));
         if (upload)
             EnqueueRequest(new UpdateProfileAuditCommand(), true);
     }
