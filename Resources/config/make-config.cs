@@ -15,8 +15,13 @@ var game = new GameConfig
     version = Version,
     minimumClientVersion = MinClient,
     maximumClientVersion = MaxClient,
-    // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks).
-    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants(), StartingVehicle_id = "vehicle-1" },
+    // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks); the fuel keys a new profile starts
+    // full of, one spent a race, and the seconds each takes to recharge (PlayerResources).
+    GlobalConfig = new GlobalConfig
+    {
+        BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants(), StartingVehicle_id = "vehicle-1",
+        StartingMaxSoftCurrency2 = 3, KeyRechargeSeconds = 600,
+    },
     SystemConfig = new SystemConfig(),
     NetworkConfig = new NetworkConfig(),
     PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
