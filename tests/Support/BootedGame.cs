@@ -18,7 +18,8 @@ namespace Pangolin.Tests.Support
         public readonly List<string> Log = new List<string>();
         public readonly Program.Started Started;
 
-        public BootedGame(string name, string answers = "y\nRacer\n")
+        /// <summary>Boots the game on a new data folder; beforeBoot runs once the scene is set up and before its first frame.</summary>
+        public BootedGame(string name, string answers = "y\nRacer\n", Action<BootedGame> beforeBoot = null)
         {
             string path = Path.Combine(Path.GetTempPath(), "pangolin-" + name + "-tests");
             if (Directory.Exists(path))
@@ -31,6 +32,8 @@ namespace Pangolin.Tests.Support
             AppsFlyerUtils.DeepLinkAttributionReferences.Clear(); // a new device has no deep link waiting
             Application.logMessageReceived += Heard;
             Started = Program.Setup(new StringReader(answers));
+            if (beforeBoot != null)
+                beforeBoot(this);
             Step(() => Program.ReachedMainMenu(), 1500);
         }
 
