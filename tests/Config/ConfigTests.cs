@@ -1,106 +1,101 @@
-using System;
 using System.IO;
-using System.Reflection;
-using pelvotro.cms.model;
-using pelvotro.pangolin;
 using pelvotro.pangolin.config;
+using Pangolin.Tests.Support;
 using UnityEngine;
+using valvivex;
 using Xunit;
 
 namespace Pangolin.Tests.Config
 {
-    // The baked GameConfig and LangConfig are the ones in Resources/config, copied beside the tests.
+    // The baked GameConfig and LangConfig are the ones in Resources/config, copied beside the tests (version "1").
     public class ConfigTests
     {
-        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-        readonly App app;
-
-        public ConfigTests()
+        /// <summary>The baked GameConfig under another version and range of client versions.</summary>
+        static byte[] Config(string version, string min = AppConfig.APP_VERSION, string max = "1.40")
         {
-            EngineLoop.Reset();
-            string dataPath = Path.Combine(Path.GetTempPath(), "pangolin-config-tests");
-            if (Directory.Exists(dataPath))
-                Directory.Delete(dataPath, true);
-            Environment.SetEnvironmentVariable(Application.DataPathVariable, dataPath);
-            GameConfigHandler.Instance = null;
-            LangConfigHandler.Instance = null;
-
-            // What App.Start has done by the time it loads the config: it is the instance, with its coroutine runner.
-            typeof(App).GetField("_instance", Hidden).SetValue(null, null);
-            app = new GameObject("App").AddComponent<App>();
-            typeof(App).GetField("_instance", Hidden).SetValue(null, app);
-            var runner = new GameObject("CoroutineRunner").AddComponent<PangolinCoroutineRunner>();
-            typeof(App).GetProperty("CoroutineRunner").GetSetMethod(true).Invoke(app, new object[] { runner });
+            var config = ProtoInput.FromBytes<GameConfig>(((TextAsset)Resources.Load("config/GameConfig")).bytes, new ValvivexRoot());
+            config.version = version;
+            config.minimumClientVersion = min;
+            config.maximumClientVersion = max;
+            return config.ToBytes();
         }
 
-        static void StartupLoadConfig()
+        /// <summary>Boots a new device that has this config cached from an earlier run.</summary>
+        static BootedGame BootWithCached(byte[] cached)
         {
-            typeof(App).GetMethod("StartupLoadConfig", Hidden).Invoke(null, null);
+            return new BootedGame("config", beforeBoot: game =>
+            {
+                Directory.CreateDirectory(Application.persistentDataPath);
+                File.WriteAllBytes(GameConfigHandler.Instance.GetCachePath(), cached);
+            });
         }
 
-        static byte[] Config(string version, string min, string max)
+        /// <summary>Boots a new device against a server whose CMS holds this GameConfig.</summary>
+        static BootedGame BootWithCms(string version, byte[] config)
         {
-            return new GameConfig { version = version, minimumClientVersion = min, maximumClientVersion = max }.ToBytes();
+            return new BootedGame("config", beforeBoot: game => game.Started.Server.Cms.Put("GameConfig", version, config));
         }
 
         [Fact]
         public void ConfigLoadsFromTheBakedDataAndAnOlderIncompatibleCachedCopyIsThrownAway()
         {
-            string cache = GameConfigHandler.Instance.GetCachePath();
-            File.WriteAllBytes(cache, Config("old", "1.20", "1.39"));
-
-            StartupLoadConfig();
-
-            Assert.False(File.Exists(cache));
-            Assert.Equal("1", GameConfigHandler.Instance.Data.version);
-            Assert.Equal("1", LangConfigHandler.Instance.Data.version);
+            using (var game = BootWithCached(Config("old", "1.20", "1.39")))
+            {
+                Assert.False(File.Exists(GameConfigHandler.Instance.GetCachePath()));
+                Assert.Equal("1", GameConfigHandler.Instance.Data.version);
+                Assert.Equal("1", LangConfigHandler.Instance.Data.version);
+                Assert.Contains(game.Log, line => line.StartsWith("[config] Deleting cached gameconfig") && line.Contains("old"));
+            }
         }
 
         [Fact]
         public void ACompatibleCachedCopyComesBeforeTheBakedData()
         {
-            File.WriteAllBytes(GameConfigHandler.Instance.GetCachePath(), Config("cached", AppConfig.APP_VERSION, "1.40"));
-
-            StartupLoadConfig();
-
-            Assert.Equal("cached", GameConfigHandler.Instance.Data.version);
+            using (BootWithCached(Config("cached")))
+                Assert.Equal("cached", GameConfigHandler.Instance.Data.version);
         }
 
         [Fact]
         public void ATemplateIsFoundByItsId()
         {
-            var config = GameConfigHandler.Instance;
-
-            Assert.Equal(1f, config.GetVehicleById("vehicle-1").level);
-            Assert.Equal("zone-1", config.Data.GetZoneDatabaseById("zone-1").id);
-            Assert.Null(config.GetVehicleById("no-such-vehicle"));
+            using (new BootedGame("config"))
+            {
+                var config = GameConfigHandler.Instance;
+                Assert.Equal(1f, config.GetVehicleById("vehicle-1").level);
+                Assert.Equal("zone-1", config.Data.GetZoneDatabaseById("zone-1").id);
+                Assert.Null(config.GetVehicleById("no-such-vehicle"));
+            }
         }
 
         [Fact]
-        public void AConfigFromTheCmsIsAppliedAtTheNextMainMenuVisit()
+        public void ANewerConfigFromTheCmsIsFetchedAtLoginAndAppliedAtTheNextMainMenuVisit()
         {
-            var info = new CMSMetaInfo { type = "GameConfig", version = "2" };
-            app.PendingConfigLoaders.Enqueue(new ConfigLoader(GameConfigHandler.Instance, info, Config("2", AppConfig.APP_VERSION, "1.40")));
-            Assert.Equal("1", GameConfigHandler.Instance.Data.version);
+            using (var game = BootWithCms("2", Config("2")))
+            {
+                Assert.True(game.Step(() => game.App.PendingConfigLoaders.Count > 0, 300));
+                Assert.Equal("1", GameConfigHandler.Instance.Data.version);
 
-            app.GotoMainMenu();
+                game.App.GotoMainMenu();
 
-            Assert.Equal("2", GameConfigHandler.Instance.Data.version);
-            Assert.Empty(app.PendingConfigLoaders);
-            Assert.True(File.Exists(GameConfigHandler.Instance.GetCachePath()));
+                Assert.Equal("2", GameConfigHandler.Instance.Data.version);
+                Assert.Empty(game.App.PendingConfigLoaders);
+                Assert.True(File.Exists(GameConfigHandler.Instance.GetCachePath()));
+                Assert.True(game.Step(() => Pangolin.Start.Program.ReachedMainMenu(), 300));
+            }
         }
 
         [Fact]
         public void ACmsConfigThisAppCannotRunIsNeitherSavedNorApplied()
         {
-            var info = new CMSMetaInfo { type = "GameConfig", version = "3" };
-            var loader = new ConfigLoader(GameConfigHandler.Instance, info, Config("3", "1.40", "1.41"));
-            Assert.Equal("1", GameConfigHandler.Instance.Data.version);
+            using (var game = BootWithCms("3", Config("3", "1.40", "1.41")))
+            {
+                Assert.True(game.Step(() => game.App.PendingConfigLoaders.Count > 0, 300));
 
-            loader.Apply();
+                game.App.GotoMainMenu();
 
-            Assert.Equal("1", GameConfigHandler.Instance.Data.version);
-            Assert.False(File.Exists(GameConfigHandler.Instance.GetCachePath()));
+                Assert.Equal("1", GameConfigHandler.Instance.Data.version);
+                Assert.False(File.Exists(GameConfigHandler.Instance.GetCachePath()));
+            }
         }
     }
 }
