@@ -442,16 +442,17 @@ namespace pelvotro.network
 			return bytes;
 		}
 
+		// The game's logger is the main thread's: lines from the socket threads reach it on the next frame.
 		void Log(string message)
 		{
 			if (config.logger != null)
-				config.logger.LogNetwork(message);
+				Post(() => config.logger.LogNetwork(message));
 		}
 
 		void LogError(string message)
 		{
 			if (config.logger != null)
-				config.logger.LogNetworkError(message);
+				Post(() => config.logger.LogNetworkError(message));
 		}
 	}
 }
