@@ -318,15 +318,21 @@ public class NetworkManager
         if (OnBanInfo != null)
             OnBanInfo(false);
 
-        // A player the server does not know yet starts from the profile this device has; either way the profile
-        // is the identity this login has.
+        // A player the server does not know yet starts from the profile this device has, and so does one whose newer
+        // profile (changed while offline) still waits in the queue; either way the profile is the identity this login has.
         UserProfileTO profile = response.userProfile;
-        bool upload = profile == null && App.HasProfile;
+        bool upload = (profile == null || NetworkRequests.Exists(cmd => cmd is IPersistedNetworkRequest && ((IPersistedNetworkRequest)cmd).DoesSendProfile())) && App.HasProfile;
         if (upload)
             profile = App.Instance.Profile.PopulateToTO();
         if (profile != null)
             profile.ServerClide = Comms.Services.Authentication.Clide;
         bus.Fire(new UserProfileReceived() { profileTo = profile });
+        if (App.HasProfile)
+        {
+            // The alliance the player is in and the one they asked to join, as the server holds them.
+            App.Instance.Profile.EventBus.Fire(new GotMyAlliance() { alliance = AllianceFrom(response.alliance) });
+            App.Instance.Profile.EventBus.Fire(new GotRequestedAlliance() { alliance = AllianceFrom(response.requestedAlliance) });
+        }
 
         if (response.leagueRoom != null)
             LeagueRoom.SetLeagueRoom(response.leagueRoom);
@@ -336,6 +342,15 @@ public class NetworkManager
         HaveDoneInitialSync = true;
         if (upload)
             EnqueueRequest(new UpdateProfileAuditCommand(), true);
+    }
+
+    private static Alliance AllianceFrom(pelvotro.alliances.model.AllianceTO to)
+    {
+        if (to == null)
+            return null;
+        var alliance = new Alliance();
+        alliance.PopulateFromTO(to);
+        return alliance;
     }
 
     // Hands queued commands to the game service, in order, while online and synced.
