@@ -3,6 +3,7 @@
 // alliance, member or request) answers an RpcError. Not the real service: no limits, no roles enforced, no paging.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using pelvotro.alliances.commands;
 using pelvotro.alliances.model;
 using pelvotro.alliances.rpc;
@@ -40,6 +41,19 @@ namespace Pangolin.Server
             On<UpdateAllianceDescriptionRequest>(server, RpcType.UpdateAllianceDescription, (request, clide) => { Find(request.allianceId).alliance.data.description = request.description; return new UpdateAllianceDescriptionResponse(); });
             On<UpdateAllianceCustomDataRequest>(server, RpcType.UpdateAllianceCustomData, (request, clide) => { Find(request.allianceId).alliance.data.customData = request.customData; return new UpdateAllianceCustomDataResponse(); });
             On<KickAllianceMemberRequest>(server, RpcType.KickAllianceMember, (request, clide) => { Leave(Find(request.allianceId), request.clide); return new KickAllianceMemberResponse(); });
+            // The sync also tells a player the alliance they are in and the one they asked to join (SyncResp 6 and 7).
+            var sync = server.Handlers[(int)RpcType.Sync];
+            server.Handlers[(int)RpcType.Sync] = (request, account) =>
+            {
+                lock (alliances)
+                    return sync(request, account).Concat(new SyncResp { alliance = HeldWith(account.clide, held => held.members), requestedAlliance = HeldWith(account.clide, held => held.requests) }.ToBytes()).ToArray();
+            };
+        }
+
+        AllianceTO HeldWith(string clide, Func<Held, List<AllianceMemberTO>> list)
+        {
+            Held found = alliances.Find(held => Find(list(held), clide) != null);
+            return found != null ? ToTO(found) : null;
         }
 
         // Answers that rpc type with the request read as TRequest, for the player who sent it.
