@@ -708,10 +708,7 @@ namespace pelvotro.pangolin.model
                         onSuccess();
                     }
                 },
-                (int code, string message) =>
-                {
-                    return true;
-                }));
+                onError));
         }
 
         public void StartRejectAllianceRequest(AllianceMembershipRequest request, Action onSuccess, AllianceCommandErrorHandle onError)
