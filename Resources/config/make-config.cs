@@ -25,6 +25,8 @@ var game = new GameConfig
     // The name rules (3 to 12 characters by default) the name dialog checks a new player's name against.
     NameConfig = new NameConfig(),
     MissionRankDatabase = new[] { new MissionRankTemplate { id = "rank-1" } },
+    // The alliance rules PlayerAlliance reads (cache ages; no cost set: creating an alliance is free).
+    AllianceConfig = new AllianceConfig(),
 };
 
 // English strings: the texts the code itself falls back to for these ids.
