@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using Pangolin.Server;
 using Pangolin.Start;
 using UnityEngine;
 
@@ -17,12 +18,22 @@ namespace Pangolin.Tests.Support
         readonly string dataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
         public readonly List<string> Log = new List<string>();
         public readonly Program.Started Started;
+        /// <summary>The server stand-in the game logs in on.</summary>
+        public readonly GameServer Server;
 
-        public BootedGame(string name, string answers = "y\nRacer\n")
+        public BootedGame(string name, string answers = "y\nRacer\n") : this(name, null, true, answers) { }
+
+        /// <summary>
+        /// Boots on the given server stand-in (one the test keeps across boots), on a new device or, when newDevice is
+        /// false, on the device (data folder) an earlier boot of that name left: a restart.
+        /// </summary>
+        public BootedGame(string name, GameServer server, bool newDevice = true, string answers = "y\nRacer\n")
         {
             string path = Path.Combine(Path.GetTempPath(), "pangolin-" + name + "-tests");
-            if (Directory.Exists(path))
+            if (newDevice && Directory.Exists(path))
                 Directory.Delete(path, true);
+            if (server != null)
+                Environment.SetEnvironmentVariable(GameServer.ServerVariable, "127.0.0.1:" + server.Port);
             Environment.SetEnvironmentVariable(Application.DataPathVariable, path);
             EngineLoop.Reset();
             GameConfigHandler.Instance = null;
@@ -31,6 +42,7 @@ namespace Pangolin.Tests.Support
             AppsFlyerUtils.DeepLinkAttributionReferences.Clear(); // a new device has no deep link waiting
             Application.logMessageReceived += Heard;
             Started = Program.Setup(new StringReader(answers));
+            Server = server ?? Started.Server;
             Step(() => Program.ReachedMainMenu(), 1500);
         }
 
@@ -47,13 +59,22 @@ namespace Pangolin.Tests.Support
             return until();
         }
 
-        void Heard(string message, string stackTrace, LogType type) { Log.Add(message); }
+        /// <summary>How many lines of the log hold all the texts (the network's threads log too: read it through this).</summary>
+        public int Logged(params string[] texts)
+        {
+            lock (Log)
+                return Log.FindAll(line => Array.TrueForAll(texts, line.Contains)).Count;
+        }
+
+        void Heard(string message, string stackTrace, LogType type) { lock (Log) Log.Add(message); }
 
         public void Dispose()
         {
             Application.logMessageReceived -= Heard;
-            Started.Dispose();
+            // The engine's objects first: the network closes its connection before the server stand-in stops, so that no
+            // thread of it logs while the log's outlets are put back.
             EngineLoop.Reset();
+            Started.Dispose();
             typeof(App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GameConfigHandler.Instance = null;
             LangConfigHandler.Instance = null;
@@ -62,6 +83,8 @@ namespace Pangolin.Tests.Support
             Analytics.EndSession();
             Analytics.ApplicationAnalytics = new BaseApplicationAnalytics();
             Environment.SetEnvironmentVariable(Application.DataPathVariable, dataPath);
+            if (Server != Started.Server)
+                Environment.SetEnvironmentVariable(GameServer.ServerVariable, null);
         }
     }
 }
