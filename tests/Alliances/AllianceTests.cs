@@ -1,233 +1,147 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
+using Pangolin.Server;
+using Pangolin.Tests.Support;
 using pelvotro.alliances;
 using pelvotro.alliances.commands;
 using pelvotro.alliances.model;
 using pelvotro.alliances.rpc;
-using pelvotro.network;
-using pelvotro.network.proto;
-using pelvotro.pangolin.alliances;
-using pelvotro.pangolin.commands;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
-using pelvotro.rpc;
-using pelvotro.rpc.userservice;
-using TorviNex.NetLib.Utils;
-using Pangolin.Server;
-using UnityEngine;
 using Xunit;
 
 namespace Pangolin.Tests.Alliances
 {
-    // The alliance commands, over the client's rpc services and network engine, against the game-server stand-in on
-    // loopback; each player logs in on a connection of its own. PlayerAlliance, GameService and SAComms wait for App
-    // and the profile to build: until then the small classes at the bottom stand where they plug in.
-    public class AllianceTests : IDisposable
+    // The player's alliance (PlayerAlliance, as the alliance screens call it) in the booted game, against the
+    // game-server stand-in; a second player is a second device booted on the same server, and a restart of a device
+    // boots it again on its own data.
+    public class AllianceTests
     {
-        readonly GameServer server = GameServer.Start(0);
-        readonly List<Player> players = new List<Player>();
+        static PlayerAlliance Alliance(BootedGame game) { return game.App.Profile.Alliance; }
 
-        public AllianceTests()
+        static Alliance Create(BootedGame game, string name, AllianceType type)
         {
-            EngineLoop.Reset();
-            AllianceRpcTypeRegistry.Register<JoinAllianceRequest>(RpcType.JoinAllianceRequest);
-            AllianceRpcTypeRegistry.Register<LeaveAllianceRequest>(RpcType.LeaveAlliance);
-            AllianceRpcTypeRegistry.Register<GetAllianceMembershipRequestsRequest>(RpcType.GetAllianceMembershipRequests);
+            Alliance created = null;
+            var data = new AllianceDataTO { name = name, customData = new PangolinAllianceDataTO { logo = "logo-wolf" } };
+            Alliance(game).StartCreateAlliance(data, type, alliance => created = alliance, Fail);
+            Assert.True(game.Step(() => created != null, 200));
+            return created;
         }
 
-        public void Dispose()
+        static List<AllianceMember> Members(BootedGame game, Alliance alliance)
         {
-            EngineLoop.Reset();
-            server.Dispose();
+            IList<AllianceMember> members = null;
+            Alliance(game).StartGetAllianceMembers(alliance, got => members = got, Fail);
+            Assert.True(game.Step(() => members != null, 200));
+            return members.ToList();
         }
 
-        static bool RunUntil(Func<bool> condition)
+        static bool Fail(int code, string message)
         {
-            var clock = Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < 5)
+            Assert.Fail("alliance command failed: " + code + " " + message);
+            return true;
+        }
+
+        [Fact]
+        public void ACreatedAllianceIsThePlayersWithThePlayerAsItsLeader()
+        {
+            using (var game = new BootedGame("alliance-create"))
             {
-                EngineLoop.Step();
-                Thread.Sleep(2);
+                Alliance created = Create(game, "Night Riders", AllianceType.Closed);
+
+                AllianceMember me = null;
+                Alliance(game).StartGetMyAllianceMember(member => me = member, Fail);
+                Assert.True(game.Step(() => me != null, 200));
+
+                Assert.Same(created, Alliance(game).MyAlliance);
+                Assert.Equal(("Night Riders", AllianceType.Closed, "logo-wolf"), (created.Data.name, created.Type, created.CustomData.logo));
+                Assert.Equal((created.Id, game.App.Profile.ServerClide, "Racer", AllianceRole.Leader), (me.AllianceId, me.Clide, me.Name, me.Role));
             }
-            return condition();
-        }
-
-        Player LogIn(string name)
-        {
-            var player = new Player(server.Port) { name = name };
-            player.services.Connect();
-            Assert.True(RunUntil(() => player.services.Connected));
-            var login = new AllInOneLoginCommand { LoginBy = LoginBy.CINTA };
-            player.users.ExecuteCoroutine(login);
-            Assert.True(RunUntil(() => player.services.Authentication != null && player.services.Authentication.Authorised));
-            player.clide = player.services.Authentication.Clide;
-            players.Add(player);
-            return player;
-        }
-
-        // Runs a command to its answer; false when the server refused it.
-        static bool Run(Player player, IRpcCommand command)
-        {
-            int errors = player.handler.errors.Count;
-            player.game.Execute(command);
-            Assert.True(RunUntil(() => command.HasReceived));
-            return player.handler.errors.Count == errors;
-        }
-
-        static Alliance Create(Player leader, string name, AllianceType type)
-        {
-            var alliance = new Alliance() { Type = type };
-            alliance.Data.name = name;
-            alliance.Data.customData = new PangolinAllianceDataTO() { logo = "logo-wolf" };
-            var member = new AllianceMember() { Clide = leader.clide, Name = leader.name, Role = AllianceRole.Leader };
-            bool created = false;
-            Assert.True(Run(leader, new CreateAllianceCommand(alliance, member, new AllianceMemberDataTO(), () => created = true, null)));
-            Assert.True(created);
-            return alliance;
-        }
-
-        static JoinAllianceResult Join(Player player, Alliance alliance)
-        {
-            var member = new AllianceMember() { Clide = player.clide, Name = player.name };
-            member.CustomData.highscore = 4200;
-            var results = new List<JoinAllianceResult>();
-            Assert.True(Run(player, new JoinAllianceRequestCommand(alliance, member, results.Add, null)));
-            return results.Single();
-        }
-
-        static AllianceMember Membership(Player player)
-        {
-            var heard = new List<GetAllianceMembershipResult>();
-            AllianceEventBus.EventBus.AddOneShotListener<GetAllianceMembershipResult>(heard.Add);
-            Assert.True(Run(player, new GetAllianceMembershipCommand(new AllianceMember())));
-            return (AllianceMember)heard.Single().allianceMember;
-        }
-
-        static List<AllianceMember> Members(Player player, Alliance alliance)
-        {
-            Assert.True(Run(player, new GetAllianceMembersCommand(alliance, null, null)));
-            return alliance.Members;
         }
 
         [Fact]
-        public void ACreatedAllianceIsReadBackWithItsCreatorAsLeader()
+        public void AJoinRequestTheLeaderAcceptsShowsInTheMemberListAndCannotBeAcceptedTwice()
         {
-            Player leader = LogIn("Ada");
-            Alliance created = Create(leader, "Night Riders", AllianceType.Closed);
+            using (var server = GameServer.Start(0))
+            {
+                using (var leader = new BootedGame("alliance-leader", server))
+                    Create(leader, "Night Riders", AllianceType.Closed);
 
-            AllianceMember membership = Membership(leader);
-            var read = new Alliance();
-            Assert.True(Run(leader, new GetAllianceCommand(membership.AllianceId, read, null, null)));
+                using (var applicant = new BootedGame("alliance-applicant", server, answers: "y\nBodhi\n"))
+                {
+                    Alliance[] found = null;
+                    Alliance(applicant).StartFindAlliances("night", alliances => found = alliances, Fail);
+                    Assert.True(applicant.Step(() => found != null, 200));
+                    var results = new List<JoinAllianceResult>();
+                    Alliance(applicant).StartJoinAlliance(found.Single(), results.Add, Fail);
+                    Assert.True(applicant.Step(() => results.Count > 0, 200));
 
-            Assert.Equal((created.Id, AllianceRole.Leader), (membership.AllianceId, membership.Role));
-            Assert.Equal(("Night Riders", AllianceType.Closed, 1), (read.Data.name, read.Type, read.MemberCount));
-            Assert.Equal("logo-wolf", read.CustomData.logo);
-            Assert.Equal(new[] { "Ada" }, Members(leader, read).Select(m => m.Name));
-        }
+                    Assert.Equal(JoinAllianceResult.REQUESTED_TO_JOIN, results[0]);
+                    Assert.Equal(found[0].Id, Alliance(applicant).RequestedAlliance.Id);
+                }
 
-        [Fact]
-        public void AnAcceptedJoinRequestShowsInTheMemberList()
-        {
-            Player leader = LogIn("Ada"), applicant = LogIn("Bo");
-            Alliance alliance = Create(leader, "Night Riders", AllianceType.OnRequest);
+                // The leader's device, restarted: the sync gives back the alliance she leads.
+                using (var leader = new BootedGame("alliance-leader", server, newDevice: false))
+                {
+                    Alliance mine = Alliance(leader).MyAlliance;
+                    Assert.Equal("Night Riders", mine.Data.name);
+                    IAlliance withRequests = null;
+                    Alliance(leader).StartGetAllianceRequests(mine, null, alliance => withRequests = alliance, Fail);
+                    Assert.True(leader.Step(() => withRequests != null, 200));
+                    var request = (AllianceMembershipRequest)withRequests.GetMembershipRequests().Single();
+                    Assert.Equal(("Bodhi", AllianceMembershipRequestState.Pending), (request.Name, request.State));
 
-            Assert.Equal(JoinAllianceResult.REQUESTED_TO_JOIN, Join(applicant, alliance));
-            Assert.Null(Membership(applicant));
-            IAlliance seen = null;
-            Assert.True(Run(leader, new GetAllianceMembershipRequestsCommand(alliance, null, a => seen = a, null)));
-            var request = (AllianceMembershipRequest)seen.GetMembershipRequests().Single();
-            Assert.Equal(("Bo", 4200L, AllianceMembershipRequestState.Pending), (request.Name, request.CustomData.highscore, request.State));
+                    bool accepted = false;
+                    Alliance(leader).StartAcceptAllianceRequest(request, () => accepted = true, Fail);
+                    Assert.True(leader.Step(() => accepted, 200));
+                    Assert.Equal(new[] { "Racer", "Bodhi" }, Members(leader, mine).Select(member => member.Name));
 
-            var accepted = new List<AcceptJoinAllianceResult>();
-            Assert.True(Run(leader, new AcceptJoinAllianceCommand(request, accepted.Add, null)));
-
-            Assert.Equal(new[] { AcceptJoinAllianceResult.ACCEPTED }, accepted);
-            AllianceMember joined = Members(leader, alliance).Single(m => m.Clide == applicant.clide);
-            Assert.Equal(("Bo", AllianceRole.Member, 4200L, alliance), (joined.Name, joined.Role, joined.CustomData.highscore, joined.BaseAlliance));
-            Assert.Equal(alliance.Id, Membership(applicant).AllianceId);
+                    // Accepting it again is refused by the server: the caller's error handle hears of it.
+                    var errors = new List<string>();
+                    Alliance(leader).StartAcceptAllianceRequest(request, () => Assert.Fail("accepted twice"), (code, message) => { errors.Add(message); return true; });
+                    Assert.True(leader.Step(() => errors.Count > 0, 200));
+                    Assert.Equal(new[] { "no such member or request" }, errors);
+                }
+            }
         }
 
         [Fact]
         public void LeavingLeavesThePlayerWithoutAnAlliance()
         {
-            Player leader = LogIn("Ada"), member = LogIn("Bo");
-            Alliance alliance = Create(leader, "Open Road", AllianceType.Public);
-            Assert.Equal(JoinAllianceResult.JOINED, Join(member, alliance));
-
-            bool left = false;
-            Assert.True(Run(member, new LeaveAllianceCommand(alliance, Membership(member), () => left = true, null)));
-
-            Assert.True(left);
-            Assert.Null(Membership(member));
-            Assert.Equal(new[] { leader.clide }, Members(leader, alliance).Select(m => m.Clide));
-        }
-
-        [Fact]
-        public void AFailingCommandReachesTheErrorHandle()
-        {
-            Player player = LogIn("Ada");
-            var errors = new List<string>();
-            bool got = false;
-
-            Assert.False(Run(player, new GetAllianceCommand("no-such-alliance", new Alliance(), () => got = true, (code, message) =>
+            using (var game = new BootedGame("alliance-leave"))
             {
-                errors.Add(code + " " + message);
-                return true;
-            })));
+                Alliance created = Create(game, "Open Road", AllianceType.Public);
+                var left = new List<AllianceLeft>();
+                game.App.Profile.EventBus.AddListener<AllianceLeft>(left.Add);
 
-            Assert.False(got);
-            Assert.Equal(new[] { (int)ReqRepStatus.ERROR + " no such alliance" }, errors);
-        }
+                bool done = false;
+                Alliance(game).StartLeaveAlliance(() => done = true, Fail);
+                Assert.True(game.Step(() => done, 200));
 
-        class Player
-        {
-            public readonly HandlerDouble handler = new HandlerDouble();
-            public readonly RpcServices services;
-            public readonly UserServiceDouble users = new UserServiceDouble();
-            public readonly GameServiceDouble game = new GameServiceDouble();
-            public string clide, name;
-
-            public Player(int port)
-            {
-                services = RpcServices.Create(new RpcServicesConfig
-                {
-                    AutoPauseResume = false,
-                    NetConfig = new NetworkConfiguration { host = "127.0.0.1", port = port, useSsl = false, retryCount = 0, connectionTimeout = 2000, responseTimeout = 2000 },
-                }, handler, new GameObject("Player"));
-                services.Register(users);
-                services.Register(game);
+                Assert.Null(Alliance(game).MyAlliance);
+                Assert.Same(created, left.Single().alliance);
+                Alliance[] found = null;
+                Alliance(game).StartFindAlliances("open road", alliances => found = alliances, Fail);
+                Assert.True(game.Step(() => found != null, 200));
+                Assert.Empty(found);
             }
         }
 
-        // Where SAComms plugs in: keeps the errors no command took; only an OK gateway status lets a reply through.
-        class HandlerDouble : IRpcServicesHandler
+        [Fact]
+        public void AFailingCommandReachesTheCallersErrorHandle()
         {
-            public readonly List<RpcError> errors = new List<RpcError>();
-            public string AppVersion { get { return "1.0"; } }
-            public void OnNetworkConnected() { }
-            public void OnNetworkDisconnected() { }
-            public void OnNetworkError(NetworkErrorType errorType) { }
-            public void PopulateClientServerHeader(ClientServerMessageHeader header) { }
-            public void ReceivedUnhandledError(RpcError error) { errors.Add(error); }
-            public bool ReceiveServerClientHeader(ServerClientMessageHeader header) { return header.status == GatewayStatus.GW_OK; }
-        }
+            using (var game = new BootedGame("alliance-error"))
+            {
+                var errors = new List<string>();
+                Alliance(game).StartGetAlliance("no-such-alliance", alliance => Assert.Fail("got an alliance"), (code, message) =>
+                {
+                    errors.Add(code + " " + message);
+                    return true;
+                });
 
-        // Where UserService plugs in: a reply counts when the service says OK.
-        class UserServiceDouble : AbstractUserService
-        {
-            protected override bool ReceivedResponseHeader(BaseResp header) { return header.status == ReqRepStatus.OK; }
-        }
-
-        // Where GameService plugs in: the game service's name, without its own headers.
-        class GameServiceDouble : AbstractRpcService<ResponseHeader, ResponseHeader, ResponseHeader, ResponseHeader>
-        {
-            public override string ServiceName { get { return "gameservice"; } }
-            protected override void PopulateBatchRequestHeader(ResponseHeader header) { }
-            protected override bool ReceivedBatchResponseHeader(ResponseHeader header) { return true; }
-            protected override bool ReceivedResponseHeader(ResponseHeader header) { return true; }
+                Assert.True(game.Step(() => errors.Count > 0, 200));
+                Assert.Equal(new[] { (int)pelvotro.rpc.userservice.ReqRepStatus.ERROR + " no such alliance" }, errors);
+            }
         }
     }
 }

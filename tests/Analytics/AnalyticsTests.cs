@@ -8,6 +8,7 @@ using Amazon.KinesisFirehose;
 using Amazon.KinesisFirehose.Model;
 using Amazon.Runtime;
 using Newtonsoft.Json.Linq;
+using Pangolin.Tests.Support;
 using UnityEngine;
 using Xunit;
 
@@ -25,11 +26,6 @@ namespace Pangolin.Tests.AnalyticsPipeline
                 Received.Add(Encoding.UTF8.GetString(request.Record.Data.ToArray()).Split('\n', StringSplitOptions.RemoveEmptyEntries));
                 callback(new AmazonServiceResult<PutRecordRequest, PutRecordResponse>(request, new PutRecordResponse(), null));
             }
-        }
-
-        class StartupTiming : PerformanceAnalytics
-        {
-            public override void AddCommonParameters(Dictionary<string, object> parameters) { }
         }
 
         readonly AnsweringFirehose firehose = new AnsweringFirehose();
@@ -53,29 +49,26 @@ namespace Pangolin.Tests.AnalyticsPipeline
         static string Json(int n) { return MiniJSON.Json.Serialize(Event(n)); }
 
         [Fact]
-        public void ATrackedEventReachesFirehoseMappedToItsSchema()
+        public void AGameEventReachesFirehoseMappedToItsSchema()
         {
-            global::Analytics.AddLogger<KinesisFirehoseAnalyticsLogger, KinesisFirehoseAnalyticsLoggerSettings>(new KinesisFirehoseAnalyticsLoggerSettings
+            using (var game = new BootedGame("analytics"))
             {
-                AppId = "pangolin-test",
-                IdentityPoolId = "test-pool",
-                RegionEndpoint = RegionEndpoint.USEast1,
-                BatchSizeInBytes = 100,
-            }, new CommonObjectSchema());
-            global::Analytics.StartSession();
-            var timing = new StartupTiming();
-            timing.AppStartupComplete();
-            timing.SendAppStartupEvent();
+                int before = AmazonKinesisFirehoseClient.RecordsSent.Count;
+                PangolinAnalytics.TrackAppView("garage");
 
-            int before = AmazonKinesisFirehoseClient.RecordsSent.Count;
-            Assert.True(EngineLoop.RunUntil(() => AmazonKinesisFirehoseClient.RecordsSent.Count > before, 400));
+                // The logger App added sends what it was handed once its interval (a minute) is up.
+                Func<string> sent = () => AmazonKinesisFirehoseClient.RecordsSent.Skip(before).SelectMany(r => r.Split('\n'))
+                    .FirstOrDefault(line => line.Contains("\"app.view\""));
+                for (int second = 0; second < 90 && sent() == null; second++)
+                    EngineLoop.Step(1f);
 
-            string[] record = AmazonKinesisFirehoseClient.RecordsSent[before].Split('\t');
-            Assert.Equal("pangolin-test", record[0]);
-            JObject sent = JObject.Parse(record[1]);
-            Assert.Equal("performance_startup", (string)sent["event_type"]);
-            Assert.Equal(global::Analytics.GetInstance().SessionId.ToString(), (string)sent["session"]["session_id"]);
-            Assert.Equal("0", (string)sent["attributes"]["startup_duration"]);
+                string line = sent();
+                JObject view = JObject.Parse(line.Substring(line.IndexOf('{'))); // a record's first line starts with its stream's name
+                Assert.Equal("garage", (string)view["attributes"]["app_funnel_page"]);
+                Assert.Equal(global::Analytics.GetInstance().SessionId.ToString(), (string)view["session"]["session_id"]);
+                Assert.Equal(game.App.Profile.ServerClide, (string)view["client"]["player_id"]);
+                Assert.Equal(new PangolinApplicationAnalytics().GetAppVersion(), (string)view["application"]["app_version"]);
+            }
         }
 
         [Fact]
