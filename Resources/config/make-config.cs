@@ -16,7 +16,13 @@ var game = new GameConfig
     minimumClientVersion = MinClient,
     maximumClientVersion = MaxClient,
     // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks).
-    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants(), StartingVehicle_id = "vehicle-1" },
+    // The video ads' zones (AddImplementation_UnityAds asks the ads SDK for them); the feature is on below.
+    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), StartingVehicle_id = "vehicle-1",
+        VideoAdConstants = new VideoAdConstants { UnityAdsRewardedVideoZoneName = "rewardedVideo", UnityAdsInterstitialZoneName = "video" } },
+    FeatureFlagDatabase = new[] { new FeatureFlag { id = "feature-videoads", enabled = true } },
+    // One store SKU and the chest it buys: with a SKU for this platform App.Start sets up billing (PangolinIAP.Initialise).
+    InAppPurchaseSkuDatabase = new[] { new InAppPurchaseSkuTemplate { id = "gems-small", googlePlaySku = "gems_small", nominalUsdCentsValue = 99 } },
+    InAppPurchaseChestDatabase = new[] { new InAppPurchaseChestTemplate { id = "gems-small-chest", sku_id = "gems-small", chest_id = "gems" } },
     SystemConfig = new SystemConfig(),
     NetworkConfig = new NetworkConfig(),
     PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
