@@ -52,8 +52,8 @@ namespace Pangolin.Tests.Support
         public void Dispose()
         {
             Application.logMessageReceived -= Heard;
+            EngineLoop.Reset(); // first: the game's network closes its connection before the server stand-in stops (no late log on its threads)
             Started.Dispose();
-            EngineLoop.Reset();
             typeof(App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             GameConfigHandler.Instance = null;
             LangConfigHandler.Instance = null;
