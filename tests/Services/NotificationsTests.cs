@@ -1,5 +1,5 @@
 using pelvotro.pangolin.config;
-using pelvotro.pangolin.events;
+using Pangolin.Tests.Support;
 using UnityEngine;
 using Xunit;
 
@@ -13,28 +13,27 @@ namespace Pangolin.Tests.Services
         [Fact]
         public void NotificationsAreRescheduledAfterEachRaceNotAddedUp()
         {
-            var app = GameSetup.App("notifications");
-            PlayerPrefs.DeleteKey(Ids);
-            GameConfigHandler.Instance.Data.LocalNotifications = new[]
+            using (var game = new BootedGame("notifications"))
             {
-                new LocalNotificationConfig
+                GameConfigHandler.Instance.Data.LocalNotifications = new[]
                 {
-                    id = "come-back", eventType = LocalNotificationType.Constant, offset = 3600,
-                    payloads = new[] { new LocalNotificationPayload { icon = "icon", backgroundColour = "#FF8800" } },
-                },
-            };
-            app.Bus.AddListener(GameSetup.Handler<GameStateChange>(app, "HandleGameEnd"));
-
-            app.Bus.Fire(new GameStateChange { newState = GameSessionModel.GameState.Terminated });
-            EngineLoop.RunFrames(3);
-            string first = PlayerPrefs.GetString(Ids, string.Empty);
-            Assert.Single(first.Split(','));
-
-            app.Bus.Fire(new GameStateChange { newState = GameSessionModel.GameState.Terminated });
-            EngineLoop.RunFrames(3);
-            string second = PlayerPrefs.GetString(Ids, string.Empty);
-            Assert.Single(second.Split(','));
-            Assert.NotEqual(first, second);
+                    new LocalNotificationConfig
+                    {
+                        id = "come-back", eventType = LocalNotificationType.Constant, offset = 3600,
+                        payloads = new[] { new LocalNotificationPayload { icon = "icon", backgroundColour = "#FF8800" } },
+                    },
+                };
+                string[] scheduled = new string[2];
+                for (int race = 0; race < 2; race++)
+                {
+                    // A race's session ends as the results screen ends it; App reschedules on that.
+                    new GameSessionModel(game.App.Profile, null, null).SetState(GameSessionModel.GameState.Terminated);
+                    EngineLoop.RunFrames(3);
+                    scheduled[race] = PlayerPrefs.GetString(Ids, string.Empty);
+                    Assert.Single(scheduled[race].Split(','));
+                }
+                Assert.NotEqual(scheduled[0], scheduled[1]);
+            }
         }
     }
 }

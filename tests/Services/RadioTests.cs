@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using Fabric;
-using UnityEngine;
+using Pangolin.Tests.Support;
 using Xunit;
 
 namespace Pangolin.Tests.Services
 {
-    // The radio and the sound layer on the Fabric stand-in, which keeps the events it was sent.
+    // The radio App.Start set up, on the Fabric stand-in, which keeps the events it was sent.
     public class RadioTests
     {
         static Radio.Station Station(string name, string trackEvent)
@@ -17,25 +17,24 @@ namespace Pangolin.Tests.Services
         [Fact]
         public void ChangingStationStopsTheTrackAndPlaysTheNewStationsTrackAfterTheStatic()
         {
-            var app = GameSetup.App("radio");
-            // The audio prefab carries the Fabric engine and the game's Sound, as the start scene's Audio prefab does.
-            Resources.Register("Audio", Resources.CreatePrefab("Audio", go => { go.AddComponent<FabricManager>(); go.AddComponent<Sound>(); }));
-            GameSetup.Set(app, "Sound", Sound.EnsureInitialized());
-            var radio = new GameObject("Radio").AddComponent<Radio>();
-            radio.Stations = new[] { Station("Rock", "Music_Rock"), Station("Synth", "Music_Synth") };
-            GameSetup.Set(app, "RadioManager", radio);
-            EngineLoop.Step();
-            var heard = new List<string>();
-            radio.OnStationChanged.AddListener(s => heard.Add(s.Name));
-            string before = radio.CurrentTrack.Event;
+            using (var game = new BootedGame("radio"))
+            {
+                // The stations the Radio prefab carries (music, which the start program's blank station lacks).
+                var radio = game.App.RadioManager;
+                radio.Stations = new[] { Station("Rock", "Music_Rock"), Station("Synth", "Music_Synth") };
+                radio.Play();
+                var heard = new List<string>();
+                radio.OnStationChanged.AddListener(s => heard.Add(s.Name));
+                string before = radio.CurrentTrack.Event;
 
-            radio.NextStation();
+                radio.NextStation();
 
-            string after = radio.CurrentTrack.Event;
-            Assert.NotEqual(before, after);
-            Assert.Equal(new[] { radio.CurrentStation.Name }, heard);
-            Assert.Equal(new[] { "PlaySound Radio_Static", "StopSound " + before, "PlaySound " + after }, EventManager.Instance.Posted.Skip(EventManager.Instance.Posted.Count - 3));
-            Assert.Equal(Sound.MusicStates.Play, app.Sound.MusicState);
+                string after = radio.CurrentTrack.Event;
+                Assert.NotEqual(before, after);
+                Assert.Equal(new[] { radio.CurrentStation.Name }, heard);
+                Assert.Equal(new[] { "PlaySound Radio_Static", "StopSound " + before, "PlaySound " + after }, EventManager.Instance.Posted.Skip(EventManager.Instance.Posted.Count - 3));
+                Assert.Equal(Sound.MusicStates.Play, game.App.Sound.MusicState);
+            }
         }
     }
 }
