@@ -1,128 +1,185 @@
-using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Pangolin.Tests.Support;
 using pelvotro.unityui;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Pangolin.Tests.UI
 {
-    // The dialog framework the game's RootUI extends: SARootUI's layers and dialog queue, SABaseDialog, the
-    // screen transitions. (RootUI, BaseDialog and BasicDialog build once the App and the anim sequences do.)
+    // The game's dialogs on the RootUI App.Start built, with the main menu up: BaseDialog, BasicDialog (shown at once
+    // and queued on App's sequence) and the screen transitions.
     public class DialogTests
     {
-        // A dialog whose closing transition takes three frames.
-        class FadingDialog : SABaseDialog
+        // A dialog prefab whose opening and closing animations last a few frames (0.1 s at the stand-in's 30 frames a second).
+        static BaseDialog Prefab(string name, SABaseDialog.QueueBehaviours queue = SABaseDialog.QueueBehaviours.QueueCurrent)
         {
-            public int FramesOut;
-
-            protected override IEnumerator TransitionOutTask()
+            BaseDialog dialog = null;
+            Resources.CreatePrefab(name, go =>
             {
-                for (FramesOut = 0; FramesOut < 3; FramesOut++)
-                {
-                    yield return null;
-                }
-            }
-        }
-
-        static SARootUI MakeRoot()
-        {
-            EngineLoop.Reset();
-            var go = new GameObject("RootUI", typeof(RectTransform));
-            new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(go.transform);
-            return go.AddComponent<SARootUI>();
-        }
-
-        static T Prefab<T>(string name, SABaseDialog.QueueBehaviours queue = SABaseDialog.QueueBehaviours.QueueCurrent) where T : SABaseDialog
-        {
-            T dialog = null;
-            Resources.CreatePrefab(name, go => { dialog = go.AddComponent<T>(); dialog.QueueBehaviour = queue; });
+                dialog = go.AddComponent<BaseDialog>();
+                dialog.QueueBehaviour = queue;
+                dialog.TransitionIn = Animation(go);
+                dialog.TransitionOut = Animation(go);
+            });
             return dialog;
         }
 
-        [Fact]
-        public void ADialogAddedToTheRootOpensClosesThroughItsTransitionAndReportsClosed()
+        static UIAnimSequence Animation(GameObject go)
         {
-            var root = MakeRoot();
-            var heard = new List<string>();
-            root.Dialogs.LastDialogClosed += () => heard.Add("last closed");
+            var anim = go.AddComponent<UIAnimSequence>();
+            anim.ActivationStyle = UIAnimSequence.ActivationStyles.None;
+            anim.Delay = 0.1f;
+            return anim;
+        }
 
-            var dialog = root.AddDialogPrefab(Prefab<FadingDialog>("Options"));
-            dialog.Closed += d => heard.Add("closed " + d.name);
-            EngineLoop.Step();
-            Assert.Same(dialog, root.Dialogs.CurrentDialog);
-            Assert.Same(root.DialogLayer, dialog.transform.parent);
-            Assert.True(dialog.gameObject.activeInHierarchy);
+        // The message dialog's prefab as its art carries it: a hidden button template the dialog copies for each button.
+        static void GiveBasicDialogAButtonTemplate()
+        {
+            var prefab = Resources.Load<BasicDialog>(BasicDialog.DefaultResourcePath);
+            var template = new GameObject("Button", typeof(RectTransform), typeof(Button));
+            new GameObject("Label", typeof(Text)).transform.SetParent(template.transform, false);
+            template.transform.SetParent(prefab.transform, false);
+            template.SetActive(false);
+            typeof(BasicDialog).GetField("buttonPrefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prefab, template.GetComponent<Button>());
+        }
 
-            dialog.Close();
-            dialog.Close();
-            Assert.True(dialog.IsClosed);
-            EngineLoop.RunFrames(2);
-            Assert.True(dialog != null);
-            EngineLoop.RunFrames(2);
-
-            Assert.True(dialog == null);
-            Assert.Equal(3, dialog.FramesOut);
-            Assert.Equal(new[] { "closed Options(Clone)", "last closed" }, heard);
-            Assert.False(root.Dialogs.HasDialog);
+        static void Tap(BasicDialog dialog, string label)
+        {
+            dialog.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == label)
+                .OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
         [Fact]
-        public void TheQueueShowsTheDialogUnderneathAgainWhenTheOneOnTopCloses()
+        public void ADialogAddedToTheRootUIOpensClosesThroughItsTransitionAndReportsClosed()
         {
-            var root = MakeRoot();
-            var menu = root.AddDialogPrefab(Prefab<SABaseDialog>("MainMenu"));
-            var shop = root.AddDialogPrefab(Prefab<SABaseDialog>("Shop", SABaseDialog.QueueBehaviours.QueueHideCurrent));
-            EngineLoop.Step();
-            Assert.Same(shop, root.Dialogs.CurrentDialog);
-            Assert.False(menu.gameObject.activeSelf);
+            using (var game = new BootedGame("dialog"))
+            {
+                var root = game.App.RootUI;
+                var menu = root.Dialogs.CurrentDialog;
+                var heard = new List<string>();
 
-            shop.Close();
-            EngineLoop.Step();
+                var dialog = root.AddDialogPrefab(Prefab("Options"));
+                dialog.Closed += d => heard.Add("closed " + d.name);
+                game.Step(() => false, 1);
+                Assert.Same(dialog, root.Dialogs.CurrentDialog);
+                Assert.Same(root, dialog.RootUI);
+                Assert.Same(root.DialogLayer, dialog.transform.parent);
+                Assert.True(dialog.IsTransitioning);
+                Assert.True(game.Step(() => !dialog.IsTransitioning, 10));
 
-            Assert.Same(menu, root.Dialogs.CurrentDialog);
-            Assert.True(menu.gameObject.activeSelf);
-            Assert.True(root.Dialogs.HasDialog);
+                dialog.Close();
+                dialog.Close();
+                Assert.True(dialog.IsClosed);
+                Assert.True(dialog.IsTransitioning);
+                game.Step(() => false, 1);
+                Assert.True(dialog != null);
+                Assert.True(game.Step(() => dialog == null, 10));
+
+                Assert.Equal(new[] { "closed Options(Clone)" }, heard);
+                Assert.Same(menu, root.Dialogs.CurrentDialog);
+            }
+        }
+
+        [Fact]
+        public void ABasicDialogsButtonsCallBackTheirActionsAndTheCloseButtonClosesIt()
+        {
+            using (var game = new BootedGame("basicdialog"))
+            {
+                GiveBasicDialogAButtonTemplate();
+                var pressed = new List<string>();
+                BasicDialog.Show(game.App.CoroutineRunner, "Leave the race?", false,
+                    new BasicDialog.Button { Text = "Help", Action = () => pressed.Add("help") },
+                    new BasicDialog.Button { Text = "Leave", IsClose = true, Action = () => pressed.Add("leave") });
+                var dialog = game.App.RootUI.Dialogs.CurrentDialog as BasicDialog;
+                Assert.NotNull(dialog);
+
+                Tap(dialog, "Help");
+                Assert.False(dialog.IsClosed);
+                Tap(dialog, "Leave");
+
+                Assert.Equal(new[] { "help", "leave" }, pressed);
+                Assert.True(dialog.IsClosed);
+            }
+        }
+
+        [Fact]
+        public void QueuedMessagesShowOneAfterAnotherAndTheMenuComesBackAfterTheLast()
+        {
+            using (var game = new BootedGame("dialogqueue"))
+            {
+                var root = game.App.RootUI;
+                var menu = root.Dialogs.CurrentDialog;
+                BasicDialog.AppendSequence("Purchase failed");
+                BasicDialog.AppendSequence("Try again later");
+                var first = Shown(game);
+                Assert.NotNull(first);
+                Assert.Single(Object.FindObjectsOfType<BasicDialog>());
+
+                first.CloseFromEscKey();
+                var second = Shown(game, first);
+
+                Assert.NotNull(second);
+                Assert.True(first == null);
+                second.Close();
+                Assert.True(game.Step(() => root.Dialogs.CurrentDialog == menu, 10));
+                Assert.True(menu.gameObject.activeSelf);
+            }
+        }
+
+        static BasicDialog Shown(BootedGame game, BasicDialog after = null)
+        {
+            BasicDialog shown = null;
+            game.Step(() => (shown = game.App.RootUI.Dialogs.CurrentDialog as BasicDialog) != null && shown != after, 10);
+            return shown == after ? null : shown;
         }
 
         [Fact]
         public void ClosingAllDialogsAlsoClosesTheHiddenOnesInTheQueue()
         {
-            var root = MakeRoot();
-            var menu = root.AddDialogPrefab(Prefab<SABaseDialog>("MainMenu"));
-            root.AddDialogPrefab(Prefab<FadingDialog>("Shop", SABaseDialog.QueueBehaviours.QueueHideCurrent));
-            var confirm = root.AddDialogPrefab(Prefab<FadingDialog>("Confirm"));
+            using (var game = new BootedGame("closeall"))
+            {
+                var root = game.App.RootUI;
+                var menu = root.Dialogs.CurrentDialog;
+                var shop = root.AddDialogPrefab(Prefab("Shop", SABaseDialog.QueueBehaviours.QueueHideCurrent));
+                var confirm = root.AddDialogPrefab(Prefab("Confirm"));
 
-            root.Dialogs.CloseAllDialogs();
-            EngineLoop.RunFrames(5);
+                root.Dialogs.CloseAllDialogs();
+                game.Step(() => false, 10);
 
-            Assert.True(menu.IsClosed && confirm.IsClosed);
-            Assert.Empty(root.DialogLayer.GetComponentsInChildren<SABaseDialog>(true));
-            Assert.Null(root.Dialogs.CurrentDialog);
-            Assert.False(root.Dialogs.HasDialog);
+                Assert.True(menu.IsClosed && shop == null && confirm == null);
+                Assert.Empty(root.DialogLayer.GetComponentsInChildren<SABaseDialog>(true));
+                Assert.False(root.Dialogs.HasDialog);
+            }
         }
 
         [Fact]
-        public void ATransitionShownThroughTheRootHoldsTheUIUntilEveryHolderHasReleasedIt()
+        public void ATransitionShownThroughTheRootUIHoldsTheUIUntilEveryHolderHasReleasedIt()
         {
-            var root = MakeRoot();
+            using (var game = new BootedGame("transition"))
+            {
+                var root = game.App.RootUI;
 
-            var loading = root.Transitions.Show();
-            Assert.True(root.InteractionLocked);
-            Assert.True(EngineLoop.RunUntil(() => loading.FadedIn, 60));
-            var saving = root.Transitions.Show();
-            Assert.Same(loading.Parent, saving.Parent);
+                var loading = root.ShowRandomTransition();
+                Assert.True(root.InteractionLocked);
+                Assert.True(game.Step(() => loading.FadedIn, 60));
+                var saving = root.Transitions.Show();
+                Assert.Same(loading.Parent, saving.Parent);
 
-            loading.Release();
-            EngineLoop.RunFrames(10);
-            Assert.True(saving.FadedIn);
-            Assert.True(root.Transitions.Transitioning);
+                loading.Release();
+                game.Step(() => false, 10);
+                Assert.True(saving.FadedIn);
+                Assert.True(root.Transitions.Transitioning);
 
-            saving.Release();
-            Assert.True(EngineLoop.RunUntil(() => root.Transitions.FadedOut, 60));
-            EngineLoop.Step();
-            Assert.Empty(root.TransitionLayer.GetComponentsInChildren<SAUITransition>(true));
-            Assert.False(root.InteractionLocked);
+                saving.Release();
+                Assert.True(game.Step(() => root.Transitions.FadedOut, 60));
+                game.Step(() => false, 1);
+                Assert.Empty(root.TransitionLayer.GetComponentsInChildren<SAUITransition>(true));
+                Assert.False(root.InteractionLocked);
+            }
         }
     }
 }
