@@ -83,8 +83,8 @@ namespace Pangolin.Start
             started.Answer = AnswerFrom(answers);
             EngineLoop.OnUpdate += started.Answer;
             EngineLoop.Scenes["Startup"] = BuildStartup;
-            // App loads Blank before the menu and each race: an empty scene.
-            EngineLoop.Scenes["Blank"] = () => { };
+            // App loads Blank before the menu and each race: the scene's camera (Camera.main, which the race's camera controllers move).
+            EngineLoop.Scenes["Blank"] = () => new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             BuildStartup();
             return started;
         }
