@@ -15,16 +15,25 @@ var game = new GameConfig
     version = Version,
     minimumClientVersion = MinClient,
     maximumClientVersion = MaxClient,
-    // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks).
-    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants(), StartingVehicle_id = "vehicle-1" },
+    // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks) and the fuel keys a new profile
+    // starts with, full (App.StartNewGame spends one a race), each recharging in ten minutes; the top leaderboard's
+    // constants at their defaults (GlobalLeaderboardModel reads its size).
+    GlobalConfig = new GlobalConfig { BalanceConstants = new BalanceConstants(), VideoAdConstants = new VideoAdConstants(), StartingVehicle_id = "vehicle-1",
+        StartingMaxSoftCurrency2 = 5, KeyRechargeSeconds = 600, TopLeaderboardConstants = new TopLeaderboardConstants() },
     SystemConfig = new SystemConfig(),
     NetworkConfig = new NetworkConfig(),
+    // The analytics section at its defaults: a race's end asks it which counts to report (PangolinAppsFlyerAnalytics).
+    AnalyticsConfig = new AnalyticsConfig(),
     PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
     ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1" } },
     // The first mission rank a new profile starts at (PlayerProfile.InitNewProfile; PlayerMissions saves its id).
     // The name rules (3 to 12 characters by default) the name dialog checks a new player's name against.
     NameConfig = new NameConfig(),
     MissionRankDatabase = new[] { new MissionRankTemplate { id = "rank-1" } },
+    // The three transformation vehicles a race's end reports the levels of (PangolinAnalytics.AddVehicleParameters).
+    TransformationVehicleDatabase = new[] { new VehicleTemplate { id = "talon" }, new VehicleTemplate { id = "vulcan" }, new VehicleTemplate { id = "tempest" } },
+    // The league room of the tier a new profile starts in (1): a race takes its rivals and bonus from it.
+    LeagueRoomDatabase = new[] { new LeagueRoomTemplate { id = "league-1", Tier = 1, Entries = new[] { new LeagueRoomEntryTemplate { multiplier = 1 } } } },
 };
 
 // English strings: the texts the code itself falls back to for these ids.
