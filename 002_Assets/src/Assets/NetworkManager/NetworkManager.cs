@@ -338,7 +338,7 @@ public class NetworkManager
             EnqueueRequest(new UpdateProfileAuditCommand(), true);
     }
 
-    // Hands queued commands to the game service, in order, while online and synced.
+    // Hands queued commands to the game service, in order, while online and synced; one to send now takes those before it along.
     private void SendPending()
     {
         if (tornDown || State != NetworkState.Connected || !HaveDoneInitialSync)
@@ -349,7 +349,7 @@ public class NetworkManager
         {
             IAuditCommand cmd = NetworkRequests[0];
             IPersistedNetworkRequest persisted = cmd as IPersistedNetworkRequest;
-            if (persisted != null && !IsForceFlushPending && !sendNow.Contains(cmd) && persisted.ShouldWaitForDispatch())
+            if (persisted != null && !IsForceFlushPending && !NetworkRequests.Exists(sendNow.Contains) && persisted.ShouldWaitForDispatch())
                 break;
 
             NetworkRequests.RemoveAt(0);
