@@ -7,7 +7,8 @@ namespace pelvotro.network
 		DATA_RECEIVED,
 		CANCELLED,
 		Failed,
-		Completed,
-		Error
+		// The names NetworkUtil.IsFinished reads for a call answered or failed: the same states.
+		Completed = DATA_RECEIVED,
+		Error = Failed
 	}
 }
