@@ -68,8 +68,15 @@ public class GlobalLeaderboardModel : IDisposable
         knownHighScore = highScore;
         if (myPosition.HasValue && App.Instance.Network != null && App.Instance.Network.State == NetworkManager.NetworkState.Connected)
         {
-            coroutineRunner.StartCoroutine(FetchRange(0, 0));
+            coroutineRunner.StartCoroutine(FetchRankAfterSend());
         }
+    }
+
+    // A frame on: the profile the save sends (queued once the save is told) goes to the server ahead of the question.
+    private IEnumerator FetchRankAfterSend()
+    {
+        yield return null;
+        yield return FetchRange(0, 0);
     }
 
     // Fetches count entries from offset (and the player's rank), keeping and telling each one.
