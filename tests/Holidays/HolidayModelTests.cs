@@ -1,81 +1,48 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using pelvotro.network;
-using pelvotro.network.proto;
-using pelvotro.pangolin.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
-using pelvotro.pangolin.network;
-using pelvotro.pangolin.Util;
-using pelvotro.rpc;
-using pelvotro.rpc.userservice;
-using Pangolin.Server;
-using TorviNex.NetLib.Utils;
+using pelvotro.pangolin.ui.holiday;
+using Pangolin.Tests.Support;
 using UnityEngine;
+using UnityEngine.UI;
 using valvivex;
 using Xunit;
 
 namespace Pangolin.Tests.Holidays
 {
-    // The holidays, leaderboards and live events through the profile's models and the game's commands, against the
-    // game-server stand-in on loopback; the app holding the profile is not started.
+    // The holidays, leaderboards, league room and live events of the booted game, on App's profile and network against the
+    // server stand-in; the holiday and the event are added to the config the game runs on, dated from now.
     public class HolidayModelTests : IDisposable
     {
-        class Clock : IDateTimeProvider
-        {
-            public DateTime Now;
-            public DateTime GetUtcNow() { return Now; }
-        }
-
-        class Host : MonoBehaviour
-        {
-        }
-
-        readonly GameServer server = GameServer.Start(0);
-        readonly RpcServices services;
-        readonly UserServiceDouble users = new UserServiceDouble();
-        readonly GameServiceDouble game = new GameServiceDouble();
-
-        public HolidayModelTests()
-        {
-            Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(Path.GetTempPath(), "pangolin-holiday-tests"));
-            Directory.CreateDirectory(Application.persistentDataPath);
-            foreach (string file in new[] { "HolidayLeagueRoom", "LeagueRoom" })
-                File.Delete(Path.Combine(Application.persistentDataPath, file));
-            EngineLoop.Reset();
-            GameConfigHandler.Instance.Data.SystemConfig.holidayLeaderboardTimeToLive = new[] { new EnvironmentDuration { value = TimeSpan.FromDays(7) } };
-            services = RpcServices.Create(new RpcServicesConfig
-            {
-                AutoPauseResume = false,
-                NetConfig = new NetworkConfiguration { host = "127.0.0.1", port = server.Port, useSsl = false, retryCount = 0, connectionTimeout = 2000, responseTimeout = 2000 },
-            }, new HandlerDouble());
-            services.Register(users);
-            services.Register(game);
-        }
+        readonly BootedGame game = new BootedGame("holidays");
 
         public void Dispose()
         {
-            typeof(App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            GameConfigHandler.Instance.Data.holidays = new HolidayConfig[0];
-            EngineLoop.Reset();
-            server.Dispose();
+            using (game)
+                Assert.DoesNotContain(game.Log, line => line.Contains("Exception: "));
         }
 
+        PlayerProfile Profile { get { return game.App.Profile; } }
+
+        static StatEntryTO[] Best(long score)
+        {
+            return new[] { new StatEntryTO { Stat = StatType.HighScore, Amount = score } };
+        }
+
+        // A holiday shown from the given time whose stages last a second or so; the first three places win 250 coins.
         HolidayConfig Holiday(DateTime show)
         {
             var holiday = new HolidayConfig
             {
-                id = "spring", showDate = show,
+                id = "spring", showDate = show, flavour = new HolidayFlavour(),
                 timings = new HolidayTimings
                 {
-                    visibleDuration = TimeSpan.FromHours(1), registrationOpenDuration = TimeSpan.FromHours(2), registrationDuration = TimeSpan.FromHours(4),
-                    leaderboardDuration = TimeSpan.FromHours(3), leaderboardStabilization = TimeSpan.FromMinutes(30), resultsDuration = TimeSpan.FromHours(1),
+                    visibleDuration = TimeSpan.FromSeconds(0.5), registrationOpenDuration = TimeSpan.FromSeconds(1.5), registrationDuration = TimeSpan.FromHours(1),
+                    leaderboardDuration = TimeSpan.FromSeconds(1), leaderboardStabilization = TimeSpan.FromSeconds(0.5), resultsDuration = TimeSpan.FromHours(1),
                 },
                 mechanics = new HolidayMechanics
                 {
@@ -90,205 +57,141 @@ namespace Pangolin.Tests.Holidays
                     },
                 },
             };
-            GameConfigHandler.Instance.Data.holidays = new[] { holiday };
-            server.Leaderboards.Config = GameConfigHandler.Instance.Data;
+            var config = GameConfigHandler.Instance.Data;
+            config.holidays = new[] { holiday };
+            config.SystemConfig.holidayLeaderboardTimeToLive = new[] { new EnvironmentDuration { value = TimeSpan.FromDays(7) } };
+            game.Started.Server.Leaderboards.Config = config;
             return holiday;
         }
 
-        // The profile of the app, which is not started, for the player who logged in last.
-        PlayerProfile AppProfile(string clide, params StatEntryTO[] stats)
+        // The reward dialog's claim button, the one part of the dialog the claim waits on.
+        static void RegisterRewardDialog()
         {
-            var util = new PlayerProfileUtil(new pelvotro.eventbus.EventBus());
-            File.Delete(PlayerProfileUtil.ProfilePath);
-            util.LoadFromDisk();
-            UserProfileTO to = util.Profile.PopulateToTO();
-            to.ServerClide = clide;
-            to.Name = "Me";
-            to.Stats = stats;
-            util.Profile.PopulateFromTO(to);
-
-            var go = new GameObject("App");
-            go.SetActive(false);
-            App app = go.AddComponent<App>();
-            app.ProfileUtil = util;
-            typeof(App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, app);
-            return util.Profile;
-        }
-
-        static bool RunUntil(Func<bool> condition, double seconds = 5)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+            Resources.Register("UIPrefabs/HolidayRewardDialog", Resources.CreatePrefab("HolidayRewardDialog", go =>
             {
-                EngineLoop.Step();
-                Thread.Sleep(2);
-            }
-            return condition();
-        }
-
-        string LoginNewPlayer()
-        {
-            if (!services.Connected)
-            {
-                services.Connect();
-                Assert.True(RunUntil(() => services.Connected));
-            }
-            var login = new AllInOneLoginCommand { LoginBy = LoginBy.CINTA };
-            users.ExecuteCoroutine(login);
-            Assert.True(RunUntil(() => login.CallStatus.Status != NetworkCallStatus.New));
-            return login.AuthTicket.Clide;
-        }
-
-        T Run<T>(T command) where T : IRpcCommand
-        {
-            game.Execute(command);
-            Assert.True(RunUntil(() => command.CallStatus.Status != NetworkCallStatus.New));
-            Assert.True(command.HasReceived);
-            return command;
-        }
-
-        static StatEntryTO Stat(StatType stat, long amount)
-        {
-            return new StatEntryTO { Stat = stat, Amount = amount };
+                var claim = new GameObject("Claim", typeof(Button)).AddComponent<ButtonSymbol>();
+                claim.transform.SetParent(go.transform, false);
+                typeof(pelvotro.unityui.UIButtonSymbol).GetField("ButtonObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(claim, claim.GetComponent<Button>());
+                typeof(HolidayRewardDialog).GetField("claimButton", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(go.AddComponent<HolidayRewardDialog>(), claim);
+            }));
         }
 
         [Fact]
         public void AHolidayMovesThroughItsStatesWithTheClockAndItsTierIsClaimedOnce()
         {
-            DateTime show = new DateTime(2026, 3, 1, 12, 0, 0, DateTimeKind.Utc);
-            HolidayConfig holiday = Holiday(show);
-            var clock = new Clock { Now = show.AddHours(-1) };
-            var profile = new PlayerProfile();
-            profile.InitNewProfile();
+            RegisterRewardDialog();
             var seen = new List<string>();
-            profile.EventBus.AddListener<HolidayStateChange>(change => seen.Add(change.oldState + ">" + change.newState));
-            new GameObject("host").AddComponent<Host>().StartCoroutine(profile.Holidays.EventFirerTask(clock));
-            EngineLoop.Step();
+            Profile.EventBus.AddListener<HolidayStateChange>(change => seen.Add(change.oldState + ">" + change.newState));
+            int claims = 0;
+            Profile.EventBus.AddListener<HolidayRewardsClaimed>(claimed => claims++);
+            HolidayConfig holiday = Holiday(DateTime.UtcNow.AddSeconds(2));
+            // The holiday clock found no holiday at boot and looks again 10 s later.
+            EngineLoop.RunFrames(310);
 
-            Action<DateTime> at = time => { clock.Now = time; EngineLoop.Step(); };
-            at(show.AddMinutes(1));
-            at(show.AddHours(1).AddMinutes(1));
-            DateTime groupEnd = holiday.GetHolidayRegistrationOpenEnd() + holiday.timings.leaderboardDuration;
-            profile.Holidays.ReceivedHolidayStart(holiday, "spring-1", groupEnd);
-            EngineLoop.Step();
-            at(holiday.GetHolidayRegistrationOpenEnd().AddMinutes(1));
-            at(groupEnd.AddMinutes(1));
-            Assert.False(profile.Holidays.HaveHolidayToClaim(clock.Now));
-            at(groupEnd.AddMinutes(31));
+            // The menu's holiday button; the holiday menu keeps the app in holiday mode while it is open.
+            game.App.OpenHolidayMenu();
+            Assert.True(game.Step(() => seen.Contains("Visible>Registration"), 3000));
+            Assert.True(game.App.Holidays.InHolidayMode);
+            // The holiday menu's register button.
+            game.App.Holidays.StartHoliday();
+            Assert.True(game.Step(() => Profile.Holidays.IsRegisteredFor(holiday), 500));
+            int coins = Profile.Resources.Get(ResourceType.SoftCurrency1);
+
+            // Once the results are in, the app asks for the final place and shows the reward dialog; the player claims.
+            HolidayRewardDialog dialog = null;
+            Assert.True(game.Step(() => (dialog = UnityEngine.Object.FindObjectOfType<HolidayRewardDialog>()) != null, 3000));
+            dialog.GetComponentInChildren<Button>().onClick.Invoke();
+            Assert.True(game.Step(() => claims == 1 && dialog == null, 500));
 
             Assert.Equal(new[]
             {
                 "Inactive>Visible", "Visible>Registration", "Registration>RegisteredAwaitingStart",
                 "RegisteredAwaitingStart>Running", "Running>CompleteProcessing", "CompleteProcessing>CompleteResults",
             }, seen);
-            Assert.True(profile.Holidays.HaveHolidayToClaim(clock.Now));
+            Assert.Equal(coins + 250, Profile.Resources.Get(ResourceType.SoftCurrency1));
+            Assert.Contains(Profile.Holidays.LeaderboardModel.Entries, entry => entry.Clide == Profile.ServerClide);
+            Assert.False(Profile.Holidays.HaveHolidayToClaim(DateTime.UtcNow));
 
-            int coins = profile.Resources.Get(ResourceType.SoftCurrency1);
-            int claims = 0;
-            profile.EventBus.AddListener<HolidayRewardsClaimed>(claimed => claims++);
-            profile.Holidays.ApplyTierRewards(holiday, 0);
-
-            Assert.Equal((coins + 250, 1), (profile.Resources.Get(ResourceType.SoftCurrency1), claims));
-            Assert.False(profile.Holidays.HaveHolidayToClaim(clock.Now));
-            var reloaded = new PlayerProfile();
-            reloaded.PopulateFromTO(profile.PopulateToTO());
-            Assert.True(reloaded.Holidays.IsRegisteredFor(holiday));
-            Assert.False(reloaded.Holidays.HaveHolidayToClaim(clock.Now));
+            // The holiday menu asks again each time it opens: nothing is left to claim.
+            game.App.Holidays.TryEnqueueClaimRewardTask();
+            game.Step(() => false, 30);
+            Assert.Equal((1, coins + 250), (claims, Profile.Resources.Get(ResourceType.SoftCurrency1)));
         }
 
         [Fact]
-        public void AHolidayLeaderboardFetchedIsRankedWithThePlayersOwnScoreAsItIsNow()
+        public void TheGlobalLeaderboardIsFetchedRankedWithThePlayerInItAndAskedAgainForANewBest()
         {
-            HolidayConfig holiday = Holiday(DateTime.UtcNow.AddHours(-4));
-            LoginNewPlayer();
-            var rival = Run(new StartHolidayCommand(holiday, new UserProfileTO { Name = "Rival", Stats = new[] { Stat(StatType.HolidayScore, 40) } }));
-            string me = LoginNewPlayer();
-            var mine = Run(new StartHolidayCommand(holiday, new UserProfileTO { Stats = new[] { Stat(StatType.HolidayScore, 30) } }));
-            Assert.Equal(rival.LeaderboardGroupId, mine.LeaderboardGroupId);
+            var rival = new OtherPlayer(game);
+            rival.Run(new UpdateLeagueRoomCommand(new LeagueRoomModel(), "league-1", new UserProfileTO { Name = "Rival", Stats = Best(900) }));
+            // A race's end: a best of 500, saved and sent.
+            Profile.UpdateScoreStats(500);
+            game.App.ProfileUtil.SaveAndSend();
+            var positions = new List<int?>();
+            game.App.Bus.AddListener<GlobalLeaderboardMyPositionChanged>(changed => positions.Add(changed.position));
 
-            // A race since: the player has 120 now; the server still ranks them second.
-            PlayerProfile profile = AppProfile(me, Stat(StatType.HolidayScore, 120));
-            profile.Holidays.ReceivedHolidayStart(holiday, mine.LeaderboardGroupId, mine.LeaderboardEndTime.Value);
-            var board = Run(new GetHolidayLeaderboardCommand(mine.LeaderboardGroupId));
-            Assert.Equal(me, board.Entries[1].Clide);
+            // What the leaderboard widget fetches when it shows.
+            GlobalLeaderboardModel board = game.App.GlobalLeaderboard;
+            game.App.CoroutineRunner.StartProfiledCoroutine("GlobalLeaderboard", board.FetchRange(0, 10));
+            Assert.True(game.Step(() => board.GetMyPosition().HasValue, 500));
 
-            var missing = new List<string>();
-            profile.Holidays.LeaderboardModel.GetMissingInfo(board.Entries, missing);
-            profile.Holidays.LeaderboardModel.ReceiveNewData(board.Entries.ToList());
+            Assert.Equal(new[] { (rival.Clide, 900L), (Profile.ServerClide, 500L) }, board.GetRange(0, 10).Select(e => (e.Clide, e.Score)));
+            Assert.Equal("Racer", board.GetRange(1, 1)[0].PlayerInfo.Name);
 
-            List<LeagueRoomEntryModel> entries = profile.Holidays.LeaderboardModel.Entries;
-            Assert.Equal(2, missing.Count);
-            Assert.Equal((me, "Me"), (entries[0].Clide, entries[0].Name));
-            Assert.Equal(new[] { 120L, 40L }, entries.Select(e => e.Score));
-            Assert.Equal(0, profile.Holidays.LeaderboardPosition);
+            Profile.UpdateScoreStats(1000);
+            game.App.ProfileUtil.SaveAndSend();
+            Assert.True(game.Step(() => board.GetMyPosition() == 1, 500));
+            Assert.Equal(new int?[] { 2, 1 }, positions);
         }
 
         [Fact]
         public void ALeagueRoomEntryIsUpdatedAfterARace()
         {
-            LoginNewPlayer();
-            Run(new UpdateLeagueRoomCommand(new LeagueRoomModel(), "tier-1", new UserProfileTO { Name = "Rival", Stats = new[] { Stat(StatType.HighScore, 800) } }));
-            string me = LoginNewPlayer();
-            PlayerProfile profile = AppProfile(me, Stat(StatType.HighScore, 500));
-            var room = new LeagueRoomModel();
+            var rival = new OtherPlayer(game);
+            rival.Run(new UpdateLeagueRoomCommand(new LeagueRoomModel(), "league-1", new UserProfileTO { Name = "Rival", Stats = Best(800) }));
+            LeagueRoomModel room = game.App.Network.LeagueRoom;
             var told = new List<List<LeagueRoomEntryModel>>();
             room.RefreshLeagueRoomEntries.AddListener(told.Add);
+            // The menu's league leaderboard asks for the room when it shows.
+            game.App.Network.RefreshLeaderboardData();
+            Assert.True(game.Step(() => told.Count == 1, 500));
+            Assert.Equal(new[] { (rival.Clide, 800L), (Profile.ServerClide, 0L) }, room.Entries.Select(e => (e.Clide, e.Score)));
 
-            Run(new UpdateLeagueRoomCommand(room, "tier-1", profile.PopulateToTO()));
-            Assert.Equal(new[] { 800L, 500L }, room.Entries.Select(e => e.Score));
-            Assert.Equal(me, room.Entries[1].Clide);
+            // A race ends with a best of 1000 (GameRunner's end stats, App.GameEnded's save and send); back at the menu the room is asked for again.
+            Profile.UpdateScoreStats(1000);
+            game.App.ProfileUtil.SaveAndSend();
+            game.App.Network.RefreshLeaderboardData();
+            Assert.True(game.Step(() => told.Count == 2, 500));
 
-            // The race ends with a new best; offline, the room kept ranks the player by it; online the server does too.
-            profile.UpdateScoreStats(1000);
-            room.SetLeagueRoom(null);
-            Assert.Equal((me, 1000L), (room.Entries[0].Clide, room.Entries[0].Score));
-            Run(new UpdateLeagueRoomCommand(room, "tier-1", profile.PopulateToTO()));
-
-            Assert.Equal(new[] { 1000L, 800L }, room.Entries.Select(e => e.Score));
-            Assert.Equal(3, told.Count);
+            Assert.Equal(new[] { (Profile.ServerClide, 1000L), (rival.Clide, 800L) }, room.Entries.Select(e => (e.Clide, e.Score)));
+            Assert.Equal("Racer", room.Entries[0].PlayerInfo.Name);
         }
 
         [Fact]
-        public void AnEventMissionStartedAndCompletedReachesTheServerAfterBeingKeptOnTheDevice()
+        public void ALiveEventsMissionIsStartedAndCompletedOnTheServer()
         {
-            LoginNewPlayer();
-            var started = new StartEventMissionRpcCommand();
-            started.Load(ProtoItem.FromBytes<PersistedStartEventMission>(new StartEventMissionRpcCommand("spring-event", "mission-1").Save().ToBytes()));
-            Run(started);
+            var config = GameConfigHandler.Instance.Data;
+            var mission = new MissionTemplate { id = "collect-1", MissionCategory = MissionCategoryType.Event, Stat = StatType.PickupsCollected, Amount = 1 };
+            long now = DateTime.UtcNow.DateTimeToUnixMs();
+            var live = new EventTemplate { id = "spring-event", Enabled = true, ShowDateMsecs = now - 60000, StartDateMsecs = now - 60000, EndDateMsecs = now + 3600000, HideDateMsecs = now + 7200000 };
+            live.EventMissions = new[] { mission };
+            config.MissionDatabase = config.MissionDatabase.Concat(new[] { mission }).ToArray();
+            config.EventDatabase = new[] { live };
+            config.FeatureFlagDatabase = new[] { new FeatureFlag { id = "feature-live-events", enabled = true } };
 
-            var done = new CompleteEventMissionRpcCommand("spring-event", "mission-1");
-            done.SetProfile(new UserProfileTO { Events = new[] { new EventEntryTO { ActiveEvent = "spring-event", CompletedMissions = new[] { "mission-1" } } } });
-            var completed = new CompleteEventMissionRpcCommand();
-            completed.Load(ProtoItem.FromBytes<PersistedCompleteEventMission>(done.Save().ToBytes()));
-            Run(completed);
+            // What the app does on its way back to the menu: the event starts (the server allows it) with its first mission.
+            Profile.Events.CheckEvents();
+            Assert.True(game.Step(() => game.Started.Server.Received.Contains("gameservice StartEventMission"), 500));
+            Assert.Equal(mission.id, Profile.Events.ActiveMission.Template.id);
 
-            Assert.Equal(new[] { "gameservice StartEventMission", "gameservice CompleteEventMission" }, server.Received.Where(r => r.Contains("EventMission")));
-            UserProfileTO kept = ProtoItem.FromBytes<UserProfileTO>(server.Accounts.Single().profile);
-            Assert.Equal(new[] { "mission-1" }, kept.Events[0].CompletedMissions);
-        }
+            // A pickup collected in a race completes it; the player claims it on the missions menu.
+            Profile.Stats.Add(StatType.PickupsCollected);
+            Assert.True(Profile.Events.ActiveMission.Entry.Complete);
+            Assert.Equal(PlayerMissions.ResolveMissionResult.Success, Profile.Missions.ResolveMission(Profile.Events.ActiveMission));
+            Assert.True(game.Step(() => game.Started.Server.Received.Contains("gameservice CompleteEventMission"), 500));
 
-        class HandlerDouble : IRpcServicesHandler
-        {
-            public string AppVersion { get { return "1.0"; } }
-            public void OnNetworkConnected() { }
-            public void OnNetworkDisconnected() { }
-            public void OnNetworkError(NetworkErrorType errorType) { }
-            public void PopulateClientServerHeader(ClientServerMessageHeader header) { }
-            public void ReceivedUnhandledError(RpcError error) { throw new InvalidOperationException(error.message); }
-            public bool ReceiveServerClientHeader(ServerClientMessageHeader header) { return header.status == GatewayStatus.GW_OK; }
-        }
-
-        class UserServiceDouble : AbstractUserService
-        {
-            protected override bool ReceivedResponseHeader(BaseResp header) { return header.status == ReqRepStatus.OK; }
-        }
-
-        class GameServiceDouble : AbstractRpcService<ResponseHeader, ResponseHeader, ResponseHeader, ResponseHeader>
-        {
-            public override string ServiceName { get { return "gameservice"; } }
-            protected override void PopulateBatchRequestHeader(ResponseHeader header) { }
-            protected override bool ReceivedBatchResponseHeader(ResponseHeader header) { return true; }
-            protected override bool ReceivedResponseHeader(ResponseHeader header) { return true; }
+            Assert.Equal(new[] { "gameservice StartEventMission", "gameservice CompleteEventMission" }, game.Started.Server.Received.Where(r => r.Contains("EventMission")));
+            Assert.Equal(new[] { mission.id }, Profile.Events.EventLog.Single(e => e.ActiveEvent == live.id).CompletedMissions);
+            Assert.Null(Profile.Events.ActiveMission);
         }
     }
 }

@@ -1,127 +1,113 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
-using pelvotro.servertime;
+using Pangolin.Start;
+using Pangolin.Tests.Support;
 using UnityEngine;
 using Xunit;
 using ConfigWeaponSystem = pelvotro.pangolin.config.WeaponSystem;
 
 namespace Pangolin.Tests.Race
 {
-    // A race as App.StartNewGameTask runs it: GameRunner.RunGame over a session wired as GameRunner.CreateGame wires
-    // it, less the views and HUDs (their prefabs are art the engine stand-in doesn't have). What a HUD or a view does
-    // (StartingHUD starting the race, a view reporting a touch) the tests do through the same calls.
+    // A race from the booted main menu, on App's profile, bus, coroutine runner and league room. App.StartNewGame can't
+    // run one here: GameRunner.CreateGame makes the player's car view (VehicleView.MakeView: the car's prefab placeholder
+    // has no sprite or damage collider) and then the HUDs and overlays from their prefabs, whose placeholders lack their
+    // serialized parts. So StartRace does what StartNewGameTask and CreateGame do less the transition, the views and the
+    // HUDs; what a HUD does (StartingHUD starting the race, FinishedHUD leaving it) and what a view reports (a collider
+    // touching a car) the tests do through the same calls. Any exception the game logs fails a test.
     public class RaceTests : IDisposable
     {
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        readonly pelvotro.eventbus.EventBus appBus = new pelvotro.eventbus.EventBus("Master");
+        readonly BootedGame game = new BootedGame("race");
         readonly List<string> states = new List<string>();
-        readonly PlayerProfile profile;
-        readonly App app;
-        readonly VehicleTemplate car = new VehicleTemplate { id = "car", health = 3, speed = 600, worldSize = 100, collisionDamage = 1,
-            activeBuff = new BuffTemplate { id = "driving", scoreModifier = 1, lifeTimeType = BuffLifetimeType.Permanent } };
-        readonly ZoneTemplate zone;
+        readonly VehicleTemplate car;
         GameSessionModel session;
 
         public RaceTests()
         {
-            EngineLoop.Reset();
-            Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(Path.GetTempPath(), "pangolin-race-tests"));
-            File.Delete(PlayerProfileUtil.ProfilePath);
-            ServerTime.Instance = new BasicServerTime();
-
+            // The starting car as a race tunes it (health, speed, a driving buff that scores the distance), a continue's cost.
             var config = GameConfigHandler.Instance.Data;
-            zone = new ZoneTemplate { id = "city", chunks = new[] { new RoadChunkTemplate { id = "road", length = 400, weighting = 1 } }, overlays = new RoadChunkTemplate[0], Fauna = new ZoneFaunaTemplate { id = "traffic" } };
-            config.ZoneDatabase = new[] { zone };
-            config.PlayerVehicleDatabase = new[] { car };
-            config.TransformationVehicleDatabase = new[] { new VehicleTemplate { id = "t1" }, new VehicleTemplate { id = "t2" }, new VehicleTemplate { id = "t3" } };
-            config.GlobalConfig.BalanceConstants = new BalanceConstants { ContinueCosts = new[] { new Resource { type = ResourceType.PremiumCurrency, amount = 50 } } };
-            config.PlayerLevelDatabase = new[] { new PlayerLevelTemplate { Level = 1, XpRequired = 0 }, new PlayerLevelTemplate { Level = 2, XpRequired = 200 } };
-
-            var util = new PlayerProfileUtil(appBus);
-            util.LoadFromDisk();
-            profile = util.Profile;
-            var vehicle = new VehicleProfileTO { id = "mine", Template = car.id };
-            profile.Garage.vehicles.Add(vehicle);
-            profile.Garage.SetCurrentVehicle(vehicle);
-            config.LeagueRoomDatabase = new[] { new LeagueRoomTemplate { Tier = profile.LeagueTier, Entries = new[] { new LeagueRoomEntryTemplate { multiplier = 1 } } } };
-
-            // The app as far as a race needs it: its profile, coroutine runner and race bookkeeping; not its start-up.
-            app = new GameObject("App").AddComponent<App>();
-            app.enabled = false;
-            app.ProfileUtil = util;
-            typeof(App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, app);
-            typeof(App).GetProperty("CoroutineRunner").SetValue(app, new GameObject("Runner").AddComponent<PangolinCoroutineRunner>());
-            foreach (var handler in new[] { "GameStarted", "GameEnded" })
-                appBus.AddListener<GameStateChange>((Action<GameStateChange>)Delegate.CreateDelegate(typeof(Action<GameStateChange>), app, handler));
-            appBus.AddListener<GameStateChange>(e => states.Add(e.oldState + ">" + e.newState));
+            car = config.GetPlayerVehicleDatabaseById(config.GlobalConfig.StartingVehicle_id);
+            car.health = 3;
+            car.speed = 600;
+            car.worldSize = 100;
+            car.activeBuff = new BuffTemplate { id = "driving", scoreModifier = 1, lifeTimeType = BuffLifetimeType.Permanent };
+            config.ZoneDatabase[0].chunks = new[] { new RoadChunkTemplate { id = "road", length = 400, weighting = 1 } };
+            config.GlobalConfig.DistanceScoreMod = 1;
+            config.GlobalConfig.BalanceConstants.ContinueCosts = new[] { new Resource { type = ResourceType.PremiumCurrency, amount = 50 } };
+            game.App.Bus.AddListener<GameStateChange>(e => states.Add(e.oldState + ">" + e.newState));
         }
 
         public void Dispose()
         {
-            typeof(App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            using (game)
+                Assert.DoesNotContain(game.Log, line => line.Contains("Exception: "));
         }
 
-        // GameRunner.CreateGame's wiring of the session, strategies and entity lists; then RunGame, and the start.
-        void StartRace(RivalTracker rivals = null, LeagueRoomModel leagueRoom = null)
+        PlayerProfile Profile { get { return game.App.Profile; } }
+
+        void StartRace()
         {
-            session = new GameSessionModel(profile, profile.Buffs.GetActiveBuffs(), new App.RaceSettingOverrides { ZoneTemplate = zone });
+            // The menu's league leaderboard asks for the room when it shows (LeaderboardWidget.OnEnable); the blank menu has none.
+            game.App.Network.RefreshLeaderboardData();
+            string me = Profile.GetServerOrLocalClide();
+            Assert.True(game.Step(() => game.App.Network.LeagueRoom.Entries.Exists(e => e.Clide == me), 300));
+
+            Assert.True(Profile.Resources.SpendKey());
+            game.App.LoadRaceScene();
+            EngineLoop.Step();
             var runner = new GameObject("GameRunner").AddComponent<GameRunner>();
+            typeof(App).GetField("gameRunner", Private).SetValue(game.App, runner);
+            session = new GameSessionModel(Profile, Profile.Buffs.GetActiveBuffs(), game.App.RaceOverrides);
             typeof(GameRunner).GetProperty("GameSession").SetValue(runner, session);
             typeof(GameRunner).GetField("ViewManager", Private).SetValue(runner, new GameObject("ViewManager").AddComponent<ViewManager>());
-            typeof(GameRunner).GetField("CameraController", Private).SetValue(runner, new FixedCameraController(session, new GameObject("Camera").AddComponent<Camera>(), null));
-            Hook(session.OnVehicleCreated, runner, "OnVehicleCreated");
-            Hook(session.OnVehicleDestroyed, runner, "OnVehicleDestroyed");
-            Hook(session.OnProjectileCreated, runner, "OnProjectileCreated");
-            Hook(session.OnProjectileDestroyed, runner, "OnProjectileDestroyed");
-            Hook(session.OnPickupCreated, runner, "OnPickupCreated");
-            Hook(session.OnPickupDestroyed, runner, "OnPickupDestroyed");
-            Hook(session.OnObstacleCreated, runner, "OnObstacleCreated");
-            Hook(session.OnObstacleDestroyed, runner, "OnObstacleDestroyed");
-            Hook(session.OnStateChanged, runner, "OnStateChanged");
-            Hook(session.OnPlayerSpawned, runner, "OnPlayerSpawned");
-            var tickables = (List<ITickable>)typeof(GameRunner).GetField("TickableEntities", Private).GetValue(runner);
+            typeof(GameRunner).GetField("CameraController", Private).SetValue(runner, new FixedCameraController(session, Camera.main, null));
+            foreach (string name in new[] { "RoadChunkCreated", "RoadChunkDestroyed", "RoadOverlayCreated", "RoadOverlayDestroyed", "VehicleCreated",
+                "VehicleDestroyed", "DroneCreated", "DroneDestroyed", "ProjectileCreated", "ProjectileDestroyed", "PickupCreated", "PickupDestroyed",
+                "ObstacleCreated", "ObstacleDestroyed", "StateChanged", "PlayerSpawned" })
+            {
+                object command = typeof(GameSessionModel).GetField("On" + name).GetValue(session);
+                MethodInfo handler = typeof(GameRunner).GetMethod("On" + name, Private);
+                Type action = typeof(Action<>).MakeGenericType(handler.GetParameters()[0].ParameterType);
+                command.GetType().GetMethod("AddListener").Invoke(command, new object[] { Delegate.CreateDelegate(action, runner, handler) });
+            }
 
+            // The strategies CreateGame ticks, less the traffic's random spawns: the road holds what a test puts on it.
             session.InputController = new PlayerInputController();
             session.InputController.Init(session);
             session.WorldBuilderStrategy = new WorldBuilderStrategy();
             session.WorldBuilderStrategy.Init(session);
+            session.RivalTracking = new RivalTracker();
+            session.RivalTracking.Init(session, game.App.Network.LeagueRoom);
             session.PickupSpawnStrategy = new PickupSpawnerStrategy();
             session.PickupSpawnStrategy.Init(session);
             session.ScoreTracking = new ScoreTracker();
             session.ScoreTracking.Init(session);
-            tickables.AddRange(new ITickable[] { session.InputController, session.WorldBuilderStrategy, session.PickupSpawnStrategy, session.ScoreTracking });
-            if (rivals != null)
-            {
-                session.RivalTracking = rivals;
-                rivals.Init(session, leagueRoom);
-                tickables.Add(rivals);
-            }
+            var tickables = (List<ITickable>)typeof(GameRunner).GetField("TickableEntities", Private).GetValue(runner);
+            tickables.AddRange(new ITickable[] { session.InputController, session.WorldBuilderStrategy, session.RivalTracking, session.PickupSpawnStrategy, session.ScoreTracking });
 
             session.SpawnPlayer();
             session.SetState(GameSessionModel.GameState.Starting);
-            EngineLoop.Step();
-            runner.StartCoroutine(runner.RunGame());
-
+            game.App.CoroutineRunner.StartProfiledCoroutine("RunGame", runner.RunGame());
             EngineLoop.RunFrames(10);
             Assert.True(session.PlayerVehicle.IsActive);
             session.SetState(GameSessionModel.GameState.Playing);
-        }
-
-        static void Hook<T>(Command<T> command, GameRunner runner, string method)
-        {
-            command.AddListener((Action<T>)Delegate.CreateDelegate(typeof(Action<T>), runner, method));
         }
 
         void Crash()
         {
             var wall = session.CreateObstacleModel(new ObstacleTemplate { id = "wall", damage = 10, health = 1, healthType = HealthType.Fixed }, 0, 100, false, 0);
             session.CollisionObstacleHitsVehicle(wall, session.PlayerVehicle, Vector3.zero);
+        }
+
+        void Finish()
+        {
+            Crash();
+            Assert.True(EngineLoop.RunUntil(() => session.State == GameSessionModel.GameState.Finished, 120));
         }
 
         [Fact]
@@ -133,22 +119,22 @@ namespace Pangolin.Tests.Race
             EngineLoop.RunFrames(30);
             Assert.True(driven > 0 && session.DistanceTravelled > driven);
 
-            Crash();
-            Assert.True(EngineLoop.RunUntil(() => session.State == GameSessionModel.GameState.Finished, 120));
+            Finish();
             float atTheEnd = session.DistanceTravelled;
             EngineLoop.RunFrames(10);
 
             Assert.Equal(atTheEnd, session.DistanceTravelled);
             Assert.DoesNotContain(session.PlayerVehicle, session.Vehicles);
-            Assert.Equal(1, profile.Stats.Get(StatType.TimesDied));
-            Assert.Equal(1, profile.Stats.Get(StatType.GamesPlayed));
+            Assert.Equal((1L, 1L, 1L), (Profile.Stats.Get(StatType.TimesDied), Profile.Stats.Get(StatType.GamesPlayed), Profile.Stats.Get(StatType.ObstaclesDestroyed)));
+            Assert.Equal(session.TotalScore, Profile.Stats.Get(StatType.HighScore));
+            Assert.Equal(Profile.Resources.MaxKeys - 1, Profile.Resources.Get(ResourceType.SoftCurrency2));
             Assert.Equal(new[] { "Invalid>Initialising", "Initialising>Starting", "Starting>Playing", "Playing>Finished" }, states);
         }
 
         [Fact]
         public void AContinuePaysItsCostAndPutsThePlayerBackOnTheRoad()
         {
-            profile.Resources.Set(ResourceType.PremiumCurrency, 60, RewardTerminal.Cheat);
+            Profile.Resources.Set(ResourceType.PremiumCurrency, 60, RewardTerminal.Cheat);
             StartRace();
             var crashed = session.PlayerVehicle;
             Crash();
@@ -160,9 +146,7 @@ namespace Pangolin.Tests.Race
             Assert.Equal(GameSessionModel.GameState.Playing, session.State);
             Assert.NotSame(crashed, session.PlayerVehicle);
             Assert.True(session.PlayerVehicle.Health.IsAlive && session.PlayerVehicle.IsActive);
-            Assert.Equal(10, profile.Resources.Get(ResourceType.PremiumCurrency));
-            Assert.Equal(1, session.ContinueCount);
-            Assert.Equal(1, profile.Stats.Get(StatType.Continues));
+            Assert.Equal((10, 1, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), session.ContinueCount, Profile.Stats.Get(StatType.Continues)));
         }
 
         [Fact]
@@ -170,33 +154,55 @@ namespace Pangolin.Tests.Race
         {
             var gun = new WeaponTemplate { id = "gun", type = WeaponType.Projectile, rateOfFire = 4, numShots = 1, baseDamage = 5, projectile = new ProjectileTemplate { id = "bullet", speed = 1500, allowedHits = 1 } };
             car.weaponSystem = new ConfigWeaponSystem { weaponHardpoints = new[] { new WeaponHardpointItem { launchType = LaunchType.Fixed, weaponProgression = new WeaponProgressionTemplate { id = "guns", weaponLevels = new[] { new WeaponProgressionItem { weapon = gun } } } } } };
-            var target = new VehicleTemplate { id = "van", health = 5, healthType = HealthType.Fixed, worldSize = 100 };
             StartRace();
-            var van = session.CreateVehicleModel(target, null, Teams.Enemy, new BaseVehicleController(), false, false, null);
+            var van = session.CreateVehicleModel(new VehicleTemplate { id = "van", health = 5, healthType = HealthType.Fixed, worldSize = 100 }, null, Teams.Enemy, new BaseVehicleController(), false, false, null);
             van.Runner.Distance = 800;
 
             Assert.True(EngineLoop.RunUntil(() => session.Projectiles.Count > 0, 30));
             var bullet = session.Projectiles[0];
             Assert.True(bullet.Runner.Distance > session.PlayerVehicle.Runner.Distance);
+            // What the bullet's view reports when its collider meets the van's.
             bullet.Controller.CollisionEventFromView(van, new Vector3(0, 800, 0));
             EngineLoop.RunFrames(2);
 
             Assert.False(van.Health.IsAlive);
             Assert.DoesNotContain(van, session.Vehicles);
             Assert.DoesNotContain(bullet, session.Projectiles);
-            Assert.Equal(1, profile.Stats.Get(StatType.VehiclesDestroyed));
-            Assert.Equal(1, profile.Stats.Get(StatType.ShotsHit));
+            Assert.Equal((1L, 1L), (Profile.Stats.Get(StatType.VehiclesDestroyed), Profile.Stats.Get(StatType.ShotsHit)));
+        }
+
+        PickupModel Collect(PickupProgressionItem level)
+        {
+            var pickup = session.CreatePickupModel(new PickupTemplate { id = "pickup", pickupLevels = new[] { level } });
+            // The pickup's view reports the car touching it, twice over two colliders.
+            pickup.Controller.CollisionEventFromView(session.PlayerVehicle, Vector3.zero);
+            pickup.Controller.CollisionEventFromView(session.PlayerVehicle, Vector3.zero);
+            EngineLoop.Step();
+            return pickup;
         }
 
         PickupModel CollectCoins(int amount)
         {
             var magnet = new BuffTemplate { id = "magnet", magnet = true, lifeTimeType = BuffLifetimeType.Timed, duration = 5 };
-            var coins = new PickupTemplate { id = "coins", pickupLevels = new[] { new PickupProgressionItem { resource = new Resource { type = ResourceType.SoftCurrency1, amount = amount }, buff = magnet } } };
-            var pickup = session.CreatePickupModel(coins);
-            pickup.Controller.CollisionEventFromView(session.PlayerVehicle, Vector3.zero);
-            pickup.Controller.CollisionEventFromView(session.PlayerVehicle, Vector3.zero);
-            EngineLoop.Step();
-            return pickup;
+            return Collect(new PickupProgressionItem { resource = new Resource { type = ResourceType.SoftCurrency1, amount = amount }, buff = magnet });
+        }
+
+        // Shots are reported against vehicles only (BulletView, ProjectileController); what clears an obstacle off the
+        // road is ramming it (the crash above) or a screen wipe: a pickup's buff that, when it ends, kills what is on screen.
+        [Fact]
+        public void AScreenWipeEndingDestroysTheObstacleOnScreen()
+        {
+            StartRace();
+            var cones = session.CreateObstacleModel(new ObstacleTemplate { id = "cones", health = 1, healthType = HealthType.Fixed }, 0, 800, false, 0);
+            Collect(new PickupProgressionItem { buff = new BuffTemplate { id = "wipe", screenWipe = true, lifeTimeType = BuffLifetimeType.Timed, duration = 0.5f } });
+            EngineLoop.RunFrames(5);
+            Assert.Contains(cones, session.Obstacles);
+
+            EngineLoop.RunFrames(20);
+
+            Assert.False(cones.Health.IsAlive);
+            Assert.DoesNotContain(cones, session.Obstacles);
+            Assert.Equal(1, Profile.Stats.Get(StatType.ObstaclesDestroyed));
         }
 
         [Fact]
@@ -208,47 +214,47 @@ namespace Pangolin.Tests.Race
             Assert.Equal(10, session.SessionResources.Get(ResourceType.SoftCurrency1));
             Assert.True(session.PlayerVehicle.Buffs.Magnet);
             Assert.DoesNotContain(pickup, session.Pickups);
-            Assert.Equal(1, profile.Stats.Get(StatType.PickupsCollected));
+            Assert.Equal(1, Profile.Stats.Get(StatType.PickupsCollected));
         }
 
         [Fact]
-        public void WhatTheRaceCollectedIsAddedToTheProfileWhenTheRaceEnds()
+        public void WhatTheRaceCollectedIsAddedToTheProfileWhenTheRaceEndsAndTheMenuIsBack()
         {
-            int before = profile.Resources.Get(ResourceType.SoftCurrency1);
+            int before = Profile.Resources.Get(ResourceType.SoftCurrency1);
             StartRace();
             CollectCoins(10);
-            Crash();
-            Assert.True(EngineLoop.RunUntil(() => session.State == GameSessionModel.GameState.Finished, 120));
-            Assert.Equal(before, profile.Resources.Get(ResourceType.SoftCurrency1));
-            Assert.Equal(1, profile.Stats.Get(StatType.PickupsCollected, StatScopeType.Race));
+            Finish();
+            Assert.Equal(before, Profile.Resources.Get(ResourceType.SoftCurrency1));
+            Assert.Equal(1, Profile.Stats.Get(StatType.PickupsCollected, StatScopeType.Race));
 
+            // FinishedHUD's way out of the race.
             session.SetState(GameSessionModel.GameState.Terminated);
 
-            Assert.Equal(before + 10, profile.Resources.Get(ResourceType.SoftCurrency1));
-            Assert.Equal(0, profile.Stats.Get(StatType.PickupsCollected, StatScopeType.Race));
+            Assert.Equal(before + 10, Profile.Resources.Get(ResourceType.SoftCurrency1));
+            Assert.Equal(0, Profile.Stats.Get(StatType.PickupsCollected, StatScopeType.Race));
+            Assert.True(game.Step(() => Program.ReachedMainMenu(), 300));
+            Assert.False(game.App.IsGameActive);
         }
 
         [Fact]
         public void ARivalTheScorePassesIsRecordedOnceWithItsXP()
         {
-            GameConfigHandler.Instance.Data.GlobalConfig.DistanceScoreMod = 1;
-            GameConfigHandler.Instance.Data.GlobalConfig.BalanceConstants.XPBalanceTable = new[] { new XPBalanceTableItem { levelDifferential = 0, xpModifier = 0.25f } };
-            var room = new LeagueRoomModel();
-            room.SetLeagueRoom(new LeagueRoomTO { Entries = new[]
-            {
-                new LeagueRoomEntryTO { Clide = "rival", Score = 50, PlayerInfo = new LeagueRoomPlayerInfoTO { Level = 1 } },
-                new LeagueRoomEntryTO { Clide = profile.GetServerOrLocalClide(), Score = 0, PlayerInfo = new LeagueRoomPlayerInfoTO() },
-            } });
+            var config = GameConfigHandler.Instance.Data;
+            config.PlayerLevelDatabase = new[] { new PlayerLevelTemplate { Level = 1, XpRequired = 0 }, new PlayerLevelTemplate { Level = 2, XpRequired = 200 } };
+            config.GlobalConfig.BalanceConstants.XPBalanceTable = new[] { new XPBalanceTableItem { levelDifferential = 0, xpModifier = 0.25f } };
+            // Another player of the same league with a best of 50.
+            var rival = new OtherPlayer(game);
+            rival.Run(new UpdateLeagueRoomCommand(new LeagueRoomModel(), "league-1",
+                new UserProfileTO { Name = "Rival", Stats = new[] { new StatEntryTO { Stat = StatType.HighScore, Amount = 50 } } }));
 
-            StartRace(new RivalTracker(), room);
+            StartRace();
             Assert.Empty(session.RivalsBeaten);
             EngineLoop.RunFrames(10);
 
             var beaten = Assert.Single(session.RivalsBeaten);
-            Assert.Equal("rival", beaten.EntryModel.Clide);
+            Assert.Equal(rival.Clide, beaten.EntryModel.Clide);
             Assert.True(session.TotalScore >= 50);
-            Assert.Equal(50, beaten.XP);
-            Assert.Equal(50, session.SessionResources.Get(ResourceType.Xp));
+            Assert.Equal((50, 50), (beaten.XP, session.SessionResources.Get(ResourceType.Xp)));
         }
     }
 }
