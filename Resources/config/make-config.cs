@@ -15,13 +15,14 @@ var game = new GameConfig
     version = Version,
     minimumClientVersion = MinClient,
     maximumClientVersion = MaxClient,
-    // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks); the fuel keys a new profile starts
-    // full of, one spent a race, and the seconds each takes to recharge (PlayerResources).
+    // The starting vehicle every profile is given (PlayerGarage.ProcessAutoUnlocks) and the fuel keys a new profile
+    // starts with, full (App.StartNewGame spends one a race), each recharging in ten minutes (PlayerResources); the top
+    // leaderboard's constants at their defaults (GlobalLeaderboardModel reads its size).
     // The video ads' zones (AddImplementation_UnityAds asks the ads SDK for them); the feature is on below.
     GlobalConfig = new GlobalConfig
     {
         BalanceConstants = new BalanceConstants(), StartingVehicle_id = "vehicle-1",
-        StartingMaxSoftCurrency2 = 3, KeyRechargeSeconds = 600,
+        StartingMaxSoftCurrency2 = 5, KeyRechargeSeconds = 600, TopLeaderboardConstants = new TopLeaderboardConstants(),
         VideoAdConstants = new VideoAdConstants { UnityAdsRewardedVideoZoneName = "rewardedVideo", UnityAdsInterstitialZoneName = "video" },
     },
     FeatureFlagDatabase = new[] { new FeatureFlag { id = "feature-videoads", enabled = true } },
@@ -30,6 +31,8 @@ var game = new GameConfig
     InAppPurchaseChestDatabase = new[] { new InAppPurchaseChestTemplate { id = "gems-small-chest", sku_id = "gems-small", chest_id = "gems" } },
     SystemConfig = new SystemConfig(),
     NetworkConfig = new NetworkConfig(),
+    // The analytics section at its defaults: a race's end asks it which counts to report (PangolinAppsFlyerAnalytics).
+    AnalyticsConfig = new AnalyticsConfig(),
     PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
     ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1" } },
     // The first mission rank a new profile starts at (PlayerProfile.InitNewProfile; PlayerMissions saves its id).
@@ -38,6 +41,10 @@ var game = new GameConfig
     MissionRankDatabase = new[] { new MissionRankTemplate { id = "rank-1" } },
     // The alliance rules PlayerAlliance reads (cache ages; no cost set: creating an alliance is free).
     AllianceConfig = new AllianceConfig(),
+    // The three transformation vehicles a race's end reports the levels of (PangolinAnalytics.AddVehicleParameters).
+    TransformationVehicleDatabase = new[] { new VehicleTemplate { id = "talon" }, new VehicleTemplate { id = "vulcan" }, new VehicleTemplate { id = "tempest" } },
+    // The league room of the tier a new profile starts in (1): a race takes its rivals and bonus from it.
+    LeagueRoomDatabase = new[] { new LeagueRoomTemplate { id = "league-1", Tier = 1, Entries = new[] { new LeagueRoomEntryTemplate { multiplier = 1 } } } },
 };
 
 // English strings: the texts the code itself falls back to for these ids.
