@@ -12,6 +12,7 @@ using pelvotro.rpc.userservice;
 using TorviNex.NetLib.Utils;
 using Pangolin.Server;
 using UnityEngine;
+using Pangolin.Tests.Support;
 using Xunit;
 
 namespace Pangolin.Tests.Holidays
@@ -22,8 +23,8 @@ namespace Pangolin.Tests.Holidays
     {
         readonly GameServer server = GameServer.Start(0);
         readonly RpcServices services;
-        readonly UserServiceDouble users = new UserServiceDouble();
-        readonly GameServiceDouble game = new GameServiceDouble();
+        readonly OtherPlayer.UserService users = new OtherPlayer.UserService();
+        readonly OtherPlayer.GameService game = new OtherPlayer.GameService();
         readonly HolidayConfig holiday;
 
         public HolidayServiceTests()
@@ -33,7 +34,7 @@ namespace Pangolin.Tests.Holidays
             {
                 AutoPauseResume = false,
                 NetConfig = new NetworkConfiguration { host = "127.0.0.1", port = server.Port, useSsl = false, retryCount = 0, connectionTimeout = 2000, responseTimeout = 2000 },
-            }, new HandlerDouble());
+            }, new OtherPlayer.Handler());
             services.Register(users);
             services.Register(game);
 
@@ -153,30 +154,6 @@ namespace Pangolin.Tests.Holidays
 
             Assert.True(string.IsNullOrEmpty(late.LeaderboardGroupId));
             Assert.Null(late.LeaderboardEndTime);
-        }
-
-        class HandlerDouble : IRpcServicesHandler
-        {
-            public string AppVersion { get { return "1.0"; } }
-            public void OnNetworkConnected() { }
-            public void OnNetworkDisconnected() { }
-            public void OnNetworkError(NetworkErrorType errorType) { }
-            public void PopulateClientServerHeader(ClientServerMessageHeader header) { }
-            public void ReceivedUnhandledError(RpcError error) { throw new InvalidOperationException(error.message); }
-            public bool ReceiveServerClientHeader(ServerClientMessageHeader header) { return header.status == GatewayStatus.GW_OK; }
-        }
-
-        class UserServiceDouble : AbstractUserService
-        {
-            protected override bool ReceivedResponseHeader(BaseResp header) { return header.status == ReqRepStatus.OK; }
-        }
-
-        class GameServiceDouble : AbstractRpcService<ResponseHeader, ResponseHeader, ResponseHeader, ResponseHeader>
-        {
-            public override string ServiceName { get { return "gameservice"; } }
-            protected override void PopulateBatchRequestHeader(ResponseHeader header) { }
-            protected override bool ReceivedBatchResponseHeader(ResponseHeader header) { return true; }
-            protected override bool ReceivedResponseHeader(ResponseHeader header) { return true; }
         }
     }
 }

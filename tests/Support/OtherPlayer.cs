@@ -46,7 +46,8 @@ namespace Pangolin.Tests.Support
             return command;
         }
 
-        class Handler : IRpcServicesHandler
+        // The plain service handlers a device of the test's own uses (the game's are App's).
+        internal class Handler : IRpcServicesHandler
         {
             public string AppVersion { get { return "1.0"; } }
             public void OnNetworkConnected() { }
@@ -57,12 +58,12 @@ namespace Pangolin.Tests.Support
             public bool ReceiveServerClientHeader(ServerClientMessageHeader header) { return header.status == GatewayStatus.GW_OK; }
         }
 
-        class UserService : AbstractUserService
+        internal class UserService : AbstractUserService
         {
             protected override bool ReceivedResponseHeader(BaseResp header) { return header.status == ReqRepStatus.OK; }
         }
 
-        class GameService : AbstractRpcService<ResponseHeader, ResponseHeader, ResponseHeader, ResponseHeader>
+        internal class GameService : AbstractRpcService<ResponseHeader, ResponseHeader, ResponseHeader, ResponseHeader>
         {
             public override string ServiceName { get { return "gameservice"; } }
             protected override void PopulateBatchRequestHeader(ResponseHeader header) { }
