@@ -132,6 +132,9 @@ namespace Pangolin.Start
             // The terms dialog App loads as a BaseDialog: the startup terms dialog, whose buttons agree or quit.
             Resources.Register("UIPrefabs/StartupTermsAcceptDialog",
                 Resources.CreatePrefab("StartupTermsAcceptDialog", go => go.AddComponent<StartupTermsAndConditionsDialog>()));
+            // The screens the game loads as a plain BaseDialog or GameObject: the class each prefab carries (the engine
+            // stand-in's placeholder gives it, and the parts its code reads).
+            Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu));
         }
 
         /// <summary>

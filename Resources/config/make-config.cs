@@ -21,7 +21,7 @@ var game = new GameConfig
     // The video ads' zones (AddImplementation_UnityAds asks the ads SDK for them); the feature is on below.
     GlobalConfig = new GlobalConfig
     {
-        BalanceConstants = new BalanceConstants(), StartingVehicle_id = "vehicle-1",
+        BalanceConstants = new BalanceConstants(), StartingVehicle_id = "vehicle-1", PlayerUpgradeSet_id = "player-upgrades",
         StartingMaxSoftCurrency2 = 5, KeyRechargeSeconds = 600, TopLeaderboardConstants = new TopLeaderboardConstants(),
         VideoAdConstants = new VideoAdConstants { UnityAdsRewardedVideoZoneName = "rewardedVideo", UnityAdsInterstitialZoneName = "video" },
     },
@@ -33,6 +33,8 @@ var game = new GameConfig
     NetworkConfig = new NetworkConfig(),
     // The analytics section at its defaults: a race's end asks it which counts to report (PangolinAppsFlyerAnalytics).
     AnalyticsConfig = new AnalyticsConfig(),
+    // The player's own upgrade set (drones and pickups): the main menu counts what of it can be unlocked or upgraded.
+    PlayerUpgradesDatabase = new[] { new PlayerUpgrades { id = "player-upgrades" } },
     PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
     ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1" } },
     // The first mission rank a new profile starts at (PlayerProfile.InitNewProfile; PlayerMissions saves its id).

@@ -82,6 +82,31 @@ namespace UnityEngine
             }
         }
 
+        // A placeholder prefab's parts (Resources): each null public or [SerializeField] GameObject or Component field of a
+        // component gets a blank child object carrying that type, whose own parts are filled the same way; a field of a game
+        // class the object or one of its parents carries (a widget's dialog) points there instead, and a field named as a
+        // prefab gets a blank prefab of its own (an asset, as a prefab's reference to another prefab is).
+        const int MaxPartDepth = 3;
+        internal static void FillParts(Component c, int depth)
+        {
+            foreach (var f in SerializedFields(c.GetType()))
+            {
+                var t = f.FieldType;
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || t.IsAbstract || f.GetValue(c) != null
+                    || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
+                bool game = t.Assembly != typeof(Object).Assembly;
+                Object part = game ? c.GetComponentInParent(t) : null;
+                if (part == null)
+                {
+                    var go = new GameObject(f.Name);
+                    if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0) go.transform.SetParent(c.transform, false);
+                    part = t == typeof(GameObject) ? go : go.GetComponent(t) ?? go.AddComponent(t);
+                    if (game && depth < MaxPartDepth) FillParts((Component)part, depth + 1);
+                }
+                f.SetValue(c, part);
+            }
+        }
+
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
         {
             foreach (var f in SerializedFields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, depth));

@@ -35,6 +35,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, Type[]> classes = new Dictionary<string, Type[]>();
 
         Resources() { }
 
@@ -54,6 +55,13 @@ namespace UnityEngine
 
         /// <summary>Makes an asset answer Resources.Load for the path (a start program's prefabs, sprites, ...).</summary>
         public static void Register(string path, Object asset) { registered[Norm(path)] = asset; }
+
+        /// <summary>
+        /// Names the classes a path's prefab carries where the game loads it as a base class or a plain GameObject (a screen
+        /// loaded as a BaseDialog, the widgets a screen without a class of its own holds): its placeholder carries them,
+        /// with their parts.
+        /// </summary>
+        public static void RegisterClass(string path, params Type[] components) { classes[Norm(path)] = components; }
 
         /// <summary>Builds a prefab: the GameObjects made inside build are assets (no messages, not in the scene) until instantiated.</summary>
         public static GameObject CreatePrefab(string name, Action<GameObject> build = null)
@@ -137,6 +145,14 @@ namespace UnityEngine
         static Object Placeholder(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
+            Type[] named;
+            if (classes.TryGetValue(path, out named))
+            {
+                GameObject go = null;
+                foreach (var c in named) go = Prefab(path, name, c);
+                if (type.IsAssignableFrom(typeof(GameObject))) return go;
+                if (go.GetComponent(type) != null) return go.GetComponent(type);
+            }
             if (type == typeof(Object) || type == typeof(GameObject)) return Prefab(path, name, null);
             if (typeof(Component).IsAssignableFrom(type) || type.IsInterface)
                 return type.IsAbstract || type.IsInterface ? null : Prefab(path, name, type).GetComponent(type);
@@ -159,7 +175,7 @@ namespace UnityEngine
             if (component != null && go.GetComponent(component) == null)
             {
                 EngineLoop.assetDepth++;
-                try { go.AddComponent(component); } finally { EngineLoop.assetDepth--; }
+                try { Cloner.FillParts(go.AddComponent(component), 0); } finally { EngineLoop.assetDepth--; }
             }
             return go;
         }

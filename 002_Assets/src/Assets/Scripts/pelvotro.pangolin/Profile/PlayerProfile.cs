@@ -267,7 +267,6 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 		Resources.CheckForKeyRefresh();
 		Stats.Set(StatType.Level, Resources.Level);
 		AppleMusic.InitMusicStats();
-		MarkDirty();
 	}
 
 	public void Dispose()
