@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using DebugConsole;
 using pelvotro.pangolin.DebugConsoleMenus;
+using Pangolin.Tests.Support;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +45,37 @@ namespace Pangolin.Tests.DebugConsole
             EngineLoop.Reset();
             menu.RegisterProd(new DebugConsoleMenu());
             Assert.True(JBConsole.ShowChannel);
+        }
+
+        [Fact]
+        public void TheBootedGamesConsoleListsTheMenusAndItsEntriesDoTheirWork()
+        {
+            using (var game = new BootedGame("console"))
+            {
+                var console = JBConsole.instance;
+                console.Visible = true;
+                console.Select("");
+                Assert.Equal(new[] { "console/", "switches/", "loc/", "bugreport/", "dev/", "test/" }, console.GetMenuEntries());
+                console.Select("test");
+                Assert.Equal(new[] { "precaching/", "bodies/", "music/", "race/" }, console.GetMenuEntries());
+
+                // diagnostics: a bug report of the log and the profile
+                console.Select("bugreport/Send Bug Report");
+                Assert.True(game.Step(() => game.Logged("Bug report prepared in") > 0, 10));
+                Assert.False(console.Visible);
+                string folder = console.GetLines().Last(l => l.StartsWith("Bug report prepared in ")).Substring(23);
+                Assert.Contains("\"Racer\"", File.ReadAllText(Path.Combine(folder, "Profile.txt")));
+
+                // switches and settings: a setting toggles, a precaching mode is chosen, the language is the one shown on
+                console.Select("switches/pangolin.AppsFlyerEnabled");
+                Assert.False(DeviceSettings.AppsFlyerEnabled);
+                console.Select("test/precaching/Off");
+                Assert.Equal(PlayerPrefKeys.PrecachingTypes.Off, PlayerPrefKeys.PrecachingValue);
+                console.Select("test/precaching");
+                Assert.Contains("Off [on]", console.GetMenuEntries());
+                console.Select("loc");
+                Assert.Equal(new[] { "en [on]" }, console.GetMenuEntries());
+            }
         }
 
         [Fact]

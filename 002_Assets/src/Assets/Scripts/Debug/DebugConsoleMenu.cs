@@ -6,7 +6,38 @@ using UnityEngine;
 
 public class DebugConsoleMenu
 {
-    private readonly IDebugMenu[] debugMenus = new IDebugMenu[0];
+    private readonly IDebugMenu[] debugMenus = new IDebugMenu[]
+    {
+        new MenuConsole(),
+        new MenuSwitches(),
+        new MenuLoc(),
+        new MenuAccount(),
+        new MenuBugReport(),
+        new MenuAppsFlyer(),
+        new MenuNotifications(),
+        new MenuCheat(),
+        new MenuDevProfile(),
+        new MenuDevNet(),
+        new MenuDevLsof(),
+        new MenuDevCounters(),
+        new MenuDevGraphics(),
+        new MenuTest(),
+        new MenuTestAds(),
+        new MenuTestBodies(),
+        new MenuTestBuffs(),
+        new MenuTestBundles(),
+        new MenuTestChests(),
+        new MenuTestEvents(),
+        new MenuTestHoliday(),
+        new MenuTestIap(),
+        new MenuTestJobs(),
+        new MenuTestMusic(),
+        new MenuTestNews(),
+        new MenuTestServerTime(),
+        new MenuTestSpawnPickup(),
+        new MenuTestTut(),
+        new MenuTestVault(),
+    };
 
     public static string LogCh = "DebugConsole";
     
@@ -26,7 +57,10 @@ public class DebugConsoleMenu
     void RegisterMenus()
     {
         foreach (var menu in debugMenus)
+        {
             menu.RegisterProd(this);
+            menu.RegisterTest(this);
+        }
     }
 
     public static List<string> GroupWithNamePrefix<T>(IList<T> items, int groupSize, Func<T, string> getName)

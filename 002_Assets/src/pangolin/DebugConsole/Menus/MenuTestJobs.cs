@@ -11,6 +11,11 @@ namespace pelvotro.pangolin.DebugConsoleMenus
         #region Member methods
         void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
         {
+            for (var i = 0; i < GameConfigHandler.Instance.Data.GlobalConfig.ActiveMissionCount; i++)
+            {
+                var missionIndex = i;
+                menu.Register("test/jobs/Complete mission " + (missionIndex + 1), () => CompleteMission(missionIndex));
+            }
         }
 
         void IDebugMenu.RegisterProd(DebugConsoleMenu menu)

@@ -15,6 +15,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
         {
             if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android)
             {
+                menu.Register("dev/lsof/Count open file descriptors", () => Logger.InfoCh("lsof", "Number of open descriptors", CountOpenFileDescriptors()));
             }
         }
 

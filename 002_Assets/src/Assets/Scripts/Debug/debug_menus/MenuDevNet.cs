@@ -9,6 +9,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
 
         void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
         {
+            menu.Register("dev/net/Print network requests", PrintNetworkRequests);
         }
 
         void IDebugMenu.RegisterProd(DebugConsoleMenu menu)

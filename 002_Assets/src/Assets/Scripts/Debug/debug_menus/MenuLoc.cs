@@ -12,6 +12,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
             foreach (var lang in LangConfigHandler.Instance.Data.languages)
             {
                 var currentLang = lang;
+                JBConsole.AddToggle("loc/" + currentLang.id, () => DeviceSettings.SetLanguage(currentLang.id), () => DeviceSettings.Language == currentLang.id);
             }
         }
     }

@@ -25,6 +25,8 @@ namespace pelvotro.pangolin.DebugConsoleMenus
             })
             {
                 
+                var prop = capturedProp;
+                JBConsole.AddToggle("switches/" + prop.Key, () => prop.Value = !prop.Value, () => prop.Value);
             }
         }
     }

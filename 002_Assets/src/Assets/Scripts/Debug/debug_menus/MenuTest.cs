@@ -14,6 +14,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
             foreach (PlayerPrefKeys.PrecachingTypes type in Enum.GetValues(typeof(PlayerPrefKeys.PrecachingTypes)))
             {
                 var captureValue = type;
+                JBConsole.AddToggle("test/precaching/" + captureValue, () => PlayerPrefKeys.PrecachingValue = captureValue, () => PlayerPrefKeys.PrecachingValue == captureValue);
             }
         }
 

@@ -15,7 +15,9 @@ namespace pelvotro.pangolin.DebugConsoleMenus
             {
                 var bodyClosed = c;
                 var bodyName = c.name_id;
+                menu.Register("test/bodies/" + bodyName, () => App.Instance.Profile.Bodies.UnlockBody(bodyClosed));
             }
+            menu.Register("test/bodies/Unlock random skins", () => UnlockRandomSkins(10));
         }
 
         private static void UnlockRandomSkins(int countdown)

@@ -10,6 +10,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
             foreach (var c in GameConfigHandler.Instance.Data.PlayerBuffTemplate)
             {
                 var closureBuff = c;
+                menu.Register("test/buffs/" + closureBuff.Id, () => App.Instance.Profile.Buffs.AddBuff(closureBuff));
             }
         }
 

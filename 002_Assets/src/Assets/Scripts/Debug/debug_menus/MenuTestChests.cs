@@ -31,6 +31,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
             for (var i = 0; i < allChestsList.Count; i++) 
             {
                 ChestTemplate chestCaptured = allChestsList[i];
+                menu.Register("test/chests/" + chestPrevixes[i / chestGroupSize] + "/" + chestCaptured.id, () => testAwardChestTemplate(chestCaptured, true));
                 foreach(var reward in allChestsList[i].GetRewards())
                 {
                     var rewardCaptured = reward;

@@ -20,6 +20,7 @@ namespace pelvotro.pangolin.DebugConsoleMenus
                 var pageNumber = totalPages - i / buttonsPerPage;
                 var pageName = "test/event/" + (pageNumber == totalPages ? "Latest/" : "Page "+pageNumber+"/");
                 ++i;
+                menu.Register(pageName + liveEvent.id, () => SetupTestEvent(liveEvent, DateUtils.DateTimeToUnixMs(ServerTime.Instance.GetCurrentTime()), liveEvent.EndDateMsecs - liveEvent.StartDateMsecs, true, true));
             }
         }
 

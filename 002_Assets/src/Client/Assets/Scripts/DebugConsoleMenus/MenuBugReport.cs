@@ -10,7 +10,10 @@ namespace pelvotro.pangolin.DebugConsoleMenus
 	{
 		public void RegisterTest(DebugConsoleMenu menu) { }
 
-		public void RegisterProd(DebugConsoleMenu menu) { }
+		public void RegisterProd(DebugConsoleMenu menu)
+		{
+			menu.Register("bugreport/Send Bug Report", SendBugReport);
+		}
 
         void SendBugReport()
         {

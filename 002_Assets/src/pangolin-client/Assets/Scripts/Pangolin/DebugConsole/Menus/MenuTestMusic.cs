@@ -14,6 +14,11 @@ namespace pelvotro.pangolin.DebugConsoleMenus
         #region Member methods
         void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
         {
+            foreach (var speed in new[] {0.5f, 1f, 2f})
+            {
+                var speedCaptured = speed;
+                menu.Register("test/music/Speed " + speedCaptured, () => SetMusicSpeed(speedCaptured));
+            }
         }
 
         void IDebugMenu.RegisterProd(DebugConsoleMenu menu)

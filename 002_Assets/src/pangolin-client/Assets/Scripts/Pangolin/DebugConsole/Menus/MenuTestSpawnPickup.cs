@@ -15,6 +15,12 @@ namespace pelvotro.pangolin.DebugConsoleMenus
         #region Member methods
         void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
         {
+            var transformations = GameConfigHandler.Instance.Data.TransformationVehicleDatabase;
+            for (var i = 0; i < transformations.Length; i++)
+            {
+                var index = i;
+                menu.Register("test/race/Spawn " + transformations[index].id, () => SpawnTransformationVehicle(index));
+            }
         }
 
         void IDebugMenu.RegisterProd(DebugConsoleMenu menu)

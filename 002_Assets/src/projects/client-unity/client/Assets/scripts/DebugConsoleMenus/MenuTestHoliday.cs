@@ -9,6 +9,14 @@ namespace pelvotro.pangolin.DebugConsoleMenus
 	{
         void IDebugMenu.RegisterTest(DebugConsoleMenu menu)
         {
+            var tierCount = 0;
+            foreach (var holiday in GameConfigHandler.Instance.Data.holidays)
+                tierCount = System.Math.Max(tierCount, holiday.mechanics.rewardTiers.Length);
+            for (var i = 0; i < tierCount; i++)
+            {
+                var tierIndex = i;
+                menu.Register("test/holiday/Score to tier " + (tierIndex + 1), () => SetScoreToTierIndex(tierIndex));
+            }
         }
 
 	    private static void SetScoreToTierIndex(int tierIndex)
