@@ -83,17 +83,19 @@ namespace UnityEngine
         }
 
         // A placeholder prefab's parts (Resources): each null public or [SerializeField] GameObject or Component field of a
-        // component gets a blank child object carrying that type, whose own parts are filled the same way; a field of a game
+        // component gets a blank child object carrying that type (a sprite renderer a blank sprite), whose own parts are filled the same way; a field of a game
         // class the object or one of its parents carries (a widget's dialog) points there instead, and a field named as a
         // prefab gets a blank prefab of its own (an asset, as a prefab's reference to another prefab is).
         const int MaxPartDepth = 3;
-        internal static void FillParts(Component c, int depth)
+        internal static void FillParts(Component c, int depth) { FillParts(c, c, depth); }
+        static void FillParts(Component c, object target, int depth)
         {
-            foreach (var f in SerializedFields(c.GetType()))
+            foreach (var f in SerializedFields(target.GetType()))
             {
                 var t = f.FieldType;
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || t.IsAbstract || f.GetValue(c) != null
-                    || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || t.IsAbstract) continue;
+                if (IsPlainClass(t) && f.GetValue(target) != null && depth < MaxPartDepth) FillParts(c, f.GetValue(target), depth + 1); // a [Serializable] object's parts
+                if (f.GetValue(target) != null || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
                 bool game = t.Assembly != typeof(Object).Assembly;
                 Object part = game ? c.GetComponentInParent(t) : null;
                 if (part == null)
@@ -101,9 +103,10 @@ namespace UnityEngine
                     var go = new GameObject(f.Name);
                     if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0) go.transform.SetParent(c.transform, false);
                     part = t == typeof(GameObject) ? go : go.GetComponent(t) ?? go.AddComponent(t);
+                    if (part is SpriteRenderer renderer) renderer.sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1f); // missing art, a unit square
                     if (game && depth < MaxPartDepth) FillParts((Component)part, depth + 1);
                 }
-                f.SetValue(c, part);
+                f.SetValue(target, part);
             }
         }
 

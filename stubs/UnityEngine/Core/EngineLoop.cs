@@ -37,7 +37,9 @@ namespace UnityEngine
             if (HasQuit) return;
             Time.Advance(deltaSeconds);
             if (pendingScene != null) LoadPendingScene();
+            Input.NextFrame();
             RunStarts();
+            Physics2D.Simulate();
             foreach (var b in behaviours.ToArray()) if (b.isLive && b.started && !b.destroyed) Send(b, Msg.Update);
             Hook(OnUpdate);
             Coroutine.RunFrame();
@@ -104,6 +106,8 @@ namespace UnityEngine
             pendingScene = null;
             QuitRequested = HasQuit = IsPaused = false;
             Time.Reset();
+            Input.Reset();
+            Physics2D.Reset();
             PlayerPrefs.Reload();
             Resources.ClearCache();
             SceneManagement.SceneManager.ResetScenes();
@@ -338,9 +342,10 @@ namespace UnityEngine
         }
 
         // ---- Messages ----
-        internal enum Msg { Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause, OnApplicationQuit, OnTransformParentChanged, OnLevelWasLoaded }
+        internal enum Msg { Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause, OnApplicationQuit, OnTransformParentChanged, OnLevelWasLoaded, OnTriggerEnter2D }
         static readonly Type[][] MsgArgs = Enum.GetValues(typeof(Msg)).Cast<Msg>()
-            .Select(m => m == Msg.OnApplicationPause ? new[] { typeof(bool) } : m == Msg.OnLevelWasLoaded ? new[] { typeof(int) } : Type.EmptyTypes).ToArray();
+            .Select(m => m == Msg.OnApplicationPause ? new[] { typeof(bool) } : m == Msg.OnLevelWasLoaded ? new[] { typeof(int) }
+                : m == Msg.OnTriggerEnter2D ? new[] { typeof(Collider2D) } : Type.EmptyTypes).ToArray();
         static readonly Dictionary<Type, MethodInfo[]> messageCache = new Dictionary<Type, MethodInfo[]>();
 
         static MethodInfo[] Messages(Type type)

@@ -36,6 +36,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Type[]> classes = new Dictionary<string, Type[]>();
+        static readonly Dictionary<string, Action<GameObject>> setups = new Dictionary<string, Action<GameObject>>();
 
         Resources() { }
 
@@ -57,11 +58,18 @@ namespace UnityEngine
         public static void Register(string path, Object asset) { registered[Norm(path)] = asset; }
 
         /// <summary>
-        /// Names the classes a path's prefab carries where the game loads it as a base class or a plain GameObject (a screen
-        /// loaded as a BaseDialog, the widgets a screen without a class of its own holds): its placeholder carries them,
-        /// with their parts.
+        /// Names the classes a path's prefab (or, for a folder, each prefab in it) carries where the game loads it as a base
+        /// class or a plain GameObject (a screen loaded as a BaseDialog, the widgets a screen without a class of its own
+        /// holds, the views in a folder of the race's prefabs): its placeholder carries them, with their parts.
         /// </summary>
         public static void RegisterClass(string path, params Type[] components) { classes[Norm(path)] = components; }
+
+        /// <summary>As RegisterClass; then setup sets on the placeholder what its parts alone don't give (a list the code indexes).</summary>
+        public static void RegisterClass(string path, Action<GameObject> setup, params Type[] components)
+        {
+            RegisterClass(path, components);
+            setups[Norm(path)] = setup;
+        }
 
         /// <summary>Builds a prefab: the GameObjects made inside build are assets (no messages, not in the scene) until instantiated.</summary>
         public static GameObject CreatePrefab(string name, Action<GameObject> build = null)
@@ -145,11 +153,25 @@ namespace UnityEngine
         static Object Placeholder(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
-            Type[] named;
-            if (classes.TryGetValue(path, out named))
+            Type[] named = null;
+            string folder = path;
+            while (folder.Length > 0 && !classes.TryGetValue(folder, out named)) folder = folder.Substring(0, Math.Max(0, folder.LastIndexOf('/')));
+            if (named != null)
             {
-                GameObject go = null;
+                GameObject go;
+                bool made = prefabs.TryGetValue(path, out go) && go != null;
                 foreach (var c in named) go = Prefab(path, name, c);
+                Action<GameObject> setup;
+                if (!made && setups.TryGetValue(folder, out setup))
+                {
+                    EngineLoop.assetDepth++;
+                    try
+                    {
+                        setup(go);
+                        foreach (var part in go.GetComponentsInChildren<MonoBehaviour>(true)) Cloner.FillParts(part, 0); // the parts of what setup added
+                    }
+                    finally { EngineLoop.assetDepth--; }
+                }
                 if (type.IsAssignableFrom(typeof(GameObject))) return go;
                 if (go.GetComponent(type) != null) return go.GetComponent(type);
             }

@@ -86,7 +86,11 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+            null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null };
+
+        /// <summary>Names one of the layers from 8 on, as the project's settings (its TagManager) do.</summary>
+        public static void SetLayerName(int layer, string layerName) { if (layer >= 8 && layer < names.Length) names[layer] = layerName; }
         int m_Mask;
         public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }

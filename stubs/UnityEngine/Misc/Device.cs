@@ -1,7 +1,8 @@
-// Stand-in for Unity's device, input, animation, physics and platform types: a plain device with no screen,
-// no touches, no Java and no animation art; they hold their state.
+// Stand-in for Unity's device, input, animation, physics and platform types: a plain device with no screen, the
+// pointer its host sets, box colliders that meet, no Java and no animation art; they hold their state.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -69,14 +70,33 @@ namespace UnityEngine
     public sealed class Input
     {
         Input() { }
+        static Vector3 position, nextPosition;
+        static bool held, nextHeld, down, up;
+
+        /// <summary>
+        /// The device's pointer as its host (a touch screen) reports it: where it is and whether it is held. Read from the next
+        /// frame on: button 0 is held, with GetMouseButtonDown and Up on the frame the hold starts or ends.
+        /// </summary>
+        public static void SetPointer(Vector3 pointerPosition, bool pointerHeld) { nextPosition = pointerPosition; nextHeld = pointerHeld; }
+
+        internal static void NextFrame()
+        {
+            down = nextHeld && !held;
+            up = !nextHeld && held;
+            held = nextHeld;
+            position = nextPosition;
+        }
+
+        internal static void Reset() { position = nextPosition = Vector3.zero; held = nextHeld = down = up = false; }
+
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount { get { return 0; } }
         public static bool touchSupported { get { return false; } }
         public static bool anyKey { get { return false; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static Vector3 mousePosition { get { return position; } }
+        public static bool GetMouseButton(int button) { return button == 0 && held; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
@@ -197,12 +217,92 @@ namespace UnityEngine
         public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
+    // Boxes only, no forces: each frame, before Update, the enabled 2D box colliders of active objects are laid out from
+    // their transform, offset and size (the box around the turned corners); two that begin to overlap send
+    // OnTriggerEnter2D to the scripts on both objects. A ray meets the colliders on the masked layers that it crosses.
     public class Physics2D
     {
-        // Nothing is simulated: no ray hits anything.
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) { return new RaycastHit2D[0]; }
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) { return new RaycastHit2D[0]; }
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask) { return new RaycastHit2D[0]; }
+        public const int AllLayers = -1;
+        static HashSet<long> touching = new HashSet<long>();
+
+        static List<KeyValuePair<Collider2D, Rect>> Boxes(int layerMask)
+        {
+            var boxes = new List<KeyValuePair<Collider2D, Rect>>();
+            foreach (var g in EngineLoop.LiveGameObjects())
+            {
+                if (!g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
+                foreach (var c in g.GetComponents<BoxCollider2D>())
+                {
+                    if (!c.enabled) continue;
+                    Vector2 min = new Vector2(float.MaxValue, float.MaxValue), max = new Vector2(float.MinValue, float.MinValue);
+                    for (int corner = 0; corner < 4; corner++)
+                    {
+                        Vector2 p = c.transform.TransformPoint(c.offset + Vector2.Scale(c.size, new Vector2(corner % 2 - 0.5f, corner / 2 - 0.5f)));
+                        min = Vector2.Min(min, p);
+                        max = Vector2.Max(max, p);
+                    }
+                    boxes.Add(new KeyValuePair<Collider2D, Rect>(c, Rect.MinMaxRect(min.x, min.y, max.x, max.y)));
+                }
+            }
+            return boxes;
+        }
+
+        internal static void Simulate()
+        {
+            var boxes = Boxes(AllLayers);
+            var now = new HashSet<long>();
+            var entered = new List<KeyValuePair<Collider2D, Collider2D>>();
+            for (int i = 0; i < boxes.Count; i++)
+                for (int j = i + 1; j < boxes.Count; j++)
+                {
+                    Collider2D a = boxes[i].Key, b = boxes[j].Key;
+                    if (a.gameObject == b.gameObject || !boxes[i].Value.Overlaps(boxes[j].Value)) continue;
+                    long pair = Math.Min(a.GetInstanceID(), b.GetInstanceID()) * (1L << 32) + (uint)Math.Max(a.GetInstanceID(), b.GetInstanceID());
+                    now.Add(pair);
+                    if (!touching.Contains(pair)) entered.Add(new KeyValuePair<Collider2D, Collider2D>(a, b));
+                }
+            touching = now;
+            foreach (var pair in entered)
+            {
+                Enter(pair.Key, pair.Value);
+                Enter(pair.Value, pair.Key);
+            }
+        }
+
+        static void Enter(Collider2D collider, Collider2D other)
+        {
+            if (!collider || !other || !collider.gameObject.activeInHierarchy) return;
+            foreach (var b in collider.gameObject.GetComponents<MonoBehaviour>()) EngineLoop.Send(b, EngineLoop.Msg.OnTriggerEnter2D, other);
+        }
+
+        internal static void Reset() { touching.Clear(); }
+
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) { return RaycastAll(origin, direction, float.PositiveInfinity, AllLayers); }
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) { return RaycastAll(origin, direction, distance, AllLayers); }
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        {
+            var hits = new List<RaycastHit2D>();
+            direction = direction.normalized;
+            foreach (var box in Boxes(layerMask))
+            {
+                // Where the ray enters the box (slab test), within the distance.
+                float near = 0f, far = distance;
+                Rect r = box.Value;
+                bool crosses = true;
+                for (int axis = 0; axis < 2 && crosses; axis++)
+                {
+                    float o = origin[axis], d = direction[axis], lo = axis == 0 ? r.xMin : r.yMin, hi = axis == 0 ? r.xMax : r.yMax;
+                    if (Math.Abs(d) < 1e-6f) { crosses = o >= lo && o <= hi; continue; }
+                    float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                    near = Math.Max(near, Math.Min(t1, t2));
+                    far = Math.Min(far, Math.Max(t1, t2));
+                    crosses = near <= far;
+                }
+                if (crosses) hits.Add(new RaycastHit2D { collider = box.Key, distance = near, point = origin + direction * near, normal = -direction });
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
     }
 
     public sealed class GUILayoutOption { }
