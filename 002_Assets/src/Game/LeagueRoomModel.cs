@@ -12,6 +12,11 @@ public class LeagueRoomModel : LeaderboardModel
 
     public LeagueRoomModel() : base(new LeagueRoomSettings())
     {
+        // No room kept on the device: the player's entry and bots until the server's room comes (a race asks for rivals at once).
+        if (Entries.Count == 0)
+        {
+            StartRefresh();
+        }
     }
 
     // The room the server answered with; null when there is no answer (offline): the room kept is ranked again.

@@ -334,8 +334,8 @@ public class NetworkManager
             App.Instance.Profile.EventBus.Fire(new GotRequestedAlliance() { alliance = AllianceFrom(response.requestedAlliance) });
         }
 
-        if (response.leagueRoom != null)
-            LeagueRoom.SetLeagueRoom(response.leagueRoom);
+        // The room the sync brings, or, without one, the room kept ranked again with the player's entry under the identity this login gave.
+        LeagueRoom.SetLeagueRoom(response.leagueRoom);
         if (response.rewards != null && response.rewards.Length > 0 && App.HasProfile)
             App.Instance.Profile.EventBus.Fire(new ServerRewardClaimStartEvent() { Rewards = response.rewards, UserInitiated = false });
 
