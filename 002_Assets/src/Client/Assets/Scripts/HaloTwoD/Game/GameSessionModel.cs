@@ -275,7 +275,8 @@ public class GameSessionModel
 	{
 		VehicleModel vehicle = new VehicleModel();
 		vehicle.InstanceId = ++lastInstanceId;
-		vehicle.Definition = definition;
+		// A vehicle no profile holds (traffic, rivals, bosses, a transformation not owned) has its template's default look.
+		vehicle.Definition = definition ?? new VehicleProfileTO { Template = template.id, CurrentLivery = template.defaultLivery, CurrentSkin = template.defaultSkin_id.GetValueOrDefault(0U) };
 		vehicle.Controller = controller;
 		vehicle.Init(this, template, team, isPlayer, isTransformation, rivalPlayerInfo, GetVehicleHealth(template, vehicle, isPlayer && !isTransformation));
 		controller.Init(this, vehicle);
