@@ -18,6 +18,8 @@ namespace Pangolin.Start
         public const float MaxSeconds = 60f;
 
         static volatile bool asking, stop;
+        /// <summary>The project's layer of the cars' damage colliders.</summary>
+        const int DamageLayer = 8;
 
         public static int Main(string[] args)
         {
@@ -135,6 +137,36 @@ namespace Pangolin.Start
             // The screens the game loads as a plain BaseDialog or GameObject: the class each prefab carries (the engine
             // stand-in's placeholder gives it, and the parts its code reads).
             Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu));
+            // The race's HUDs and the trackers over its cars: the health bar's two colours (health, shield) that PlayingHUD
+            // picks from; the score's and health's text and bar, which the car's view finds among the tracker's children.
+            Resources.RegisterClass("UIPrefabs/HUD/PlayingHUD", hud => hud.GetComponent<PlayingHUD>().HealthBar.ColorGradients = new[] { new Gradient(), new Gradient() }, typeof(PlayingHUD));
+            Resources.RegisterClass("UIPrefabs/ScorePrefab", go => new GameObject("Score", typeof(UnityEngine.UI.Text)).transform.SetParent(go.transform, false), typeof(WorldTrackingUI));
+            Action<GameObject> healthBar = go => new GameObject("Health", typeof(ProgressBar)).transform.SetParent(go.transform, false);
+            Resources.RegisterClass("UIPrefabs/HealthBarPrefab", healthBar, typeof(WorldTrackingUI));
+            Resources.RegisterClass("UIPrefabs/HealthBarPrefabBoss", healthBar, typeof(WorldTrackingUI));
+            // The race's prefabs the baked config names, by folder: the view each carries. A car's damage collider is on the
+            // project's DamageLayer (which lasers are cast against) and carries the collision event the others' views look
+            // for; a pickup, an obstacle and a bullet meet the cars through a box collider of their own, beside a blank sprite.
+            LayerMask.SetLayerName(DamageLayer, "DamageLayer");
+            Action<GameObject> car = go =>
+            {
+                var collider = go.GetComponentInChildren<BoxCollider2D>();
+                collider.gameObject.layer = DamageLayer;
+                collider.gameObject.AddComponent<VehicleCollisionEvent>().ParentVehicle = go.GetComponent<VehicleView>();
+            };
+            Action<GameObject> touched = go =>
+            {
+                go.AddComponent<BoxCollider2D>();
+                go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1f);
+            };
+            Resources.RegisterClass("Vehicles", car, typeof(VehicleView));
+            Resources.RegisterClass("Vehicles/rival", car, typeof(RivalVehicleView));
+            Resources.RegisterClass("Vehicles/league-boss", car, typeof(LeagueBossVehicleView));
+            Resources.RegisterClass("Drones", typeof(DroneView));
+            Resources.RegisterClass("Roads", typeof(RoadChunkView));
+            Resources.RegisterClass("Pickups", touched, typeof(PickupView));
+            Resources.RegisterClass("Obstacles", touched, typeof(ObstacleView));
+            Resources.RegisterClass("Projectiles", touched, typeof(BulletView));
         }
 
         /// <summary>

@@ -21,11 +21,27 @@ var game = new GameConfig
     // The video ads' zones (AddImplementation_UnityAds asks the ads SDK for them); the feature is on below.
     GlobalConfig = new GlobalConfig
     {
-        BalanceConstants = new BalanceConstants(), StartingVehicle_id = "vehicle-1", PlayerUpgradeSet_id = "player-upgrades",
+        // A continue's cost; the distances between bosses and between transformations (App.GameStarted seeds them).
+        BalanceConstants = new BalanceConstants
+        {
+            ContinueCosts = new[] { new Resource { type = ResourceType.PremiumCurrency, amount = 50 } },
+            BossMinSpawnInterval = 20000, BossMaxSpawnInterval = 30000, TransformationMinSpawnInterval = 15000, TransformationMaxSpawnInterval = 25000,
+            RivalSpawnMinDistance = 1000,
+            // The XP a beaten rival of the player's level gives: a tenth of the way to the next level (GameSessionModel).
+            XPBalanceTable = new[] { new XPBalanceTableItem { levelDifferential = 0, xpModifier = 0.1f } },
+        },
+        // What a transformation pickup drops from (PickupSpawnerStrategy, at the distance App.GameStarted seeds).
+        TransformationLootTable_id = "transformations",
+        StartingVehicle_id = "vehicle-1", PlayerUpgradeSet_id = "player-upgrades",
         StartingMaxSoftCurrency2 = 5, KeyRechargeSeconds = 600, TopLeaderboardConstants = new TopLeaderboardConstants(),
         VideoAdConstants = new VideoAdConstants { UnityAdsRewardedVideoZoneName = "rewardedVideo", UnityAdsInterstitialZoneName = "video" },
     },
-    FeatureFlagDatabase = new[] { new FeatureFlag { id = "feature-videoads", enabled = true } },
+    // The video ads; in a race, the rivals, bosses and transformations (GameRunner, AIVehicleSpawnStrategy, the pickups).
+    FeatureFlagDatabase = new[]
+    {
+        new FeatureFlag { id = "feature-videoads", enabled = true }, new FeatureFlag { id = "feature-rivals", enabled = true },
+        new FeatureFlag { id = "feature-bosses", enabled = true }, new FeatureFlag { id = "feature-transformations", enabled = true },
+    },
     // One store SKU and the chest it buys: with a SKU for this platform App.Start sets up billing (PangolinIAP.Initialise).
     InAppPurchaseSkuDatabase = new[] { new InAppPurchaseSkuTemplate { id = "gems-small", googlePlaySku = "gems_small", nominalUsdCentsValue = 99 } },
     InAppPurchaseChestDatabase = new[] { new InAppPurchaseChestTemplate { id = "gems-small-chest", sku_id = "gems-small", chest_id = "gems" } },
@@ -35,8 +51,78 @@ var game = new GameConfig
     AnalyticsConfig = new AnalyticsConfig(),
     // The player's own upgrade set (drones and pickups): the main menu counts what of it can be unlocked or upgraded.
     PlayerUpgradesDatabase = new[] { new PlayerUpgrades { id = "player-upgrades" } },
-    PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
-    ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1" } },
+    // The race. The starting car: its prefab (VehicleView.MakeView), health, speed, size, its gun, which fires a bullet, the
+    // buff it drives with, which scores the distance (ScoreTracker sums the active buffs' score modifiers), and its handling:
+    // it follows the player's finger (PlayerVehicleController).
+    PlayerVehicleDatabase = new[]
+    {
+        new VehicleTemplate
+        {
+            id = "vehicle-1", level = 1, prefab = "Vehicles/vehicle-1", health = 3, speed = 600, worldSize = 100, activeBuff_id = "driving",
+            handlingType = HandlingType.Input,
+            weaponSystem = new pelvotro.pangolin.config.WeaponSystem { weaponHardpoints = new[] { new WeaponHardpointItem { launchType = LaunchType.Fixed, weaponProgression_id = "gun" } } },
+        },
+    },
+    WeaponProgressionDatabase = new[] { new WeaponProgressionTemplate { id = "gun", weaponLevels = new[] { new WeaponProgressionItem { weapon_id = "gun" } } } },
+    WeaponDatabase = new[] { new WeaponTemplate { id = "gun", rateOfFire = 4, numShots = 1, baseDamage = 5, projectile_id = "bullet" } },
+    ProjectileDatabase = new[] { new ProjectileTemplate { id = "bullet", prefab = "Projectiles/bullet", speed = 1500, allowedHits = 1, worldSize = 20 } },
+    // The zone's road, and its fauna: traffic (a van that drops coins when destroyed), a row of cones now and then, a
+    // boss at the distance App.GameStarted seeds, rivals from the league room.
+    ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1", chunks_id = new[] { "road" }, Fauna_id = "traffic" } },
+    RoadChunkDatabase = new[] { new RoadChunkTemplate { id = "road", prefab = "Roads/road", length = 400, weighting = 1 } },
+    ZoneFaunaDatabase = new[]
+    {
+        new ZoneFaunaTemplate
+        {
+            id = "traffic", MinVehicleSpawnInterval = 600, MaxVehicleSpawnInterval = 1200, ObstacleSpawnInterval = 3000, InitialNoObstacleInterval = 2000,
+            Enemies_id = new[] { "van" }, Rivals_id = new[] { "rival" }, Bosses_id = new[] { "boss" }, Obstacles_id = new[] { "cones" },
+        },
+    },
+    NpcVehicleDatabase = new[] { new VehicleTemplate { id = "van", prefab = "Vehicles/van", health = 5, speed = 300, worldSize = 100, pointsValue = 10, weighting = 1, lootTable_id = "coins" } },
+    RivalVehicleDatabase = new[] { new VehicleTemplate { id = "rival", prefab = "Vehicles/rival", health = 10, speed = 400, worldSize = 100, pointsValue = 50, weighting = 1 } },
+    BossVehicleDatabase = new[] { new VehicleTemplate { id = "boss", prefab = "Vehicles/boss", health = 50, speed = 400, worldSize = 200, pointsValue = 500, weighting = 1, lootTable_id = "coins", moveSequence_id = "boss-moves" } },
+    // A boss comes down the road and then holds ahead of the car, from lane to lane, until it is beaten (BaseVehicleController).
+    MoveSequenceDatabase = new[]
+    {
+        new MoveSequenceTemplate
+        {
+            id = "boss-moves", activationDistance = 1200,
+            moves = new[] { new MoveSequenceItem { position = 0, distance = 1200, travelDuration = 1, stayDuration = 2 }, new MoveSequenceItem { position = 187, distance = 1200, travelDuration = 1, stayDuration = 2 } },
+        },
+    },
+    ObstacleDatabase = new[] { new ObstacleTemplate { id = "cones", prefab = "Obstacles/cones", health = 1, damage = 3, worldSize = 100, pointsValue = 5, speedRelativeToRoad = true, startDistance = 1700 } },
+    BuffDatabase = new[]
+    {
+        new BuffTemplate { id = "driving", scoreModifier = 1, lifeTimeType = BuffLifetimeType.Permanent },
+        new BuffTemplate { id = "extra-bullet", extraShots = 1, lifeTimeType = BuffLifetimeType.Permanent },
+    },
+    ObstacleSequenceDatabase = new[] { new ObstacleSequenceTemplate { id = "cones", weighting = 1, obstacles = new[] { new ObstacleSequenceItem { template_id = "cones", spawnLane = 1 } } } },
+    // A body for the starting car: the offline league room's bots drive it (LeaderboardHelpers).
+    VehicleBodyConfigs = new[] { new VehicleBodyConfig { id = 1, name_id = "body-1", prefab = "Vehicles/vehicle-1-body-1" } },
+    // What drops: coins (the race's soft currency), now and then one of the player's drones (only once they own one), and
+    // the transformation.
+    PickupDatabase = new[]
+    {
+        new PickupTemplate { id = "coins", prefab = "Pickups/coins", worldSize = 50, pickupLevels = new[] { new PickupProgressionItem { resource = new Resource { type = ResourceType.SoftCurrency1, amount = 10 } } } },
+        new PickupTemplate { id = "drone", prefab = "Pickups/drone", worldSize = 50, pickupLevels = new[] { new PickupProgressionItem { randomOwnedDrone = true } } },
+        new PickupTemplate { id = "transformation", prefab = "Pickups/transformation", worldSize = 50, pickupLevels = new[] { new PickupProgressionItem { transformation_id = "talon" } } },
+    },
+    LootTableDatabase = new[]
+    {
+        new LootTableTemplate { id = "coins", quantity = 1, lootItems = new[] { new LootItem { weighting = 1, pickup_id = "coins" }, new LootItem { weighting = 1, pickup_id = "drone" } } },
+        new LootTableTemplate { id = "transformations", quantity = 1, lootItems = new[] { new LootItem { weighting = 1, pickup_id = "transformation" } } },
+    },
+    // A drone that flies beside the car and fires the gun too; the player buys it for soft currency.
+    DroneDatabase = new[]
+    {
+        new DroneTemplate
+        {
+            id = "drone-1", name = "drone-1-name", prefab = "Drones/drone-1", worldSize = 50, unlock_cost = new Resource { type = ResourceType.SoftCurrency1, amount = 100 },
+            weaponHardpoints = new[] { new WeaponHardpointItem { launchType = LaunchType.Fixed, weaponProgression_id = "gun" } },
+        },
+    },
+    // A race boost the player may choose before a race: one extra bullet a shot, for a boost of that kind (PlayerRaceBoosts).
+    RaceBoostTemplates = new[] { new RaceBoostTemplate { id = "extra-bullet", name_id = "extra-bullet-name", quantityCurrency = ResourceType.BoostExtraBullet, raceBuff_id = "extra-bullet" } },
     // The first mission rank a new profile starts at (PlayerProfile.InitNewProfile; PlayerMissions saves its id).
     // The name rules (3 to 12 characters by default) the name dialog checks a new player's name against.
     NameConfig = new NameConfig(),
@@ -44,9 +130,29 @@ var game = new GameConfig
     // The alliance rules PlayerAlliance reads (cache ages; no cost set: creating an alliance is free).
     AllianceConfig = new AllianceConfig(),
     // The three transformation vehicles a race's end reports the levels of (PangolinAnalytics.AddVehicleParameters).
-    TransformationVehicleDatabase = new[] { new VehicleTemplate { id = "talon" }, new VehicleTemplate { id = "vulcan" }, new VehicleTemplate { id = "tempest" } },
+    // Talon is the one a transformation pickup turns the car into for ten seconds.
+    TransformationVehicleDatabase = new[]
+    {
+        new VehicleTemplate
+        {
+            id = "talon", prefab = "Vehicles/talon", health = 5, speed = 700, worldSize = 120, duration = 10, permanent = false, handlingType = HandlingType.Input,
+            activeBuff_id = "driving",
+        },
+        new VehicleTemplate { id = "vulcan" }, new VehicleTemplate { id = "tempest" },
+    },
+    // The player's levels: the XP each takes (a race's results show the progress to the next).
+    PlayerLevelDatabase = new[] { new PlayerLevelTemplate { id = "level-1", Level = 1, XpRequired = 0 }, new PlayerLevelTemplate { id = "level-2", Level = 2, XpRequired = 200 } },
     // The league room of the tier a new profile starts in (1): a race takes its rivals and bonus from it.
-    LeagueRoomDatabase = new[] { new LeagueRoomTemplate { id = "league-1", Tier = 1, Entries = new[] { new LeagueRoomEntryTemplate { multiplier = 1 } } } },
+    // Its boss, whose score the player's passes to meet it; beating it ends the race as a stage cleared.
+    LeagueRoomDatabase = new[]
+    {
+        new LeagueRoomTemplate
+        {
+            id = "league-1", Tier = 1, Entries = new[] { new LeagueRoomEntryTemplate { multiplier = 1 } }, BossScoreToBeat = 500, BossName = "league-boss-name",
+            BossVehicle_id = "league-boss",
+        },
+    },
+    LeagueBossVehicleDatabase = new[] { new VehicleTemplate { id = "league-boss", prefab = "Vehicles/league-boss", health = 30, speed = 400, worldSize = 200, pointsValue = 100, moveSequence_id = "boss-moves" } },
 };
 
 // English strings: the texts the code itself falls back to for these ids.

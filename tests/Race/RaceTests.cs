@@ -1,45 +1,25 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
-using pelvotro.pangolin.model;
 using Pangolin.Start;
 using Pangolin.Tests.Support;
 using UnityEngine;
 using Xunit;
-using ConfigWeaponSystem = pelvotro.pangolin.config.WeaponSystem;
 
 namespace Pangolin.Tests.Race
 {
-    // A race from the booted main menu, on App's profile, bus, coroutine runner and league room. App.StartNewGame can't
-    // run one here: GameRunner.CreateGame makes the player's car view (VehicleView.MakeView: the car's prefab placeholder
-    // has no sprite or damage collider) and then the HUDs and overlays from their prefabs, whose placeholders lack their
-    // serialized parts. So StartRace does what StartNewGameTask and CreateGame do less the transition, the views and the
-    // HUDs; what a HUD does (StartingHUD starting the race, FinishedHUD leaving it) and what a view reports (a collider
-    // touching a car) the tests do through the same calls. Any exception the game logs fails a test.
+    // A race as a player runs it: the Play button on the booted game's main menu, on the baked config and the project's
+    // own prefab parts; the finger is the device's pointer, the HUDs' buttons are the handlers they call. Any exception
+    // the game logs fails a test.
     public class RaceTests : IDisposable
     {
-        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
         readonly BootedGame game = new BootedGame("race");
-        readonly List<string> states = new List<string>();
-        readonly VehicleTemplate car;
-        GameSessionModel session;
+        float pointerX = 500f;
 
         public RaceTests()
         {
-            // The starting car as a race tunes it (health, speed, a driving buff that scores the distance), a continue's cost.
-            var config = GameConfigHandler.Instance.Data;
-            car = config.GetPlayerVehicleDatabaseById(config.GlobalConfig.StartingVehicle_id);
-            car.health = 3;
-            car.speed = 600;
-            car.worldSize = 100;
-            car.activeBuff = new BuffTemplate { id = "driving", scoreModifier = 1, lifeTimeType = BuffLifetimeType.Permanent };
-            config.ZoneDatabase[0].chunks = new[] { new RoadChunkTemplate { id = "road", length = 400, weighting = 1 } };
-            config.GlobalConfig.DistanceScoreMod = 1;
-            config.GlobalConfig.BalanceConstants.ContinueCosts = new[] { new Resource { type = ResourceType.PremiumCurrency, amount = 50 } };
-            game.App.Bus.AddListener<GameStateChange>(e => states.Add(e.oldState + ">" + e.newState));
+            UnityEngine.Random.InitState(7); // the same traffic each run
         }
 
         public void Dispose()
@@ -49,212 +29,190 @@ namespace Pangolin.Tests.Race
         }
 
         PlayerProfile Profile { get { return game.App.Profile; } }
+        GameSessionModel Session { get { return UnityEngine.Object.FindObjectOfType<GameRunner>().GameSession; } }
 
-        void StartRace()
+        string Why()
         {
-            // The menu's league leaderboard asks for the room when it shows (LeaderboardWidget.OnEnable); the blank menu has none.
-            game.App.Network.RefreshLeaderboardData();
-            string me = Profile.GetServerOrLocalClide();
-            Assert.True(game.Step(() => game.App.Network.LeagueRoom.Entries.Exists(e => e.Clide == me), 300));
+            var s = Session;
+            return s == null ? "no race" : s.State + " at " + (int)s.DistanceTravelled + ", car " + (int)s.PlayerVehicle.Runner.Position + " hp " + s.PlayerVehicle.Health.CurrentHealth
+                + ", score " + s.TotalScore + ", boss " + (s.BossVehicle == null ? "-" : s.BossVehicle.Template.id + " hp " + s.BossVehicle.Health.CurrentHealth + " at " + (int)s.BossVehicle.Runner.Position + "@" + (int)s.BossVehicle.Runner.Distance)
+                + ", kills " + Profile.Stats.Get(StatType.VehiclesDestroyed) + ", pickups " + Profile.Stats.Get(StatType.PickupsCollected) + ", coins " + s.SessionResources.Get(ResourceType.SoftCurrency1);
+        }
 
-            Assert.True(Profile.Resources.SpendKey());
-            game.App.LoadRaceScene();
-            EngineLoop.Step();
-            var runner = new GameObject("GameRunner").AddComponent<GameRunner>();
-            typeof(App).GetField("gameRunner", Private).SetValue(game.App, runner);
-            session = new GameSessionModel(Profile, Profile.Buffs.GetActiveBuffs(), game.App.RaceOverrides);
-            typeof(GameRunner).GetProperty("GameSession").SetValue(runner, session);
-            typeof(GameRunner).GetField("ViewManager", Private).SetValue(runner, new GameObject("ViewManager").AddComponent<ViewManager>());
-            typeof(GameRunner).GetField("CameraController", Private).SetValue(runner, new FixedCameraController(session, Camera.main, null));
-            foreach (string name in new[] { "RoadChunkCreated", "RoadChunkDestroyed", "RoadOverlayCreated", "RoadOverlayDestroyed", "VehicleCreated",
-                "VehicleDestroyed", "DroneCreated", "DroneDestroyed", "ProjectileCreated", "ProjectileDestroyed", "PickupCreated", "PickupDestroyed",
-                "ObstacleCreated", "ObstacleDestroyed", "StateChanged", "PlayerSpawned" })
+        static T Hud<T>() where T : BaseHUD
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(hud => hud.gameObject.activeInHierarchy);
+        }
+
+        void Play()
+        {
+            ((MainMenu)game.App.RootUI.Dialogs.CurrentDialog).OnPlayButtonPressed();
+            Assert.True(game.Step(() => UnityEngine.Object.FindObjectOfType<GameRunner>() != null && Session != null && Session.DistanceTravelled > 0, 300));
+        }
+
+        // Plays as a player would until the condition holds: drives over the nearest pickup ahead, else lines the car (its gun
+        // fires straight up the road) up with the nearest vehicle ahead, in the nearest lane that no obstacle coming up is in
+        // or on the way to (or else away from them).
+        bool Hunt(Func<bool> until, int maxFrames)
+        {
+            return game.Step(() =>
             {
-                object command = typeof(GameSessionModel).GetField("On" + name).GetValue(session);
-                MethodInfo handler = typeof(GameRunner).GetMethod("On" + name, Private);
-                Type action = typeof(Action<>).MakeGenericType(handler.GetParameters()[0].ParameterType);
-                command.GetType().GetMethod("AddListener").Invoke(command, new object[] { Delegate.CreateDelegate(action, runner, handler) });
+                var car = Session.PlayerVehicle;
+                float at = car.Runner.Position, wanted = at;
+                var pickup = Session.Pickups.Where(p => p.Runner.Distance > car.Runner.Distance).OrderBy(p => p.Runner.Distance).FirstOrDefault();
+                var prey = Session.Vehicles.Where(v => v != car && v.Runner.Distance > car.Runner.Distance).OrderBy(v => v.Runner.Distance).FirstOrDefault();
+                if (pickup != null)
+                    wanted = pickup.Runner.Position;
+                else if (prey != null)
+                    wanted = prey.Runner.Position;
+                var obstacles = Session.Obstacles.Where(o => o.Runner.Distance > car.Runner.Distance - 150 && o.Runner.Distance < car.Runner.Distance + 1000).Select(o => o.Runner.Position).ToList();
+                Func<float, float, bool> clear = (from, to) => obstacles.All(o => o < Mathf.Min(from, to) - 120f || o > Mathf.Max(from, to) + 120f);
+                Func<float, bool> away = x => obstacles.All(o => Mathf.Sign(x - o) == Mathf.Sign(at - o));
+                float target = Enumerable.Range(-2, 5).Select(lane => lane * (float)GameConstants.LaneWidth).Where(x => clear(x, x))
+                    .OrderBy(x => clear(at, x) ? 0 : away(x) ? 1 : 2).ThenBy(x => Mathf.Abs(x - wanted)).DefaultIfEmpty(wanted).First();
+                if (obstacles.Count == 0 || clear(wanted, wanted) && clear(at, wanted))
+                    target = wanted;
+                pointerX += Mathf.Clamp((target - at) * 0.3f, -40f, 40f);
+                Input.SetPointer(new Vector3(pointerX, 0f), true);
+                return until() || Session.State != GameSessionModel.GameState.Playing;
+            }, maxFrames) && until();
+        }
+
+        // The finger on the screen, moved a little each frame until the car is at the position (false: the race left Playing first).
+        bool SteerTo(float position)
+        {
+            Input.SetPointer(new Vector3(pointerX, 0f), true);
+            return game.Step(() =>
+            {
+                float off = position - Session.PlayerVehicle.Runner.Position;
+                pointerX += Mathf.Clamp(off * 0.3f, -20f, 20f);
+                Input.SetPointer(new Vector3(pointerX, 0f), true);
+                return Mathf.Abs(off) < 10f || Session.State != GameSessionModel.GameState.Playing;
+            }, 300) && Session.State == GameSessionModel.GameState.Playing;
+        }
+
+        // Drives into the next obstacle on the road ahead; true once the car is wrecked.
+        bool CrashIntoAnObstacle()
+        {
+            var car = Session.PlayerVehicle;
+            for (int tries = 0; tries < 20 && car.Health.IsAlive; tries++)
+            {
+                if (!game.Step(() => Session.Obstacles.Exists(o => o.Runner.Distance > car.Runner.Distance) || !car.Health.IsAlive, 900))
+                    break;
+                var cones = Session.Obstacles.First(o => o.Runner.Distance > car.Runner.Distance);
+                if (SteerTo(cones.Runner.Position))
+                    game.Step(() => !car.Health.IsAlive || !Session.Obstacles.Contains(cones), 300);
             }
-
-            // The strategies CreateGame ticks, less the traffic's random spawns: the road holds what a test puts on it.
-            session.InputController = new PlayerInputController();
-            session.InputController.Init(session);
-            session.WorldBuilderStrategy = new WorldBuilderStrategy();
-            session.WorldBuilderStrategy.Init(session);
-            session.RivalTracking = new RivalTracker();
-            session.RivalTracking.Init(session, game.App.Network.LeagueRoom);
-            session.PickupSpawnStrategy = new PickupSpawnerStrategy();
-            session.PickupSpawnStrategy.Init(session);
-            session.ScoreTracking = new ScoreTracker();
-            session.ScoreTracking.Init(session);
-            var tickables = (List<ITickable>)typeof(GameRunner).GetField("TickableEntities", Private).GetValue(runner);
-            tickables.AddRange(new ITickable[] { session.InputController, session.WorldBuilderStrategy, session.RivalTracking, session.PickupSpawnStrategy, session.ScoreTracking });
-
-            session.SpawnPlayer();
-            session.SetState(GameSessionModel.GameState.Starting);
-            game.App.CoroutineRunner.StartProfiledCoroutine("RunGame", runner.RunGame());
-            EngineLoop.RunFrames(10);
-            Assert.True(session.PlayerVehicle.IsActive);
-            session.SetState(GameSessionModel.GameState.Playing);
+            return !car.Health.IsAlive;
         }
 
-        void Crash()
+        // The results as FinishedHUD plays them (XP, then the score), and its button back to the menu.
+        void LeaveTheResults()
         {
-            var wall = session.CreateObstacleModel(new ObstacleTemplate { id = "wall", damage = 10, health = 1, healthType = HealthType.Fixed }, 0, 100, false, 0);
-            session.CollisionObstacleHitsVehicle(wall, session.PlayerVehicle, Vector3.zero);
-        }
-
-        void Finish()
-        {
-            Crash();
-            Assert.True(EngineLoop.RunUntil(() => session.State == GameSessionModel.GameState.Finished, 120));
+            Assert.True(game.Step(() => Hud<FinishedHUD>() != null && Hud<FinishedHUD>().Blocker.activeSelf, 900));
+            var results = Hud<FinishedHUD>();
+            Assert.True(results.ExperienceResults.IsComplete && results.ScoreResults.IsComplete);
+            results.Finished();
+            Assert.True(game.Step(() => Program.ReachedMainMenu() && !game.App.IsGameActive, 300));
         }
 
         [Fact]
-        public void ARaceStartsDrivesAndFinishesWhenThePlayersHealthRunsOut()
+        public void ARaceFromThePlayButtonDrivesShootsSteersAndEndsInACrashAndItsResultsBackAtTheMenu()
         {
-            StartRace();
-            EngineLoop.RunFrames(30);
-            float driven = session.DistanceTravelled;
-            EngineLoop.RunFrames(30);
-            Assert.True(driven > 0 && session.DistanceTravelled > driven);
+            int keys = Profile.Resources.Get(ResourceType.SoftCurrency2);
+            Play();
+            Assert.Equal(keys - 1, Profile.Resources.Get(ResourceType.SoftCurrency2));
 
-            Finish();
-            float atTheEnd = session.DistanceTravelled;
-            EngineLoop.RunFrames(10);
+            // Traffic comes with its views; the gun shoots it, what it drops is picked up, and the score passes a rival's (XP),
+            // who then comes onto the road.
+            Assert.True(Hunt(() => Profile.Stats.Get(StatType.VehiclesDestroyed) > 0 && Session.SessionResources.Get(ResourceType.SoftCurrency1) > 0
+                && Session.SessionResources.Get(ResourceType.Xp) > 0 && UnityEngine.Object.FindObjectsOfType<RivalVehicleView>().Any(view => view.ModelValid), 1800), Why());
+            var views = UnityEngine.Object.FindObjectsOfType<VehicleView>();
+            Assert.All(Session.Vehicles, car => Assert.Contains(views, view => view.ModelValid && view.Model == car));
+            // Steered into an obstacle's lane (they stand off the middle one).
+            Assert.True(CrashIntoAnObstacle(), Why());
+            Assert.NotEqual(0f, Session.PlayerVehicle.Runner.Position);
 
-            Assert.Equal(atTheEnd, session.DistanceTravelled);
-            Assert.DoesNotContain(session.PlayerVehicle, session.Vehicles);
-            Assert.Equal((1L, 1L, 1L), (Profile.Stats.Get(StatType.TimesDied), Profile.Stats.Get(StatType.GamesPlayed), Profile.Stats.Get(StatType.ObstaclesDestroyed)));
-            Assert.Equal(session.TotalScore, Profile.Stats.Get(StatType.HighScore));
-            Assert.Equal(Profile.Resources.MaxKeys - 1, Profile.Resources.Get(ResourceType.SoftCurrency2));
-            Assert.Equal(new[] { "Invalid>Initialising", "Initialising>Starting", "Starting>Playing", "Playing>Finished" }, states);
+            // No premium currency for a continue: the race ends.
+            Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 120));
+            long score = Session.TotalScore;
+            int coins = Session.SessionResources.Get(ResourceType.SoftCurrency1), xp = Session.SessionResources.Get(ResourceType.Xp);
+            Assert.True(score > 0 && xp > 0);
+            LeaveTheResults();
+
+            Assert.Equal((1L, 1L, score), (Profile.Stats.Get(StatType.GamesPlayed), Profile.Stats.Get(StatType.TimesDied), Profile.Stats.Get(StatType.HighScore)));
+            Assert.Equal((coins, xp), (Profile.Resources.Get(ResourceType.SoftCurrency1), Profile.Resources.Get(ResourceType.Xp)));
         }
 
         [Fact]
-        public void AContinuePaysItsCostAndPutsThePlayerBackOnTheRoad()
+        public void AWreckedCarContinuesOnceForItsCostAndNotWhenThePlayerCantPay()
         {
             Profile.Resources.Set(ResourceType.PremiumCurrency, 60, RewardTerminal.Cheat);
-            StartRace();
-            var crashed = session.PlayerVehicle;
-            Crash();
-            Assert.True(EngineLoop.RunUntil(() => session.State == GameSessionModel.GameState.Continue, 120));
+            Play();
+            var wrecked = Session.PlayerVehicle;
+            Assert.True(CrashIntoAnObstacle(), Why());
+            Assert.True(game.Step(() => Hud<ContinueHUD>() != null, 120));
 
-            session.ContinueRace(OpTypes.Real);
-            EngineLoop.RunFrames(30);
+            Hud<ContinueHUD>().OnContinueClicked();
+            Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Playing && Profile.Stats.Get(StatType.Continues) > 0, 60));
+            Assert.NotSame(wrecked, Session.PlayerVehicle);
+            Assert.Equal((10, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), Profile.Stats.Get(StatType.Continues)));
 
-            Assert.Equal(GameSessionModel.GameState.Playing, session.State);
-            Assert.NotSame(crashed, session.PlayerVehicle);
-            Assert.True(session.PlayerVehicle.Health.IsAlive && session.PlayerVehicle.IsActive);
-            Assert.Equal((10, 1, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), session.ContinueCount, Profile.Stats.Get(StatType.Continues)));
+            // The next continue costs 50 again; with 10 left there is none.
+            Assert.True(CrashIntoAnObstacle(), Why());
+            Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 120));
+            Assert.Equal(10, Profile.Resources.Get(ResourceType.PremiumCurrency));
         }
 
         [Fact]
-        public void APlayersShotHitsACarOnTheRoadAndDestroysIt()
+        public void PassingTheLeagueBossesScoreBringsItOnAndBeatingItClearsTheStage()
         {
-            var gun = new WeaponTemplate { id = "gun", type = WeaponType.Projectile, rateOfFire = 4, numShots = 1, baseDamage = 5, projectile = new ProjectileTemplate { id = "bullet", speed = 1500, allowedHits = 1 } };
-            car.weaponSystem = new ConfigWeaponSystem { weaponHardpoints = new[] { new WeaponHardpointItem { launchType = LaunchType.Fixed, weaponProgression = new WeaponProgressionTemplate { id = "guns", weaponLevels = new[] { new WeaponProgressionItem { weapon = gun } } } } } };
-            StartRace();
-            var van = session.CreateVehicleModel(new VehicleTemplate { id = "van", health = 5, healthType = HealthType.Fixed, worldSize = 100 }, null, Teams.Enemy, new BaseVehicleController(), false, false, null);
-            van.Runner.Distance = 800;
+            Play();
+            Assert.True(Hunt(() => Session.BossVehicle != null && Session.IsLeaguePromotionBoss, 4000), Why());
+            Assert.True(Session.TotalScore >= Session.LeagueRoom.BossScoreToBeat);
+            Assert.True(Hunt(() => Hud<StageClearedHUD>() != null, 1800), Why());
 
-            Assert.True(EngineLoop.RunUntil(() => session.Projectiles.Count > 0, 30));
-            var bullet = session.Projectiles[0];
-            Assert.True(bullet.Runner.Distance > session.PlayerVehicle.Runner.Distance);
-            // What the bullet's view reports when its collider meets the van's.
-            bullet.Controller.CollisionEventFromView(van, new Vector3(0, 800, 0));
-            EngineLoop.RunFrames(2);
-
-            Assert.False(van.Health.IsAlive);
-            Assert.DoesNotContain(van, session.Vehicles);
-            Assert.DoesNotContain(bullet, session.Projectiles);
-            Assert.Equal((1L, 1L), (Profile.Stats.Get(StatType.VehiclesDestroyed), Profile.Stats.Get(StatType.ShotsHit)));
-        }
-
-        PickupModel Collect(PickupProgressionItem level)
-        {
-            var pickup = session.CreatePickupModel(new PickupTemplate { id = "pickup", pickupLevels = new[] { level } });
-            // The pickup's view reports the car touching it, twice over two colliders.
-            pickup.Controller.CollisionEventFromView(session.PlayerVehicle, Vector3.zero);
-            pickup.Controller.CollisionEventFromView(session.PlayerVehicle, Vector3.zero);
-            EngineLoop.Step();
-            return pickup;
-        }
-
-        PickupModel CollectCoins(int amount)
-        {
-            var magnet = new BuffTemplate { id = "magnet", magnet = true, lifeTimeType = BuffLifetimeType.Timed, duration = 5 };
-            return Collect(new PickupProgressionItem { resource = new Resource { type = ResourceType.SoftCurrency1, amount = amount }, buff = magnet });
-        }
-
-        // Shots are reported against vehicles only (BulletView, ProjectileController); what clears an obstacle off the
-        // road is ramming it (the crash above) or a screen wipe: a pickup's buff that, when it ends, kills what is on screen.
-        [Fact]
-        public void AScreenWipeEndingDestroysTheObstacleOnScreen()
-        {
-            StartRace();
-            var cones = session.CreateObstacleModel(new ObstacleTemplate { id = "cones", health = 1, healthType = HealthType.Fixed }, 0, 800, false, 0);
-            Collect(new PickupProgressionItem { buff = new BuffTemplate { id = "wipe", screenWipe = true, lifeTimeType = BuffLifetimeType.Timed, duration = 0.5f } });
-            EngineLoop.RunFrames(5);
-            Assert.Contains(cones, session.Obstacles);
-
-            EngineLoop.RunFrames(20);
-
-            Assert.False(cones.Health.IsAlive);
-            Assert.DoesNotContain(cones, session.Obstacles);
-            Assert.Equal(1, Profile.Stats.Get(StatType.ObstaclesDestroyed));
+            Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 300));
+            Assert.Equal(1, Profile.Stats.Get(StatType.LeagueBossesKilled));
+            LeaveTheResults();
         }
 
         [Fact]
-        public void APickupCollectedGivesTheRaceItsResourceAndItsBuffOnce()
+        public void ADroneThePlayerOwnsJoinsTheRaceFromAPickupAndFires()
         {
-            StartRace();
-            var pickup = CollectCoins(10);
+            Profile.Resources.Set(ResourceType.SoftCurrency1, 100, RewardTerminal.Cheat);
+            var drone = GameConfigHandler.Instance.Data.DroneDatabase[0];
+            Assert.Equal(PlayerGarage.UnlockDroneResult.Success, Profile.Garage.UnlockDrone(drone));
+            Play();
 
-            Assert.Equal(10, session.SessionResources.Get(ResourceType.SoftCurrency1));
-            Assert.True(session.PlayerVehicle.Buffs.Magnet);
-            Assert.DoesNotContain(pickup, session.Pickups);
-            Assert.Equal(1, Profile.Stats.Get(StatType.PickupsCollected));
+            Assert.True(Hunt(() => Session.Drones.Count > 0, 3600), Why());
+            Assert.NotNull(UnityEngine.Object.FindObjectsOfType<DroneView>().FirstOrDefault(view => view.Model == Session.Drones[0]));
+            int shots = 0;
+            Session.Drones[0].Weapons.OnHardpointFired.AddListener(hardpoint => shots++);
+            Assert.True(game.Step(() => shots > 0, 120));
         }
 
         [Fact]
-        public void WhatTheRaceCollectedIsAddedToTheProfileWhenTheRaceEndsAndTheMenuIsBack()
+        public void ASelectedRaceBoostIsSpentAtTheStartAndArmsTheCar()
         {
-            int before = Profile.Resources.Get(ResourceType.SoftCurrency1);
-            StartRace();
-            CollectCoins(10);
-            Finish();
-            Assert.Equal(before, Profile.Resources.Get(ResourceType.SoftCurrency1));
-            Assert.Equal(1, Profile.Stats.Get(StatType.PickupsCollected, StatScopeType.Race));
+            Profile.Resources.Set(ResourceType.BoostExtraBullet, 1, RewardTerminal.Cheat);
+            Profile.RaceBoosts.ToggleBoost(GameConfigHandler.Instance.Data.RaceBoostTemplates[0]);
+            Play();
 
-            // FinishedHUD's way out of the race.
-            session.SetState(GameSessionModel.GameState.Terminated);
+            Assert.Equal(0, Profile.Resources.Get(ResourceType.BoostExtraBullet));
+            Assert.Equal(1, Session.PlayerVehicle.Buffs.ExtraShots);
+            Assert.False(Profile.RaceBoosts.IsSelected(GameConfigHandler.Instance.Data.RaceBoostTemplates[0]));
+        }
 
-            Assert.Equal(before + 10, Profile.Resources.Get(ResourceType.SoftCurrency1));
-            Assert.Equal(0, Profile.Stats.Get(StatType.PickupsCollected, StatScopeType.Race));
-            Assert.True(game.Step(() => Program.ReachedMainMenu(), 300));
+        [Fact]
+        public void WithoutAFuelKeyThePlayButtonStartsNoRace()
+        {
+            Profile.Resources.Set(ResourceType.SoftCurrency2, 0, RewardTerminal.Cheat);
+            ((MainMenu)game.App.RootUI.Dialogs.CurrentDialog).OnPlayButtonPressed();
+            game.Step(() => false, 60);
+
+            Assert.Null(UnityEngine.Object.FindObjectOfType<GameRunner>());
             Assert.False(game.App.IsGameActive);
-        }
-
-        [Fact]
-        public void ARivalTheScorePassesIsRecordedOnceWithItsXP()
-        {
-            var config = GameConfigHandler.Instance.Data;
-            config.PlayerLevelDatabase = new[] { new PlayerLevelTemplate { Level = 1, XpRequired = 0 }, new PlayerLevelTemplate { Level = 2, XpRequired = 200 } };
-            config.GlobalConfig.BalanceConstants.XPBalanceTable = new[] { new XPBalanceTableItem { levelDifferential = 0, xpModifier = 0.25f } };
-            // Another player of the same league with a best of 50.
-            var rival = new OtherPlayer(game);
-            rival.Run(new UpdateLeagueRoomCommand(new LeagueRoomModel(), "league-1",
-                new UserProfileTO { Name = "Rival", Stats = new[] { new StatEntryTO { Stat = StatType.HighScore, Amount = 50 } } }));
-
-            StartRace();
-            Assert.Empty(session.RivalsBeaten);
-            EngineLoop.RunFrames(10);
-
-            var beaten = Assert.Single(session.RivalsBeaten);
-            Assert.Equal(rival.Clide, beaten.EntryModel.Clide);
-            Assert.True(session.TotalScore >= 50);
-            Assert.Equal((50, 50), (beaten.XP, session.SessionResources.Get(ResourceType.Xp)));
         }
     }
 }
