@@ -4,6 +4,8 @@ using System.Linq;
 using Pangolin.Server;
 using Pangolin.Tests.Support;
 using pelvotro.pangolin.commands;
+using pelvotro.pangolin.config;
+using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
 using Xunit;
 
@@ -109,6 +111,27 @@ namespace Pangolin.Tests.Network
                 game.Server.Maintenance = false;
                 Assert.Equal(StartEventResult.Ok, AskToStartEvent(game).result);
                 Assert.False(game.App.Profile.IsInMaintenanceMode);
+            }
+        }
+
+        [Fact]
+        public void RewardsASyncGrantsAreClaimedFromTheServerAndReachTheProfile()
+        {
+            using (var game = new BootedGame("rpc-rewards"))
+            {
+                var claimed = new List<ServerRewardClaimCompleteEvent>();
+                game.App.Bus.AddListener<ServerRewardClaimCompleteEvent>(claimed.Add);
+                int premium = game.App.Profile.Resources.Get(ResourceType.PremiumCurrency);
+                var gift = new CurrencyReward { Id = "gift", Currency = new Resource { type = ResourceType.PremiumCurrency, amount = 25 } };
+                var sync = game.Server.Handlers[(int)RpcType.Sync];
+                game.Server.Handlers[(int)RpcType.Sync] = (request, account) => sync(request, account).Concat(new SyncResp { rewards = new Reward[] { gift } }.ToBytes()).ToArray();
+
+                game.App.Network.Comms.Services.Disconnect(0f); // the next login syncs again
+                Assert.True(game.Step(() => claimed.Count > 0, 1000));
+
+                Assert.Equal("gift", claimed[0].Rewards.Single().Id);
+                Assert.Equal(premium + 25, game.App.Profile.Resources.Get(ResourceType.PremiumCurrency));
+                Assert.Contains("gameservice ConsumeRewards", game.Server.Received);
             }
         }
 

@@ -24,6 +24,7 @@ public class RewardHandler
 		this.app = app;
 		app.Bus.AddListener<ChestAwardingEvent>(HandleChestAwarding);
 		app.Bus.AddListener<LevelUpEvent>(HandleLevelUp);
+		app.Bus.AddListener<ServerRewardClaimStartEvent>(HandleServerRewardClaimStart);
 	}
 
 	public bool AreNotificationsSuppressed()
@@ -42,6 +43,12 @@ public class RewardHandler
 			return;
 
 		app.StartCoroutine(OpenChestRewardDialog_Sequence(e.ChestTemplate, e.Rewards, app.Profile.Resources.Level, !e.UserInitiated));
+	}
+
+	// Rewards the server granted (a sync's, a purchase's) are claimed from it; ServerRewardClaimCompleteEvent follows.
+	private void HandleServerRewardClaimStart(ServerRewardClaimStartEvent e)
+	{
+		app.Network.EnqueueRequest(ConsumeRewardsCommand.Create(e.Rewards, e.UserInitiated), true);
 	}
 
 	private void HandleLevelUp(LevelUpEvent e)
