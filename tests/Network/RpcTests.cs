@@ -100,17 +100,21 @@ namespace Pangolin.Tests.Network
         }
 
         [Fact]
-        public void AGatewayInMaintenancePutsTheProfileInMaintenanceModeUntilItAnswersAgain()
+        public void AGatewayInMaintenanceShowsTheMaintenanceDialogUntilTheGameLogsInAgain()
         {
             using (var game = new BootedGame("rpc-maintenance"))
             {
                 game.Server.Maintenance = true;
                 Assert.Null(AskToStartEvent(game));
                 Assert.True(game.App.Profile.IsInMaintenanceMode);
+                Assert.True(game.Step(() => game.App.ActiveMaintenanceModeDialog != null, 60));
 
+                // The network logs in again after its interval; the login that finds the gateway back closes the dialog.
                 game.Server.Maintenance = false;
-                Assert.Equal(StartEventResult.Ok, AskToStartEvent(game).result);
+                Assert.True(game.Step(() => Online(game) && game.App.ActiveMaintenanceModeDialog.IsClosed, 1000));
                 Assert.False(game.App.Profile.IsInMaintenanceMode);
+                Assert.Equal(2, game.Server.Received.Count(r => r == "userservice AllInOneLogin"));
+                Assert.Equal(StartEventResult.Ok, AskToStartEvent(game).result);
             }
         }
 

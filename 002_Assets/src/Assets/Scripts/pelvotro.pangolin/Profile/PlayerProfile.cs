@@ -291,6 +291,7 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 		{
 			IsInMaintenanceMode = true;
 			MarkDirty();
+			App.Instance.UpdateMaintenanceMode();
 		}
 	}
 
@@ -300,6 +301,7 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 		{
 			IsInMaintenanceMode = false;
 			MarkDirty();
+			App.Instance.UpdateMaintenanceMode();
 		}
 	}
 

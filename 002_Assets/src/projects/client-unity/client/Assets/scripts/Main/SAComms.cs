@@ -138,6 +138,8 @@ namespace pangolin
                 Logger.WarnCh(RpcServices.LOG_CH, "Gateway in maintenance, reply", header.tokenid, "dropped");
                 if (App.HasProfile)
                     App.Instance.Profile.StartMaintenanceMode();
+                // Logged out while the gateway is down: the network logs in again after its interval until it is back.
+                Services.Disconnect(0f);
             }
             else
             {
