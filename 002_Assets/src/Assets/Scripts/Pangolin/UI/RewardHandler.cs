@@ -25,6 +25,7 @@ public class RewardHandler
 		app.Bus.AddListener<ChestAwardingEvent>(HandleChestAwarding);
 		app.Bus.AddListener<LevelUpEvent>(HandleLevelUp);
 		app.Bus.AddListener<ServerRewardClaimStartEvent>(HandleServerRewardClaimStart);
+		app.Bus.AddListener<VaultUnlockEvent>(HandleVaultUnlock);
 	}
 
 	public bool AreNotificationsSuppressed()
@@ -49,6 +50,14 @@ public class RewardHandler
 	private void HandleServerRewardClaimStart(ServerRewardClaimStartEvent e)
 	{
 		app.Network.EnqueueRequest(ConsumeRewardsCommand.Create(e.Rewards, e.UserInitiated), true);
+	}
+
+	// The vault menu the vault was bought from shows it opening and what it held.
+	private void HandleVaultUnlock(VaultUnlockEvent e)
+	{
+		var vaultMenu = UnityEngine.Object.FindObjectOfType<UI.Vault.VaultMenu>();
+		if (vaultMenu != null)
+			vaultMenu.StartCoroutine(vaultMenu.VaultUnlockSequence(e, app.Profile.Resources.Level));
 	}
 
 	private void HandleLevelUp(LevelUpEvent e)
