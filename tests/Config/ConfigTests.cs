@@ -20,6 +20,16 @@ namespace Pangolin.Tests.Config
             return config.ToBytes();
         }
 
+        /// <summary>The baked LangConfig under another version and range of client versions.</summary>
+        static byte[] Lang(string version, string min, string max)
+        {
+            var lang = ProtoInput.FromBytes<pelvotro.sharedlang.LangConfig>(((TextAsset)Resources.Load("config/LangConfig")).bytes, new ValvivexRoot());
+            lang.version = version;
+            lang.minimumClientVersion = min;
+            lang.maximumClientVersion = max;
+            return lang.ToBytes();
+        }
+
         /// <summary>Boots a new device that has this config cached from an earlier run.</summary>
         static BootedGame BootWithCached(byte[] cached)
         {
@@ -87,14 +97,20 @@ namespace Pangolin.Tests.Config
         [Fact]
         public void ACmsConfigThisAppCannotRunIsNeitherSavedNorApplied()
         {
-            using (var game = BootWithCms("3", Config("3", "1.40", "1.41")))
+            using (var game = new BootedGame("config", beforeBoot: booting =>
             {
-                Assert.True(game.Step(() => game.App.PendingConfigLoaders.Count > 0, 300));
+                booting.Started.Server.Cms.Put("GameConfig", "3", Config("3", "1.40", "1.41"));
+                booting.Started.Server.Cms.Put("LangConfig", "3", Lang("3", "1.40", "1.41"));
+            }))
+            {
+                Assert.True(game.Step(() => game.App.PendingConfigLoaders.Count > 1, 300));
 
                 game.App.GotoMainMenu();
 
                 Assert.Equal("1", GameConfigHandler.Instance.Data.version);
+                Assert.Equal("1", LangConfigHandler.Instance.Data.version);
                 Assert.False(File.Exists(GameConfigHandler.Instance.GetCachePath()));
+                Assert.False(File.Exists(LangConfigHandler.Instance.GetCachePath()));
             }
         }
     }

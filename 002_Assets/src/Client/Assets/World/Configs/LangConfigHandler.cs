@@ -72,4 +72,19 @@ public class LangConfigHandler : ConfigHandle<LangConfig>, ITranslator
                 " as it's not compatible with ", "1.39.1.5667", VersionCompare.ParseVersion("1.39.1.5667"));
         }
     }
+
+    public override void Set(byte[] bytes)
+    {
+        var config = ProtoItem.FromBytes<LangConfig>(bytes);
+        if (AppConfig.IsConfigCompatibleWithApp(config))
+        {
+            base.Set(bytes);
+        }
+        else
+        {
+            Logger.WarnCh("config", "Dropping langconfig ", config.version,
+                VersionCompare.ParseVersion(config.version),
+                " as it's not compatible with ", "1.39.1.5667", VersionCompare.ParseVersion("1.39.1.5667"));
+        }
+    }
 }
