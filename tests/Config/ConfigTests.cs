@@ -88,6 +88,7 @@ namespace Pangolin.Tests.Config
                 game.App.GotoMainMenu();
 
                 Assert.Equal("2", GameConfigHandler.Instance.Data.version);
+                Assert.Same(GameConfigHandler.Instance.Data.MissionRankDatabase[0], game.App.Profile.Missions.MissionRank); // not the old config's
                 Assert.Empty(game.App.PendingConfigLoaders);
                 Assert.True(File.Exists(GameConfigHandler.Instance.GetCachePath()));
                 Assert.True(game.Step(() => Pangolin.Start.Program.ReachedMainMenu(), 300));

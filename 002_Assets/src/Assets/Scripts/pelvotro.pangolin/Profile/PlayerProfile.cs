@@ -63,6 +63,7 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 		// The holiday races' shop offers what the config's shop does; it keeps no records of its own in the TO.
 		HolidayShop = new PlayerShop(this, () => GameConfigHandler.Instance.Data.ShopItems);
 		Alliance = Add(new PlayerAlliance(this));
+		GameConfigHandler.Instance.ConfigChanged += HandleGameConfigChanged;
 	}
 
 	private T Add<T>(T component) where T : IProfileComponent
@@ -271,9 +272,18 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 
 	public void Dispose()
 	{
+		GameConfigHandler.Instance.ConfigChanged -= HandleGameConfigChanged;
 		foreach (var component in components)
 			component.Dispose();
 		components.Clear();
+	}
+
+	// A new config (the CMS's, applied at the main menu) brings new templates: the missions take theirs, their rank among them.
+	private void HandleGameConfigChanged()
+	{
+		var userProfile = new UserProfileTO();
+		Missions.PopulateToTO(userProfile);
+		Missions.PopulateFromTO(userProfile);
 	}
 
 	/// <summary>The name the player chose (NameChangeDialog): saved and sent soon.</summary>
