@@ -992,6 +992,7 @@ public class App : MonoBehaviour
         
         if (paused)
         {
+            PangolinAnalytics.TrackSessionEnd();
             Analytics.EndSession();
         } else {
 
