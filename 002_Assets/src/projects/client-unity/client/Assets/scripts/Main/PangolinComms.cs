@@ -60,7 +60,13 @@ namespace pelvotro.pangolin
             loginManager = new LoginManager(this, AppConfig.EnvLogins, UserService);
             LoginPrefs.Start = startMode;
             Authenticator = loginManager.Authenticator;
-            loginManager.Login(result => { if (result == LoginResult.ShowDevLogin) HandleShowDevLogin(); });
+            loginManager.Login(result =>
+            {
+                if (result == LoginResult.ShowDevLogin)
+                    HandleShowDevLogin();
+                else if (result.code == LoginResult.Code.Online)
+                    loginManager.AddLogin(new QuickLogin { environment = loginManager.DefaultLogin.environment, cinta = result.cinta }); // for the developer's quick login
+            });
         }
 
         private void HandleShowDevLogin()
