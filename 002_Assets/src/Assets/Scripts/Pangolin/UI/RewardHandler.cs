@@ -24,6 +24,8 @@ public class RewardHandler
 		this.app = app;
 		app.Bus.AddListener<ChestAwardingEvent>(HandleChestAwarding);
 		app.Bus.AddListener<LevelUpEvent>(HandleLevelUp);
+		app.Bus.AddListener<ServerRewardClaimStartEvent>(HandleServerRewardClaimStart);
+		app.Bus.AddListener<VaultUnlockEvent>(HandleVaultUnlock);
 	}
 
 	public bool AreNotificationsSuppressed()
@@ -42,6 +44,20 @@ public class RewardHandler
 			return;
 
 		app.StartCoroutine(OpenChestRewardDialog_Sequence(e.ChestTemplate, e.Rewards, app.Profile.Resources.Level, !e.UserInitiated));
+	}
+
+	// Rewards the server granted (a sync's, a purchase's) are claimed from it; ServerRewardClaimCompleteEvent follows.
+	private void HandleServerRewardClaimStart(ServerRewardClaimStartEvent e)
+	{
+		app.Network.EnqueueRequest(ConsumeRewardsCommand.Create(e.Rewards, e.UserInitiated), true);
+	}
+
+	// The vault menu the vault was bought from shows it opening and what it held.
+	private void HandleVaultUnlock(VaultUnlockEvent e)
+	{
+		var vaultMenu = UnityEngine.Object.FindObjectOfType<UI.Vault.VaultMenu>();
+		if (vaultMenu != null)
+			vaultMenu.StartCoroutine(vaultMenu.VaultUnlockSequence(e, app.Profile.Resources.Level));
 	}
 
 	private void HandleLevelUp(LevelUpEvent e)
