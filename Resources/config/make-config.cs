@@ -4,6 +4,8 @@
 using System.IO;
 using pelvotro.pangolin.config;
 using pelvotro.sharedlang;
+using ConfigUpgradeItem = pelvotro.pangolin.config.UpgradeItem;
+using ConfigWeaponSystem = pelvotro.pangolin.config.WeaponSystem;
 
 const string Version = "1";
 // The app versions these configs serve: AppConfig.IsConfigCompatibleWithApp wants min <= APP_VERSION < max.
@@ -24,23 +26,107 @@ var game = new GameConfig
         BalanceConstants = new BalanceConstants(), StartingVehicle_id = "vehicle-1", PlayerUpgradeSet_id = "player-upgrades",
         StartingMaxSoftCurrency2 = 5, KeyRechargeSeconds = 600, TopLeaderboardConstants = new TopLeaderboardConstants(),
         VideoAdConstants = new VideoAdConstants { UnityAdsRewardedVideoZoneName = "rewardedVideo", UnityAdsInterstitialZoneName = "video" },
+        // One mission at a time, a new one an hour after it is claimed (PlayerMissions, the missions menu's recharge).
+        ActiveMissionCount = 1, JobRechargeSeconds = 3600,
+        // The gems a player is given for rating the game (RateGameDialog.OnYes).
+        RewardForRating = new Resource { type = ResourceType.PremiumCurrency, amount = 10 },
+        // The legal pages the terms dialog and the options link to (ExternalLink): placeholders of the project's own.
+        TermsAndConditionsUrl = "https://example.com/terms", PrivacyPolicyUrl = "https://example.com/privacy",
     },
     FeatureFlagDatabase = new[] { new FeatureFlag { id = "feature-videoads", enabled = true } },
     // One store SKU and the chest it buys: with a SKU for this platform App.Start sets up billing (PangolinIAP.Initialise).
     InAppPurchaseSkuDatabase = new[] { new InAppPurchaseSkuTemplate { id = "gems-small", googlePlaySku = "gems_small", nominalUsdCentsValue = 99 } },
     InAppPurchaseChestDatabase = new[] { new InAppPurchaseChestTemplate { id = "gems-small-chest", sku_id = "gems-small", chest_id = "gems" } },
+    // The chests, each shown by the currency reward dialog: the gems the SKU buys (PlayerRewards, the console's chest pages)
+    // and the coins the shop sells for gems.
+    ChestDatabase = new[]
+    {
+        new ChestTemplate { id = "gems", ChestName_id = "chest-gems-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new CurrencyReward { Currency = new Resource { type = ResourceType.PremiumCurrency, amount = 100 } } } },
+        new ChestTemplate { id = "coins", ChestName_id = "chest-coins-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new CurrencyReward { Currency = new Resource { type = ResourceType.SoftCurrency1, amount = 500 } } } },
+    },
+    // The shop (ShopItemList, ShopItem): the gem pack of the store SKU, and a coin pack for gems that the insufficient-funds
+    // dialog offers when coins run short (PlayerShop.GetFirstInsufficientFundsItem).
+    ShopItems = new[]
+    {
+        new ShopItemTemplate { Id = "gems-pack", Name_id = "shop-gems-pack", Prefab = "UIPrefabs/Shop/ShopItem", IapChest_id = new[] { "gems-small-chest" }, Order = 1 },
+        new ShopItemTemplate
+        {
+            Id = "coins-pack", Name_id = "shop-coins-pack", Prefab = "UIPrefabs/Shop/ShopItem", Chest_id = "coins", Order = 2,
+            Cost = new Resource { type = ResourceType.PremiumCurrency, amount = 20 }, IsInsufficientFundsUpsell = true,
+        },
+    },
+    // One player buff, an hour of 10% more coins at a race's end (PlayerBuffReward; the console's buff pages).
+    PlayerBuffTemplate = new[] { new PlayerBuffTemplate { Id = "coin-boost", DurationSeconds = 3600, EndOfRaceSoftCurrency1BonusPercent = 10 } },
+    // One live event, off (PlayerEvents starts none; the console's event pages set it up now).
+    EventDatabase = new[] { new EventTemplate { id = "event-1", Name_id = "event-1-name" } },
+    // One holiday, long over (PlayerHolidays finds none current; the console's holiday pages list its one reward tier).
+    holidays = new[] { new HolidayConfig
+    {
+        id = "holiday-1", timings = new HolidayTimings(), flavour = new HolidayFlavour { id = "holiday-1" },
+        mechanics = new HolidayMechanics { id = "holiday-1", rewardTiers = new[] { new HolidayRewardTier { rankTop = 1, rankBottom = 1, chest_id = "gems" } } },
+    } },
+    // News the main menu's notice offers (NotificationChecker; NewsDialog), pointing at the missions menu.
+    NewsConfigs = new[] { new NewsConfig { id = "news-1", titleText_id = "news-1-title", bodyText_id = "news-1-body", showNotification = true, missionsMenuCta = true } },
     SystemConfig = new SystemConfig(),
-    NetworkConfig = new NetworkConfig(),
+    // The overlay shown while a game that must be online is connecting (App.HandleNetworkStateChange).
+    NetworkConfig = new NetworkConfig { connectingDialog = "Transitions/ConnectingTransition" },
     // The analytics section at its defaults: a race's end asks it which counts to report (PangolinAppsFlyerAnalytics).
     AnalyticsConfig = new AnalyticsConfig(),
     // The player's own upgrade set (drones and pickups): the main menu counts what of it can be unlocked or upgraded.
-    PlayerUpgradesDatabase = new[] { new PlayerUpgrades { id = "player-upgrades" } },
-    PlayerVehicleDatabase = new[] { new VehicleTemplate { id = "vehicle-1", level = 1 } },
+    // Its one pickup upgrade, free to unlock, then bought level by level (the pickup menu's UpgradePanel).
+    PlayerUpgradesDatabase = new[] { new PlayerUpgrades { id = "player-upgrades", upgradeOptions = new[] { new ConfigUpgradeItem
+    {
+        upgradeType = UpgradeType.Pickup1, upgradeCategory = UpgradeCategoryType.Pickups, maxLevel = 3, locString = "upgrade-pickup1",
+        levelCost = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 100 }, new Resource { type = ResourceType.SoftCurrency1, amount = 200 } },
+    } } } },
+    // The starting vehicle's one upgrade (armour, unlocked with the vehicle: the garage's UpgradePanel buys its levels) and
+    // its weapon hardpoints, which the garage's VehicleItem shows (SetupWeaponImage: a main and a side gun, none unlocked).
+    PlayerVehicleDatabase = new[] { new VehicleTemplate
+    {
+        id = "vehicle-1", level = 1,
+        upgradeOptions = new[] { new ConfigUpgradeItem
+        {
+            upgradeType = UpgradeType.Armor, upgradeCategory = UpgradeCategoryType.Vehicles, maxLevel = 3, locString = "upgrade-armor",
+            levelCost = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 100 }, new Resource { type = ResourceType.SoftCurrency1, amount = 200 } },
+        } },
+        weaponSystem = new ConfigWeaponSystem { weaponHardpoints = new[]
+        {
+            new WeaponHardpointItem { upgradeRef = UpgradeType.MainWeapon1, weaponProgression_id = "guns-1" },
+            new WeaponHardpointItem { upgradeRef = UpgradeType.SideWeapon1, weaponProgression_id = "guns-1" },
+        } },
+    } },
+    // The progression the hardpoints name: no levels yet, as nothing unlocks the guns (VehicleItem reads a level once one is).
+    WeaponProgressionDatabase = new[] { new WeaponProgressionTemplate { id = "guns-1" } },
+    // One drone, won as a reward (DroneReward): its one upgrade unlocks with it (the drone menu's UpgradePanel and selector).
+    DroneDatabase = new[] { new DroneTemplate
+    {
+        id = "drone-1", name = "drone-1-name",
+        upgradeOptions = new[] { new ConfigUpgradeItem
+        {
+            upgradeType = UpgradeType.Buff, upgradeCategory = UpgradeCategoryType.Drones, maxLevel = 3, locString = "upgrade-drone",
+            levelCost = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 100 }, new Resource { type = ResourceType.SoftCurrency1, amount = 200 } },
+        } },
+    } },
+    // One body for the starting vehicle, bought in the garage (VehicleBodiesPanel; the offline league room's bots wear one).
+    VehicleBodyConfigs = new[] { new VehicleBodyConfig { id = 1, name_id = "body-1-name", prefab = "Vehicles/body-1", attachmentCost = new Resource { type = ResourceType.SoftCurrency1, amount = 500 }, hiddenWhenLocked = false } },
+    // The player's levels: the first a profile is at and the next (ProfileWidget's XP bar, a race's XP results, a level-up).
+    PlayerLevelDatabase = new[]
+    {
+        new PlayerLevelTemplate { id = "level-1", Level = 1, XpRequired = 0 },
+        new PlayerLevelTemplate { id = "level-2", Level = 2, XpRequired = 200, Rewards = new[] { new Resource { type = ResourceType.PremiumCurrency, amount = 5 } } },
+    },
+    // One daily mission: play a race (the missions menu shows it; a race's end counts it; claiming it gives its coins and a star).
+    MissionDatabase = new[] { new MissionTemplate
+    {
+        id = "mission-1", Name_id = "mission-1-name", Desc_id = "mission-1-desc", Stat = StatType.GamesPlayed, Amount = 1, Weighting = 1, MaxLevel = 99,
+        MissionCategory = MissionCategoryType.Daily, Rewards = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 50 } },
+    } },
     ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1" } },
-    // The first mission rank a new profile starts at (PlayerProfile.InitNewProfile; PlayerMissions saves its id).
     // The name rules (3 to 12 characters by default) the name dialog checks a new player's name against.
     NameConfig = new NameConfig(),
-    MissionRankDatabase = new[] { new MissionRankTemplate { id = "rank-1" } },
+    // The first mission rank a new profile starts at (PlayerProfile.InitNewProfile; PlayerMissions saves its id): its three
+    // stars (one a claimed mission) complete it for its gems, and it starts again (PlayerMissions.CompleteMissionRank).
+    MissionRankDatabase = new[] { new MissionRankTemplate { id = "rank-1", name = "Rookie", starCount = 3, Rewards = new[] { new Resource { type = ResourceType.PremiumCurrency, amount = 5 } } } },
     // The alliance rules PlayerAlliance reads (cache ages; no cost set: creating an alliance is free).
     AllianceConfig = new AllianceConfig(),
     // The three transformation vehicles a race's end reports the levels of (PangolinAnalytics.AddVehicleParameters).
@@ -67,6 +153,29 @@ var lang = new LangConfig
         En("quit-prompt", "Do you really want to exit the app?"),
         En("quit-confirm", "Yes, exit"),
         En("quit-cancel", "No, stay"),
+        // Texts the menus' screens show by id alone (no fallback in the code): upgrade levels, the insufficient-funds
+        // dialog for coins, a failed social sign-in, OK buttons and an empty drone slot.
+        En("level-number", "Level [Level]"),
+        En("insufficent-funds-title-softcurrency1", "Not enough coins"),
+        En("insufficent-funds-body-softcurrency1", "Get [buyAmount] coins?"),
+        En("social-login-failed", "Couldn't sign in. Please try again later."),
+        En("button-ok", "OK"),
+        En("EmptyDroneSlot", "No drone"),
+        // The names and texts of the baked config's items.
+        En("upgrade-armor", "Armour"),
+        En("upgrade-pickup1", "Pickup time"),
+        En("upgrade-drone", "Drone power"),
+        En("drone-1-name", "Scout drone"),
+        En("body-1-name", "Armoured body"),
+        En("mission-1-name", "Race"),
+        En("mission-1-desc", "Play {0} race"),
+        En("chest-gems-name", "Gems"),
+        En("chest-coins-name", "Coins"),
+        En("shop-gems-pack", "Gem pack"),
+        En("shop-coins-pack", "Coin pack"),
+        En("event-1-name", "Live event"),
+        En("news-1-title", "New missions"),
+        En("news-1-body", "Play races to complete missions and earn stars."),
     },
 };
 

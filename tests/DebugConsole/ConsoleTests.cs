@@ -57,7 +57,7 @@ namespace Pangolin.Tests.DebugConsole
                 console.Select("");
                 Assert.Equal(new[] { "console/", "switches/", "loc/", "bugreport/", "dev/", "test/" }, console.GetMenuEntries());
                 console.Select("test");
-                Assert.Equal(new[] { "precaching/", "bodies/", "music/", "race/" }, console.GetMenuEntries());
+                Assert.Equal(new[] { "precaching/", "bodies/", "buffs/", "chests/", "event/", "holiday/", "jobs/", "music/", "race/" }, console.GetMenuEntries());
 
                 // diagnostics: a bug report of the log and the profile
                 console.Select("bugreport/Send Bug Report");
