@@ -4,8 +4,12 @@
 // terms and name dialogs wait for. The game-server stand-in is started in-process on a free loopback port unless
 // PANGOLIN_GAME_SERVER already points at one. The run ends a few seconds after the main menu is up (or on Ctrl+C).
 using System;
+using System.Reflection;
 using Pangolin.Server;
 using pelvotro.pangolin.ui;
+using pelvotro.pangolin.ui.alliance;
+using pelvotro.pangolin.ui.alliances;
+using pelvotro.pangolin.ui.Garage;
 using UnityEngine;
 
 namespace Pangolin.Start
@@ -134,7 +138,52 @@ namespace Pangolin.Start
                 Resources.CreatePrefab("StartupTermsAcceptDialog", go => go.AddComponent<StartupTermsAndConditionsDialog>()));
             // The screens the game loads as a plain BaseDialog or GameObject: the class each prefab carries (the engine
             // stand-in's placeholder gives it, and the parts its code reads).
-            Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu));
+            Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker));
+            // The screens the main menu's buttons open: a garage, drone or pickup menu is a dialog with its selectors and
+            // upgrade panel, whose mode the prefab sets; the missions menu shows its missions and its rank's stars at once.
+            Resources.RegisterClass("UIPrefabs/GarageMenu", typeof(GarageMenu), typeof(VehicleSelector), typeof(UpgradePanel), typeof(PaintJobPanel), typeof(VehicleBodiesPanel));
+            Resources.RegisterClass("UIPrefabs/DroneMenu", typeof(BaseDialog), typeof(DroneSelector), typeof(DroneSideSelector), typeof(UpgradePanel));
+            Resources.Load<UpgradePanel>("UIPrefabs/DroneMenu").UpgradePanelType = UpgradePanel.UpgradePanelTypes.Drones;
+            Resources.RegisterClass("UIPrefabs/PickupMenu", typeof(BaseDialog), typeof(UpgradePanel));
+            Resources.Load<UpgradePanel>("UIPrefabs/PickupMenu").UpgradePanelType = UpgradePanel.UpgradePanelTypes.Pickups;
+            Resources.RegisterClass("UIPrefabs/OptionsMenu", typeof(OptionsDialog));
+            Resources.RegisterClass("UIPrefabs/LeagueViewMenu", typeof(LeagueViewDialog));
+            Resources.RegisterClass("UIPrefabs/MissionsMenu", typeof(RectTransform), typeof(BaseDialog), typeof(MissionDisplayWidget), typeof(MissionStarWidget));
+            Resources.Load<MissionDisplayWidget>("UIPrefabs/MissionsMenu").AutoInit = true;
+            Resources.Load<MissionStarWidget>("UIPrefabs/MissionsMenu").AutoInit = true;
+            // The options dialog opens on its first tab (OptionsDialog.OnStart): the prefab holds one, a button and its page.
+            var options = Resources.Load<OptionsDialog>("UIPrefabs/OptionsMenu");
+            var tab = Child(options, "Tab");
+            options.ToggleOptions.Add(new OptionsDialog.ToggleOption { Button = tab.AddComponent<UnityEngine.UI.Button>(), Root = tab });
+            // The alliance dialogs (below the alliance level, the locked one); the create-alliance dialog's choice of type
+            // (CreateAllianceDialog.DoCreateAlliance reads it): public, chosen.
+            Resources.RegisterClass("UIPrefabs/TutorialPhase_Triptych_03", typeof(AllianceLevelLockedDialog));
+            Resources.RegisterClass("UIPrefabs/Alliance/NotInAllianceDialog", typeof(NotInAllianceDialog));
+            Resources.RegisterClass("UIPrefabs/Alliance/InAllianceDialog", typeof(InAllianceDialog));
+            Resources.RegisterClass("UIPrefabs/Alliance/AllianceRequestScreen", typeof(AllianceJoinRequestsDialog));
+            var allianceType = Resources.Load<CreateAllianceDialog>("UIPrefabs/Alliance/CreateAllianceDialog").GetComponentInChildren<RadioGroup>(true);
+            Carry(allianceType, "entries", new[] { new RagioGroupEntry { SelectionButton = Child(allianceType, "Public").AddComponent<UnityEngine.UI.Button>(), Value = "public" } });
+            allianceType.defaultSelection = 0;
+            // The config's prefabs: the chests' reward dialog, and the shop's item, which the insufficient-funds dialog
+            // centres as a UI element.
+            Resources.RegisterClass("UIPrefabs/CurrencyRewardDialog", typeof(CurrencyRewardDialog));
+            Resources.RegisterClass("UIPrefabs/Shop/ShopItem", typeof(RectTransform), typeof(ShopItem));
+            // The persistent overlays App adds for the menu: the radio (the stereo on iOS) and the resources.
+            Resources.RegisterClass("UIPrefabs/RadioMenu", typeof(RadioWidget));
+            Resources.RegisterClass("UIPrefabs/StereoUI", typeof(SAStereoNS.SAStereoUI));
+            Resources.RegisterClass("UIPrefabs/ResourcesMenu", typeof(ResourceSymbol));
+        }
+
+        /// <summary>A blank part of a prefab: a child object of the component's (an asset, as the prefab is).</summary>
+        static GameObject Child(Component prefab, string name)
+        {
+            return Resources.CreatePrefab(name, go => go.transform.SetParent(prefab.transform, false));
+        }
+
+        /// <summary>Sets a prefab component's serialized field (private ones too) to what the prefab holds.</summary>
+        static void Carry(Component prefab, string field, object value)
+        {
+            prefab.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prefab, value);
         }
 
         /// <summary>

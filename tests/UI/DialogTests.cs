@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using Pangolin.Tests.Support;
 using pelvotro.unityui;
 using UnityEngine;
@@ -36,21 +34,10 @@ namespace Pangolin.Tests.UI
             return anim;
         }
 
-        // The message dialog's prefab as its art carries it: a hidden button template the dialog copies for each button.
-        static void GiveBasicDialogAButtonTemplate()
+        // The message dialog's buttons, copies of its button prefab, in the order given.
+        static void Tap(BasicDialog dialog, int button)
         {
-            var prefab = Resources.Load<BasicDialog>(BasicDialog.DefaultResourcePath);
-            var template = new GameObject("Button", typeof(RectTransform), typeof(Button));
-            new GameObject("Label", typeof(Text)).transform.SetParent(template.transform, false);
-            template.transform.SetParent(prefab.transform, false);
-            template.SetActive(false);
-            typeof(BasicDialog).GetField("buttonPrefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prefab, template.GetComponent<Button>());
-        }
-
-        static void Tap(BasicDialog dialog, string label)
-        {
-            dialog.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == label)
-                .OnPointerClick(new PointerEventData(EventSystem.current));
+            dialog.GetComponentsInChildren<Button>()[button].OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
         [Fact]
@@ -89,7 +76,6 @@ namespace Pangolin.Tests.UI
         {
             using (var game = new BootedGame("basicdialog"))
             {
-                GiveBasicDialogAButtonTemplate();
                 var pressed = new List<string>();
                 BasicDialog.Show(game.App.CoroutineRunner, "Leave the race?", false,
                     new BasicDialog.Button { Text = "Help", Action = () => pressed.Add("help") },
@@ -97,9 +83,9 @@ namespace Pangolin.Tests.UI
                 var dialog = game.App.RootUI.Dialogs.CurrentDialog as BasicDialog;
                 Assert.NotNull(dialog);
 
-                Tap(dialog, "Help");
+                Tap(dialog, 0);
                 Assert.False(dialog.IsClosed);
-                Tap(dialog, "Leave");
+                Tap(dialog, 1);
 
                 Assert.Equal(new[] { "help", "leave" }, pressed);
                 Assert.True(dialog.IsClosed);

@@ -85,26 +85,45 @@ namespace UnityEngine
         // A placeholder prefab's parts (Resources): each null public or [SerializeField] GameObject or Component field of a
         // component gets a blank child object carrying that type, whose own parts are filled the same way; a field of a game
         // class the object or one of its parents carries (a widget's dialog) points there instead, and a field named as a
-        // prefab gets a blank prefab of its own (an asset, as a prefab's reference to another prefab is).
+        // prefab gets a blank prefab of its own (an asset, as a prefab's reference to another prefab is); a GameObject prefab
+        // field named after a game component (LeagueElementPrefab) carries that component. The parts in a game's [Serializable]
+        // class field (a selector's sides) are the component's too; the parts of a UI element (a RectTransform) are UI too.
         const int MaxPartDepth = 3;
-        internal static void FillParts(Component c, int depth)
+        internal static void FillParts(Component c, int depth) { FillParts(c, c, depth); }
+        static void FillParts(Component c, object holder, int depth)
         {
-            foreach (var f in SerializedFields(c.GetType()))
+            foreach (var f in SerializedFields(holder.GetType()))
             {
                 var t = f.FieldType;
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || t.IsAbstract || f.GetValue(c) != null
-                    || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
+                object value = f.GetValue(holder);
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+                if (value != null && IsPlainClass(t) && Marked(t) && t.Assembly != typeof(Object).Assembly) FillParts(c, value, depth);
+                if (t.IsAbstract || value != null || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
                 bool game = t.Assembly != typeof(Object).Assembly;
                 Object part = game ? c.GetComponentInParent(t) : null;
                 if (part == null)
                 {
                     var go = new GameObject(f.Name);
+                    if (c.transform is RectTransform) go.AddComponent<RectTransform>();
                     if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0) go.transform.SetParent(c.transform, false);
                     part = t == typeof(GameObject) ? go : go.GetComponent(t) ?? go.AddComponent(t);
                     if (game && depth < MaxPartDepth) FillParts((Component)part, depth + 1);
+                    var carried = t == typeof(GameObject) ? NamedComponent(c.GetType().Assembly, f.Name) : null;
+                    if (carried != null && depth < MaxPartDepth) FillParts(go.AddComponent(carried), depth + 1);
                 }
-                f.SetValue(c, part);
+                f.SetValue(holder, part);
             }
+        }
+
+        static readonly Dictionary<string, Type> namedComponents = new Dictionary<string, Type>();
+        static Type NamedComponent(Assembly assembly, string field)
+        {
+            if (!field.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) return null;
+            string name = field.Substring(0, field.Length - 6);
+            Type found;
+            if (!namedComponents.TryGetValue(name, out found))
+                namedComponents[name] = found = assembly.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x) && !x.IsAbstract);
+            return found;
         }
 
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
