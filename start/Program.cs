@@ -4,8 +4,12 @@
 // terms and name dialogs wait for. The game-server stand-in is started in-process on a free loopback port unless
 // PANGOLIN_GAME_SERVER already points at one. The run ends a few seconds after the main menu is up (or on Ctrl+C).
 using System;
+using System.Reflection;
 using Pangolin.Server;
 using pelvotro.pangolin.ui;
+using pelvotro.pangolin.ui.alliance;
+using pelvotro.pangolin.ui.alliances;
+using pelvotro.pangolin.ui.Garage;
 using UnityEngine;
 
 namespace Pangolin.Start
@@ -136,7 +140,46 @@ namespace Pangolin.Start
                 Resources.CreatePrefab("StartupTermsAcceptDialog", go => go.AddComponent<StartupTermsAndConditionsDialog>()));
             // The screens the game loads as a plain BaseDialog or GameObject: the class each prefab carries (the engine
             // stand-in's placeholder gives it, and the parts its code reads).
-            Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu));
+            Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker));
+            // The screens the main menu's buttons open: a garage, drone or pickup menu is a dialog with its selectors and
+            // upgrade panel, whose mode the prefab sets; the missions menu shows its missions and its rank's stars at once.
+            Resources.RegisterClass("UIPrefabs/GarageMenu", typeof(GarageMenu), typeof(VehicleSelector), typeof(UpgradePanel), typeof(PaintJobPanel), typeof(VehicleBodiesPanel));
+            Resources.RegisterClass("UIPrefabs/DroneMenu", go => go.GetComponent<UpgradePanel>().UpgradePanelType = UpgradePanel.UpgradePanelTypes.Drones,
+                typeof(BaseDialog), typeof(DroneSelector), typeof(DroneSideSelector), typeof(UpgradePanel));
+            Resources.RegisterClass("UIPrefabs/PickupMenu", go => go.GetComponent<UpgradePanel>().UpgradePanelType = UpgradePanel.UpgradePanelTypes.Pickups,
+                typeof(BaseDialog), typeof(UpgradePanel));
+            Resources.RegisterClass("UIPrefabs/LeagueViewMenu", typeof(LeagueViewDialog));
+            Resources.RegisterClass("UIPrefabs/MissionsMenu", go =>
+            {
+                go.GetComponent<MissionDisplayWidget>().AutoInit = true;
+                go.GetComponent<MissionStarWidget>().AutoInit = true;
+            }, typeof(RectTransform), typeof(BaseDialog), typeof(MissionDisplayWidget), typeof(MissionStarWidget));
+            // The options dialog opens on its first tab (OptionsDialog.OnStart): the prefab holds one, a button and its page.
+            Resources.RegisterClass("UIPrefabs/OptionsMenu", go =>
+            {
+                var tab = Child(go, "Tab");
+                go.GetComponent<OptionsDialog>().ToggleOptions.Add(new OptionsDialog.ToggleOption { Button = tab.AddComponent<UnityEngine.UI.Button>(), Root = tab });
+            }, typeof(OptionsDialog));
+            // The alliance dialogs (below the alliance level, the locked one); the create-alliance dialog's choice of type
+            // (CreateAllianceDialog.DoCreateAlliance reads it): public, chosen.
+            Resources.RegisterClass("UIPrefabs/TutorialPhase_Triptych_03", typeof(AllianceLevelLockedDialog));
+            Resources.RegisterClass("UIPrefabs/Alliance/NotInAllianceDialog", typeof(NotInAllianceDialog));
+            Resources.RegisterClass("UIPrefabs/Alliance/InAllianceDialog", typeof(InAllianceDialog));
+            Resources.RegisterClass("UIPrefabs/Alliance/AllianceRequestScreen", typeof(AllianceJoinRequestsDialog));
+            Resources.RegisterClass("UIPrefabs/Alliance/CreateAllianceDialog", go =>
+            {
+                var allianceType = go.GetComponentInChildren<RadioGroup>(true);
+                Carry(allianceType, "entries", new[] { new RagioGroupEntry { SelectionButton = Child(allianceType.gameObject, "Public").AddComponent<UnityEngine.UI.Button>(), Value = "public" } });
+                allianceType.defaultSelection = 0;
+            }, typeof(CreateAllianceDialog));
+            // The config's prefabs: the chests' reward dialog, and the shop's item, which the insufficient-funds dialog
+            // centres as a UI element.
+            Resources.RegisterClass("UIPrefabs/CurrencyRewardDialog", typeof(CurrencyRewardDialog));
+            Resources.RegisterClass("UIPrefabs/Shop/ShopItem", typeof(RectTransform), typeof(ShopItem));
+            // The persistent overlays App adds for the menu: the radio (the stereo on iOS) and the resources.
+            Resources.RegisterClass("UIPrefabs/RadioMenu", typeof(RadioWidget));
+            Resources.RegisterClass("UIPrefabs/StereoUI", typeof(SAStereoNS.SAStereoUI));
+            Resources.RegisterClass("UIPrefabs/ResourcesMenu", typeof(ResourceSymbol));
             // The race's HUDs and the trackers over its cars: the health bar's two colours (health, shield) that PlayingHUD
             // picks from; the score's and health's text and bar, which the car's view finds among the tracker's children.
             Resources.RegisterClass("UIPrefabs/HUD/PlayingHUD", hud => hud.GetComponent<PlayingHUD>().HealthBar.ColorGradients = new[] { new Gradient(), new Gradient() }, typeof(PlayingHUD));
@@ -146,7 +189,8 @@ namespace Pangolin.Start
             Resources.RegisterClass("UIPrefabs/HealthBarPrefabBoss", healthBar, typeof(WorldTrackingUI));
             // The race's prefabs the baked config names, by folder: the view each carries. A car's damage collider is on the
             // project's DamageLayer (which lasers are cast against) and carries the collision event the others' views look
-            // for; a pickup, an obstacle and a bullet meet the cars through a box collider of their own, beside a blank sprite.
+            // for; a pickup, an obstacle and a bullet meet the cars through a box collider of their own, beside a blank sprite; a
+            // weapon's view flips its sprite.
             LayerMask.SetLayerName(DamageLayer, "DamageLayer");
             Action<GameObject> car = go =>
             {
@@ -154,19 +198,35 @@ namespace Pangolin.Start
                 collider.gameObject.layer = DamageLayer;
                 collider.gameObject.AddComponent<VehicleCollisionEvent>().ParentVehicle = go.GetComponent<VehicleView>();
             };
+            Action<GameObject> sprite = go => go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1f);
             Action<GameObject> touched = go =>
             {
                 go.AddComponent<BoxCollider2D>();
-                go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1f);
+                sprite(go);
             };
             Resources.RegisterClass("Vehicles", car, typeof(VehicleView));
             Resources.RegisterClass("Vehicles/rival", car, typeof(RivalVehicleView));
             Resources.RegisterClass("Vehicles/league-boss", car, typeof(LeagueBossVehicleView));
             Resources.RegisterClass("Drones", typeof(DroneView));
+            Resources.RegisterClass("Weapons", sprite, typeof(WeaponView));
             Resources.RegisterClass("Roads", typeof(RoadChunkView));
             Resources.RegisterClass("Pickups", touched, typeof(PickupView));
             Resources.RegisterClass("Obstacles", touched, typeof(ObstacleView));
             Resources.RegisterClass("Projectiles", touched, typeof(BulletView));
+        }
+
+        /// <summary>A blank part of a prefab (made in a registered class's setup, an asset as the prefab is): a child object.</summary>
+        static GameObject Child(GameObject prefab, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(prefab.transform, false);
+            return child;
+        }
+
+        /// <summary>Sets a prefab component's serialized field (private ones too) to what the prefab holds.</summary>
+        static void Carry(Component prefab, string field, object value)
+        {
+            prefab.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prefab, value);
         }
 
         /// <summary>

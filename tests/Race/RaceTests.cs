@@ -180,9 +180,7 @@ namespace Pangolin.Tests.Race
         [Fact]
         public void ADroneThePlayerOwnsJoinsTheRaceFromAPickupAndFires()
         {
-            Profile.Resources.Set(ResourceType.SoftCurrency1, 100, RewardTerminal.Cheat);
-            var drone = GameConfigHandler.Instance.Data.DroneDatabase[0];
-            Assert.Equal(PlayerGarage.UnlockDroneResult.Success, Profile.Garage.UnlockDrone(drone));
+            Assert.Equal(PlayerGarage.UnlockDroneResult.Success, Profile.Garage.UnlockDrone(GameConfigHandler.Instance.Data.DroneDatabase[0])); // as a drone reward does
             Play();
 
             Assert.True(Hunt(() => Session.Drones.Count > 0, 3600), Why());
