@@ -95,11 +95,16 @@ namespace Pangolin.Start
             return started;
         }
 
-        /// <summary>The Startup scene: the App object and the AWS SDK's initializer that App waits for.</summary>
+        /// <summary>
+        /// The Startup scene: the App object, the AWS SDK's initializer that App waits for, and the audio object, Fabric's
+        /// manager with the Sound that Sound.EnsureInitialized takes and its music group (Audio/MUSIC, MenuTestMusic's).
+        /// </summary>
         static void BuildStartup()
         {
             new GameObject("App").AddComponent<App>();
             new GameObject("UnityInitializer").AddComponent<Amazon.UnityInitializer>();
+            var audio = new GameObject("Audio", typeof(Fabric.FabricManager), typeof(Sound));
+            new GameObject("MUSIC", typeof(Fabric.GroupComponent)).transform.SetParent(audio.transform, false);
         }
 
         /// <summary>
@@ -130,8 +135,6 @@ namespace Pangolin.Start
                 dialog.NameField = new GameObject("Name", typeof(UnityEngine.UI.InputField)).GetComponent<UnityEngine.UI.InputField>();
                 dialog.NameField.transform.SetParent(go.transform, false);
             }));
-            // Audio: Sound.EnsureInitialized instantiates the plain GameObject and takes Fabric's manager and the Sound on it.
-            Resources.Register("Audio", Resources.CreatePrefab("Audio", go => { go.AddComponent<Fabric.FabricManager>(); go.AddComponent<Sound>(); }));
             // Radio: its stations and tracks are music (missing art): one blank station with one blank track, which plays nothing.
             Resources.Register("Radio", Resources.CreatePrefab("Radio", go =>
                 go.AddComponent<Radio>().Stations = new[] { new Radio.Station { Tracks = new[] { new Radio.Track() } } }));

@@ -49,6 +49,8 @@ var game = new GameConfig
     {
         new FeatureFlag { id = "feature-videoads", enabled = true }, new FeatureFlag { id = "feature-rivals", enabled = true },
         new FeatureFlag { id = "feature-bosses", enabled = true }, new FeatureFlag { id = "feature-transformations", enabled = true },
+        // Live events (PlayerEvents checks them at each visit to the menu).
+        new FeatureFlag { id = "feature-live-events", enabled = true },
     },
     // One store SKU and the chest it buys: with a SKU for this platform App.Start sets up billing (PangolinIAP.Initialise).
     InAppPurchaseSkuDatabase = new[] { new InAppPurchaseSkuTemplate { id = "gems-small", googlePlaySku = "gems_small", nominalUsdCentsValue = 99 } },
@@ -73,8 +75,8 @@ var game = new GameConfig
     },
     // One player buff, an hour of 10% more coins at a race's end (PlayerBuffReward; the console's buff pages).
     PlayerBuffTemplate = new[] { new PlayerBuffTemplate { Id = "coin-boost", DurationSeconds = 3600, EndOfRaceSoftCurrency1BonusPercent = 10 } },
-    // One live event, off (PlayerEvents starts none; the console's event pages set it up now).
-    EventDatabase = new[] { new EventTemplate { id = "event-1", Name_id = "event-1-name" } },
+    // One live event, a week long and off (PlayerEvents starts none; the console's event pages set it up from now).
+    EventDatabase = new[] { new EventTemplate { id = "event-1", Name_id = "event-1-name", EndDateMsecs = 7 * 24 * 3600 * 1000L } },
     // One holiday, long over (PlayerHolidays finds none current; the console's holiday pages list its one reward tier).
     holidays = new[] { new HolidayConfig
     {

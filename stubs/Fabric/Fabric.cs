@@ -30,10 +30,11 @@ namespace Fabric
         }
     }
 
-    /// <summary>A group of the audio object's sounds (e.g. Audio/MUSIC); nothing plays, so a pitch changes nothing.</summary>
+    /// <summary>A group of the audio object's sounds (e.g. Audio/MUSIC); nothing plays, so a pitch is only kept.</summary>
     public class GroupComponent : MonoBehaviour
     {
-        public void SetPitch(float pitch) { }
+        public float Pitch { get; private set; } = 1f;
+        public void SetPitch(float pitch) { Pitch = pitch; }
     }
 
     public class EventManager : MonoBehaviour

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DebugConsole;
+using pelvotro.pangolin.config;
+using Pangolin.Start;
 using pelvotro.pangolin.DebugConsoleMenus;
 using Pangolin.Tests.Support;
 using UnityEngine;
@@ -75,6 +77,25 @@ namespace Pangolin.Tests.DebugConsole
                 Assert.Contains("Off [on]", console.GetMenuEntries());
                 console.Select("loc");
                 Assert.Equal(new[] { "en [on]" }, console.GetMenuEntries());
+
+                // economy, progression, live-ops, sound: a chest awarded, a mission completed, an event set up, the music's speed
+                var profile = game.App.Profile;
+                console.Select("test/chests/coi - gem/coins");
+                Assert.True(game.Step(() => profile.Resources.Get(ResourceType.SoftCurrency1) > 0, 60));
+                console.Select("test/jobs/Complete mission 1");
+                Assert.True(profile.Missions.ActiveMissions[0].Entry.Complete);
+                console.Select("test/event/Latest/event-1");
+                Assert.True(game.Step(() => profile.Events.ActiveEvent != null && Program.ReachedMainMenu(), 300));
+                console.Select("test/music/Speed 2");
+                Assert.Equal(2f, GameObject.Find("Audio/MUSIC").GetComponent<Fabric.GroupComponent>().Pitch);
+
+                // in the race: a transformation comes onto the road
+                ((MainMenu)game.App.RootUI.Dialogs.CurrentDialog).OnPlayButtonPressed();
+                Assert.True(game.Step(() => UnityEngine.Object.FindObjectOfType<GameRunner>() != null && UnityEngine.Object.FindObjectOfType<GameRunner>().GameSession.State == GameSessionModel.GameState.Playing, 300));
+                console.Select("test/race/Spawn talon");
+                Assert.Equal("talon", UnityEngine.Object.FindObjectOfType<GameRunner>().GameSession.TransformationVehicle.Template.id);
+                game.Step(() => false, 30);
+                Assert.DoesNotContain(game.Log, line => line.Contains("Exception: "));
             }
         }
 
