@@ -185,6 +185,9 @@ namespace Pangolin.Start
             Resources.RegisterClass("UIPrefabs/ResourcesMenu", typeof(ResourceSymbol));
             // The race's HUDs and the trackers over its cars: the health bar's two colours (health, shield) that PlayingHUD
             // picks from; the score's and health's text and bar, which the car's view finds among the tracker's children.
+            // The results' vault drops (DropMisser, in ExperienceResults) take from a pool of drop particles: one blank drop.
+            Resources.RegisterClass("UIPrefabs/HUD/FinishedHUD", go => Carry(go.GetComponentInChildren<UI.Vault.DropMisser>(true), "prefabs",
+                new[] { new GameObject("Drop", typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>() }), typeof(FinishedHUD));
             Resources.RegisterClass("UIPrefabs/HUD/PlayingHUD", hud => hud.GetComponent<PlayingHUD>().HealthBar.ColorGradients = new[] { new Gradient(), new Gradient() }, typeof(PlayingHUD));
             Resources.RegisterClass("UIPrefabs/ScorePrefab", go => new GameObject("Score", typeof(UnityEngine.UI.Text)).transform.SetParent(go.transform, false), typeof(WorldTrackingUI));
             Action<GameObject> healthBar = go => new GameObject("Health", typeof(ProgressBar)).transform.SetParent(go.transform, false);

@@ -61,6 +61,8 @@ var game = new GameConfig
     {
         new ChestTemplate { id = "gems", ChestName_id = "chest-gems-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new CurrencyReward { Currency = new Resource { type = ResourceType.PremiumCurrency, amount = 100 } } } },
         new ChestTemplate { id = "coins", ChestName_id = "chest-coins-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new CurrencyReward { Currency = new Resource { type = ResourceType.SoftCurrency1, amount = 500 } } } },
+        // What the vault's shop item gives: the vault opened (PlayerVault.ProcessVaultUnlock).
+        new ChestTemplate { id = "vault-unlock", chestType = ChestType.ApplyAll, ShowUnlockSequence = false, Rewards = new Reward[] { new VaultUnlockReward() } },
     },
     // The shop (ShopItemList, ShopItem): the gem pack of the store SKU, and a coin pack for gems that the insufficient-funds
     // dialog offers when coins run short (PlayerShop.GetFirstInsufficientFundsItem).
@@ -71,6 +73,28 @@ var game = new GameConfig
         {
             Id = "coins-pack", Name_id = "shop-coins-pack", Prefab = "UIPrefabs/Shop/ShopItem", Chest_id = "coins", Order = 2,
             Cost = new Resource { type = ResourceType.PremiumCurrency, amount = 20 }, IsInsufficientFundsUpsell = true,
+        },
+        // The vault's opening, bought in the vault menu only.
+        new ShopItemTemplate { Id = "vault-unlock", Name_id = "shop-vault-unlock", Prefab = "UIPrefabs/Shop/ShopItem", Chest_id = "vault-unlock", Cost = new Resource { type = ResourceType.PremiumCurrency, amount = 10 }, ExcludedFromShop = true },
+    },
+    // Its look and texts (VaultDisplay): one blank image however full, a name and a description for each state.
+    VaultThemes = new[]
+    {
+        new VaultTheme
+        {
+            id = "vault-theme", name_id = "vault-name", description_id = "vault-desc", descriptionNowOpenable_id = "vault-desc-openable",
+            descriptionFull_id = "vault-desc-full", descriptionNewlyStarted_id = "vault-desc-started", descriptionFilledRetrigger_id = "vault-desc-full",
+            bonusLabel_id = "vault-bonus", images = new[] { new VaultSprite { minimumPercentFull = 0, image = "Sprites/Vault/vault" } },
+        },
+    },
+    // The vault (PlayerVault, VaultMenu): it starts holding 100 coins, enough to open it for its shop item's 10 gems, and half
+    // the coins a race picks up go into it, up to 1000.
+    VaultTemplates = new[]
+    {
+        new VaultTemplate
+        {
+            id = "vault-1", enabled = true, theme_id = "vault-theme", shopItem_id = "vault-unlock",
+            collectCurrencies = new[] { new VaultCurrency { resource = ResourceType.SoftCurrency1, preloadedStartAmount = 100, minimumRequiredToPermitOpening = 100, maximumStorable = 1000, awardMultiplier = 0.5f, racePickup = true } },
         },
     },
     // One player buff, an hour of 10% more coins at a race's end (PlayerBuffReward; the console's buff pages).
@@ -268,6 +292,13 @@ var lang = new LangConfig
         En("chest-coins-name", "Coins"),
         En("shop-gems-pack", "Gem pack"),
         En("shop-coins-pack", "Coin pack"),
+        En("shop-vault-unlock", "Open the vault"),
+        En("vault-name", "Vault"),
+        En("vault-desc", "Coins you pick up in races fill the vault."),
+        En("vault-desc-openable", "The vault can be opened!"),
+        En("vault-desc-full", "The vault is full: open it!"),
+        En("vault-desc-started", "The vault is filling up."),
+        En("vault-bonus", "Bonus"),
         En("event-1-name", "Live event"),
         En("news-1-title", "New missions"),
         En("news-1-body", "Play races to complete missions and earn stars."),

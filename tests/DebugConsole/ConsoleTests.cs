@@ -80,7 +80,8 @@ namespace Pangolin.Tests.DebugConsole
 
                 // economy, progression, live-ops, sound: a chest awarded, a mission completed, an event set up, the music's speed
                 var profile = game.App.Profile;
-                console.Select("test/chests/coi - gem/coins");
+                console.Select("test/chests");
+                console.Select("test/chests/" + console.GetMenuEntries()[0] + "coins");
                 Assert.True(game.Step(() => profile.Resources.Get(ResourceType.SoftCurrency1) > 0, 60));
                 console.Select("test/jobs/Complete mission 1");
                 Assert.True(profile.Missions.ActiveMissions[0].Entry.Complete);

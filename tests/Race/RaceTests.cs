@@ -109,7 +109,7 @@ namespace Pangolin.Tests.Race
         // The results as FinishedHUD plays them (XP, then the score), and its button back to the menu.
         void LeaveTheResults()
         {
-            Assert.True(game.Step(() => Hud<FinishedHUD>() != null && Hud<FinishedHUD>().Blocker.activeSelf, 900));
+            Assert.True(game.Step(() => Hud<FinishedHUD>() != null && Hud<FinishedHUD>().Blocker.activeSelf, 3000));
             var results = Hud<FinishedHUD>();
             Assert.True(results.ExperienceResults.IsComplete && results.ScoreResults.IsComplete);
             results.Finished();
@@ -142,6 +142,7 @@ namespace Pangolin.Tests.Race
 
             Assert.Equal((1L, 1L, score), (Profile.Stats.Get(StatType.GamesPlayed), Profile.Stats.Get(StatType.TimesDied), Profile.Stats.Get(StatType.HighScore)));
             Assert.Equal((coins, xp), (Profile.Resources.Get(ResourceType.SoftCurrency1), Profile.Resources.Get(ResourceType.Xp)));
+            Assert.True(Profile.Missions.ActiveMissions[0].Entry.Complete); // the daily mission: play a race
         }
 
         [Fact]

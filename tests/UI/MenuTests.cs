@@ -148,17 +148,18 @@ namespace Pangolin.Tests.UI
         }
 
         [Fact]
-        public void TheVaultsPurchaseButtonShowsItIsLocked()
+        public void TheVaultsPurchaseButtonOpensTheVaultAndItsCoinsReachThePlayer()
         {
             using (var game = new BootedGame("vault"))
             {
                 var vault = Shown(game, Menu(game).OnVaultButtonPressed);
-                var locked = vault.transform.Find("purchaseLockedInfo").gameObject;
-                locked.SetActive(false);
+                Give(game, ResourceType.PremiumCurrency, 10);
 
                 Tap(vault.transform.Find("purchaseButton").GetComponent<ButtonSymbol>());
 
-                Assert.True(locked.activeSelf);
+                // VaultMenu's unlock sequence shows what the vault held, then closes the menu.
+                Assert.True(game.Step(() => vault.IsClosed && game.App.RootUI.Dialogs.CurrentDialog is MainMenu, 600));
+                Assert.Equal((100, 0), (Has(game, ResourceType.SoftCurrency1), Has(game, ResourceType.PremiumCurrency)));
                 NoExceptions(game);
             }
         }
