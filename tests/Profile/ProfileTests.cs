@@ -99,7 +99,7 @@ namespace Pangolin.Tests.Profile
                 var profile = game.App.Profile;
                 profile.EventBus.AddListener<StatUpdate>(e => heard.Add("stat " + e.StatType + " " + e.TrackingScope));
                 profile.EventBus.AddListener<BuffsChangedEvent>(e => heard.Add("buffs"));
-                var buff = new PlayerBuffTemplate { Id = "xp-boost", DurationSeconds = 600 };
+                var buff = GameConfigHandler.Instance.Data.PlayerBuffTemplate[0];
 
                 profile.Rewards.ApplyReward(new StatReward { stat = StatType.BossesKilled, amount = 2, awardType = StatAwardType.Add }, "test", RewardTerminal.Cheat, false);
                 profile.Rewards.ApplyReward(new PlayerBuffReward { PlayerBuff = buff }, "test", RewardTerminal.Cheat, false);
