@@ -101,11 +101,12 @@ var game = new GameConfig
     PlayerBuffTemplate = new[] { new PlayerBuffTemplate { Id = "coin-boost", DurationSeconds = 3600, EndOfRaceSoftCurrency1BonusPercent = 10 } },
     // One live event, a week long and off (PlayerEvents starts none; the console's event pages set it up from now).
     EventDatabase = new[] { new EventTemplate { id = "event-1", Name_id = "event-1-name", EndDateMsecs = 7 * 24 * 3600 * 1000L } },
-    // One holiday, long over (PlayerHolidays finds none current; the console's holiday pages list its one reward tier).
+    // One holiday, long over (PlayerHolidays finds none current; the console's holiday pages list its one reward tier), raced
+    // in the starting vehicle (its leaderboard shows that vehicle).
     holidays = new[] { new HolidayConfig
     {
         id = "holiday-1", timings = new HolidayTimings(), flavour = new HolidayFlavour { id = "holiday-1" },
-        mechanics = new HolidayMechanics { id = "holiday-1", rewardTiers = new[] { new HolidayRewardTier { rankTop = 1, rankBottom = 1, chest_id = "gems" } } },
+        mechanics = new HolidayMechanics { id = "holiday-1", playerVehicle_id = "vehicle-1", rewardTiers = new[] { new HolidayRewardTier { rankTop = 1, rankBottom = 1, chest_id = "gems" } } },
     } },
     // News the main menu's notice offers (NotificationChecker; NewsDialog), pointing at the missions menu.
     NewsConfigs = new[] { new NewsConfig { id = "news-1", titleText_id = "news-1-title", bodyText_id = "news-1-body", showNotification = true, missionsMenuCta = true } },

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
 using pelvotro.pangolin.ui.holiday;
 using Pangolin.Tests.Support;
 using UnityEngine;
-using UnityEngine.UI;
 using valvivex;
 using Xunit;
 
@@ -46,7 +44,7 @@ namespace Pangolin.Tests.Holidays
                 },
                 mechanics = new HolidayMechanics
                 {
-                    groupSize = 10,
+                    groupSize = 10, playerVehicle_id = "vehicle-1",
                     rewardTiers = new[]
                     {
                         new HolidayRewardTier
@@ -64,22 +62,9 @@ namespace Pangolin.Tests.Holidays
             return holiday;
         }
 
-        // The reward dialog's claim button, the one part of the dialog the claim waits on.
-        static void RegisterRewardDialog()
-        {
-            Resources.Register("UIPrefabs/HolidayRewardDialog", Resources.CreatePrefab("HolidayRewardDialog", go =>
-            {
-                var claim = new GameObject("Claim", typeof(Button)).AddComponent<ButtonSymbol>();
-                claim.transform.SetParent(go.transform, false);
-                typeof(pelvotro.unityui.UIButtonSymbol).GetField("ButtonObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(claim, claim.GetComponent<Button>());
-                typeof(HolidayRewardDialog).GetField("claimButton", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(go.AddComponent<HolidayRewardDialog>(), claim);
-            }));
-        }
-
         [Fact]
         public void AHolidayMovesThroughItsStatesWithTheClockAndItsTierIsClaimedOnce()
         {
-            RegisterRewardDialog();
             var seen = new List<string>();
             Profile.EventBus.AddListener<HolidayStateChange>(change => seen.Add(change.oldState + ">" + change.newState));
             int claims = 0;
@@ -100,7 +85,7 @@ namespace Pangolin.Tests.Holidays
             // Once the results are in, the app asks for the final place and shows the reward dialog; the player claims.
             HolidayRewardDialog dialog = null;
             Assert.True(game.Step(() => (dialog = UnityEngine.Object.FindObjectOfType<HolidayRewardDialog>()) != null, 3000));
-            dialog.GetComponentInChildren<Button>().onClick.Invoke();
+            dialog.transform.Find("claimButton").GetComponent<ButtonSymbol>().Button.onClick.Invoke();
             Assert.True(game.Step(() => claims == 1 && dialog == null, 500));
 
             Assert.Equal(new[]
