@@ -146,8 +146,16 @@ var game = new GameConfig
             new WeaponHardpointItem { upgradeRef = UpgradeType.SideWeapon1, launchType = LaunchType.Fixed, weaponProgression_id = "gun" },
         } },
     } },
-    WeaponProgressionDatabase = new[] { new WeaponProgressionTemplate { id = "gun", weaponLevels = new[] { new WeaponProgressionItem { weapon_id = "gun" } } } },
-    WeaponDatabase = new[] { new WeaponTemplate { id = "gun", prefab = "Weapons/gun", rateOfFire = 4, numShots = 1, baseDamage = 5, projectile_id = "bullet" } },
+    WeaponProgressionDatabase = new[]
+    {
+        new WeaponProgressionTemplate { id = "gun", weaponLevels = new[] { new WeaponProgressionItem { weapon_id = "gun" } } },
+        new WeaponProgressionTemplate { id = "laser", weaponLevels = new[] { new WeaponProgressionItem { weapon_id = "laser" } } },
+    },
+    WeaponDatabase = new[]
+    {
+        new WeaponTemplate { id = "gun", prefab = "Weapons/gun", rateOfFire = 4, numShots = 1, baseDamage = 5, projectile_id = "bullet" },
+        new WeaponTemplate { id = "laser", type = WeaponType.Laser, prefab = "Weapons/laser", rateOfFire = 4, numShots = 1, baseDamage = 3 },
+    },
     ProjectileDatabase = new[] { new ProjectileTemplate { id = "bullet", prefab = "Projectiles/bullet", speed = 1500, allowedHits = 1, worldSize = 20 } },
     // The zone's road, and its fauna: traffic (a van that drops coins when destroyed), a row of cones now and then, a
     // boss at the distance App.GameStarted seeds, rivals from the league room.
@@ -195,12 +203,13 @@ var game = new GameConfig
         new LootTableTemplate { id = "coins", quantity = 1, lootItems = new[] { new LootItem { weighting = 1, pickup_id = "coins" }, new LootItem { weighting = 1, pickup_id = "drone" } } },
         new LootTableTemplate { id = "transformations", quantity = 1, lootItems = new[] { new LootItem { weighting = 1, pickup_id = "transformation" } } },
     },
-    // One drone, won as a reward (DroneReward): it flies beside the car and fires the gun too; its one upgrade unlocks with
-    // it (the drone menu's UpgradePanel and selector).
+    // One drone, won as a reward (DroneReward): it flies beside the car and fires a laser up the road (WeaponView casts
+    // its beam against the cars' damage colliders); its one upgrade unlocks with it (the drone menu's UpgradePanel and
+    // selector).
     DroneDatabase = new[] { new DroneTemplate
     {
         id = "drone-1", name = "drone-1-name", prefab = "Drones/drone-1", worldSize = 50,
-        weaponHardpoints = new[] { new WeaponHardpointItem { launchType = LaunchType.Fixed, weaponProgression_id = "gun" } },
+        weaponHardpoints = new[] { new WeaponHardpointItem { launchType = LaunchType.Fixed, weaponProgression_id = "laser", targetOffset = 1600 } },
         upgradeOptions = new[] { new ConfigUpgradeItem
         {
             upgradeType = UpgradeType.Buff, upgradeCategory = UpgradeCategoryType.Drones, maxLevel = 3, locString = "upgrade-drone",

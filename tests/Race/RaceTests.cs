@@ -179,16 +179,19 @@ namespace Pangolin.Tests.Race
         }
 
         [Fact]
-        public void ADroneThePlayerOwnsJoinsTheRaceFromAPickupAndFires()
+        public void ADroneThePlayerOwnsJoinsTheRaceFromAPickupAndItsLaserWrecksACar()
         {
             Assert.Equal(PlayerGarage.UnlockDroneResult.Success, Profile.Garage.UnlockDrone(GameConfigHandler.Instance.Data.DroneDatabase[0])); // as a drone reward does
             Play();
 
             Assert.True(Hunt(() => Session.Drones.Count > 0, 3600), Why());
             Assert.NotNull(UnityEngine.Object.FindObjectsOfType<DroneView>().FirstOrDefault(view => view.Model == Session.Drones[0]));
-            int shots = 0;
-            Session.Drones[0].Weapons.OnHardpointFired.AddListener(hardpoint => shots++);
-            Assert.True(game.Step(() => shots > 0, 120));
+            // Its laser's beam stops at the first car ahead on its line and wrecks it.
+            bool lasered = false;
+            Action<VehicleModel> watch = car => car.Health.OnDeath.AddListener(source => lasered |= source.type == "laser");
+            Session.Vehicles.ForEach(watch);
+            Session.OnVehicleCreated.AddListener(watch);
+            Assert.True(Hunt(() => lasered, 1800), Why());
         }
 
         [Fact]
