@@ -204,7 +204,7 @@ namespace Pangolin.Start
                 collider.gameObject.layer = DamageLayer;
                 collider.gameObject.AddComponent<VehicleCollisionEvent>().ParentVehicle = go.GetComponent<VehicleView>();
             };
-            Action<GameObject> sprite = go => go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1f);
+            Action<GameObject> sprite = go => go.AddComponent<SpriteRenderer>();
             Action<GameObject> touched = go =>
             {
                 go.AddComponent<BoxCollider2D>();

@@ -107,7 +107,7 @@ namespace UnityEngine
                     if (c.transform is RectTransform) go.AddComponent<RectTransform>();
                     if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0) go.transform.SetParent(c.transform, false);
                     part = t == typeof(GameObject) ? go : go.GetComponent(t) ?? go.AddComponent(t);
-                    if (part is SpriteRenderer renderer) renderer.sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1f); // missing art, a unit square
+                    if (part is SpriteRenderer renderer) renderer.sprite = BlankSprite();
                     if (game && depth < MaxPartDepth) FillParts((Component)part, depth + 1);
                     var carried = t == typeof(GameObject) ? NamedComponent(c.GetType().Assembly, f.Name) : null;
                     if (carried != null && depth < MaxPartDepth) FillParts(go.AddComponent(carried), depth + 1);
@@ -115,6 +115,9 @@ namespace UnityEngine
                 f.SetValue(holder, part);
             }
         }
+
+        // Missing art on a placeholder's sprite renderer: a blank unit square.
+        internal static Sprite BlankSprite() { return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1f); }
 
         static readonly Dictionary<string, Type> namedComponents = new Dictionary<string, Type>();
         static Type NamedComponent(Assembly assembly, string field)

@@ -64,7 +64,10 @@ namespace UnityEngine
         /// </summary>
         public static void RegisterClass(string path, params Type[] components) { classes[Norm(path)] = components; }
 
-        /// <summary>As RegisterClass; then setup sets on the placeholder what its parts alone don't give (a list the code indexes).</summary>
+        /// <summary>
+        /// As RegisterClass; then setup sets on the placeholder what its parts alone don't give (a list the code indexes); what
+        /// it adds gets its parts too, and a sprite renderer it adds a blank sprite.
+        /// </summary>
         public static void RegisterClass(string path, Action<GameObject> setup, params Type[] components)
         {
             RegisterClass(path, components);
@@ -169,6 +172,7 @@ namespace UnityEngine
                     {
                         setup(go);
                         foreach (var part in go.GetComponentsInChildren<MonoBehaviour>(true)) Cloner.FillParts(part, 0); // the parts of what setup added
+                        foreach (var renderer in go.GetComponentsInChildren<SpriteRenderer>(true)) if (renderer.sprite == null) renderer.sprite = Cloner.BlankSprite();
                     }
                     finally { EngineLoop.assetDepth--; }
                 }
