@@ -301,5 +301,30 @@ namespace Pangolin.Tests.UI
                 NoExceptions(game);
             }
         }
+
+        [Fact]
+        public void AClaimedMissionsSlotIsRefilledOnlyOnceItHasRecharged()
+        {
+            using (var game = new BootedGame("mission-recharge"))
+            {
+                var profile = game.App.Profile;
+                profile.Stats.Add(StatType.GamesPlayed, 1);
+                var missions = Shown(game, Menu(game).OnMissionsButtonPressed);
+                Tap(missions.GetComponentInChildren<MissionDisplayElement>().Button);
+                game.Step(() => false, 60);
+                Assert.Empty(profile.Missions.ActiveMissions); // the new profile's charge from the epoch went on its first mission
+
+                long claimed = ServerTime.NowMs; // the baked recharge is an hour
+                ServerTime.Instance.SetCurrentTime(claimed + 3590 * 1000L);
+                game.Step(() => false, 30);
+                Assert.Empty(profile.Missions.ActiveMissions);
+                ServerTime.Instance.SetCurrentTime(claimed + 3610 * 1000L);
+
+                Assert.True(game.Step(() => profile.Missions.ActiveMissions.Count == 1, 30));
+                Assert.False(missions.GetComponentsInChildren<MissionDisplayElement>().Single().Mission.Entry.Complete);
+                NoExceptions(game);
+            }
+        }
+
     }
 }

@@ -259,12 +259,12 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 	}
 
 	/// <summary>
-	/// Brings a loaded profile up to date with the config: unlocks what is due and fills the missions.
+	/// Brings a loaded profile up to date with the config: unlocks what is due and fills the mission slots that have recharged.
 	/// </summary>
 	public void PostLoadProfileChecks()
 	{
 		Garage.ProcessAutoUnlocks();
-		Missions.RefreshDailyMissions(true, true, GameConfigHandler.Instance.Data.GlobalConfig.ActiveMissionCount - Missions.ActiveMissionCount);
+		Missions.CheckForJobRefresh();
 		Resources.CheckForKeyRefresh();
 		Stats.Set(StatType.Level, Resources.Level);
 		AppleMusic.InitMusicStats();
