@@ -326,5 +326,18 @@ namespace Pangolin.Tests.UI
             }
         }
 
+        [Fact]
+        public void TheGemPackSoldForMoneyShowsItsPrice()
+        {
+            using (var game = new BootedGame("shop-price"))
+            {
+                var shop = Shown(game, Menu(game).OnShopButtonPressed);
+                var gems = shop.GetComponentsInChildren<ShopItem>().Single(item => item.ShopItemTemplate.Id == "gems-pack");
+
+                Assert.Equal("$0.99", gems.PriceLabel.text); // the baked SKU's nominal value: the store stand-in gives no price
+                Assert.False(gems.CostSymbol.gameObject.activeSelf);
+                NoExceptions(game);
+            }
+        }
     }
 }

@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A shop item as the shop screens show it: its name, image and cost, and a button that buys it from the shop.
+/// A shop item as the shop screens show it: its name, image and cost (or, sold for money, its store price), and a button
+/// that buys it from the shop.
 /// </summary>
 public class ShopItem : MonoBehaviour
 {
@@ -11,6 +12,7 @@ public class ShopItem : MonoBehaviour
 	public Text DescriptionLabel;
 	public Image ItemImage;
 	public ResourceSymbol CostSymbol;
+	public Text PriceLabel;
 	public ButtonSymbol BuyButton;
 
 	private PlayerShop shop;
@@ -38,6 +40,12 @@ public class ShopItem : MonoBehaviour
 		GameObjectUtils.SetActiveIfExists(CostSymbol, hasCost);
 		if (CostSymbol && hasCost)
 			CostSymbol.Set(template.Cost.type, template.Cost.amount);
+
+		var iapChest = shop != null ? shop.GetIapChestTemplate(template) : null;
+		var sku = iapChest != null ? iapChest.sku : null;
+		GameObjectUtils.SetActiveIfExists(PriceLabel, sku != null);
+		if (PriceLabel && sku != null)
+			PriceLabel.text = sku.GetPriceStr();
 
 		if (BuyButton)
 			BuyButton.SetOnClick(Buy);
