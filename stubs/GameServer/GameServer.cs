@@ -2,9 +2,9 @@
 // machine: it listens on 127.0.0.1 and speaks the client's own frames (see SANetwork: length-prefixed header and payload,
 // keep-alives, gzip) and Valvivex bodies. The user service logs a device in (a new identity for a device without a
 // cinta) and recovers an account by its clide; the game service syncs the profile the player last uploaded and
-// answers every other command plainly and successfully, from what was sent; the CMS serves the configs put there
-// (Cms.cs). Purchases are never accepted. Profiles are kept as the bytes the client sent. Not the real server: no
-// persistence, no game rules, no security.
+// answers every other command plainly and successfully, from what was sent, and refuses a banned account's sync; the
+// CMS serves the configs put there (Cms.cs). Purchases are never accepted. Profiles are kept as the bytes the client
+// sent. Not the real server: no persistence, no game rules, no security.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +45,8 @@ namespace Pangolin.Server
         public volatile bool Maintenance;
         /// <summary>Requests are read and never answered.</summary>
         public volatile bool Silent;
+        /// <summary>The clides of banned accounts: their sync is refused as FORBIDDEN.</summary>
+        public readonly HashSet<string> Banned = new HashSet<string>();
 
         readonly TcpListener listener;
         readonly List<TcpClient> clients = new List<TcpClient>();
@@ -193,7 +195,12 @@ namespace Pangolin.Server
                 {
                     Func<Request, Account, byte[]> handler;
                     lock (Handlers) (cms ? CmsHandlers : Handlers).TryGetValue(request.rpcType, out handler);
-                    answer.body = handler != null ? handler(request, account) : new byte[0];
+                    bool banned;
+                    lock (Banned) banned = !cms && request.rpcType == (int)RpcType.Sync && Banned.Contains(account.clide);
+                    if (banned)
+                        answer.error = new RpcError { code = (int)ReqRepStatus.FORBIDDEN, message = "account banned" };
+                    else
+                        answer.body = handler != null ? handler(request, account) : new byte[0];
                 }
                 catch (Exception e)
                 {

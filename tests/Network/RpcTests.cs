@@ -187,5 +187,25 @@ namespace Pangolin.Tests.Network
                 Assert.True(game.Step(() => game.App.Network.State == NetworkManager.NetworkState.Disconnected, 10));
             }
         }
+
+        [Fact]
+        public void AnAccountTheServerBannedGetsTheSuspendedDialogAndAnotherDoesNot()
+        {
+            using (var server = GameServer.Start(0))
+            {
+                Func<BootedGame, bool> suspended = game => game.App.RootUI.Dialogs.CurrentDialog.name.StartsWith("AccountSuspendedDialog")
+                    && System.IO.File.Exists(System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "extra.info"));
+                using (var game = new BootedGame("rpc-banned", server))
+                {
+                    lock (server.Banned) server.Banned.Add(game.App.Profile.ServerClide);
+                    game.App.Network.Comms.Services.Disconnect(0f); // the next login syncs again
+
+                    Assert.True(game.Step(() => suspended(game), 1000));
+                    Assert.Equal(1, game.Logged("Sync refused", "account banned"));
+                }
+                using (var game = new BootedGame("rpc-not-banned", server))
+                    Assert.True(Online(game) && !suspended(game));
+            }
+        }
     }
 }
