@@ -157,6 +157,7 @@ namespace UnityEngine
             }
             var copy = NewInstance(t);
             CopyFields(v, copy, map, depth + 1);
+            (copy as Events.UnityEventBase)?.CopyPersistentCalls((Events.UnityEventBase)v, map);
             return copy;
         }
 

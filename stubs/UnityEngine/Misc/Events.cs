@@ -1,6 +1,9 @@
-// Stand-in for UnityEngine.Events: UnityEvent invokes its runtime listeners in the order they were added.
+// Stand-in for UnityEngine.Events: UnityEvent invokes its persistent calls, then its runtime listeners, in the order they
+// were added. A persistent call is what a prefab wires (a listener added while an asset is built, as Unity serializes a
+// target and its method): Instantiate copies it onto the copy's own objects; RemoveListener and RemoveAllListeners leave it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -13,12 +16,23 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] internal readonly List<Delegate> listeners = new List<Delegate>();
+        [NonSerialized] readonly List<Delegate> persistentCalls = new List<Delegate>();
 
         public void RemoveAllListeners() { listeners.Clear(); }
-        internal void Add(Delegate d) { if (d != null) listeners.Add(d); }
+        internal void Add(Delegate d) { if (d != null) (EngineLoop.assetDepth > 0 ? persistentCalls : listeners).Add(d); }
         internal void Remove(Delegate d) { int i = listeners.FindIndex(x => Equals(x, d)); if (i >= 0) listeners.RemoveAt(i); }
 
-        internal void Raise(Action<Delegate> call) { foreach (var d in listeners.ToArray()) call(d); }
+        internal void Raise(Action<Delegate> call) { foreach (var d in persistentCalls.Concat(listeners).ToArray()) call(d); }
+
+        // Instantiate: the original's persistent calls, each on the copy of its target where the target was copied too.
+        internal void CopyPersistentCalls(UnityEventBase original, IDictionary<Object, Object> copies)
+        {
+            foreach (var d in original.persistentCalls)
+            {
+                Object copy;
+                persistentCalls.Add(d.Target is Object target && copies.TryGetValue(target, out copy) ? Delegate.CreateDelegate(d.GetType(), copy, d.Method) : d);
+            }
+        }
     }
 
     [Serializable]
