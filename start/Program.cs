@@ -10,6 +10,7 @@ using pelvotro.pangolin.ui;
 using pelvotro.pangolin.ui.alliance;
 using pelvotro.pangolin.ui.alliances;
 using pelvotro.pangolin.ui.Garage;
+using pelvotro.pangolin.ui.Social;
 using UnityEngine;
 
 namespace Pangolin.Start
@@ -135,12 +136,24 @@ namespace Pangolin.Start
                 dialog.NameField = new GameObject("Name", typeof(UnityEngine.UI.InputField)).GetComponent<UnityEngine.UI.InputField>();
                 dialog.NameField.transform.SetParent(go.transform, false);
             }));
-            // Radio: its stations and tracks are music (missing art): one blank station with one blank track, which plays nothing.
-            Resources.Register("Radio", Resources.CreatePrefab("Radio", go =>
-                go.AddComponent<Radio>().Stations = new[] { new Radio.Station { Tracks = new[] { new Radio.Track() } } }));
-            // The terms dialog App loads as a BaseDialog: the startup terms dialog, whose buttons agree or quit.
-            Resources.Register("UIPrefabs/StartupTermsAcceptDialog",
-                Resources.CreatePrefab("StartupTermsAcceptDialog", go => go.AddComponent<StartupTermsAndConditionsDialog>()));
+            // Radio: two stations of two tracks each, a track's name, artist and the Fabric event it plays (the music is missing
+            // art: the event plays nothing; no station icon). On iOS the stereo's in-game music plays the same stations from
+            // RadioTracks/StereoStations.
+            Resources.Register("Radio", Resources.CreatePrefab("Radio", go => go.AddComponent<Radio>().Stations = Array.ConvertAll(RadioStations, station => new Radio.Station
+                { Name = station.Name, Tracks = Array.ConvertAll(station.Tracks, track => new Radio.Track { Name = track.Name, Artist = track.Artist, Event = track.Event }) })));
+            var stereoStations = ScriptableObject.CreateInstance<SAStereoNS.AppMusicScriptableObject>();
+            stereoStations.Stations = Array.ConvertAll(RadioStations, station => new SAStereoNS.Station
+                { Name = station.Name, Tracks = Array.ConvertAll(station.Tracks, track => new SAStereoNS.Track { Name = track.Name, Artist = track.Artist, Event = track.Event }) });
+            Resources.Register("RadioTracks/StereoStations", stereoStations);
+            // The terms dialog App loads as a BaseDialog: the startup terms dialog, whose buttons agree or quit, and its links
+            // to the terms and the privacy policy (ExternalLink).
+            Resources.Register("UIPrefabs/StartupTermsAcceptDialog", Resources.CreatePrefab("StartupTermsAcceptDialog", go =>
+            {
+                go.AddComponent<StartupTermsAndConditionsDialog>();
+                var link = go.AddComponent<ExternalLink>();
+                Child(go, "Terms").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(link.OpenTermsAndConditions);
+                Child(go, "Privacy").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(link.OpenPrivacyPolicy);
+            }));
             // The screens the game loads as a plain BaseDialog or GameObject: the class each prefab carries (the engine
             // stand-in's placeholder gives it, and the parts its code reads).
             Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker));
@@ -157,14 +170,27 @@ namespace Pangolin.Start
                 go.GetComponent<MissionDisplayWidget>().AutoInit = true;
                 go.GetComponent<MissionStarWidget>().AutoInit = true;
             }, typeof(RectTransform), typeof(BaseDialog), typeof(MissionDisplayWidget), typeof(MissionStarWidget));
-            // The options dialog opens on its first tab (OptionsDialog.OnStart): the prefab holds one, a button and its page.
+            // The options dialog opens on its first tab (OptionsDialog.OnStart): the prefab holds one, a button and its page. Its
+            // music and sound toggles (on) and its sensitivity slider call their handlers; a language button (UISetLanguage) for
+            // each language the LangConfig holds; the social sign-in panel with its Google and Game Center buttons.
             Resources.RegisterClass("UIPrefabs/OptionsMenu", go =>
             {
+                var options = go.GetComponent<OptionsDialog>();
                 var tab = Child(go, "Tab");
-                go.GetComponent<OptionsDialog>().ToggleOptions.Add(new OptionsDialog.ToggleOption { Button = tab.AddComponent<UnityEngine.UI.Button>(), Root = tab });
-            }, typeof(OptionsDialog));
+                options.ToggleOptions.Add(new OptionsDialog.ToggleOption { Button = tab.AddComponent<UnityEngine.UI.Button>(), Root = tab });
+                options.MusicToggle.isOn = options.SoundToggle.isOn = true;
+                options.MusicToggle.onValueChanged.AddListener(options.MusicToggleChanged);
+                options.SoundToggle.onValueChanged.AddListener(options.SoundToggleChanged);
+                options.ControlSlider.onValueChanged.AddListener(options.SliderValueChanged);
+                foreach (var language in LangConfigHandler.Instance.Data.languages)
+                {
+                    var setLanguage = Child(go, "Language " + language.id).AddComponent<UISetLanguage>();
+                    setLanguage.Language = language.id;
+                    setLanguage.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(setLanguage.SetLanguage);
+                }
+            }, typeof(OptionsDialog), typeof(SocialLogins));
             // The alliance dialogs (below the alliance level, the locked one); the create-alliance dialog's choice of type
-            // (CreateAllianceDialog.DoCreateAlliance reads it): public, chosen.
+            // (CreateAllianceDialog.DoCreateAlliance reads it): public, chosen, or by request.
             Resources.RegisterClass("UIPrefabs/TutorialPhase_Triptych_03", typeof(AllianceLevelLockedDialog));
             Resources.RegisterClass("UIPrefabs/Alliance/NotInAllianceDialog", typeof(NotInAllianceDialog));
             Resources.RegisterClass("UIPrefabs/Alliance/InAllianceDialog", typeof(InAllianceDialog));
@@ -172,13 +198,26 @@ namespace Pangolin.Start
             Resources.RegisterClass("UIPrefabs/Alliance/CreateAllianceDialog", go =>
             {
                 var allianceType = go.GetComponentInChildren<RadioGroup>(true);
-                Carry(allianceType, "entries", new[] { new RagioGroupEntry { SelectionButton = Child(allianceType.gameObject, "Public").AddComponent<UnityEngine.UI.Button>(), Value = "public" } });
+                Func<string, RagioGroupEntry> entry = value => new RagioGroupEntry { SelectionButton = Child(allianceType.gameObject, value).AddComponent<UnityEngine.UI.Button>(), Value = value };
+                Carry(allianceType, "entries", new[] { entry("public"), entry("byrequest") });
                 allianceType.defaultSelection = 0;
             }, typeof(CreateAllianceDialog));
             // The config's prefabs: the chests' reward dialog, and the shop's item, which the insufficient-funds dialog
             // centres as a UI element.
             Resources.RegisterClass("UIPrefabs/CurrencyRewardDialog", typeof(CurrencyRewardDialog));
             Resources.RegisterClass("UIPrefabs/Shop/ShopItem", typeof(RectTransform), typeof(ShopItem));
+            // The shop scrolls its list to an item (ShopItemList.ScrollToItem): the scroll rect's viewport holds the list's content.
+            Resources.RegisterClass("UIPrefabs/ShopMenu", go =>
+            {
+                var list = go.GetComponentInChildren<ShopItemList>(true);
+                var scroll = list.GetComponentInChildren<UnityEngine.UI.ScrollRect>(true);
+                scroll.viewport = Child(scroll.gameObject, "Viewport").AddComponent<RectTransform>();
+                scroll.content = (RectTransform)list.transform.Find("content");
+                scroll.content.SetParent(scroll.viewport, false);
+            }, typeof(ShopMenu));
+            // The news dialog's close button (NewsDialog.Setup sets what it does).
+            Resources.RegisterClass("UIPrefabs/NewsDialog", go => Carry(go.GetComponent<NewsDialog>(), "closeButtons", new[] { Child(go, "closeButton").AddComponent<ButtonSymbol>() }),
+                typeof(NewsDialog));
             // The persistent overlays App adds for the menu: the radio (the stereo on iOS) and the resources.
             Resources.RegisterClass("UIPrefabs/RadioMenu", typeof(RadioWidget));
             Resources.RegisterClass("UIPrefabs/StereoUI", typeof(SAStereoNS.SAStereoUI));
@@ -220,6 +259,13 @@ namespace Pangolin.Start
             Resources.RegisterClass("Obstacles", touched, typeof(ObstacleView));
             Resources.RegisterClass("Projectiles", touched, typeof(BulletView));
         }
+
+        /// <summary>The radio's stations: each one's name and its tracks' names, artists and Fabric events.</summary>
+        static readonly (string Name, (string Name, string Artist, string Event)[] Tracks)[] RadioStations =
+        {
+            ("Night Drive", new[] { ("Neon Mile", "The Overtakers", "Music_NightDrive_1"), ("Red Line", "The Overtakers", "Music_NightDrive_2") }),
+            ("Open Road", new[] { ("Dust Trail", "Gravel Kings", "Music_OpenRoad_1"), ("Last Exit", "Gravel Kings", "Music_OpenRoad_2") }),
+        };
 
         /// <summary>A blank part of a prefab (made in a registered class's setup, an asset as the prefab is): a child object.</summary>
         static GameObject Child(GameObject prefab, string name)

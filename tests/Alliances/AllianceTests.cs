@@ -8,6 +8,11 @@ using pelvotro.alliances.model;
 using pelvotro.alliances.rpc;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
+using pelvotro.pangolin.ui.alliance;
+using pelvotro.pangolin.ui.alliances;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Pangolin.Tests.Alliances
@@ -102,6 +107,48 @@ namespace Pangolin.Tests.Alliances
                     Assert.True(leader.Step(() => errors.Count > 0, 200));
                     Assert.Equal(new[] { "no such member or request" }, errors);
                 }
+            }
+        }
+
+        // Runs what the player did, then frames until the screen is up and started.
+        static T Shown<T>(BootedGame game, System.Action tap) where T : Component
+        {
+            tap();
+            T shown = null;
+            Assert.True(game.Step(() => (shown = Object.FindObjectOfType<T>()) != null, 300));
+            game.Step(() => false, 30);
+            return shown;
+        }
+
+        [Fact]
+        public void ARequestOnlyAllianceMadeOnTheCreateDialogTakesARequestTheLeaderAcceptsOnTheRequestsScreen()
+        {
+            using (var game = new BootedGame("alliance-by-request"))
+            {
+                var menu = (MainMenu)game.App.RootUI.Dialogs.CurrentDialog;
+                var create = Shown<CreateAllianceDialog>(game, Shown<NotInAllianceDialog>(game, menu.OnAllianceButtonPressed).ClickCreateAlliance);
+                create.transform.Find("allianceTypeRadioGroup/byrequest").GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+                create.transform.Find("nameInput").GetComponent<InputField>().text = "Night Riders";
+                var inAlliance = Shown<InAllianceDialog>(game, create.ClickCreateAlliance);
+                Alliance mine = Alliance(game).MyAlliance;
+                Assert.Equal(AllianceType.OnRequest, mine.Type);
+
+                // A second device asks to join.
+                var applicant = new OtherPlayer(game);
+                applicant.Run(new pelvotro.pangolin.alliances.JoinAllianceRequestCommand(mine, new AllianceMember { Name = "Bodhi" }, null, Fail));
+                inAlliance.Close();
+                Assert.True(game.Step(() => inAlliance == null, 60));
+                inAlliance = Shown<InAllianceDialog>(game, menu.OnAllianceButtonPressed);
+                Assert.True(inAlliance.transform.Find("allianceJoinRequestsButton").gameObject.activeSelf);
+                var requests = Shown<AllianceJoinRequestsDialog>(game, inAlliance.ClickShowAllianceJoinRequests);
+                var request = requests.GetComponentsInChildren<AllianceMemberInfo>().Single();
+                Assert.Equal("Bodhi", request.MembershipRequest.Name);
+
+                request.ClickJoinRequestAccepted();
+
+                Assert.True(game.Step(() => requests.acceptedSomeone, 200));
+                Assert.Equal(new[] { "Racer", "Bodhi" }, Members(game, mine).Select(member => member.Name));
+                Assert.DoesNotContain(game.Log, line => line.Contains("Exception: "));
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Pangolin.Tests.Support;
+using pelvotro.pangolin.ui;
 using pelvotro.unityui;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -121,6 +122,32 @@ namespace Pangolin.Tests.UI
             BasicDialog shown = null;
             game.Step(() => (shown = game.App.RootUI.Dialogs.CurrentDialog as BasicDialog) != null && shown != after, 10);
             return shown == after ? null : shown;
+        }
+
+        [Fact]
+        public void TheTermsDialogsLinksOpenTheTermsAndThePrivacyPolicy()
+        {
+            // Before answering (the start program answers at the frame's update), the player taps both links of the dialog.
+            var opened = new List<string>();
+            System.Action read = () =>
+            {
+                var terms = Object.FindObjectOfType<StartupTermsAndConditionsDialog>();
+                if (terms != null && !terms.IsClosed && opened.Count == 0)
+                    foreach (var link in terms.GetComponentsInChildren<Button>())
+                    {
+                        link.OnPointerClick(new PointerEventData(EventSystem.current));
+                        opened.Add(Application.lastOpenedURL);
+                    }
+            };
+            try
+            {
+                using (var game = new BootedGame("terms-links", beforeBoot: g => EngineLoop.OnLateUpdate += read))
+                    Assert.Equal(new[] { "https://example.com/terms", "https://example.com/privacy" }, opened);
+            }
+            finally
+            {
+                EngineLoop.OnLateUpdate -= read;
+            }
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace Pangolin.Tests.UI
     {
         static void Tap(ButtonSymbol button) { button.Button.OnPointerClick(new PointerEventData(EventSystem.current)); }
 
-        static void Tap(Button button) { button.OnPointerClick(new PointerEventData(EventSystem.current)); }
+        static void Tap(IPointerClickHandler control) { control.OnPointerClick(new PointerEventData(EventSystem.current)); }
 
         // Runs what the player did, a second of frames, and answers the screen on top.
         static BaseDialog Shown(BootedGame game, Action tap)
@@ -129,6 +129,24 @@ namespace Pangolin.Tests.UI
         }
 
         [Fact]
+        public void ADeepLinkToAShopItemOpensTheShopScrolledToIt()
+        {
+            using (var game = new BootedGame("shop-deeplink"))
+            {
+                var shop = (ShopMenu)Shown(game, () => AppsFlyerUtils.DeepLinkAttributionRecieved("fastlane://open/shop/coins-pack"));
+                var scroll = shop.ItemList.GetComponentInChildren<ScrollRect>();
+                var coins = shop.GetComponentsInChildren<ShopItem>().Single(item => item.ShopItemTemplate.Id == "coins-pack");
+
+                // ScrollToItem scrolls for a second, then pops the item.
+                Assert.True(game.Step(() => coins.transform.localScale != Vector3.one, 60));
+
+                Assert.Equal(0.5f, scroll.verticalNormalizedPosition, 3); // the item's middle (the blank layout has no height)
+                Assert.Same(scroll.content, coins.transform.parent);
+                NoExceptions(game);
+            }
+        }
+
+        [Fact]
         public void AnUpgradeThePlayerCantAffordOffersTheCoinPack()
         {
             using (var game = new BootedGame("funds"))
@@ -165,20 +183,67 @@ namespace Pangolin.Tests.UI
         }
 
         [Fact]
-        public void TheOptionsMusicSwitchIsKeptForTheNextTime()
+        public void TheOptionsTogglesAndSliderChangeTheSettingsKeptForTheNextTime()
         {
             using (var game = new BootedGame("options"))
             {
                 var menu = Menu(game);
                 var options = (OptionsDialog)Shown(game, menu.OnOptionsButtonPressed);
-                Assert.True(options.MusicToggle.isOn);
+                Assert.True(options.MusicToggle.isOn && options.SoundToggle.isOn);
 
-                options.MusicToggleChanged(false);
+                Tap(options.MusicToggle);
+                Tap(options.SoundToggle);
+                options.ControlSlider.value = 0.25f; // dragged a quarter of the way
+
+                Assert.Equal((false, false, 0.25f), (PlayerPrefKeys.MusicEnabledValue, PlayerPrefKeys.SoundEnabledValue, PlayerPrefKeys.ControlSensitivityValue));
+                Assert.Equal(Sound.MusicStates.Stop, game.App.Sound.MusicState);
                 options.Close();
                 game.Step(() => false, 30);
-
                 Assert.False(((OptionsDialog)Shown(game, menu.OnOptionsButtonPressed)).MusicToggle.isOn);
                 NoExceptions(game);
+            }
+        }
+
+        [Fact]
+        public void AnOptionsLanguageButtonSetsTheLanguage()
+        {
+            using (var game = new BootedGame("language"))
+            {
+                var buttons = Shown(game, Menu(game).OnOptionsButtonPressed).GetComponentsInChildren<UISetLanguage>();
+                Assert.Equal(LangConfigHandler.Instance.Data.languages.Where(Lang.IsEnabled).Select(language => language.id), buttons.Select(button => button.Language));
+                // The language other than the one set (while the LangConfig holds English alone, English).
+                var other = buttons.FirstOrDefault(button => button.Language != DeviceSettings.Language) ?? buttons.Single();
+
+                Tap(other.GetComponent<Button>());
+
+                Assert.Equal(other.Language, DeviceSettings.Language);
+                NoExceptions(game);
+            }
+        }
+
+        [Fact]
+        public void OnAndroidTheOptionsGoogleButtonAsksToSignInAndSaysWhenNoOneCould()
+        {
+            var platform = Application.platform;
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                using (var game = new BootedGame("social-login"))
+                {
+                    var options = Shown(game, Menu(game).OnOptionsButtonPressed);
+                    Assert.True(options.transform.Find("googleLoggedOut").gameObject.activeSelf);
+                    Assert.False(options.transform.Find("gameCenterLoggedOut").gameObject.activeSelf);
+
+                    var failed = Shown(game, () => Tap(options.transform.Find("googleLoginButton").GetComponent<ButtonSymbol>()));
+
+                    Assert.IsType<BasicDialog>(failed);
+                    Assert.Null(pelvotro.social.ApeSocial.Platform.LocalUser);
+                    NoExceptions(game);
+                }
+            }
+            finally
+            {
+                Application.platform = platform;
             }
         }
 
@@ -245,6 +310,22 @@ namespace Pangolin.Tests.UI
                 var missions = Shown(game, () => Tap(news.transform.Find("ctaButton").GetComponent<ButtonSymbol>()));
 
                 Assert.NotNull(missions.GetComponent<MissionDisplayWidget>());
+                NoExceptions(game);
+            }
+        }
+
+        [Fact]
+        public void TheNewsDialogsCloseButtonClosesIt()
+        {
+            using (var game = new BootedGame("news-close"))
+            {
+                var notice = Menu(game).GetComponentInChildren<NewsNotification>();
+                var news = Shown(game, () => Tap(notice.transform.Find("button").GetComponent<ButtonSymbol>()));
+
+                Tap(news.transform.Find("closeButton").GetComponent<ButtonSymbol>());
+
+                Assert.True(news.IsClosed);
+                Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog is MainMenu, 30));
                 NoExceptions(game);
             }
         }
