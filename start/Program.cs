@@ -143,7 +143,11 @@ namespace Pangolin.Start
                 Resources.CreatePrefab("StartupTermsAcceptDialog", go => go.AddComponent<StartupTermsAndConditionsDialog>()));
             // The screens the game loads as a plain BaseDialog or GameObject: the class each prefab carries (the engine
             // stand-in's placeholder gives it, and the parts its code reads).
-            Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker));
+            // The main menu and the widgets it holds: the league's name and boss, the buttons' roosters, the holiday button's
+            // rooster and timer, the timed buffs and the special-offer notice.
+            Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker),
+                typeof(pelvotro.pangolin.ui.League.LeagueInfoWidget), typeof(MainMenuRoosters),
+                typeof(pelvotro.pangolin.ui.holiday.HolidayMenuButton), typeof(TimedPlayerBuffIndicators), typeof(ShopSpecialOfferNotificationSwitcher));
             // The screens the main menu's buttons open: a garage, drone or pickup menu is a dialog with its selectors and
             // upgrade panel, whose mode the prefab sets; the missions menu shows its missions and its rank's stars at once.
             Resources.RegisterClass("UIPrefabs/GarageMenu", typeof(GarageMenu), typeof(VehicleSelector), typeof(UpgradePanel), typeof(PaintJobPanel), typeof(VehicleBodiesPanel));
@@ -151,7 +155,9 @@ namespace Pangolin.Start
                 typeof(BaseDialog), typeof(DroneSelector), typeof(DroneSideSelector), typeof(UpgradePanel));
             Resources.RegisterClass("UIPrefabs/PickupMenu", go => go.GetComponent<UpgradePanel>().UpgradePanelType = UpgradePanel.UpgradePanelTypes.Pickups,
                 typeof(BaseDialog), typeof(UpgradePanel));
-            Resources.RegisterClass("UIPrefabs/LeagueViewMenu", typeof(LeagueViewDialog));
+            // The league view: the leagues, the player's league room and the global leaderboard (a UI element, as the entries its
+            // leaderboards lay out are).
+            Resources.RegisterClass("UIPrefabs/LeagueViewMenu", typeof(RectTransform), typeof(LeagueViewDialog), typeof(LeaderboardWidget), typeof(GlobalLeaderboardWidget));
             Resources.RegisterClass("UIPrefabs/MissionsMenu", go =>
             {
                 go.GetComponent<MissionDisplayWidget>().AutoInit = true;
