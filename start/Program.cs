@@ -143,10 +143,10 @@ namespace Pangolin.Start
                 Resources.CreatePrefab("StartupTermsAcceptDialog", go => go.AddComponent<StartupTermsAndConditionsDialog>()));
             // The screens the game loads as a plain BaseDialog or GameObject: the class each prefab carries (the engine
             // stand-in's placeholder gives it, and the parts its code reads).
-            // The main menu and the widgets it holds: the league's name and boss, the buttons' roosters, the holiday button's
-            // rooster and timer, the timed buffs and the special-offer notice.
+            // The main menu and the widgets it holds: the live event's panel (its states and mission), the league's name and
+            // boss, the buttons' roosters, the holiday button's rooster and timer, the timed buffs and the special-offer notice.
             Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker),
-                typeof(pelvotro.pangolin.ui.League.LeagueInfoWidget), typeof(MainMenuRoosters),
+                typeof(EventsDisplayWidget), typeof(pelvotro.pangolin.ui.League.LeagueInfoWidget), typeof(MainMenuRoosters),
                 typeof(pelvotro.pangolin.ui.holiday.HolidayMenuButton), typeof(TimedPlayerBuffIndicators), typeof(ShopSpecialOfferNotificationSwitcher));
             // The screens the main menu's buttons open: a garage, drone or pickup menu is a dialog with its selectors and
             // upgrade panel, whose mode the prefab sets; the missions menu shows its missions and its rank's stars at once.

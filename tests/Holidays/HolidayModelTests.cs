@@ -159,6 +159,7 @@ namespace Pangolin.Tests.Holidays
             long now = DateTime.UtcNow.DateTimeToUnixMs();
             var live = new EventTemplate { id = "spring-event", Enabled = true, ShowDateMsecs = now - 60000, StartDateMsecs = now - 60000, EndDateMsecs = now + 3600000, HideDateMsecs = now + 7200000 };
             live.EventMissions = new[] { mission };
+            live.VehicleSprite = "Events/spring-event"; // the menu's event panel shows the event's vehicle
             config.MissionDatabase = config.MissionDatabase.Concat(new[] { mission }).ToArray();
             config.EventDatabase = new[] { live };
             config.FeatureFlagDatabase = new[] { new FeatureFlag { id = "feature-live-events", enabled = true } };

@@ -1,10 +1,12 @@
 using System.Linq;
+using DebugConsole;
 using pelvotro.pangolin.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
 using Pangolin.Tests.Support;
 using UnityEngine;
 using UnityEngine.UI;
+using valvivex;
 using Xunit;
 
 namespace Pangolin.Tests.UI
@@ -33,6 +35,48 @@ namespace Pangolin.Tests.UI
             var view = (BaseDialog)game.App.RootUI.Dialogs.CurrentDialog;
             game.Step(() => false, 60);
             return view;
+        }
+
+        // The baked config as the CMS serves a newer one: its live event shows its vehicle's sprite and holds a mission, a race.
+        static byte[] EventWithAMission()
+        {
+            var config = ProtoInput.FromBytes<GameConfig>(((TextAsset)Resources.Load("config/GameConfig")).bytes, new ValvivexRoot());
+            config.version = "2";
+            var mission = new MissionTemplate
+            {
+                id = "event-race", MissionCategory = MissionCategoryType.Event, Stat = StatType.GamesPlayed, Amount = 1,
+                Rewards = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 100 } },
+            };
+            config.MissionDatabase = config.MissionDatabase.Concat(new[] { mission }).ToArray();
+            config.EventDatabase[0].EventMissions = new[] { mission };
+            config.EventDatabase[0].VehicleSprite = "Events/event-1-vehicle";
+            return config.ToBytes();
+        }
+
+        [Fact]
+        public void TheLiveEventsMissionIsClaimedFromTheMenusEventPanel()
+        {
+            using (var game = new BootedGame("event-panel", beforeBoot: booting => booting.Started.Server.Cms.Put("GameConfig", "2", EventWithAMission())))
+            {
+                Assert.True(game.Step(() => game.App.PendingConfigLoaders.Count > 0, 300));
+                game.App.GotoMainMenu();
+                Assert.True(game.Step(() => Pangolin.Start.Program.ReachedMainMenu(), 300));
+                Assert.True(Menu(game).transform.Find("EventInactiveRoot").gameObject.activeSelf);
+                // The console's event page sets the live event up from now; its first mission starts on the server.
+                JBConsole.instance.Select("test/event/Latest/event-1");
+                Assert.True(game.Step(() => game.Started.Server.Received.Contains("gameservice StartEventMission") && Pangolin.Start.Program.ReachedMainMenu(), 300));
+                var running = Menu(game).transform.Find("EventActiveRoot");
+                Assert.True(running.gameObject.activeSelf);
+                Assert.Equal("Live event", Shown(running, "Title"));
+                game.App.Profile.Stats.Add(StatType.GamesPlayed, 1); // a race played
+
+                Menu(game).GetComponent<EventsDisplayWidget>().OnCTAButtonClicked();
+
+                Assert.True(game.Step(() => game.Started.Server.Received.Contains("gameservice CompleteEventMission"), 300));
+                Assert.Equal(new[] { "event-race" }, game.App.Profile.Events.EventLog.Single(e => e.ActiveEvent == "event-1").CompletedMissions);
+                Assert.True(game.Step(() => game.App.Profile.Resources.Get(ResourceType.SoftCurrency1) == 100, 300));
+                NoExceptions(game);
+            }
         }
 
         [Fact]
