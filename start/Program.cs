@@ -145,10 +145,11 @@ namespace Pangolin.Start
             // stand-in's placeholder gives it, and the parts its code reads).
             Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker));
             // The screens the main menu's buttons open: a garage, drone or pickup menu is a dialog with its selectors and
-            // upgrade panel, whose mode the prefab sets; the missions menu shows its missions and its rank's stars at once.
+            // upgrade panel, whose mode the prefab sets (the drone menu's panel scrolls its UI list to a drone just won); the
+            // missions menu shows its missions and its rank's stars at once.
             Resources.RegisterClass("UIPrefabs/GarageMenu", typeof(GarageMenu), typeof(VehicleSelector), typeof(UpgradePanel), typeof(PaintJobPanel), typeof(VehicleBodiesPanel));
             Resources.RegisterClass("UIPrefabs/DroneMenu", go => go.GetComponent<UpgradePanel>().UpgradePanelType = UpgradePanel.UpgradePanelTypes.Drones,
-                typeof(BaseDialog), typeof(DroneSelector), typeof(DroneSideSelector), typeof(UpgradePanel));
+                typeof(RectTransform), typeof(BaseDialog), typeof(DroneSelector), typeof(DroneSideSelector), typeof(UpgradePanel));
             Resources.RegisterClass("UIPrefabs/PickupMenu", go => go.GetComponent<UpgradePanel>().UpgradePanelType = UpgradePanel.UpgradePanelTypes.Pickups,
                 typeof(BaseDialog), typeof(UpgradePanel));
             Resources.RegisterClass("UIPrefabs/LeagueViewMenu", typeof(LeagueViewDialog));
@@ -166,6 +167,8 @@ namespace Pangolin.Start
             // The alliance dialogs (below the alliance level, the locked one); the create-alliance dialog's choice of type
             // (CreateAllianceDialog.DoCreateAlliance reads it): public, chosen.
             Resources.RegisterClass("UIPrefabs/TutorialPhase_Triptych_03", typeof(AllianceLevelLockedDialog));
+            // The baked rate-the-game phase, loaded as a TutorialPhaseDialog: the rating's phase dialog.
+            Resources.RegisterClass("UIPrefabs/TutorialPhase_RateGame", typeof(RateGameTutorialPhase));
             Resources.RegisterClass("UIPrefabs/Alliance/NotInAllianceDialog", typeof(NotInAllianceDialog));
             Resources.RegisterClass("UIPrefabs/Alliance/InAllianceDialog", typeof(InAllianceDialog));
             Resources.RegisterClass("UIPrefabs/Alliance/AllianceRequestScreen", typeof(AllianceJoinRequestsDialog));

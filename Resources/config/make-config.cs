@@ -35,6 +35,8 @@ var game = new GameConfig
         // What a transformation pickup drops from (PickupSpawnerStrategy, at the distance App.GameStarted seeds).
         TransformationLootTable_id = "transformations",
         StartingVehicle_id = "vehicle-1", PlayerUpgradeSet_id = "player-upgrades",
+        // The gems a new profile starts with (PlayerProfile.InitNewProfile): one continue's cost.
+        StartingPremiumCurrency = 50,
         StartingMaxSoftCurrency2 = 5, KeyRechargeSeconds = 600, TopLeaderboardConstants = new TopLeaderboardConstants(),
         VideoAdConstants = new VideoAdConstants { UnityAdsRewardedVideoZoneName = "rewardedVideo", UnityAdsInterstitialZoneName = "video" },
         // One mission at a time, a new one an hour after it is claimed (PlayerMissions, the missions menu's recharge).
@@ -43,6 +45,8 @@ var game = new GameConfig
         RewardForRating = new Resource { type = ResourceType.PremiumCurrency, amount = 10 },
         // The legal pages the terms dialog and the options link to (ExternalLink): placeholders of the project's own.
         TermsAndConditionsUrl = "https://example.com/terms", PrivacyPolicyUrl = "https://example.com/privacy",
+        // The onboarding flows App checks at the menu (App.CheckOnboardingFlow), below.
+        onboardingFlows_id = new[] { "onboarding-1", "rate-game" },
     },
     // The video ads; in a race, the rivals, bosses and transformations (GameRunner, AIVehicleSpawnStrategy, the pickups).
     FeatureFlagDatabase = new[]
@@ -63,6 +67,11 @@ var game = new GameConfig
         new ChestTemplate { id = "coins", ChestName_id = "chest-coins-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new CurrencyReward { Currency = new Resource { type = ResourceType.SoftCurrency1, amount = 500 } } } },
         // What the vault's shop item gives: the vault opened (PlayerVault.ProcessVaultUnlock).
         new ChestTemplate { id = "vault-unlock", chestType = ChestType.ApplyAll, ShowUnlockSequence = false, Rewards = new Reward[] { new VaultUnlockReward() } },
+        // What the shop items below give (PlayerRewards.ApplySingleReward), each shown by the same reward dialog: the body, the
+        // drone and an extra bullet for the race boost.
+        new ChestTemplate { id = "body-1", ChestName_id = "body-1-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new VehicleBodyReward { body_id = 1 } } },
+        new ChestTemplate { id = "drone-1", ChestName_id = "drone-1-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new DroneReward { Drone_id = "drone-1" } } },
+        new ChestTemplate { id = "extra-bullet", ChestName_id = "extra-bullet-name", prefab = "UIPrefabs/CurrencyRewardDialog", Rewards = new Reward[] { new CurrencyReward { Currency = new Resource { type = ResourceType.BoostExtraBullet, amount = 1 } } } },
     },
     // The shop (ShopItemList, ShopItem): the gem pack of the store SKU, and a coin pack for gems that the insufficient-funds
     // dialog offers when coins run short (PlayerShop.GetFirstInsufficientFundsItem).
@@ -76,6 +85,16 @@ var game = new GameConfig
         },
         // The vault's opening, bought in the vault menu only.
         new ShopItemTemplate { Id = "vault-unlock", Name_id = "shop-vault-unlock", Prefab = "UIPrefabs/Shop/ShopItem", Chest_id = "vault-unlock", Cost = new Resource { type = ResourceType.PremiumCurrency, amount = 10 }, ExcludedFromShop = true },
+        // The body, for coins, shown with it (ShopItemTemplate.vehicleBodyDisplay) until the player has it.
+        new ShopItemTemplate
+        {
+            Id = "body-1", Name_id = "shop-body-1", Prefab = "UIPrefabs/Shop/ShopItem", Chest_id = "body-1", Order = 3, Cost = new Resource { type = ResourceType.SoftCurrency1, amount = 1000 },
+            vehicleBodyDisplay_id = 1, UnlockedRequirement = new Requirement[] { new VehicleBodyRequirement { body_id = 1, requireNotHave = true } },
+        },
+        // The drone, for coins, offered in the drone menu only (UpgradePanel's lone shop item).
+        new ShopItemTemplate { Id = "drone-1", Name_id = "shop-drone-1", Prefab = "UIPrefabs/Shop/ShopItem", Chest_id = "drone-1", Order = 4, Cost = new Resource { type = ResourceType.SoftCurrency1, amount = 300 }, IsDroneMenuItem = true },
+        // An extra bullet for coins, which the race boost offers when the player has none (RaceBoostActionable's upsell).
+        new ShopItemTemplate { Id = "extra-bullet-pack", Name_id = "shop-extra-bullet-pack", Prefab = "UIPrefabs/Shop/ShopItem", Chest_id = "extra-bullet", Order = 5, Cost = new Resource { type = ResourceType.SoftCurrency1, amount = 100 } },
     },
     // Its look and texts (VaultDisplay): one blank image however full, a name and a description for each state.
     VaultThemes = new[]
@@ -110,7 +129,8 @@ var game = new GameConfig
     } },
     // News the main menu's notice offers (NotificationChecker; NewsDialog), pointing at the missions menu.
     NewsConfigs = new[] { new NewsConfig { id = "news-1", titleText_id = "news-1-title", bodyText_id = "news-1-body", showNotification = true, missionsMenuCta = true } },
-    SystemConfig = new SystemConfig(),
+    // The support address the bug report's and the rating's mails go to (OptionsDialog.SendMail): a placeholder of the project's own.
+    SystemConfig = new SystemConfig { CCSEmailAddress = "support@example.com" },
     // The overlay shown while a game that must be online is connecting (App.HandleNetworkStateChange).
     NetworkConfig = new NetworkConfig { connectingDialog = "Transitions/ConnectingTransition" },
     // The analytics section at its defaults: a race's end asks it which counts to report (PangolinAppsFlyerAnalytics).
@@ -126,11 +146,15 @@ var game = new GameConfig
     // which scores the distance (ScoreTracker sums the active buffs' score modifiers), and its handling: it follows the
     // player's finger (PlayerVehicleController). Its upgrades: armour (the garage's UpgradePanel buys its levels) and the main
     // gun, unlocked with the vehicle, which fires bullets; its weapon hardpoints, which the garage's VehicleItem shows
-    // (SetupWeaponImage: a main and a side gun; the side gun has no upgrade to unlock it).
+    // (SetupWeaponImage: a main and a side gun; the side gun has no upgrade to unlock it). Its name (the garage's
+    // VehicleSelector), its one livery (a decal of the paint panel, PaintJobPanel) and the skin it comes in.
+    // The second vehicle, the same kind of car (a little tougher and faster), is unlocked free at player level 2
+    // (PlayerGarage.ProcessAutoUnlocks, as the menu shows and after each save there), which makes it the current one; the
+    // garage's selector then has both to choose from.
     PlayerVehicleDatabase = new[] { new VehicleTemplate
     {
-        id = "vehicle-1", level = 1, prefab = "Vehicles/vehicle-1", health = 3, speed = 600, worldSize = 100, activeBuff_id = "driving",
-        handlingType = HandlingType.Input,
+        id = "vehicle-1", name = "vehicle-1-name", level = 1, prefab = "Vehicles/vehicle-1", health = 3, speed = 600, worldSize = 100, activeBuff_id = "driving",
+        handlingType = HandlingType.Input, liveries = new[] { new VehicleLiveryTemplate { slot = LiverySlot.Plain } }, defaultLivery = LiverySlot.Plain, defaultSkin_id = 1,
         upgradeOptions = new[]
         {
             new ConfigUpgradeItem
@@ -145,7 +169,33 @@ var game = new GameConfig
             new WeaponHardpointItem { upgradeRef = UpgradeType.MainWeapon1, launchType = LaunchType.Fixed, weaponProgression_id = "gun" },
             new WeaponHardpointItem { upgradeRef = UpgradeType.SideWeapon1, launchType = LaunchType.Fixed, weaponProgression_id = "gun" },
         } },
+    }, new VehicleTemplate
+    {
+        id = "vehicle-2", name = "vehicle-2-name", level = 2, prefab = "Vehicles/vehicle-2", health = 4, speed = 650, worldSize = 100, activeBuff_id = "driving",
+        handlingType = HandlingType.Input, liveries = new[] { new VehicleLiveryTemplate { slot = LiverySlot.Plain } }, defaultLivery = LiverySlot.Plain, defaultSkin_id = 2,
+        requirePlayerLevel = new VehicleUnlockRequirementPlayerLevel { level = 2 },
+        upgradeOptions = new[]
+        {
+            new ConfigUpgradeItem
+            {
+                upgradeType = UpgradeType.Armor, upgradeCategory = UpgradeCategoryType.Vehicles, maxLevel = 3, locString = "upgrade-armor",
+                levelCost = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 150 }, new Resource { type = ResourceType.SoftCurrency1, amount = 300 } },
+            },
+            new ConfigUpgradeItem { upgradeType = UpgradeType.MainWeapon1, upgradeCategory = UpgradeCategoryType.Vehicles, maxLevel = 1, locString = "upgrade-gun" },
+        },
+        weaponSystem = new ConfigWeaponSystem { weaponHardpoints = new[]
+        {
+            new WeaponHardpointItem { upgradeRef = UpgradeType.MainWeapon1, launchType = LaunchType.Fixed, weaponProgression_id = "gun" },
+            new WeaponHardpointItem { upgradeRef = UpgradeType.SideWeapon1, launchType = LaunchType.Fixed, weaponProgression_id = "gun" },
+        } },
     } },
+    // The paints (the paint panel's spray cans, PlayerSkins), every player's from the start, each in the plain livery:
+    // the two vehicles come in one each.
+    SkinConfigs = new[]
+    {
+        new SkinConfig { id = 1, name_id = "skin-1-name", colours = new[] { "C0392B" }, liveries = 1 << (int)LiverySlot.Plain, autoUnlock = true },
+        new SkinConfig { id = 2, name_id = "skin-2-name", colours = new[] { "2E86C1" }, liveries = 1 << (int)LiverySlot.Plain, autoUnlock = true },
+    },
     WeaponProgressionDatabase = new[]
     {
         new WeaponProgressionTemplate { id = "gun", weaponLevels = new[] { new WeaponProgressionItem { weapon_id = "gun" } } },
@@ -203,21 +253,23 @@ var game = new GameConfig
         new LootTableTemplate { id = "coins", quantity = 1, lootItems = new[] { new LootItem { weighting = 1, pickup_id = "coins" }, new LootItem { weighting = 1, pickup_id = "drone" } } },
         new LootTableTemplate { id = "transformations", quantity = 1, lootItems = new[] { new LootItem { weighting = 1, pickup_id = "transformation" } } },
     },
-    // One drone, won as a reward (DroneReward): it flies beside the car and fires a laser up the road (WeaponView casts
-    // its beam against the cars' damage colliders); its one upgrade unlocks with it (the drone menu's UpgradePanel and
-    // selector).
+    // One drone, won as a reward (DroneReward; the drone menu's shop item sells it): it flies beside the car and fires a
+    // laser up the road (WeaponView casts its beam against the cars' damage colliders); its one upgrade unlocks with it (the
+    // drone menu's UpgradePanel and selector), a level for each of its two costs (PlayerGarage.UpgradeDrone counts a drone's
+    // levels up to maxLevel, a vehicle's and a pickup's up to one less).
     DroneDatabase = new[] { new DroneTemplate
     {
         id = "drone-1", name = "drone-1-name", prefab = "Drones/drone-1", worldSize = 50,
         weaponHardpoints = new[] { new WeaponHardpointItem { launchType = LaunchType.Fixed, weaponProgression_id = "laser", targetOffset = 1600 } },
         upgradeOptions = new[] { new ConfigUpgradeItem
         {
-            upgradeType = UpgradeType.Buff, upgradeCategory = UpgradeCategoryType.Drones, maxLevel = 3, locString = "upgrade-drone",
+            upgradeType = UpgradeType.Buff, upgradeCategory = UpgradeCategoryType.Drones, maxLevel = 2, locString = "upgrade-drone",
             levelCost = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 100 }, new Resource { type = ResourceType.SoftCurrency1, amount = 200 } },
         } },
     } },
     // A race boost the player may choose before a race: one extra bullet a shot, for a boost of that kind (PlayerRaceBoosts).
-    RaceBoostTemplates = new[] { new RaceBoostTemplate { id = "extra-bullet", name_id = "extra-bullet-name", quantityCurrency = ResourceType.BoostExtraBullet, raceBuff_id = "extra-bullet" } },
+    // Its bullets are bought in the shop, which the boost offers when the player has none.
+    RaceBoostTemplates = new[] { new RaceBoostTemplate { id = "extra-bullet", name_id = "extra-bullet-name", quantityCurrency = ResourceType.BoostExtraBullet, raceBuff_id = "extra-bullet", upsells_id = new[] { "extra-bullet-pack" } } },
     // The player's levels: the first a profile is at and the next (ProfileWidget's XP bar, a race's XP results, a level-up).
     PlayerLevelDatabase = new[]
     {
@@ -238,7 +290,8 @@ var game = new GameConfig
     // The alliance rules PlayerAlliance reads (cache ages; no cost set: creating an alliance is free).
     AllianceConfig = new AllianceConfig(),
     // The three transformation vehicles a race's end reports the levels of (PangolinAnalytics.AddVehicleParameters).
-    // Talon is the one a transformation pickup turns the car into for ten seconds.
+    // Talon is the one a transformation pickup turns the car into for ten seconds; vulcan (heavier) and tempest (faster) are
+    // driven the same way when the console's race page spawns them (MenuTestSpawnPickup).
     TransformationVehicleDatabase = new[]
     {
         new VehicleTemplate
@@ -246,25 +299,61 @@ var game = new GameConfig
             id = "talon", prefab = "Vehicles/talon", health = 5, speed = 700, worldSize = 120, duration = 10, permanent = false, handlingType = HandlingType.Input,
             activeBuff_id = "driving",
         },
-        new VehicleTemplate { id = "vulcan" }, new VehicleTemplate { id = "tempest" },
+        new VehicleTemplate
+        {
+            id = "vulcan", prefab = "Vehicles/vulcan", health = 8, speed = 600, worldSize = 140, duration = 10, permanent = false, handlingType = HandlingType.Input,
+            activeBuff_id = "driving",
+        },
+        new VehicleTemplate
+        {
+            id = "tempest", prefab = "Vehicles/tempest", health = 3, speed = 800, worldSize = 110, duration = 10, permanent = false, handlingType = HandlingType.Input,
+            activeBuff_id = "driving",
+        },
     },
     // The league room of the tier a new profile starts in (1): a race takes its rivals and bonus from it.
-    // Its boss, whose score the player's passes to meet it; beating it ends the race as a stage cleared.
+    // Its boss, whose score the player's passes to meet it; beating it ends the race as a stage cleared. Its name and the
+    // rewards for beating its boss, which the league view shows (LeagueElement, LeagueViewInfo).
     LeagueRoomDatabase = new[]
     {
         new LeagueRoomTemplate
         {
-            id = "league-1", Tier = 1, Entries = new[] { new LeagueRoomEntryTemplate { multiplier = 1 } }, BossScoreToBeat = 500, BossName = "league-boss-name",
+            id = "league-1", Name = "league-1-name", Tier = 1, Entries = new[] { new LeagueRoomEntryTemplate { multiplier = 1 } }, BossScoreToBeat = 500, BossName = "league-boss-name",
             BossVehicle_id = "league-boss",
+            Rewards = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 500 }, new Resource { type = ResourceType.PremiumCurrency, amount = 10 } },
         },
     },
     LeagueBossVehicleDatabase = new[] { new VehicleTemplate { id = "league-boss", prefab = "Vehicles/league-boss", health = 30, speed = 400, worldSize = 200, pointsValue = 100, moveSequence_id = "boss-moves" } },
+    // The onboarding flows (each once; App.CheckOnboardingFlow at the menu, AppTutorial shows their phases). After the first
+    // race, a phase whose dialog sends the player into the next race when tapped away (TutorialPhaseDialog.Close); after three,
+    // the rate-the-game phase, whose answer opens the rating dialog (RateGameTutorialPhase).
+    OnboardingFlows = new[]
+    {
+        new OnboardingFlowTemplate
+        {
+            id = "onboarding-1", tutorialPhases_id = new[] { "onboarding-1-race" },
+            conditions = new[] { new StatCondition { Stat = StatType.GamesPlayed, Test = EqualityType.EqualTo, Amount = 1 } },
+        },
+        new OnboardingFlowTemplate
+        {
+            id = "rate-game", tutorialPhases_id = new[] { "rate-game" },
+            conditions = new[] { new StatCondition { Stat = StatType.GamesPlayed, Test = EqualityType.GreaterThanOrEqual, Amount = 3 } },
+        },
+    },
+    TutorialPhases = new[]
+    {
+        new TutorialPhaseTemplate
+        {
+            id = "onboarding-1-race", uiPrefab = "UIPrefabs/TutorialPhase", Title_id = "onboarding-1-title", Content_id = "onboarding-1-body", ClickAnywhereToClose = true,
+            OnCloseAction = new StartRaceAction { zoneTemplate_id = "zone-1" },
+        },
+        new TutorialPhaseTemplate { id = "rate-game", uiPrefab = "UIPrefabs/TutorialPhase_RateGame" },
+    },
 };
 
-// English strings: the texts the code itself falls back to for these ids.
-Translation En(string id, string text)
+// The texts in English (the texts the code itself falls back to for these ids) and in French.
+Translation Text(string id, string en, string fr)
 {
-    return new Translation { id = id, translations = new[] { new LangStrings { key = "en", value = text } } };
+    return new Translation { id = id, translations = new[] { new LangStrings { key = "en", value = en }, new LangStrings { key = "fr", value = fr } } };
 }
 
 var lang = new LangConfig
@@ -272,46 +361,63 @@ var lang = new LangConfig
     version = Version,
     minimumClientVersion = MinClient,
     maximumClientVersion = MaxClient,
-    languages = new[] { new LanguageConfig { id = "en", nativeName = "English", enabled = true, defaultCulture = "en-US" } },
+    // English, the device's language unless the player chooses another (DeviceSettings.Language), and French: the options'
+    // language buttons (UISetLanguage) and the console's loc/ page offer both.
+    languages = new[]
+    {
+        new LanguageConfig { id = "en", nativeName = "English", enabled = true, defaultCulture = "en-US" },
+        new LanguageConfig { id = "fr", nativeName = "Français", enabled = true, defaultCulture = "fr-FR" },
+    },
     translations = new[]
     {
-        En("CallToAction_OK", "OK"),
-        En("quit-prompt", "Do you really want to exit the app?"),
-        En("quit-confirm", "Yes, exit"),
-        En("quit-cancel", "No, stay"),
+        Text("CallToAction_OK", "OK", "OK"),
+        Text("quit-prompt", "Do you really want to exit the app?", "Voulez-vous vraiment quitter l'application ?"),
+        Text("quit-confirm", "Yes, exit", "Oui, quitter"),
+        Text("quit-cancel", "No, stay", "Non, rester"),
         // Texts the menus' screens show by id alone (no fallback in the code): upgrade levels, the insufficient-funds
         // dialog for coins, a failed social sign-in, OK buttons and an empty drone slot.
-        En("level-number", "Level [Level]"),
-        En("insufficent-funds-title-softcurrency1", "Not enough coins"),
-        En("insufficent-funds-body-softcurrency1", "Get [buyAmount] coins?"),
-        En("social-login-failed", "Couldn't sign in. Please try again later."),
-        En("button-ok", "OK"),
-        En("EmptyDroneSlot", "No drone"),
+        Text("level-number", "Level [Level]", "Niveau [Level]"),
+        Text("insufficent-funds-title-softcurrency1", "Not enough coins", "Pas assez de pièces"),
+        Text("insufficent-funds-body-softcurrency1", "Get [buyAmount] coins?", "Obtenir [buyAmount] pièces ?"),
+        Text("social-login-failed", "Couldn't sign in. Please try again later.", "Connexion impossible. Réessayez plus tard."),
+        Text("button-ok", "OK", "OK"),
+        Text("EmptyDroneSlot", "No drone", "Aucun drone"),
         // The names and texts of the baked config's items.
-        En("upgrade-armor", "Armour"),
-        En("upgrade-pickup1", "Pickup time"),
-        En("upgrade-drone", "Drone power"),
-        En("upgrade-gun", "Main gun"),
-        En("extra-bullet-name", "Extra bullet"),
-        En("league-boss-name", "The Boss"),
-        En("drone-1-name", "Scout drone"),
-        En("body-1-name", "Armoured body"),
-        En("mission-1-name", "Race"),
-        En("mission-1-desc", "Play {0} race"),
-        En("chest-gems-name", "Gems"),
-        En("chest-coins-name", "Coins"),
-        En("shop-gems-pack", "Gem pack"),
-        En("shop-coins-pack", "Coin pack"),
-        En("shop-vault-unlock", "Open the vault"),
-        En("vault-name", "Vault"),
-        En("vault-desc", "Coins you pick up in races fill the vault."),
-        En("vault-desc-openable", "The vault can be opened!"),
-        En("vault-desc-full", "The vault is full: open it!"),
-        En("vault-desc-started", "The vault is filling up."),
-        En("vault-bonus", "Bonus"),
-        En("event-1-name", "Live event"),
-        En("news-1-title", "New missions"),
-        En("news-1-body", "Play races to complete missions and earn stars."),
+        Text("upgrade-armor", "Armour", "Blindage"),
+        Text("upgrade-pickup1", "Pickup time", "Durée des bonus"),
+        Text("upgrade-drone", "Drone power", "Puissance du drone"),
+        Text("upgrade-gun", "Main gun", "Canon principal"),
+        Text("extra-bullet-name", "Extra bullet", "Balle en plus"),
+        Text("league-boss-name", "The Boss", "Le Boss"),
+        Text("league-1-name", "Street League", "Ligue de la rue"),
+        Text("vehicle-1-name", "Roadster", "Roadster"),
+        Text("vehicle-2-name", "Interceptor", "Intercepteur"),
+        Text("skin-1-name", "Red", "Rouge"),
+        Text("skin-2-name", "Blue", "Bleu"),
+        Text("drone-1-name", "Scout drone", "Drone éclaireur"),
+        Text("body-1-name", "Armoured body", "Carrosserie blindée"),
+        Text("mission-1-name", "Race", "Course"),
+        Text("mission-1-desc", "Play {0} race", "Jouer {0} course"),
+        Text("chest-gems-name", "Gems", "Gemmes"),
+        Text("chest-coins-name", "Coins", "Pièces"),
+        Text("shop-gems-pack", "Gem pack", "Lot de gemmes"),
+        Text("shop-coins-pack", "Coin pack", "Lot de pièces"),
+        Text("shop-vault-unlock", "Open the vault", "Ouvrir le coffre"),
+        Text("shop-body-1", "Armoured body", "Carrosserie blindée"),
+        Text("shop-drone-1", "Scout drone", "Drone éclaireur"),
+        Text("shop-extra-bullet-pack", "Extra bullet", "Balle en plus"),
+        Text("vault-name", "Vault", "Coffre"),
+        Text("vault-desc", "Coins you pick up in races fill the vault.", "Les pièces ramassées en course remplissent le coffre."),
+        Text("vault-desc-openable", "The vault can be opened!", "Le coffre peut être ouvert !"),
+        Text("vault-desc-full", "The vault is full: open it!", "Le coffre est plein : ouvrez-le !"),
+        Text("vault-desc-started", "The vault is filling up.", "Le coffre se remplit."),
+        Text("vault-bonus", "Bonus", "Bonus"),
+        Text("event-1-name", "Live event", "Événement"),
+        Text("news-1-title", "New missions", "Nouvelles missions"),
+        Text("news-1-body", "Play races to complete missions and earn stars.", "Faites des courses pour réussir des missions et gagner des étoiles."),
+        Text("onboarding-1-title", "Nice driving!", "Bien joué !"),
+        Text("onboarding-1-body", "Tap to race again and beat your rivals.", "Touchez pour refaire une course et battre vos rivaux."),
+        Text("rate-game-1", "Hey [PlayerName], are you enjoying playing Fastlane?", "Salut [PlayerName], Fastlane vous plaît ?"),
     },
 };
 

@@ -76,7 +76,17 @@ namespace Pangolin.Tests.DebugConsole
                 console.Select("test/precaching");
                 Assert.Contains("Off [on]", console.GetMenuEntries());
                 console.Select("loc");
-                Assert.Equal(new[] { "en [on]" }, console.GetMenuEntries());
+                Assert.Equal(new[] { "en [on]", "fr [off]" }, console.GetMenuEntries());
+                try
+                {
+                    console.Select("loc/fr");
+                    Assert.Equal(("fr", "Pas assez de pièces"), (DeviceSettings.Language, Lang.Tran("insufficent-funds-title-softcurrency1")));
+                }
+                finally
+                {
+                    console.Select("loc/en");
+                }
+                Assert.Equal("en", DeviceSettings.Language);
 
                 // economy, progression, live-ops, sound: a chest awarded, a mission completed, an event set up, the music's speed
                 var profile = game.App.Profile;
@@ -90,12 +100,18 @@ namespace Pangolin.Tests.DebugConsole
                 console.Select("test/music/Speed 2");
                 Assert.Equal(2f, GameObject.Find("Audio/MUSIC").GetComponent<Fabric.GroupComponent>().Pitch);
 
-                // in the race: a transformation comes onto the road
+                // in the race: each transformation comes onto the road in turn (one at a time, each for its ten seconds)
                 ((MainMenu)game.App.RootUI.Dialogs.CurrentDialog).OnPlayButtonPressed();
                 Assert.True(game.Step(() => UnityEngine.Object.FindObjectOfType<GameRunner>() != null && UnityEngine.Object.FindObjectOfType<GameRunner>().GameSession.State == GameSessionModel.GameState.Playing, 300));
-                console.Select("test/race/Spawn talon");
-                Assert.Equal("talon", UnityEngine.Object.FindObjectOfType<GameRunner>().GameSession.TransformationVehicle.Template.id);
-                game.Step(() => false, 30);
+                var session = UnityEngine.Object.FindObjectOfType<GameRunner>().GameSession;
+                foreach (var transformation in new[] { "talon", "vulcan", "tempest" })
+                {
+                    Assert.True(game.Step(() => session.TransformationVehicle == null, 600));
+                    console.Select("test/race/Spawn " + transformation);
+                    Assert.Equal(transformation, session.TransformationVehicle.Template.id);
+                    game.Step(() => false, 30);
+                    Assert.Contains(UnityEngine.Object.FindObjectsOfType<VehicleView>(), view => view.ModelValid && view.Model == session.TransformationVehicle);
+                }
                 Assert.DoesNotContain(game.Log, line => line.Contains("Exception: "));
             }
         }

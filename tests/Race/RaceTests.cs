@@ -5,6 +5,7 @@ using pelvotro.pangolin.events;
 using Pangolin.Start;
 using Pangolin.Tests.Support;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pangolin.Tests.Race
@@ -133,8 +134,9 @@ namespace Pangolin.Tests.Race
             Assert.True(CrashIntoAnObstacle(), Why());
             Assert.NotEqual(0f, Session.PlayerVehicle.Runner.Position);
 
-            // No premium currency for a continue: the race ends.
-            Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 120));
+            // The continue the player's gems pay for is offered; its countdown runs out: the race ends.
+            Assert.True(game.Step(() => Hud<ContinueHUD>() != null, 120));
+            Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 300));
             long score = Session.TotalScore;
             int coins = Session.SessionResources.Get(ResourceType.SoftCurrency1), xp = Session.SessionResources.Get(ResourceType.Xp);
             Assert.True(score > 0 && xp > 0);
@@ -143,12 +145,20 @@ namespace Pangolin.Tests.Race
             Assert.Equal((1L, 1L, score), (Profile.Stats.Get(StatType.GamesPlayed), Profile.Stats.Get(StatType.TimesDied), Profile.Stats.Get(StatType.HighScore)));
             Assert.Equal((coins, xp), (Profile.Resources.Get(ResourceType.SoftCurrency1), Profile.Resources.Get(ResourceType.Xp)));
             Assert.True(Profile.Missions.ActiveMissions[0].Entry.Complete); // the daily mission: play a race
+
+            // Back at the menu after the first race, the onboarding's phase; tapped away, it starts the next race.
+            Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog is TutorialPhaseDialog, 300));
+            var phase = (TutorialPhaseDialog)game.App.RootUI.Dialogs.CurrentDialog;
+            Assert.Equal("Nice driving!", phase.Title.text);
+            Assert.True(game.Step(() => !phase.IsTransitioning, 60));
+            phase.OnClickBlocker();
+            Assert.True(game.Step(() => UnityEngine.Object.FindObjectOfType<GameRunner>() != null && Session != null && Session.State == GameSessionModel.GameState.Playing, 300));
+            Assert.Contains("onboarding-1", Profile.CompletedOnboardingFlows);
         }
 
         [Fact]
-        public void AWreckedCarContinuesOnceForItsCostAndNotWhenThePlayerCantPay()
+        public void AWreckedCarContinuesOnceForTheNewPlayersGemsAndNotWhenThePlayerCantPay()
         {
-            Profile.Resources.Set(ResourceType.PremiumCurrency, 60, RewardTerminal.Cheat);
             Play();
             var wrecked = Session.PlayerVehicle;
             Assert.True(CrashIntoAnObstacle(), Why());
@@ -157,12 +167,12 @@ namespace Pangolin.Tests.Race
             Hud<ContinueHUD>().OnContinueClicked();
             Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Playing && Profile.Stats.Get(StatType.Continues) > 0, 60));
             Assert.NotSame(wrecked, Session.PlayerVehicle);
-            Assert.Equal((10, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), Profile.Stats.Get(StatType.Continues)));
+            Assert.Equal((0, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), Profile.Stats.Get(StatType.Continues)));
 
-            // The next continue costs 50 again; with 10 left there is none.
+            // The next continue costs 50 again; with none left there is none.
             Assert.True(CrashIntoAnObstacle(), Why());
             Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 120));
-            Assert.Equal(10, Profile.Resources.Get(ResourceType.PremiumCurrency));
+            Assert.Equal((0, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), Profile.Stats.Get(StatType.Continues)));
         }
 
         [Fact]
@@ -178,10 +188,26 @@ namespace Pangolin.Tests.Race
             LeaveTheResults();
         }
 
-        [Fact]
-        public void ADroneThePlayerOwnsJoinsTheRaceFromAPickupAndItsLaserWrecksACar()
+        // Buys a shop item with the coins races paid, on the screen a main menu button opens (the item's buy button), and
+        // goes back to the menu.
+        void Buy(Action<MainMenu> open, string item, int coins)
         {
-            Assert.Equal(PlayerGarage.UnlockDroneResult.Success, Profile.Garage.UnlockDrone(GameConfigHandler.Instance.Data.DroneDatabase[0])); // as a drone reward does
+            Profile.Resources.Add(ResourceType.SoftCurrency1, coins);
+            open((MainMenu)game.App.RootUI.Dialogs.CurrentDialog);
+            game.Step(() => false, 30);
+            var screen = (BaseDialog)game.App.RootUI.Dialogs.CurrentDialog;
+            var shopItem = screen.GetComponentsInChildren<ShopItem>().Single(i => i.ShopItemTemplate.Id == item);
+            shopItem.BuyButton.Button.OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog == screen, 300));
+            screen.Close();
+            Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog is MainMenu, 60));
+        }
+
+        [Fact]
+        public void ADroneBoughtInTheDroneMenuJoinsTheRaceFromAPickupAndItsLaserWrecksACar()
+        {
+            Buy(menu => menu.OnDronesButtonPressed(), "drone-1", 300);
+            Assert.NotNull(Profile.Garage.GetDrone("drone-1"));
             Play();
 
             Assert.True(Hunt(() => Session.Drones.Count > 0, 3600), Why());
@@ -195,10 +221,11 @@ namespace Pangolin.Tests.Race
         }
 
         [Fact]
-        public void ASelectedRaceBoostIsSpentAtTheStartAndArmsTheCar()
+        public void ARaceBoostBoughtInTheShopAndSelectedIsSpentAtTheStartAndArmsTheCar()
         {
-            Profile.Resources.Set(ResourceType.BoostExtraBullet, 1, RewardTerminal.Cheat);
-            Profile.RaceBoosts.ToggleBoost(GameConfigHandler.Instance.Data.RaceBoostTemplates[0]);
+            Buy(menu => menu.OnShopButtonPressed(), "extra-bullet-pack", 100);
+            Assert.Equal(1, Profile.Resources.Get(ResourceType.BoostExtraBullet));
+            Profile.RaceBoosts.ToggleBoost(GameConfigHandler.Instance.Data.RaceBoostTemplates[0]); // the boost's tap on the palette
             Play();
 
             Assert.Equal(0, Profile.Resources.Get(ResourceType.BoostExtraBullet));

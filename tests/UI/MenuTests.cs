@@ -64,41 +64,96 @@ namespace Pangolin.Tests.UI
             }
         }
 
+        // Buys a shop item on the screen shown (its buy button), then waits for the item's reward dialog to close.
+        static void Buy(BootedGame game, BaseDialog screen, string item)
+        {
+            Tap(screen.GetComponentsInChildren<ShopItem>().Single(shopItem => shopItem.ShopItemTemplate.Id == item).BuyButton);
+            Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog == screen, 300));
+        }
+
+        static void Close(BootedGame game, BaseDialog screen)
+        {
+            screen.Close();
+            Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog is MainMenu, 60));
+        }
+
         [Fact]
-        public void TheGarageUpgradesTheCarAndFitsABodyThePlayerWon()
+        public void TheGarageUpgradesTheCarAndFitsTheBodyBoughtInTheShop()
         {
             using (var game = new BootedGame("garage"))
             {
-                var garage = Shown(game, Menu(game).OnGarageButtonPressed);
                 var profile = game.App.Profile;
-                Give(game, ResourceType.SoftCurrency1, 700);
+                Give(game, ResourceType.SoftCurrency1, 1600);
+                var shop = Shown(game, Menu(game).OnShopButtonPressed);
+                Buy(game, shop, "body-1");
+                Assert.True(profile.Bodies.IsBodyUnlocked(GameConfigHandler.Instance.Data.VehicleBodyConfigs[0]));
+                Assert.DoesNotContain(profile.Shop.GetActiveShopItems(), item => item.Id == "body-1"); // sold until the player has it
+                Close(game, shop);
+                var garage = Shown(game, Menu(game).OnGarageButtonPressed);
 
                 Tap(garage.GetComponent<UpgradePanel>().UpgradeItems.First().Button);
                 Assert.Equal(1, profile.Garage.GetUpgradeLevel(profile.Garage.CurrentVehicle, UpgradeType.Armor));
-                profile.Bodies.UnlockBody(GameConfigHandler.Instance.Data.VehicleBodyConfigs[0]);
                 Tap(garage.GetComponentsInChildren<VehicleBodyUI>().Last().transform.Find("resourceButton").GetComponent<ButtonSymbol>());
 
                 Assert.Equal(1u, profile.Garage.CurrentVehicle.CurrentBody);
-                Assert.Equal(700 - 100 - 500, Has(game, ResourceType.SoftCurrency1));
+                Assert.Equal(1600 - 1000 - 100 - 500, Has(game, ResourceType.SoftCurrency1));
                 NoExceptions(game);
             }
         }
 
         [Fact]
-        public void TheDroneAndPickupMenusUnlockAndUpgrade()
+        public void AtLevelTwoTheGaragesSelectorPicksEitherVehicleByNameAndThePaintPanelPaintsIt()
+        {
+            using (var game = new BootedGame("vehicles"))
+            {
+                var profile = game.App.Profile;
+                // A race's XP and the save at its end; the second vehicle is unlocked at the menu's save, and driven from then on.
+                var levelUp = (LevelUpDialog)Shown(game, () =>
+                {
+                    Give(game, ResourceType.Xp, 200);
+                    game.App.ProfileUtil.SaveAndSend();
+                });
+                Assert.True(game.Step(() => levelUp.CanClose, 300));
+                levelUp.Continue();
+                Assert.True(game.Step(() => profile.Garage.GetVehicleTO(GameConfigHandler.Instance.Data.PlayerVehicleDatabase[1]) != null && game.App.RootUI.Dialogs.CurrentDialog is MainMenu, 300));
+                Assert.Equal("vehicle-2", profile.Garage.CurrentVehicle.Template);
+                var garage = Shown(game, Menu(game).OnGarageButtonPressed);
+                var selector = garage.GetComponent<VehicleSelector>();
+                Assert.Equal("Interceptor", selector.VehicleName.text);
+
+                selector.PrevVehicle();
+                game.Step(() => false, 30);
+                Assert.Equal(("vehicle-1", "Roadster"), (profile.Garage.CurrentVehicle.Template, selector.VehicleName.text));
+                var cans = garage.GetComponentsInChildren<SprayCanItem>();
+                Assert.Equal(new uint[] { 1, 2 }, cans.Select(can => can.Skin.id).OrderBy(id => id));
+                Tap(cans.Single(can => can.Skin.id == 2).Button);
+                Assert.Equal(2u, profile.Garage.CurrentVehicle.CurrentSkin);
+                Assert.Equal(LiverySlot.Plain, garage.GetComponentsInChildren<DecalItem>().Single().Livery);
+                selector.NextVehicle();
+
+                Assert.Equal("vehicle-2", profile.Garage.CurrentVehicle.Template);
+                NoExceptions(game);
+            }
+        }
+
+        [Fact]
+        public void TheDroneMenuSellsTheDroneWhoseUpgradeIsMaxedAfterItsTwoLevelsAndThePickupUpgrades()
         {
             using (var game = new BootedGame("drones"))
             {
                 var profile = game.App.Profile;
                 var menu = Menu(game);
                 var drone = GameConfigHandler.Instance.Data.DroneDatabase[0];
-                profile.Garage.UnlockDrone(drone); // as a drone reward does
-                Give(game, ResourceType.SoftCurrency1, 200);
+                Give(game, ResourceType.SoftCurrency1, 300 + 100 + 200 + 100);
 
-                var drones = Shown(game, menu.OnDronesButtonPressed).GetComponent<UpgradePanel>();
-                Tap(drones.UpgradeItems.Single().Button);
-                Assert.Equal(1, profile.Garage.GetUpgradeLevel(profile.Garage.GetDrone(drone), UpgradeType.Buff));
-                drones.GetComponent<BaseDialog>().Close();
+                var droneMenu = Shown(game, menu.OnDronesButtonPressed);
+                Buy(game, droneMenu, "drone-1");
+                var upgrade = droneMenu.GetComponent<UpgradePanel>().UpgradeItems.Single();
+                Assert.True(game.Step(() => upgrade.ButtonType == UpgradeItem.ButtonTypes.Upgrade, 300));
+                Tap(upgrade.Button);
+                Tap(upgrade.Button);
+                Assert.Equal((2, UpgradeItem.ButtonTypes.Maxed), (profile.Garage.GetUpgradeLevel(profile.Garage.GetDrone(drone), UpgradeType.Buff), upgrade.ButtonType));
+                Close(game, droneMenu);
                 var pickup = Shown(game, menu.OnPickupsButtonPressed).GetComponent<UpgradePanel>().UpgradeItems.Single();
                 Tap(pickup.Button);
                 Assert.Equal(UpgradeItem.ButtonTypes.Upgrade, pickup.ButtonType);
@@ -118,12 +173,12 @@ namespace Pangolin.Tests.UI
                 var shop = Shown(game, Menu(game).OnShopButtonPressed);
                 var coins = shop.GetComponentsInChildren<ShopItem>().Single(item => item.ShopItemTemplate.Id == "coins-pack");
                 Tap(coins.BuyButton);
-                Assert.Equal(0, Has(game, ResourceType.SoftCurrency1));
-                Give(game, ResourceType.PremiumCurrency, 25);
-
                 Tap(coins.BuyButton);
+                Assert.Equal((1000, 10), (Has(game, ResourceType.SoftCurrency1), Has(game, ResourceType.PremiumCurrency)));
 
-                Assert.Equal((500, 5), (Has(game, ResourceType.SoftCurrency1), Has(game, ResourceType.PremiumCurrency)));
+                Tap(coins.BuyButton); // the 10 gems left of the 50 a new player has don't pay for a third
+
+                Assert.Equal((1000, 10), (Has(game, ResourceType.SoftCurrency1), Has(game, ResourceType.PremiumCurrency)));
                 NoExceptions(game);
             }
         }
@@ -153,13 +208,12 @@ namespace Pangolin.Tests.UI
             using (var game = new BootedGame("vault"))
             {
                 var vault = Shown(game, Menu(game).OnVaultButtonPressed);
-                Give(game, ResourceType.PremiumCurrency, 10);
 
                 Tap(vault.transform.Find("purchaseButton").GetComponent<ButtonSymbol>());
 
-                // VaultMenu's unlock sequence shows what the vault held, then closes the menu.
+                // VaultMenu's unlock sequence shows what the vault held, then closes the menu; the vault cost 10 of the 50 gems.
                 Assert.True(game.Step(() => vault.IsClosed && game.App.RootUI.Dialogs.CurrentDialog is MainMenu, 600));
-                Assert.Equal((100, 0), (Has(game, ResourceType.SoftCurrency1), Has(game, ResourceType.PremiumCurrency)));
+                Assert.Equal((100, 40), (Has(game, ResourceType.SoftCurrency1), Has(game, ResourceType.PremiumCurrency)));
                 NoExceptions(game);
             }
         }
@@ -178,6 +232,39 @@ namespace Pangolin.Tests.UI
                 game.Step(() => false, 30);
 
                 Assert.False(((OptionsDialog)Shown(game, menu.OnOptionsButtonPressed)).MusicToggle.isOn);
+                NoExceptions(game);
+            }
+        }
+
+        [Fact]
+        public void TheOptionsBugReportIsMailedToTheSupportAddress()
+        {
+            using (var game = new BootedGame("bug-report"))
+            {
+                var options = (OptionsDialog)Shown(game, Menu(game).OnOptionsButtonPressed);
+
+                options.ReportBug();
+
+                Assert.StartsWith("mailto:support@example.com?subject=Bug%20Report%3A%20", Application.lastOpenedURL);
+                NoExceptions(game);
+            }
+        }
+
+        [Fact]
+        public void TheLeagueViewShowsTheFirstLeaguesNameAndItsInfoTheRewardsForBeatingItsBoss()
+        {
+            using (var game = new BootedGame("league"))
+            {
+                var league = Shown(game, Menu(game).OnLeagueRoomInfoButtonPressed);
+                var element = league.GetComponentInChildren<LeagueElement>();
+                Assert.Equal("Street League", element.transform.Find("LeagueText").GetComponent<Text>().text);
+
+                Tap(element.transform.Find("InfoButton").GetComponent<Button>());
+
+                var info = league.GetComponentInChildren<LeagueViewInfo>();
+                Func<string, string> shown = part => info.transform.Find(part).GetComponent<Text>().text;
+                Assert.Equal(("Street League", "Rewards for defeating The Boss", "500", "10"),
+                    (shown("TitleText"), shown("RewardText"), shown("SoftCurrencyAmount"), shown("PremiumCurrencyAmount")));
                 NoExceptions(game);
             }
         }
@@ -219,16 +306,23 @@ namespace Pangolin.Tests.UI
         }
 
         [Fact]
-        public void RatingTheGameGivesTheRatingReward()
+        public void AfterThreeRacesTheRatePromptAsksAtTheMenuAndRatingTheGameGivesTheRatingReward()
         {
             using (var game = new BootedGame("rate"))
             {
-                var rate = (RateGameDialog)Shown(game, () => game.App.RootUI.AddDialogPrefab(Resources.Load<RateGameDialog>("UIPrefabs/RateGameDialog")).Activate(true));
+                game.App.Profile.Stats.Add(StatType.GamesPlayed, 3); // three races played
+                Close(game, Shown(game, Menu(game).OnOptionsButtonPressed)); // the menu on top again checks the onboarding flows
+                Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog is RateGameTutorialPhase, 300));
+                var phase = (RateGameTutorialPhase)game.App.RootUI.Dialogs.CurrentDialog;
+                Assert.Equal("Hey Racer, are you enjoying playing Fastlane?", phase.Bubble.text);
+                var rate = (RateGameDialog)Shown(game, phase.OnYes);
+                int gems = Has(game, ResourceType.PremiumCurrency);
 
                 rate.OnYes();
 
-                Assert.Equal(10, Has(game, ResourceType.PremiumCurrency));
+                Assert.Equal(gems + 10, Has(game, ResourceType.PremiumCurrency));
                 Assert.True(game.Step(() => rate.IsClosed, 300));
+                Assert.Contains("rate-game", game.App.Profile.CompletedOnboardingFlows);
                 NoExceptions(game);
             }
         }
@@ -291,7 +385,7 @@ namespace Pangolin.Tests.UI
             using (var game = new BootedGame("levelup"))
             {
                 var dialog = (LevelUpDialog)Shown(game, () => Give(game, ResourceType.Xp, 250));
-                Assert.Equal((2, 5), (game.App.Profile.Resources.Level, Has(game, ResourceType.PremiumCurrency)));
+                Assert.Equal((2, 50 + 5), (game.App.Profile.Resources.Level, Has(game, ResourceType.PremiumCurrency)));
                 Assert.True(game.Step(() => dialog.CanClose, 300));
 
                 dialog.Continue();
