@@ -6,10 +6,12 @@
 using System;
 using System.Reflection;
 using Pangolin.Server;
+using pelvotro.pangolin.model;
 using pelvotro.pangolin.ui;
 using pelvotro.pangolin.ui.alliance;
 using pelvotro.pangolin.ui.alliances;
 using pelvotro.pangolin.ui.Garage;
+using pelvotro.pangolin.ui.holiday;
 using UnityEngine;
 
 namespace Pangolin.Start
@@ -175,6 +177,26 @@ namespace Pangolin.Start
                 Carry(allianceType, "entries", new[] { new RagioGroupEntry { SelectionButton = Child(allianceType.gameObject, "Public").AddComponent<UnityEngine.UI.Button>(), Value = "public" } });
                 allianceType.defaultSelection = 0;
             }, typeof(CreateAllianceDialog));
+            // The holiday screen App opens: its buttons (the prefab's register and race buttons call HandleRegister and
+            // HandleRace; the code wires the garage and shop ones), the rooster on its garage button, the timer, the reward
+            // tiers, the parts shown registered or not, and one shown in each state of the holiday. The holiday garage its
+            // garage button opens holds the holiday's upgrades.
+            Resources.RegisterClass("UIPrefabs/HolidayMenu", go =>
+            {
+                Type entry = typeof(HolidayStateSwitcher).GetNestedType("HolidayStateSwitch", BindingFlags.NonPublic);
+                var states = (HolidayState[])Enum.GetValues(typeof(HolidayState));
+                var switches = Array.CreateInstance(entry, states.Length);
+                for (int i = 0; i < states.Length; i++)
+                {
+                    object part = Activator.CreateInstance(entry);
+                    entry.GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part, Child(go, states[i].ToString()));
+                    entry.GetField("states", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part, new[] { states[i] });
+                    switches.SetValue(part, i);
+                }
+                Carry(go.GetComponent<HolidayStateSwitcher>(), "switches", switches);
+            }, typeof(HolidayMenu), typeof(HolidayButtons), typeof(HolidayGarageRooster), typeof(HolidayTimer), typeof(HolidayRewardTiers),
+                typeof(HolidayRegisteredStateSwitcher), typeof(HolidayStateSwitcher));
+            Resources.RegisterClass("UIPrefabs/HolidayGarageMenu", typeof(HolidayGarageMenu), typeof(HolidayUpgradePanel));
             // The config's prefabs: the chests' reward dialog, and the shop's item, which the insufficient-funds dialog
             // centres as a UI element.
             Resources.RegisterClass("UIPrefabs/CurrencyRewardDialog", typeof(CurrencyRewardDialog));

@@ -7,6 +7,7 @@ using pelvotro.pangolin.model;
 using pelvotro.pangolin.ui.holiday;
 using Pangolin.Tests.Support;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using valvivex;
 using Xunit;
 
@@ -31,7 +32,8 @@ namespace Pangolin.Tests.Holidays
             return new[] { new StatEntryTO { Stat = StatType.HighScore, Amount = score } };
         }
 
-        // A holiday shown from the given time whose stages last a second or so; the first three places win 250 coins.
+        // A holiday shown from the given time whose stages last a second or so, for a ticket of one fuel key (the holiday
+        // menu's buttons show its price); the first three places win 250 coins.
         HolidayConfig Holiday(DateTime show)
         {
             var holiday = new HolidayConfig
@@ -44,7 +46,7 @@ namespace Pangolin.Tests.Holidays
                 },
                 mechanics = new HolidayMechanics
                 {
-                    groupSize = 10, playerVehicle_id = "vehicle-1",
+                    groupSize = 10, playerVehicle_id = "vehicle-1", entryCost = new Resource { type = ResourceType.SoftCurrency2, amount = 1 },
                     rewardTiers = new[]
                     {
                         new HolidayRewardTier
@@ -101,6 +103,58 @@ namespace Pangolin.Tests.Holidays
             game.App.Holidays.TryEnqueueClaimRewardTask();
             game.Step(() => false, 30);
             Assert.Equal((1, coins + 250), (claims, Profile.Resources.Get(ResourceType.SoftCurrency1)));
+        }
+
+        // The baked holiday brought on now: registration open an hour, a group running an hour. What the baked one lacks for
+        // its menu and race (until the baked config has it): a ticket of one fuel key, race fuel on joining, the road raced on.
+        HolidayConfig BakedHolidayNow()
+        {
+            var config = GameConfigHandler.Instance.Data;
+            HolidayConfig holiday = config.holidays[0];
+            holiday.showDate = DateTime.UtcNow.AddMinutes(-1);
+            holiday.timings = new HolidayTimings { registrationDuration = TimeSpan.FromHours(1), leaderboardDuration = TimeSpan.FromHours(1), resultsDuration = TimeSpan.FromHours(1) };
+            holiday.mechanics.entryCost = new Resource { type = ResourceType.SoftCurrency2, amount = 1 };
+            holiday.mechanics.joinSetResources = new[] { new Resource { type = ResourceType.wyte, amount = 3 } };
+            holiday.mechanics.raceZone_id = config.ZoneDatabase[0].id;
+            game.Started.Server.Leaderboards.Config = config;
+            return holiday;
+        }
+
+        static void Tap(Component screen, string button)
+        {
+            screen.transform.Find(button).GetComponent<ButtonSymbol>().Button.OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        [Fact]
+        public void TheHolidayMenuRegistersThePlayerAndItsButtonsOpenTheHolidayGarageTheShopAndTheRace()
+        {
+            HolidayConfig holiday = BakedHolidayNow();
+            EngineLoop.RunFrames(310); // the holiday clock looks again
+            game.App.OpenHolidayMenu(); // the main menu's holiday button
+            HolidayMenu menu = null;
+            Assert.True(game.Step(() => (menu = UnityEngine.Object.FindObjectOfType<HolidayMenu>()) != null, 100));
+            game.Step(() => false, 30);
+            Func<string, bool> shown = part => menu.transform.Find(part).gameObject.activeSelf;
+            Assert.True(shown("Registration") && !shown("Running") && shown("unregistered"));
+            Assert.Equal(1, menu.transform.Find("tierRewardsContainer").childCount); // the holiday's one reward tier
+            int keys = Profile.Resources.Get(ResourceType.SoftCurrency2);
+
+            menu.GetComponent<HolidayButtons>().HandleRegister();
+            Assert.True(game.Step(() => Profile.Holidays.IsRegisteredFor(holiday) && shown("Running"), 500));
+            Assert.True(shown("registered") && !shown("Registration"));
+            Assert.Equal((keys - 1, 3), (Profile.Resources.Get(ResourceType.SoftCurrency2), Profile.Resources.Get(ResourceType.wyte)));
+
+            Func<Action, BaseDialog> open = tap => { tap(); game.Step(() => false, 30); var screen = (BaseDialog)game.App.RootUI.Dialogs.CurrentDialog; screen.Close(); game.Step(() => false, 30); return screen; };
+            Assert.NotNull(Assert.IsType<HolidayGarageMenu>(open(() => Tap(menu, "garageButton"))).GetComponent<HolidayUpgradePanel>());
+            Assert.IsType<ShopMenu>(open(() => Tap(menu, "holidayButton")));
+            Assert.Same(menu, game.App.RootUI.Dialogs.CurrentDialog);
+
+            // The race button: a holiday race, for one of its fuel, starts.
+            menu.GetComponent<HolidayButtons>().HandleRace();
+            GameRunner runner = null;
+            Assert.True(game.Step(() => (runner = UnityEngine.Object.FindObjectOfType<GameRunner>()) != null && runner.GameSession.State == GameSessionModel.GameState.Starting, 300));
+            Assert.Same(holiday, runner.GameSession.Settings.HolidayConfig);
+            Assert.Equal(2, Profile.Resources.Get(ResourceType.wyte));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for Unity's serialization as Instantiate and AddComponent use it: the fields Unity serializes
-// (public or [SerializeField], of a serializable type) are copied; references into the copied tree are
-// re-pointed to the copies; null strings, arrays, lists and [Serializable] objects become empty ones.
+// (public or [SerializeField], of a serializable type) are copied; references into the copied tree (in
+// serializable classes and structs too) are re-pointed to the copies; null strings, arrays, lists and
+// [Serializable] objects become empty ones.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -140,7 +141,8 @@ namespace UnityEngine
             if (v == null) return null;
             if (v is Object o) { Object m; return map.TryGetValue(o, out m) ? m : o; }
             var t = v.GetType();
-            if (t.IsValueType || t == typeof(string) || depth > MaxDepth) return v;
+            // A game's [Serializable] struct is copied field by field, as a class is (its references re-pointed).
+            if (t.IsValueType && (IsSystem(t) || t.Assembly == typeof(Object).Assembly || !Marked(t)) || t == typeof(string) || depth > MaxDepth) return v;
             if (v is Array a)
             {
                 var et = t.GetElementType();
