@@ -12,6 +12,7 @@ using pelvotro.pangolin.ui.alliance;
 using pelvotro.pangolin.ui.alliances;
 using pelvotro.pangolin.ui.Garage;
 using pelvotro.pangolin.ui.holiday;
+using UI.HUD.RaceBoost;
 using UnityEngine;
 
 namespace Pangolin.Start
@@ -205,6 +206,9 @@ namespace Pangolin.Start
             Resources.RegisterClass("UIPrefabs/RadioMenu", typeof(RadioWidget));
             Resources.RegisterClass("UIPrefabs/StereoUI", typeof(SAStereoNS.SAStereoUI));
             Resources.RegisterClass("UIPrefabs/ResourcesMenu", typeof(ResourceSymbol));
+            // The race's start: its intro, three seconds (blank) in which the race boosts are picked on the palette (each a
+            // RaceBoostActionable made from the palette's blank prefab part, with its RaceBoostDisplay; its button calls Tapped).
+            Resources.RegisterClass("UIPrefabs/HUD/StartingHUD", hud => hud.GetComponent<StartingHUD>().Sequence.Delay = 3f, typeof(StartingHUD), typeof(RaceBoostPalette));
             // The race's HUDs and the trackers over its cars: the health bar's two colours (health, shield) that PlayingHUD
             // picks from; the score's and health's text and bar, which the car's view finds among the tracker's children.
             // The results' vault drops (DropMisser, in ExperienceResults) take from a pool of drop particles: one blank drop.

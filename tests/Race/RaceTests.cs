@@ -4,6 +4,7 @@ using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using Pangolin.Start;
 using Pangolin.Tests.Support;
+using UI.HUD.RaceBoost;
 using UnityEngine;
 using Xunit;
 
@@ -47,7 +48,7 @@ namespace Pangolin.Tests.Race
         void Play()
         {
             ((MainMenu)game.App.RootUI.Dialogs.CurrentDialog).OnPlayButtonPressed();
-            Assert.True(game.Step(() => UnityEngine.Object.FindObjectOfType<GameRunner>() != null && Session != null && Session.DistanceTravelled > 0, 300));
+            Assert.True(game.Step(() => UnityEngine.Object.FindObjectOfType<GameRunner>() != null && Session != null && Session.State == GameSessionModel.GameState.Playing, 300));
         }
 
         // Plays as a player would until the condition holds: drives over the nearest pickup ahead, else lines the car (its gun
@@ -195,15 +196,23 @@ namespace Pangolin.Tests.Race
         }
 
         [Fact]
-        public void ASelectedRaceBoostIsSpentAtTheStartAndArmsTheCar()
+        public void ARaceBoostPickedOnThePaletteAtTheStartIsSpentAndArmsTheCar()
         {
-            Profile.Resources.Set(ResourceType.BoostExtraBullet, 1, RewardTerminal.Cheat);
-            Profile.RaceBoosts.ToggleBoost(GameConfigHandler.Instance.Data.RaceBoostTemplates[0]);
-            Play();
+            // An extra bullet, given as a reward gives it (until the baked config gives the player some).
+            Profile.Resources.Add(new Resource { type = ResourceType.BoostExtraBullet, amount = 1 }, false, false, false, RewardTerminal.RaceResources);
+            ((MainMenu)game.App.RootUI.Dialogs.CurrentDialog).OnPlayButtonPressed();
+            // The race's start, once the loading screen is gone: the palette's boost, tapped.
+            RaceBoostActionable boost = null;
+            Assert.True(game.Step(() => (boost = UnityEngine.Object.FindObjectOfType<RaceBoostActionable>()) != null
+                && game.App.RootUI.Transitions.State == UIManagerTransitions.TransitionState.Active, 300));
+            boost.Tapped();
+            Assert.True(Profile.RaceBoosts.IsSelected(GameConfigHandler.Instance.Data.RaceBoostTemplates[0]));
+            Assert.Equal(GameSessionModel.GameState.Starting, Session.State);
 
+            Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Playing, 300));
             Assert.Equal(0, Profile.Resources.Get(ResourceType.BoostExtraBullet));
             Assert.Equal(1, Session.PlayerVehicle.Buffs.ExtraShots);
-            Assert.False(Profile.RaceBoosts.IsSelected(GameConfigHandler.Instance.Data.RaceBoostTemplates[0]));
+            Assert.False(Profile.RaceBoosts.IsSelected(GameConfigHandler.Instance.Data.RaceBoostTemplates[0])); // none left
         }
 
         [Fact]
