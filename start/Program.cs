@@ -6,11 +6,14 @@
 using System;
 using System.Reflection;
 using Pangolin.Server;
+using pelvotro.pangolin.model;
 using pelvotro.pangolin.ui;
 using pelvotro.pangolin.ui.alliance;
 using pelvotro.pangolin.ui.alliances;
 using pelvotro.pangolin.ui.Garage;
+using pelvotro.pangolin.ui.holiday;
 using pelvotro.pangolin.ui.Social;
+using UI.HUD.RaceBoost;
 using UnityEngine;
 
 namespace Pangolin.Start
@@ -211,6 +214,26 @@ namespace Pangolin.Start
                 Carry(allianceType, "entries", new[] { entry("public"), entry("byrequest") });
                 allianceType.defaultSelection = 0;
             }, typeof(CreateAllianceDialog));
+            // The holiday screen App opens: its buttons (the prefab's register and race buttons call HandleRegister and
+            // HandleRace; the code wires the garage and shop ones), the rooster on its garage button, the timer, the reward
+            // tiers, the parts shown registered or not, and one shown in each state of the holiday. The holiday garage its
+            // garage button opens holds the holiday's upgrades.
+            Resources.RegisterClass("UIPrefabs/HolidayMenu", go =>
+            {
+                Type entry = typeof(HolidayStateSwitcher).GetNestedType("HolidayStateSwitch", BindingFlags.NonPublic);
+                var states = (HolidayState[])Enum.GetValues(typeof(HolidayState));
+                var switches = Array.CreateInstance(entry, states.Length);
+                for (int i = 0; i < states.Length; i++)
+                {
+                    object part = Activator.CreateInstance(entry);
+                    entry.GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part, Child(go, states[i].ToString()));
+                    entry.GetField("states", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part, new[] { states[i] });
+                    switches.SetValue(part, i);
+                }
+                Carry(go.GetComponent<HolidayStateSwitcher>(), "switches", switches);
+            }, typeof(HolidayMenu), typeof(HolidayButtons), typeof(HolidayGarageRooster), typeof(HolidayTimer), typeof(HolidayRewardTiers),
+                typeof(HolidayRegisteredStateSwitcher), typeof(HolidayStateSwitcher));
+            Resources.RegisterClass("UIPrefabs/HolidayGarageMenu", typeof(HolidayGarageMenu), typeof(HolidayUpgradePanel));
             // The config's prefabs: the chests' reward dialog, and the shop's item, which the insufficient-funds dialog
             // centres as a UI element.
             Resources.RegisterClass("UIPrefabs/CurrencyRewardDialog", typeof(CurrencyRewardDialog));
@@ -231,6 +254,9 @@ namespace Pangolin.Start
             Resources.RegisterClass("UIPrefabs/RadioMenu", typeof(RadioWidget));
             Resources.RegisterClass("UIPrefabs/StereoUI", typeof(SAStereoNS.SAStereoUI));
             Resources.RegisterClass("UIPrefabs/ResourcesMenu", typeof(ResourceSymbol));
+            // The race's start: its intro, three seconds (blank) in which the race boosts are picked on the palette (each a
+            // RaceBoostActionable made from the palette's blank prefab part, with its RaceBoostDisplay; its button calls Tapped).
+            Resources.RegisterClass("UIPrefabs/HUD/StartingHUD", hud => hud.GetComponent<StartingHUD>().Sequence.Delay = 3f, typeof(StartingHUD), typeof(RaceBoostPalette));
             // The race's HUDs and the trackers over its cars: the health bar's two colours (health, shield) that PlayingHUD
             // picks from; the score's and health's text and bar, which the car's view finds among the tracker's children.
             // The results' vault drops (DropMisser, in ExperienceResults) take from a pool of drop particles: one blank drop.
