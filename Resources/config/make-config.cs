@@ -118,14 +118,23 @@ var game = new GameConfig
     },
     // One player buff, an hour of 10% more coins at a race's end (PlayerBuffReward; the console's buff pages).
     PlayerBuffTemplate = new[] { new PlayerBuffTemplate { Id = "coin-boost", DurationSeconds = 3600, EndOfRaceSoftCurrency1BonusPercent = 10 } },
-    // One live event, a week long and off (PlayerEvents starts none; the console's event pages set it up from now).
-    EventDatabase = new[] { new EventTemplate { id = "event-1", Name_id = "event-1-name", EndDateMsecs = 7 * 24 * 3600 * 1000L } },
+    // One live event, a week long and off (PlayerEvents starts none; the console's event pages set it up from now): its
+    // vehicle's (blank) sprite on the menu's event panel, and one mission, a race (the panel's button claims it).
+    EventDatabase = new[] { new EventTemplate
+    {
+        id = "event-1", Name_id = "event-1-name", EndDateMsecs = 7 * 24 * 3600 * 1000L, VehicleSprite = "Events/event-1-vehicle", EventMissions_id = new[] { "event-race" },
+    } },
     // One holiday, long over (PlayerHolidays finds none current; the console's holiday pages list its one reward tier), raced
     // in the starting vehicle (its leaderboard shows that vehicle).
     holidays = new[] { new HolidayConfig
     {
         id = "holiday-1", timings = new HolidayTimings(), flavour = new HolidayFlavour { id = "holiday-1" },
-        mechanics = new HolidayMechanics { id = "holiday-1", playerVehicle_id = "vehicle-1", rewardTiers = new[] { new HolidayRewardTier { rankTop = 1, rankBottom = 1, chest_id = "gems" } } },
+        // Its ticket (a fuel key), the race fuel joining gives (HolidayButtons, AppHolidays.StartRace) and the road raced on.
+        mechanics = new HolidayMechanics
+        {
+            id = "holiday-1", playerVehicle_id = "vehicle-1", rewardTiers = new[] { new HolidayRewardTier { rankTop = 1, rankBottom = 1, chest_id = "gems" } },
+            entryCost = new Resource { type = ResourceType.SoftCurrency2, amount = 1 }, joinSetResources = new[] { new Resource { type = ResourceType.wyte, amount = 3 } }, raceZone_id = "zone-1",
+        },
     } },
     // News the main menu's notice offers (NotificationChecker; NewsDialog), pointing at the missions menu.
     NewsConfigs = new[] { new NewsConfig { id = "news-1", titleText_id = "news-1-title", bodyText_id = "news-1-body", showNotification = true, missionsMenuCta = true } },
@@ -281,6 +290,12 @@ var game = new GameConfig
     {
         id = "mission-1", Name_id = "mission-1-name", Desc_id = "mission-1-desc", Stat = StatType.GamesPlayed, Amount = 1, Weighting = 1, MaxLevel = 99,
         MissionCategory = MissionCategoryType.Daily, Rewards = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 50 } },
+    },
+    // The live event's mission: a race, for 100 coins.
+    new MissionTemplate
+    {
+        id = "event-race", MissionCategory = MissionCategoryType.Event, Stat = StatType.GamesPlayed, Amount = 1,
+        Rewards = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 100 } },
     } },
     // The name rules (3 to 12 characters by default) the name dialog checks a new player's name against.
     NameConfig = new NameConfig(),

@@ -105,17 +105,14 @@ namespace Pangolin.Tests.Holidays
             Assert.Equal((1, coins + 250), (claims, Profile.Resources.Get(ResourceType.SoftCurrency1)));
         }
 
-        // The baked holiday brought on now: registration open an hour, a group running an hour. What the baked one lacks for
-        // its menu and race (until the baked config has it): a ticket of one fuel key, race fuel on joining, the road raced on.
+        // The baked holiday's season brought on now (its dates, as a newer config would bring them): registration open an
+        // hour, a group running an hour.
         HolidayConfig BakedHolidayNow()
         {
             var config = GameConfigHandler.Instance.Data;
             HolidayConfig holiday = config.holidays[0];
             holiday.showDate = DateTime.UtcNow.AddMinutes(-1);
             holiday.timings = new HolidayTimings { registrationDuration = TimeSpan.FromHours(1), leaderboardDuration = TimeSpan.FromHours(1), resultsDuration = TimeSpan.FromHours(1) };
-            holiday.mechanics.entryCost = new Resource { type = ResourceType.SoftCurrency2, amount = 1 };
-            holiday.mechanics.joinSetResources = new[] { new Resource { type = ResourceType.wyte, amount = 3 } };
-            holiday.mechanics.raceZone_id = config.ZoneDatabase[0].id;
             game.Started.Server.Leaderboards.Config = config;
             return holiday;
         }
@@ -155,6 +152,8 @@ namespace Pangolin.Tests.Holidays
             Assert.True(game.Step(() => (runner = UnityEngine.Object.FindObjectOfType<GameRunner>()) != null && runner.GameSession.State == GameSessionModel.GameState.Starting, 300));
             Assert.Same(holiday, runner.GameSession.Settings.HolidayConfig);
             Assert.Equal(2, Profile.Resources.Get(ResourceType.wyte));
+            // Raced without a league room: no rival to track.
+            Assert.True(game.Step(() => runner.GameSession.State == GameSessionModel.GameState.Playing && runner.GameSession.TotalScore > 0, 300));
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using DebugConsole;
 using pelvotro.pangolin.commands;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.model;
@@ -37,33 +36,28 @@ namespace Pangolin.Tests.UI
             return view;
         }
 
-        // The baked config as the CMS serves a newer one: its live event shows its vehicle's sprite and holds a mission, a race.
-        static byte[] EventWithAMission()
+        // The baked config as the CMS serves a newer one: its live event on, from a minute ago for a week.
+        static byte[] EventScheduledNow()
         {
             var config = ProtoInput.FromBytes<GameConfig>(((TextAsset)Resources.Load("config/GameConfig")).bytes, new ValvivexRoot());
             config.version = "2";
-            var mission = new MissionTemplate
-            {
-                id = "event-race", MissionCategory = MissionCategoryType.Event, Stat = StatType.GamesPlayed, Amount = 1,
-                Rewards = new[] { new Resource { type = ResourceType.SoftCurrency1, amount = 100 } },
-            };
-            config.MissionDatabase = config.MissionDatabase.Concat(new[] { mission }).ToArray();
-            config.EventDatabase[0].EventMissions = new[] { mission };
-            config.EventDatabase[0].VehicleSprite = "Events/event-1-vehicle";
+            EventTemplate liveEvent = config.EventDatabase[0];
+            long now = DateUtils.DateTimeToUnixMs(System.DateTime.UtcNow);
+            liveEvent.Enabled = true;
+            liveEvent.ShowDateMsecs = liveEvent.StartDateMsecs = now - 60 * 1000;
+            liveEvent.EndDateMsecs = liveEvent.HideDateMsecs = now + 7 * 24 * 3600 * 1000L;
             return config.ToBytes();
         }
 
         [Fact]
         public void TheLiveEventsMissionIsClaimedFromTheMenusEventPanel()
         {
-            using (var game = new BootedGame("event-panel", beforeBoot: booting => booting.Started.Server.Cms.Put("GameConfig", "2", EventWithAMission())))
+            using (var game = new BootedGame("event-panel", beforeBoot: booting => booting.Started.Server.Cms.Put("GameConfig", "2", EventScheduledNow())))
             {
-                Assert.True(game.Step(() => game.App.PendingConfigLoaders.Count > 0, 300));
-                game.App.GotoMainMenu();
-                Assert.True(game.Step(() => Pangolin.Start.Program.ReachedMainMenu(), 300));
                 Assert.True(Menu(game).transform.Find("EventInactiveRoot").gameObject.activeSelf);
-                // The console's event page sets the live event up from now; its first mission starts on the server.
-                JBConsole.instance.Select("test/event/Latest/event-1");
+                Assert.True(game.Step(() => game.App.PendingConfigLoaders.Count > 0, 300));
+                // The next visit to the menu applies the CMS's config: the event starts, its first mission on the server.
+                game.App.GotoMainMenu();
                 Assert.True(game.Step(() => game.Started.Server.Received.Contains("gameservice StartEventMission") && Pangolin.Start.Program.ReachedMainMenu(), 300));
                 var running = Menu(game).transform.Find("EventActiveRoot");
                 Assert.True(running.gameObject.activeSelf);

@@ -95,6 +95,8 @@ public class RivalTracker : ITickable {
     }
 
     public void Tick(float deltaTime){
+        if (PlayerLeagueEntry == null) // a race without a league room (a holiday's) has no rivals to track
+            return;
 
         long currentScore = GameSession.ScoreTracking.TotalScore;
         if (currentScore >= RivalScore && !PendingRivalUpdate){
