@@ -163,7 +163,7 @@ namespace Pangolin.Start
             // boss, the buttons' roosters, the holiday button's rooster and timer, the timed buffs and the special-offer notice.
             Resources.RegisterClass("UIPrefabs/MainMenu", typeof(MainMenu), typeof(ProfileWidget), typeof(NotificationChecker),
                 typeof(EventsDisplayWidget), typeof(pelvotro.pangolin.ui.League.LeagueInfoWidget), typeof(MainMenuRoosters),
-                typeof(pelvotro.pangolin.ui.holiday.HolidayMenuButton), typeof(TimedPlayerBuffIndicators), typeof(ShopSpecialOfferNotificationSwitcher));
+                typeof(HolidayMenuButton), typeof(TimedPlayerBuffIndicators), typeof(ShopSpecialOfferNotificationSwitcher));
             // The screens the main menu's buttons open: a garage, drone or pickup menu is a dialog with its selectors and
             // upgrade panel, whose mode the prefab sets (the drone menu's panel scrolls its UI list to a drone just won); the
             // missions menu shows its missions and its rank's stars at once.
@@ -199,11 +199,11 @@ namespace Pangolin.Start
                     setLanguage.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(setLanguage.SetLanguage);
                 }
             }, typeof(OptionsDialog), typeof(SocialLogins));
+            // The baked rate-the-game phase, loaded as a TutorialPhaseDialog: the rating's phase dialog.
+            Resources.RegisterClass("UIPrefabs/TutorialPhase_RateGame", typeof(RateGameTutorialPhase));
             // The alliance dialogs (below the alliance level, the locked one); the create-alliance dialog's choice of type
             // (CreateAllianceDialog.DoCreateAlliance reads it): public, chosen, or by request.
             Resources.RegisterClass("UIPrefabs/TutorialPhase_Triptych_03", typeof(AllianceLevelLockedDialog));
-            // The baked rate-the-game phase, loaded as a TutorialPhaseDialog: the rating's phase dialog.
-            Resources.RegisterClass("UIPrefabs/TutorialPhase_RateGame", typeof(RateGameTutorialPhase));
             Resources.RegisterClass("UIPrefabs/Alliance/NotInAllianceDialog", typeof(NotInAllianceDialog));
             Resources.RegisterClass("UIPrefabs/Alliance/InAllianceDialog", typeof(InAllianceDialog));
             Resources.RegisterClass("UIPrefabs/Alliance/AllianceRequestScreen", typeof(AllianceJoinRequestsDialog));
