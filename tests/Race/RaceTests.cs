@@ -17,10 +17,11 @@ namespace Pangolin.Tests.Race
     public class RaceTests : IDisposable
     {
         readonly BootedGame game = new BootedGame("race");
-        float pointerX = 500f;
+        readonly RaceDriver race;
 
         public RaceTests()
         {
+            race = new RaceDriver(game);
             UnityEngine.Random.InitState(7); // the same traffic each run
         }
 
@@ -31,20 +32,7 @@ namespace Pangolin.Tests.Race
         }
 
         PlayerProfile Profile { get { return game.App.Profile; } }
-        GameSessionModel Session { get { return UnityEngine.Object.FindObjectOfType<GameRunner>().GameSession; } }
-
-        string Why()
-        {
-            var s = Session;
-            return s == null ? "no race" : s.State + " at " + (int)s.DistanceTravelled + ", car " + (int)s.PlayerVehicle.Runner.Position + " hp " + s.PlayerVehicle.Health.CurrentHealth
-                + ", score " + s.TotalScore + ", boss " + (s.BossVehicle == null ? "-" : s.BossVehicle.Template.id + " hp " + s.BossVehicle.Health.CurrentHealth + " at " + (int)s.BossVehicle.Runner.Position + "@" + (int)s.BossVehicle.Runner.Distance)
-                + ", kills " + Profile.Stats.Get(StatType.VehiclesDestroyed) + ", pickups " + Profile.Stats.Get(StatType.PickupsCollected) + ", coins " + s.SessionResources.Get(ResourceType.SoftCurrency1);
-        }
-
-        static T Hud<T>() where T : BaseHUD
-        {
-            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(hud => hud.gameObject.activeInHierarchy);
-        }
+        GameSessionModel Session { get { return race.Session; } }
 
         void Play()
         {
@@ -52,69 +40,10 @@ namespace Pangolin.Tests.Race
             Assert.True(game.Step(() => UnityEngine.Object.FindObjectOfType<GameRunner>() != null && Session != null && Session.State == GameSessionModel.GameState.Playing, 300));
         }
 
-        // Plays as a player would until the condition holds: drives over the nearest pickup ahead, else lines the car (its gun
-        // fires straight up the road) up with the nearest vehicle ahead, in the nearest lane that no obstacle coming up is in
-        // or on the way to (or else away from them).
-        bool Hunt(Func<bool> until, int maxFrames)
-        {
-            return game.Step(() =>
-            {
-                var car = Session.PlayerVehicle;
-                float at = car.Runner.Position, wanted = at;
-                var pickup = Session.Pickups.Where(p => p.Runner.Distance > car.Runner.Distance).OrderBy(p => p.Runner.Distance).FirstOrDefault();
-                var prey = Session.Vehicles.Where(v => v != car && v.Runner.Distance > car.Runner.Distance).OrderBy(v => v.Runner.Distance).FirstOrDefault();
-                if (pickup != null)
-                    wanted = pickup.Runner.Position;
-                else if (prey != null)
-                    wanted = prey.Runner.Position;
-                var obstacles = Session.Obstacles.Where(o => o.Runner.Distance > car.Runner.Distance - 150 && o.Runner.Distance < car.Runner.Distance + 1000).Select(o => o.Runner.Position).ToList();
-                Func<float, float, bool> clear = (from, to) => obstacles.All(o => o < Mathf.Min(from, to) - 120f || o > Mathf.Max(from, to) + 120f);
-                Func<float, bool> away = x => obstacles.All(o => Mathf.Sign(x - o) == Mathf.Sign(at - o));
-                float target = Enumerable.Range(-2, 5).Select(lane => lane * (float)GameConstants.LaneWidth).Where(x => clear(x, x))
-                    .OrderBy(x => clear(at, x) ? 0 : away(x) ? 1 : 2).ThenBy(x => Mathf.Abs(x - wanted)).DefaultIfEmpty(wanted).First();
-                if (obstacles.Count == 0 || clear(wanted, wanted) && clear(at, wanted))
-                    target = wanted;
-                pointerX += Mathf.Clamp((target - at) * 0.3f, -40f, 40f);
-                Input.SetPointer(new Vector3(pointerX, 0f), true);
-                return until() || Session.State != GameSessionModel.GameState.Playing;
-            }, maxFrames) && until();
-        }
-
-        // The finger on the screen, moved a little each frame until the car is at the position (false: the race left Playing first).
-        bool SteerTo(float position)
-        {
-            Input.SetPointer(new Vector3(pointerX, 0f), true);
-            return game.Step(() =>
-            {
-                float off = position - Session.PlayerVehicle.Runner.Position;
-                pointerX += Mathf.Clamp(off * 0.3f, -20f, 20f);
-                Input.SetPointer(new Vector3(pointerX, 0f), true);
-                return Mathf.Abs(off) < 10f || Session.State != GameSessionModel.GameState.Playing;
-            }, 300) && Session.State == GameSessionModel.GameState.Playing;
-        }
-
-        // Drives into the next obstacle on the road ahead; true once the car is wrecked.
-        bool CrashIntoAnObstacle()
-        {
-            var car = Session.PlayerVehicle;
-            for (int tries = 0; tries < 20 && car.Health.IsAlive; tries++)
-            {
-                if (!game.Step(() => Session.Obstacles.Exists(o => o.Runner.Distance > car.Runner.Distance) || !car.Health.IsAlive, 900))
-                    break;
-                var cones = Session.Obstacles.First(o => o.Runner.Distance > car.Runner.Distance);
-                if (SteerTo(cones.Runner.Position))
-                    game.Step(() => !car.Health.IsAlive || !Session.Obstacles.Contains(cones), 300);
-            }
-            return !car.Health.IsAlive;
-        }
-
-        // The results as FinishedHUD plays them (XP, then the score), and its button back to the menu.
+        // The results, and back to the menu.
         void LeaveTheResults()
         {
-            Assert.True(game.Step(() => Hud<FinishedHUD>() != null && Hud<FinishedHUD>().Blocker.activeSelf, 3000));
-            var results = Hud<FinishedHUD>();
-            Assert.True(results.ExperienceResults.IsComplete && results.ScoreResults.IsComplete);
-            results.Finished();
+            race.LeaveTheResults();
             Assert.True(game.Step(() => Program.ReachedMainMenu() && !game.App.IsGameActive, 300));
         }
 
@@ -127,16 +56,16 @@ namespace Pangolin.Tests.Race
 
             // Traffic comes with its views; the gun shoots it, what it drops is picked up, and the score passes a rival's (XP),
             // who then comes onto the road.
-            Assert.True(Hunt(() => Profile.Stats.Get(StatType.VehiclesDestroyed) > 0 && Session.SessionResources.Get(ResourceType.SoftCurrency1) > 0
-                && Session.SessionResources.Get(ResourceType.Xp) > 0 && UnityEngine.Object.FindObjectsOfType<RivalVehicleView>().Any(view => view.ModelValid), 1800), Why());
+            Assert.True(race.Hunt(() => Profile.Stats.Get(StatType.VehiclesDestroyed) > 0 && Session.SessionResources.Get(ResourceType.SoftCurrency1) > 0
+                && Session.SessionResources.Get(ResourceType.Xp) > 0 && UnityEngine.Object.FindObjectsOfType<RivalVehicleView>().Any(view => view.ModelValid), 1800), race.Why());
             var views = UnityEngine.Object.FindObjectsOfType<VehicleView>();
             Assert.All(Session.Vehicles, car => Assert.Contains(views, view => view.ModelValid && view.Model == car));
             // Steered into an obstacle's lane (they stand off the middle one).
-            Assert.True(CrashIntoAnObstacle(), Why());
+            Assert.True(race.CrashIntoAnObstacle(), race.Why());
             Assert.NotEqual(0f, Session.PlayerVehicle.Runner.Position);
 
             // The continue the player's gems pay for is offered; its countdown runs out: the race ends.
-            Assert.True(game.Step(() => Hud<ContinueHUD>() != null, 120));
+            Assert.True(game.Step(() => RaceDriver.Hud<ContinueHUD>() != null, 120));
             Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 300));
             long score = Session.TotalScore;
             int coins = Session.SessionResources.Get(ResourceType.SoftCurrency1), xp = Session.SessionResources.Get(ResourceType.Xp);
@@ -162,16 +91,16 @@ namespace Pangolin.Tests.Race
         {
             Play();
             var wrecked = Session.PlayerVehicle;
-            Assert.True(CrashIntoAnObstacle(), Why());
-            Assert.True(game.Step(() => Hud<ContinueHUD>() != null, 120));
+            Assert.True(race.CrashIntoAnObstacle(), race.Why());
+            Assert.True(game.Step(() => RaceDriver.Hud<ContinueHUD>() != null, 120));
 
-            Hud<ContinueHUD>().OnContinueClicked();
+            RaceDriver.Hud<ContinueHUD>().OnContinueClicked();
             Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Playing && Profile.Stats.Get(StatType.Continues) > 0, 60));
             Assert.NotSame(wrecked, Session.PlayerVehicle);
             Assert.Equal((0, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), Profile.Stats.Get(StatType.Continues)));
 
             // The next continue costs 50 again; with none left there is none.
-            Assert.True(CrashIntoAnObstacle(), Why());
+            Assert.True(race.CrashIntoAnObstacle(), race.Why());
             Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 120));
             Assert.Equal((0, 1L), (Profile.Resources.Get(ResourceType.PremiumCurrency), Profile.Stats.Get(StatType.Continues)));
         }
@@ -180,9 +109,9 @@ namespace Pangolin.Tests.Race
         public void PassingTheLeagueBossesScoreBringsItOnAndBeatingItClearsTheStage()
         {
             Play();
-            Assert.True(Hunt(() => Session.BossVehicle != null && Session.IsLeaguePromotionBoss, 4000), Why());
+            Assert.True(race.Hunt(() => Session.BossVehicle != null && Session.IsLeaguePromotionBoss, 4000), race.Why());
             Assert.True(Session.TotalScore >= Session.LeagueRoom.BossScoreToBeat);
-            Assert.True(Hunt(() => Hud<StageClearedHUD>() != null, 1800), Why());
+            Assert.True(race.Hunt(() => RaceDriver.Hud<StageClearedHUD>() != null, 1800), race.Why());
 
             Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 300));
             Assert.Equal(1, Profile.Stats.Get(StatType.LeagueBossesKilled));
@@ -211,14 +140,14 @@ namespace Pangolin.Tests.Race
             Assert.NotNull(Profile.Garage.GetDrone("drone-1"));
             Play();
 
-            Assert.True(Hunt(() => Session.Drones.Count > 0, 3600), Why());
+            Assert.True(race.Hunt(() => Session.Drones.Count > 0, 3600), race.Why());
             Assert.NotNull(UnityEngine.Object.FindObjectsOfType<DroneView>().FirstOrDefault(view => view.Model == Session.Drones[0]));
             // Its laser's beam stops at the first car ahead on its line and wrecks it.
             bool lasered = false;
             Action<VehicleModel> watch = car => car.Health.OnDeath.AddListener(source => lasered |= source.type == "laser");
             Session.Vehicles.ForEach(watch);
             Session.OnVehicleCreated.AddListener(watch);
-            Assert.True(Hunt(() => lasered, 1800), Why());
+            Assert.True(race.Hunt(() => lasered, 1800), race.Why());
         }
 
         [Fact]
@@ -238,6 +167,19 @@ namespace Pangolin.Tests.Race
             Assert.Equal(0, Profile.Resources.Get(ResourceType.BoostExtraBullet));
             Assert.Equal(1, Session.PlayerVehicle.Buffs.ExtraShots);
             Assert.False(Profile.RaceBoosts.IsSelected(GameConfigHandler.Instance.Data.RaceBoostTemplates[0])); // none left
+        }
+
+        [Fact]
+        public void ARaceEndedBeforeAnyObstacleCameStillReportsItsEnd()
+        {
+            Play();
+            Assert.Empty(Session.Obstacles);
+
+            // What GameRunner reports as a race ends, here before the first cones (as when the league boss is beaten first):
+            // the analytics queue takes it.
+            PangolinAnalytics.TrackRaceEnd(Session);
+
+            Assert.Equal(1, game.Logged("Adding Message to Queue", "race.end", "\"attributes:race_last_obstacle\":\"\""));
         }
 
         [Fact]

@@ -139,7 +139,7 @@ public class GameSessionModel
 	public RivalBeaten XPRival { get; private set; }
 	public int ContinueCount { get; private set; }
 	public int PremiumSpent { get; private set; }
-	public string LastObstacleSpawned { get; private set; }
+	public string LastObstacleSpawned { get; private set; } = string.Empty;
 	public float LastObstacleSpawnTime { get; private set; }
 
 	/// <summary>A transformation is on the road as a pickup or being driven.</summary>
