@@ -133,7 +133,9 @@ var game = new GameConfig
         mechanics = new HolidayMechanics
         {
             id = "holiday-1", playerVehicle_id = "vehicle-1", rewardTiers = new[] { new HolidayRewardTier { rankTop = 1, rankBottom = 1, chest_id = "gems" } },
-            entryCost = new Resource { type = ResourceType.SoftCurrency2, amount = 1 }, joinSetResources = new[] { new Resource { type = ResourceType.wyte, amount = 3 } }, raceZone_id = "zone-1",
+            entryCost = new Resource { type = ResourceType.SoftCurrency2, amount = 1 }, joinSetResources = new[] { new Resource { type = ResourceType.wyte, amount = 3 } }, raceZone_id = "holiday-1-zone",
+            // No continue in a holiday race (GameSessionModel.HasContinuesLeft); the holiday's car comes with its gun (a free upgrade).
+            maxContinues = 0, vehicleUpgrades = new[] { new HolidayVehicleUpgrade { upgradeType = UpgradeType.MainWeapon1 } },
         },
     } },
     // News the main menu's notice offers (NotificationChecker; NewsDialog), pointing at the missions menu.
@@ -218,7 +220,13 @@ var game = new GameConfig
     ProjectileDatabase = new[] { new ProjectileTemplate { id = "bullet", prefab = "Projectiles/bullet", speed = 1500, allowedHits = 1, worldSize = 20 } },
     // The zone's road, and its fauna: traffic (a van that drops coins when destroyed), a row of cones now and then, a
     // boss at the distance App.GameStarted seeds, rivals from the league room.
-    ZoneDatabase = new[] { new ZoneTemplate { id = "zone-1", chunks_id = new[] { "road" }, Fauna_id = "traffic" } },
+    // The holiday's own zone, the same road and traffic: a special zone, so its race (which has no league room) keeps to
+    // it (WorldBuilderStrategy).
+    ZoneDatabase = new[]
+    {
+        new ZoneTemplate { id = "zone-1", chunks_id = new[] { "road" }, Fauna_id = "traffic" },
+        new ZoneTemplate { id = "holiday-1-zone", specialZone = true, chunks_id = new[] { "road" }, Fauna_id = "traffic" },
+    },
     RoadChunkDatabase = new[] { new RoadChunkTemplate { id = "road", prefab = "Roads/road", length = 400, weighting = 1 } },
     ZoneFaunaDatabase = new[]
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using pelvotro.pangolin.network;
 using pelvotro.pangolin.config;
 using pelvotro.pangolin.events;
 using pelvotro.pangolin.model;
@@ -123,7 +124,7 @@ namespace Pangolin.Tests.Holidays
         }
 
         [Fact]
-        public void TheHolidayMenuRegistersThePlayerAndItsButtonsOpenTheHolidayGarageTheShopAndTheRace()
+        public void TheHolidayMenuRegistersThePlayerOpensTheHolidayGarageAndShopAndItsRacesRankThePlayerOnTheHolidaysLeaderboard()
         {
             HolidayConfig holiday = BakedHolidayNow();
             EngineLoop.RunFrames(310); // the holiday clock looks again
@@ -147,13 +148,58 @@ namespace Pangolin.Tests.Holidays
             Assert.Same(menu, game.App.RootUI.Dialogs.CurrentDialog);
 
             // The race button: a holiday race, for one of its fuel, starts.
+            long first = RaceTheHoliday(menu, 2);
+            Assert.Equal((first, 0L), (Profile.Stats.Get(StatType.HolidayScore), Profile.Stats.Get(StatType.HighScore)));
+            Assert.Equal((1L, 0L), (Profile.Stats.Get(StatType.holiday_games_played), Profile.Stats.Get(StatType.GamesPlayed)));
+            Assert.Equal(keys - 1, Profile.Resources.Get(ResourceType.SoftCurrency2));
+            Assert.False(Profile.Missions.ActiveMissions[0].Entry.Complete); // the daily race mission is for the league's races
+            // The holiday's leaderboard ranks the player by it, and so does the server's group once the race's end sent the profile.
+            Func<long> ranked = () => Profile.Holidays.LeaderboardModel.Entries.Where(e => e.Clide == Profile.ServerClide).Select(e => e.Score).FirstOrDefault();
+            Assert.True(game.Step(() => ranked() == first, 600), "ranked at " + ranked());
+            var board = new OtherPlayer(game).Run(new GetHolidayLeaderboardCommand(Profile.Holidays.LeaderboardGroupId));
+            Assert.Equal(first, board.Entries.Single(e => e.Clide == Profile.ServerClide).Score);
+
+            // A second race, driven further, raises the holiday's best.
+            menu = (HolidayMenu)game.App.RootUI.Dialogs.CurrentDialog;
+            long second = RaceTheHoliday(menu, 1, first);
+            Assert.True(second > first);
+            Assert.Equal((second, 2L), (Profile.Stats.Get(StatType.HolidayScore), Profile.Stats.Get(StatType.holiday_games_played)));
+
+            // Closed, the holiday screen leaves holiday mode: the races held it no longer.
+            ((HolidayMenu)game.App.RootUI.Dialogs.CurrentDialog).Close();
+            Assert.True(game.Step(() => !game.App.Holidays.InHolidayMode, 60));
+        }
+
+        // Races the holiday from its screen: shoots traffic and takes what it drops (planks here), drives on past the first
+        // zone step (a holiday race keeps to its own road) and, past the score given, into an obstacle. No continue is offered
+        // (the holiday allows none, though the player holds the gems for one); the results lead back to the holiday screen.
+        long RaceTheHoliday(HolidayMenu menu, int fuelLeft, long beat = 0)
+        {
+            var race = new RaceDriver(game);
+            int coins = Profile.Resources.Get(ResourceType.SoftCurrency1), planks = Profile.Resources.Get(ResourceType.planks);
             menu.GetComponent<HolidayButtons>().HandleRace();
             GameRunner runner = null;
-            Assert.True(game.Step(() => (runner = UnityEngine.Object.FindObjectOfType<GameRunner>()) != null && runner.GameSession.State == GameSessionModel.GameState.Starting, 300));
-            Assert.Same(holiday, runner.GameSession.Settings.HolidayConfig);
-            Assert.Equal(2, Profile.Resources.Get(ResourceType.wyte));
-            // Raced without a league room: no rival to track.
-            Assert.True(game.Step(() => runner.GameSession.State == GameSessionModel.GameState.Playing && runner.GameSession.TotalScore > 0, 300));
+            Assert.True(game.Step(() => (runner = UnityEngine.Object.FindObjectOfType<GameRunner>()) != null && runner.GameSession.State == GameSessionModel.GameState.Playing, 300));
+            GameSessionModel session = runner.GameSession;
+            Assert.Equal(fuelLeft, Profile.Resources.Get(ResourceType.wyte));
+            var states = new List<GameSessionModel.GameState>();
+            session.OnStateChanged.AddListener(states.Add);
+
+            Assert.True(race.Hunt(() => session.SessionResources.Get(ResourceType.planks) > 0 && session.TotalScore > beat, 3600), race.Why());
+            session.NextZoneTraveller += 1f; // the clock of the zone steps, brought on
+            float travelled = session.DistanceTravelled;
+            Assert.True(game.Step(() => session.DistanceTravelled > travelled + 1000, 300), race.Why());
+            Assert.Same(session.Settings.HolidayConfig.mechanics.raceZone, session.ActiveZoneTemplate);
+            Assert.True(race.CrashIntoAnObstacle(), race.Why());
+            Assert.True(game.Step(() => session.State == GameSessionModel.GameState.Finished, 120));
+            Assert.DoesNotContain(GameSessionModel.GameState.Continue, states);
+            Assert.True(Profile.Resources.Get(ResourceType.PremiumCurrency) >= session.GetCurrentContinueCost().amount);
+            int earned = session.SessionResources.Get(ResourceType.planks);
+            race.LeaveTheResults();
+
+            Assert.True(game.Step(() => game.App.RootUI.Dialogs.CurrentDialog is HolidayMenu && !game.App.IsGameActive, 600));
+            Assert.Equal((coins, planks + earned), (Profile.Resources.Get(ResourceType.SoftCurrency1), Profile.Resources.Get(ResourceType.planks)));
+            return session.TotalScore;
         }
 
         [Fact]

@@ -1407,6 +1407,17 @@ public class App : MonoBehaviour
         
         GotoMainMenu();
         gameRunner = null;
+
+        // A race AppRace started (a holiday's) holds the sequences and holiday mode until it ends; a holiday race goes back
+        // to the holiday screen once the menu is up (the menu task unpauses the sequence).
+        RaceSettings raceSettings = @event.gameSessionModel.Settings;
+        if (raceSettings != null)
+        {
+            SequenceRunner.Pause(true);
+            raceSettings.ReleaseAllLocks();
+            if (raceSettings.HolidayConfig != null)
+                OpenHolidayMenu();
+        }
     }
 
     #region Cheats

@@ -206,6 +206,11 @@ public class PlayerMissions : IProfileComponent
 
     private void OnStatUpdated(StatUpdate statUpdate)
     {
+        // A race whose settings say so (a holiday's) progresses no mission.
+        var race = App.Instance ? App.Instance.GameRunner : null;
+        if (race && race.GameSession != null && race.GameSession.Settings != null && !race.GameSession.Settings.ProgressMissions)
+            return;
+
         for (int i = 0; i < ActiveMissions.Count; i++)
         {
             var mission = ActiveMissions[i];

@@ -314,10 +314,10 @@ public class PlayerProfile : IPlayerProfile, ILocalClideProvider, ILeagueTierPro
 		}
 	}
 
-	public void UpdateScoreStats(long score)
+	public void UpdateScoreStats(long score, StatType bestStat = StatType.HighScore)
 	{
 		Stats.Add(StatType.TotalScore, score);
-		Stats.Set(StatType.HighScore, score, current => score > current);
+		Stats.Set(bestStat, score, current => score > current);
 	}
 
 	public LeagueRoomPlayerInfoTO MakeLeagueRoomPlayerInfoTo()

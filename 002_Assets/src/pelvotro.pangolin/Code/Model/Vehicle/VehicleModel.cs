@@ -60,8 +60,9 @@ public class VehicleModel :
 			int power = 1;
 			if (Definition != null)
 			{
-				for (int i = 0; i < Definition.Upgrades.Length; i++)
-					power += Definition.Upgrades[i].level;
+				var upgrades = Upgrades;
+				for (int i = 0; i < upgrades.Length; i++)
+					power += upgrades[i].level;
 			}
 			return power;
 		}
@@ -120,15 +121,26 @@ public class VehicleModel :
 		}
 	}
 
+	/// <summary>The upgrades the vehicle races with: for the player's own car, the levels its race names (a holiday vehicle's), else its profile's.</summary>
+	private pelvotro.pangolin.model.UpgradeItem[] Upgrades
+	{
+		get
+		{
+			pelvotro.pangolin.RaceSettings settings = GameSession != null ? GameSession.Settings : null;
+			return IsPlayer && !IsTransformation && settings != null && settings.UpgradeLevels != null ? settings.UpgradeLevels.ToArray() : Definition.Upgrades;
+		}
+	}
+
 	public int GetUpgradeLevel(UpgradeType type)
 	{
 		if (Definition == null)
 			return 0;
 
-		for (int i = 0; i < Definition.Upgrades.Length; i++)
+		var upgrades = Upgrades;
+		for (int i = 0; i < upgrades.Length; i++)
 		{
-			if (Definition.Upgrades[i].upgradeType == type)
-				return Definition.Upgrades[i].level;
+			if (upgrades[i].upgradeType == type)
+				return upgrades[i].level;
 		}
 		return 0;
 	}
@@ -140,9 +152,10 @@ public class VehicleModel :
 		if (Definition == null)
 			return false;
 
-		for (int i = 0; i < Definition.Upgrades.Length; i++)
+		var upgrades = Upgrades;
+		for (int i = 0; i < upgrades.Length; i++)
 		{
-			if (Definition.Upgrades[i].upgradeType == type)
+			if (upgrades[i].upgradeType == type)
 				return true;
 		}
 		return false;

@@ -233,7 +233,7 @@ public class GameRunner : MonoBehaviour
 				var continueCost = GameSession.GetCurrentContinueCost();
 
 				// show continue screen
-				if (GameSession.Player.Resources.CanAfford(continueCost) || InsufficentFundsDialog.CanPromptPurchase(continueCost))
+				if (GameSession.HasContinuesLeft && (GameSession.Player.Resources.CanAfford(continueCost) || InsufficentFundsDialog.CanPromptPurchase(continueCost)))
 				{
 					GameSession.SetState(GameSessionModel.GameState.Continue);
 					while (GameSession.State == GameSessionModel.GameState.Continue)
@@ -530,8 +530,8 @@ public class GameRunner : MonoBehaviour
 	// This is called when an end game state is set. Keeping the stat updates in one place
 	private void PushEndGameStats()
 	{
-		GameSession.Player.Stats.Add(StatType.GamesPlayed, 1, null);
-		GameSession.Player.UpdateScoreStats(GameSession.TotalScore);
+		GameSession.Player.Stats.Add(GameSession.GamesPlayedStat, 1, null);
+		GameSession.Player.UpdateScoreStats(GameSession.TotalScore, GameSession.ScoreStat);
 
 		// always set the negative of the current distance travelled, to simplify Continue logic.
 		GameSession.Player.Stats.Add(StatType.DistanceToBoss, (long)-GameSession.DistanceTravelled, null);

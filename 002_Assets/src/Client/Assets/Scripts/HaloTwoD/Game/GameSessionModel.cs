@@ -138,6 +138,11 @@ public class GameSessionModel
 	public long TotalScore => ScoreTracking != null ? ScoreTracking.TotalScore : 0;
 	public RivalBeaten XPRival { get; private set; }
 	public int ContinueCount { get; private set; }
+	/// <summary>Whether the race's settings allow another continue (a holiday's maxContinues; -1: no limit).</summary>
+	public bool HasContinuesLeft => Settings == null || Settings.MaxContinues < 0 || ContinueCount < Settings.MaxContinues;
+	/// <summary>The stats the race's end counts it in and keeps the best score in: its settings' (a holiday's), else the league's.</summary>
+	public StatType GamesPlayedStat => Settings != null ? Settings.GamesPlayedStat : StatType.GamesPlayed;
+	public StatType ScoreStat => Settings != null ? Settings.ScoreStat : StatType.HighScore;
 	public int PremiumSpent { get; private set; }
 	public string LastObstacleSpawned { get; private set; } = string.Empty;
 	public float LastObstacleSpawnTime { get; private set; }

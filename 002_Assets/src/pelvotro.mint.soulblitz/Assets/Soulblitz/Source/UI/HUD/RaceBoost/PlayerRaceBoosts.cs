@@ -70,6 +70,8 @@ public class PlayerRaceBoosts : IProfileComponent
 	public void ApplySelectedBoosts(GameSessionModel gameSession)
 	{
 		appliedThisRace.Clear();
+		if (gameSession.Settings != null && !gameSession.Settings.UseBoosts)
+			return;
 		foreach (var template in GameConfigHandler.Instance.Data.RaceBoostTemplates)
 		{
 			if (!template.enabled || !IsSelected(template))

@@ -206,7 +206,9 @@ public class BaseVehicleController : IVehicleController
 		if (item.resource != null)
 		{
 			float modifier = item.resource.type == ResourceType.Xp ? Buffs.XPModifier : item.resource.type == ResourceType.SoftCurrency1 ? Buffs.CashModifier : 1f;
-			GameSession.SessionResources.Add(item.resource.type, Mathf.RoundToInt(item.resource.amount * modifier), RewardTerminal.RacePickup);
+			// A race's settings name the soft currency it pays in (a holiday's planks).
+			ResourceType type = item.resource.type == ResourceType.SoftCurrency1 && GameSession.Settings != null ? GameSession.Settings.SoftCurrencyResource : item.resource.type;
+			GameSession.SessionResources.Add(type, Mathf.RoundToInt(item.resource.amount * modifier), RewardTerminal.RacePickup);
 		}
 
 		Buffs.AddBuff(item.buff);
