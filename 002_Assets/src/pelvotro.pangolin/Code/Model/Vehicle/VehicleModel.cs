@@ -61,7 +61,7 @@ public class VehicleModel :
 			if (Definition != null)
 			{
 				var upgrades = Upgrades;
-				for (int i = 0; i < upgrades.Length; i++)
+				for (int i = 0; i < upgrades.Count; i++)
 					power += upgrades[i].level;
 			}
 			return power;
@@ -122,12 +122,12 @@ public class VehicleModel :
 	}
 
 	/// <summary>The upgrades the vehicle races with: for the player's own car, the levels its race names (a holiday vehicle's), else its profile's.</summary>
-	private pelvotro.pangolin.model.UpgradeItem[] Upgrades
+	private System.Collections.Generic.IList<pelvotro.pangolin.model.UpgradeItem> Upgrades
 	{
 		get
 		{
 			pelvotro.pangolin.RaceSettings settings = GameSession != null ? GameSession.Settings : null;
-			return IsPlayer && !IsTransformation && settings != null && settings.UpgradeLevels != null ? settings.UpgradeLevels.ToArray() : Definition.Upgrades;
+			return IsPlayer && !IsTransformation && settings != null && settings.UpgradeLevels != null ? settings.UpgradeLevels : Definition.Upgrades;
 		}
 	}
 
@@ -137,7 +137,7 @@ public class VehicleModel :
 			return 0;
 
 		var upgrades = Upgrades;
-		for (int i = 0; i < upgrades.Length; i++)
+		for (int i = 0; i < upgrades.Count; i++)
 		{
 			if (upgrades[i].upgradeType == type)
 				return upgrades[i].level;
@@ -153,7 +153,7 @@ public class VehicleModel :
 			return false;
 
 		var upgrades = Upgrades;
-		for (int i = 0; i < upgrades.Length; i++)
+		for (int i = 0; i < upgrades.Count; i++)
 		{
 			if (upgrades[i].upgradeType == type)
 				return true;
