@@ -13,7 +13,6 @@ namespace pelvotro.pangolin.analytics
         void Start()
         {
             App.Instance.Bus.AddListener<VaultChange>(HandleVaultChange);
-            App.Instance.Bus.AddListener<VaultChange>(HandleVaultChange);
         }
 	
 		private static void HandleVaultChange(VaultChange change) {
