@@ -38,6 +38,7 @@ namespace SAStereoNS {
 
             PlayerPrefKeys.RefreshCaches();
 
+            IsPaused = false;
             CurrentStationIdx = UnityEngine.Random.Range(0, stations.Length);
             CurrentTrackIdx = UnityEngine.Random.Range(0, CurrentStation.Tracks.Length);
 
