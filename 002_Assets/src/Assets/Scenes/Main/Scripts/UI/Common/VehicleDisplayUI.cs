@@ -41,7 +41,7 @@ namespace pelvotro.pangolin.ui
         {
             if(bodyConfig != null) {
                 var viewPrefab = ResourceCache.Load<VehicleView>(bodyConfig.prefab);
-                var spriteRenderer = viewPrefab.Sprite;
+                var spriteRenderer = viewPrefab != null ? viewPrefab.Sprite : null;
 
                 var material = Graphic.defaultGraphicMaterial;
                 if(bodyConfig.colours != null && !string.IsNullOrEmpty(bodyConfig.prefab)) {
@@ -63,7 +63,7 @@ namespace pelvotro.pangolin.ui
                 }
 
                 SetMaterial(material);
-                SetSprite(spriteRenderer.sprite);
+                SetSprite(spriteRenderer != null ? spriteRenderer.sprite : null);
                 if (viewPrefab)
                 {
                     SetupLights(viewPrefab.gameObject);
