@@ -226,7 +226,7 @@ League: [LeagueTier]
         else
         {
             RecoveryCodeOutput.color = Color.white;
-            RecoveryCodeOutput.text = Lang.Tran("help-recoverycodeserror", "Recovery success.");
+            RecoveryCodeOutput.text = Lang.Tran("help-recoverycodessuccess", "Recovery success.");
         }
     }
 
