@@ -98,6 +98,7 @@ public class Radio : MonoBehaviour
                 return ret;
             });
         }
+        Stations = Array.FindAll(Stations, station => station.Tracks.Length > 0);
     }
     
     public void NextStation()
