@@ -104,7 +104,7 @@ public class RewardEffects : MonoBehaviour
 
     [SerializeField] private RewardSetting[] RewardSettings;
 
-    private ButtonSymbol ConfirmButton => this.confirmButtonOverride ?? this.confirmButton;
+    private ButtonSymbol ConfirmButton => this.confirmButtonOverride ? this.confirmButtonOverride : this.confirmButton;
     private UIAnimSequence ButtonTransitionIn => this.confirmButtonOverride ? this.buttonTransitionInOverride : this.buttonTransitionIn;
     private UIAnimSequence ButtonTransitionOut => this.confirmButtonOverride ? this.buttonTransitionOutOverride : this.buttonTransitionOut;
 
