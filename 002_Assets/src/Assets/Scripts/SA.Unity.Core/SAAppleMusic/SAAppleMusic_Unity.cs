@@ -144,7 +144,7 @@ namespace SAAppleMusic_Unity
             nowPlayingArtist = _artistName;
 
             if (OnAppleMusicPlaybackInfoChanged != null) {
-                OnAppleMusicPlaybackInfoChanged(nowPlayingArtist, nowPlayingTrackName);
+                OnAppleMusicPlaybackInfoChanged(nowPlayingTrackName, nowPlayingArtist);
             }
         }
 
