@@ -189,9 +189,9 @@ public class VehicleItem : MonoBehaviour {
         }
 
         var upgradeType = Template.levelSystem.armorUpgrade;
-        var armorUnlocked = this.profile.Garage.IsUpgradeUnlocked(vehicleProfile, upgradeType);
+        var armorUnlocked = this.profile.Garage.IsUpgradeUnlocked(profile, upgradeType);
         if (armorUnlocked) {
-            var armorWaveCount = this.profile.Garage.GetUpgradeLevel(vehicleProfile, upgradeType) + 2;
+            var armorWaveCount = this.profile.Garage.GetUpgradeLevel(profile, upgradeType) + 2;
 
             for (int i = 0, renderCount = 0; i < 4 && renderCount < armorWaveCount; i++) {
                 for (int j = 0; j < ArmorSections.Length && renderCount < armorWaveCount; renderCount++, j++) {
@@ -205,6 +205,10 @@ public class VehicleItem : MonoBehaviour {
     }
 
     private void SetupWeaponImage(Image image, UpgradeType upgradeType) {
+        if (this.Template.weaponSystem == null) {
+            return;
+        }
+
         var weaponProgressions =
             ArrayUtils.Find(this.Template.weaponSystem.weaponHardpoints, s => s.upgradeRef == upgradeType).weaponProgression;
 
