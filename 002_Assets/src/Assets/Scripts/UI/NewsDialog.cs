@@ -182,7 +182,7 @@ namespace pelvotro.pangolin.ui {
 		/// </summary>
 		public static IEnumerator ShowTask(NewsConfig newsConfig) {
 			var newsDialog = NewsDialog.Show(newsConfig);
-			while (newsDialog && (newsDialog.IsClosed && !newsDialog.IsTransitioning)) {
+			while (newsDialog && (!newsDialog.IsClosed || newsDialog.IsTransitioning)) {
 				yield return null;
 			}
 		}
