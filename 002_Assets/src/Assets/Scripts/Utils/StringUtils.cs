@@ -232,7 +232,7 @@ public static class StringUtils
 		
 		if (!string.IsNullOrEmpty(str))
 		{
-			ret.AddRange(SplitByComma(str).Select(s => float.Parse(s)));
+			ret.AddRange(SplitByComma(str).Select(s => float.Parse(s, CultureInfo.InvariantCulture)));
 		}
 		
 		return ret;
@@ -283,7 +283,7 @@ public static class StringUtils
 				
 				if (strMin != string.Empty && strMin != "." && strMax != string.Empty && strMax != ".")
 				{
-					return new Vector2(float.Parse(strMin), float.Parse(strMax));	
+					return new Vector2(float.Parse(strMin, CultureInfo.InvariantCulture), float.Parse(strMax, CultureInfo.InvariantCulture));	
 				}
 			}
 		}
