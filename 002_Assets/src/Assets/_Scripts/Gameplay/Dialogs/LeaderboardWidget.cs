@@ -333,6 +333,7 @@ public class LeaderboardWidget : MonoBehaviour
 		}
 
 		// animate scroll to player
+		playerIdx = GetPlayerIndex(activeEntries);
 		float targetPositionNorm = GetNormalizedScrollPosition(playerIdx);
 
 		DOTween.To(() => ScrollRect.verticalNormalizedPosition, a => ScrollRect.verticalNormalizedPosition = a, targetPositionNorm, initialDuration)
