@@ -20,11 +20,17 @@ namespace pelvotro.pangolin.ui.holiday
 		{
 			if (sequence)
 			{
-				dragging = true;
+				dragging = false;
 			}
 		}
 
-		public void OnBeginDrag(PointerEventData eventData) { }
+		public void OnBeginDrag(PointerEventData eventData)
+		{
+			if (sequence)
+			{
+				dragging = true;
+			}
+		}
 
 		public void OnEndDrag(PointerEventData eventData)
 		{
