@@ -74,7 +74,7 @@ namespace pelvotro.pangolin.ui
 							|| activeEvent.Event == VideoEventType.Token
 							|| !activeEvent.HasTimer)
 					{
-						activeEvent = null;
+						yield break;
 					}
 					activeTemplate = activeEvent != null ?
 						GameConfigHandler.Instance.Data.GetVideoEventDatabaseById(activeEvent.ActiveEvent) : null;
