@@ -43,6 +43,8 @@ namespace pelvotro.pangolin.ui
 			if (hasActiveHiders)
 			{
 				wantShowing = false;
+				SetY(slideOffDistance);
+				gameObject.SetActive(false);
 			}
 		}
 
