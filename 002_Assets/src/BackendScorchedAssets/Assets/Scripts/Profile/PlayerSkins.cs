@@ -68,6 +68,7 @@ public class PlayerSkins : IProfileComponent
         //force update of skins.
         var userProfile = new UserProfileTO();
         PopulateToTO(userProfile);
+        userProfile.Vehicles = profile.Garage.Vehicles.ToArray();
         PopulateFromTO(userProfile);
     }
 
