@@ -223,7 +223,10 @@ public class GameRunner : MonoBehaviour
 			var stats = recorder.GetStats(null);
 			LogSetup.SendPerformanceData("gamefps", stats);
 
-			GameSession.Player.Stats.Add(StatType.TimesDied, 1, null);
+			if (!GameSession.PlayerVehicle.Health.IsAlive)
+			{
+				GameSession.Player.Stats.Add(StatType.TimesDied, 1, null);
+			}
 			Time.timeScale = 1.0f;
 
 			if (GameSession.State == GameSessionModel.GameState.Playing)
