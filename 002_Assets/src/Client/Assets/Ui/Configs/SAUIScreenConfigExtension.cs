@@ -10,7 +10,7 @@ using UnityEngine;
 		/// </summary>
 		public static SAUIScreenConfig[] ToScreenConfigList(this DeviceUiConfig instance)
 		{
-			var length = instance != null ? instance.orientationConfig.Length : 0;
+			var length = instance != null && instance.orientationConfig != null ? instance.orientationConfig.Length : 0;
 			var arr = new SAUIScreenConfig[length];
 			for (int i = 0; i < length; i++)
 			{
