@@ -49,7 +49,7 @@ namespace pelvotro.pangolin.ui
             if (bodyConfig != null)
             {
                 var prefab = ResourceCache.Load<VehicleView>(bodyConfig.prefab);
-                var sr = prefab.Sprite;
+                var sr = prefab != null ? prefab.Sprite : null;
                 var newMaterial = UnityEngine.UI.Graphic.defaultGraphicMaterial;
                 if (bodyConfig.colours != null && !string.IsNullOrEmpty(bodyConfig.prefab))
                 {
@@ -75,7 +75,7 @@ namespace pelvotro.pangolin.ui
                 }
 
                 SetMaterial(newMaterial);
-                SetSprite(sr.sprite);
+                SetSprite(sr != null ? sr.sprite : null);
 
                 if (prefab)
                 {
