@@ -8,16 +8,23 @@ public class Command<T1, T2>
 
     public void Fire(T1 obj1, T2 obj2)
     {
+        int start = triggersFiring.Count;
         for (int i = 0; i < triggers.Count; i++)
             triggersFiring.Add(triggers[i]);
+        int end = triggersFiring.Count;
 
-        for (int i = 0; i < triggersFiring.Count; i++)
+        try
         {
-            Action<T1, T2> trigger = triggersFiring[i];
-            trigger(obj1, obj2);
+            for (int i = start; i < end; i++)
+            {
+                Action<T1, T2> trigger = triggersFiring[i];
+                trigger(obj1, obj2);
+            }
         }
-
-        triggersFiring.Clear();
+        finally
+        {
+            triggersFiring.RemoveRange(start, end - start);
+        }
     }
 
     public bool HasTrigger(Action<T1, T2> trigger)
@@ -55,16 +62,23 @@ public class Command<T>
 
     public void Fire(T obj)
     {
+        int start = triggersFiring.Count;
         for (int i = 0; i < triggers.Count; i++)
             triggersFiring.Add(triggers[i]);
+        int end = triggersFiring.Count;
 
-        for (int i = 0; i < triggersFiring.Count; i++)
+        try
         {
-            Action<T> trigger = triggersFiring[i];
-            trigger(obj);
+            for (int i = start; i < end; i++)
+            {
+                Action<T> trigger = triggersFiring[i];
+                trigger(obj);
+            }
         }
-
-        triggersFiring.Clear();
+        finally
+        {
+            triggersFiring.RemoveRange(start, end - start);
+        }
     }
 
     public bool HasTrigger(Action<T> trigger)
@@ -102,16 +116,23 @@ public class Command
 
     public void Fire()
     {
+        int start = triggersFiring.Count;
         for (int i = 0; i < triggers.Count; i++)
             triggersFiring.Add(triggers[i]);
+        int end = triggersFiring.Count;
 
-        for (int i = 0; i < triggersFiring.Count; i++)
+        try
         {
-            Action trigger = triggersFiring[i];
-            trigger();
+            for (int i = start; i < end; i++)
+            {
+                Action trigger = triggersFiring[i];
+                trigger();
+            }
         }
-
-        triggersFiring.Clear();
+        finally
+        {
+            triggersFiring.RemoveRange(start, end - start);
+        }
     }
 
     public bool HasTrigger(Action trigger)
