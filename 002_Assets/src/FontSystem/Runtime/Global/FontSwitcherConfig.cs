@@ -86,8 +86,8 @@ namespace pelvotro.pangolin.ui
 	        var set = sets.Find(s => s.key == key);
 	        if (set != null)
 	        {
-	            replacementsByOriginal = set.replacements.ToDictionary(r => r.original, r => r.replacement);
-	            replacementFontStyle = set.replacements.Where(r => r.styleReplacements != null && r.styleReplacements.Length > 0).ToDictionary(r => r.original, r => r.styleReplacements.ToDictionary(sr => sr.originalStyle, sr => sr.replacementStyle));
+	            replacementsByOriginal = set.replacements.Where(r => r.original).ToDictionary(r => r.original, r => r.replacement);
+	            replacementFontStyle = set.replacements.Where(r => r.original != null && r.styleReplacements != null && r.styleReplacements.Length > 0).ToDictionary(r => r.original, r => r.styleReplacements.ToDictionary(sr => sr.originalStyle, sr => sr.replacementStyle));
 	            fallbackOffsetsByOriginal = set.replacements.Where(r => r.original).ToDictionary(r => r.original, r => r.fallbackOffset);
 	        }
 	        else
