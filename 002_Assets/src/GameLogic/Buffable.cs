@@ -454,7 +454,7 @@ public class Buffable : ITickable
             if (Shields > 0)
                 Health.AddShields(Shields);
 
-            NextTick = Mathf.Min(NextTick + 0.5f, newTime);
+            NextTick = NextTick + 0.5f;
         }
 
         RemoveExpiredBuffs(newTime);
