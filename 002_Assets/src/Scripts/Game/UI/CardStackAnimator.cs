@@ -106,7 +106,7 @@ namespace pelvotro.pangolin.ui
 
 			// Cleanup step
 			foreach (UIAnimSequence otherCard in otherCards) {
-				Destroy(otherCard);
+				Destroy(otherCard.gameObject);
 			}
 		}
 
