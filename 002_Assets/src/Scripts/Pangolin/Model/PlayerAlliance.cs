@@ -370,6 +370,10 @@ namespace pelvotro.pangolin.model
         public Coroutine StartGetAlliance(string allianceId, Action<Alliance> onSuccess, AllianceCommandErrorHandle onError)
         {
             var preexistingAlliance = GetAllianceFromCache(allianceId, onSuccess);
+            if (preexistingAlliance != null && !IsAllianceCacheExpired(preexistingAlliance))
+            {
+                return null;
+            }
             return FetchOrRefreshAlliance(allianceId, preexistingAlliance, onSuccess, onError);
         }
 
