@@ -242,17 +242,21 @@ namespace pelvotro.rpc
                 return;
 
             processingCmd = true;
-            while (cmdQueue.Count > 0) {
-                ExecCmd(cmdQueue[0]);
+            try {
+                while (cmdQueue.Count > 0) {
+                    try {
+                        ExecCmd(cmdQueue[0]);
+                    } finally {
+                        cmdQueue.RemoveAt(0);
+                    }
 
-                cmdQueue.RemoveAt(0);
-
-                if (requestsQueue.Count > FlushAuditsAtCount) {
-                    Flush();
+                    if (requestsQueue.Count > FlushAuditsAtCount) {
+                        Flush();
+                    }
                 }
+            } finally {
+                processingCmd = false;
             }
-
-            processingCmd = false;
         }
 
 
@@ -363,7 +367,8 @@ namespace pelvotro.rpc
 
         private bool ProcessResponse(Response resp) {
             IRpcCommand cmd;
-            reqIdToCommand.TryGetValue(resp.id, out cmd);
+            if (reqIdToCommand.TryGetValue(resp.id, out cmd))
+                reqIdToCommand.Remove(resp.id);
 
             RespHeader respHeader = null;
             if (resp.header != null) {
