@@ -49,7 +49,7 @@ public class SpriteAnimation : MonoBehaviour, IPoolableGameObject
     protected void Update()
     {
         TimeActive += Time.deltaTime;
-        if (FadeInDuration > 0 && TimeActive < FadeInDuration)
+        if (FadeInDuration > 0 && TimeActive - Time.deltaTime < FadeInDuration)
         {
             var c = Sprite.color;
             c.a = Mathf.Clamp01(TimeActive / FadeInDuration);
@@ -75,10 +75,12 @@ public class SpriteAnimation : MonoBehaviour, IPoolableGameObject
                 else if (DestroyOnComplete)
                 {
                     GameObjectPool.Release(this);
+                    return;
                 }
                 else
                 {
                     enabled = false;
+                    return;
                 }
             }
         }
