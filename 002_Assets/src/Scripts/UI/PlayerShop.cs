@@ -199,16 +199,21 @@ public class PlayerShop : IProfileComponent
 		var config = Config;
 		var cooldownEnd = DateUtils.UnixMsToDateTime(cooldownStartMs).AddSeconds(config.TimeLimitedBundleCooldown);
 		int showing = items.Count(i => i.IsSpecialOffer && IsShopItemActiveAndValid(i));
+		bool activated = false;
 		if (showing < config.TimeLimitedBundleDisplayAmount && now >= cooldownEnd)
 		{
 			var candidates = items.Where(i => i.IsSpecialOffer && GetRecord(i) == null && AreRequirementsMet(i)).ToArray();
 			var offer = ArrayRandom.SelectWeighted(candidates, i => i.Weighting);
 			if (offer != null)
+			{
 				ActivateOffer(offer, now);
+				activated = true;
+				showing++;
+			}
 		}
 
 		nextUpdateTime = GetNextExpiryTime();
-		if (showing < config.TimeLimitedBundleDisplayAmount && cooldownEnd > now && cooldownEnd < nextUpdateTime)
+		if (showing < config.TimeLimitedBundleDisplayAmount && (cooldownEnd > now || activated) && cooldownEnd < nextUpdateTime)
 			nextUpdateTime = cooldownEnd;
 		if (nextUpdateTime < now.AddSeconds(1))
 			nextUpdateTime = now.AddSeconds(1);
