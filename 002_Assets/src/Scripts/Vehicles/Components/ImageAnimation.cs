@@ -55,7 +55,7 @@ public class ImageAnimation : MonoBehaviour {
 
 	protected void Update() {
 		TimeActive += Time.deltaTime;
-		if (FadeInDuration > 0 && TimeActive < FadeInDuration)
+		if (FadeInDuration > 0 && TimeActive - Time.deltaTime < FadeInDuration)
 		{
 			Color c = Iamge.color;
 			c.a = Mathf.Clamp01(TimeActive / FadeInDuration);
@@ -78,8 +78,10 @@ public class ImageAnimation : MonoBehaviour {
 				} else {
 					if (DestroyOnComplete) {
 						GameObject.DestroyObject(gameObject);
+						return;
 					} else {
 						enabled = false;
+						return;
 					}
 				}
 			}
