@@ -51,6 +51,10 @@ namespace pelvotro.pangolin.ui.alliances
         protected void HandlePendingRequest(Alliance alliance)
         {
             pendingRequestContainer.gameObject.SetActive(alliance != null);
+            foreach (Transform child in pendingRequestContent)
+            {
+                Object.Destroy(child.gameObject);
+            }
             if (alliance == null || allianceItemPrefab == null)
             {
                 return;
