@@ -351,7 +351,7 @@ public static class ResourceCache
 					colour.name = resourcePath;
 					if (flag)
 					{
-						value = Sprite.Create(colour, new Rect(0f, 0f, colour.width, colour.height), new Vector2(colour.width >> 1, colour.height >> 1), 100f);
+						value = Sprite.Create(colour, new Rect(0f, 0f, colour.width, colour.height), new Vector2(0.5f, 0.5f), 100f);
 						if (Application.isEditor && !Application.isPlaying)
 						{
 							value.hideFlags = HideFlags.DontSaveInEditor;
@@ -429,7 +429,7 @@ public static class ResourceCache
 					colour.name = resourcePath;
 					if (flag2)
 					{
-						value = Sprite.Create(colour, new Rect(0f, 0f, colour.width, colour.height), new Vector2(colour.width >> 1, colour.height >> 1), 100f);
+						value = Sprite.Create(colour, new Rect(0f, 0f, colour.width, colour.height), new Vector2(0.5f, 0.5f), 100f);
 						if (Application.isEditor && !Application.isPlaying)
 						{
 							value.hideFlags = HideFlags.DontSaveInEditor;
@@ -482,7 +482,7 @@ public static class ResourceCache
 			if ((bool)textAsset)
 			{
 				texture2D = new Texture2D(1, 1, TextureFormat.ARGB4444, mipmap: false, linear: false);
-				texture2D.LoadImage(textAsset.bytes, true);
+				texture2D.LoadImage(textAsset.bytes, false);
 				texture2D.name = resourcePath;
 				if (Application.isEditor && !Application.isPlaying)
 				{
