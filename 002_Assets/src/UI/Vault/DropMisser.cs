@@ -33,7 +33,8 @@ namespace UI.Vault
 
 		private void Start()
 		{
-			while (prefabs.Length > 0 && pool.Count < pool.Capacity)
+			int targetCount = pool.Capacity;
+			while (prefabs.Length > 0 && pool.Count < targetCount)
 			{
 				for (int i = 0; i < prefabs.Length; i++)
 				{
