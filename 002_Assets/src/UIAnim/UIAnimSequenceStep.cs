@@ -534,7 +534,7 @@ public class UIAnimSequenceStep
         {
             time = v;
             clip.SampleAnimation(animComp.gameObject, time);
-        }, 1, Duration));
+        }, clip.length, Duration));
     }
 
     private void DoDisappear(Sequence sequence, float currentPosition)
