@@ -49,7 +49,7 @@ namespace Pangolin.Start
                 Debug.Log(reached ? "Start: the main menu is up with a logged-in profile; quitting" : "Start: quitting before the main menu");
                 EngineLoop.Quit();
             }
-            // The player's process ends on quit; LogstashSender's thread (a foreground thread) never returns by itself.
+            // The player's process ends on quit, with the start's result as its exit code.
             Environment.Exit(reached ? 0 : 1);
             return 0;
         }

@@ -89,6 +89,7 @@ public class LogstashSender
         {
             Logger.InfoCh(LogCh, "Starting logstash sender thread");
             sendingThread = new System.Threading.Thread(SendThread);
+            sendingThread.IsBackground = true;
             sendingThread.Start();
         }
     }
