@@ -142,6 +142,8 @@ namespace pelvotro.unityui
         {
             if((queueBehaviour == SABaseDialog.QueueBehaviours.QueueCurrent || queueBehaviour == SABaseDialog.QueueBehaviours.QueueShowCurrent || queueBehaviour == SABaseDialog.QueueBehaviours.QueueHideCurrent))
                 queuedDialogs.Add(currentDialog);
+            else if (queueBehaviour == SABaseDialog.QueueBehaviours.ForceCloseCurrent && currentDialog && !currentDialog.IsClosed)
+                currentDialog.Close();
 
             //pause any already queued dialog, except ones waiting to be force-closed
             for(var i = queuedDialogs.Count - 1; i >= 0; --i)
