@@ -28,7 +28,7 @@ namespace pelvotro.unityui
             }
 
             //sorting by order: undefined default are always 0
-            Array.Sort(elements, delegate(OrderingElement a, OrderingElement b) { return a.order.CompareTo(b.order); });
+            Array.Sort(elements, delegate(OrderingElement a, OrderingElement b) { var c = a.order.CompareTo(b.order); return c != 0 ? c : a.transform.GetSiblingIndex().CompareTo(b.transform.GetSiblingIndex()); });
 
             //reassign the siblings in sequential order (identical sort orders remain in their original relative order placement) so the 0 group sequence remains intact
             for (var i = childCount - 1; i >= 0; --i)
