@@ -73,7 +73,7 @@ public class PangolinNotifications
 				case LocalNotificationType.ShopItemExpiry: {
 					if (App.HasProfile) {
 						DateTime nextExpiryTime = App.Instance.Profile.Shop.GetNextExpiryTime();
-						var notifyTime = nextExpiryTime.AddSeconds(config.offset);
+						var notifyTime = nextExpiryTime < DateTime.MaxValue ? nextExpiryTime.AddSeconds(config.offset) : DateTime.MaxValue;
 						if (notifyTime > DateTime.UtcNow && nextExpiryTime < DateTime.MaxValue) {
 							scheduledTime = nextExpiryTime.AddSeconds(config.offset);
 							App.Instance.Profile.Shop.SetNextOfferNotificationTime(scheduledTime.Value);
