@@ -352,5 +352,9 @@ public class WeaponView : MonoBehaviour, ITickable, IPoolableGameObject
     public void OnPoolSleep()
     {
         Weapons.OnHardpointFired.RemoveListener(OnHardpointFired);
+        if (WeaponTemplate.type == WeaponType.Laser)
+        {
+            Weapons.OnLaserBeamFired.RemoveListener(OnLaserBeamFired);
+        }
     }
 }
