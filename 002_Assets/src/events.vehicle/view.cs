@@ -493,6 +493,16 @@ using System;
 
             Weapons.Clear();
 
+            foreach (KeyValuePair<BuffTemplate, PooledGameObject> item in BuffEffectsCache)
+            {
+                if (item.Value != null)
+                {
+                    item.Value.Release();
+                }
+            }
+
+            BuffEffectsCache.Clear();
+
             ReleaseHealthTracker();
 
             if (!string.IsNullOrEmpty(Model.Template.SFXLoop))
