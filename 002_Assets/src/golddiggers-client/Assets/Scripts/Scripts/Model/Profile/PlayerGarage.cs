@@ -281,7 +281,7 @@ public class PlayerGarage : IProfileComponent, IPlayerGarage, IDisposable
 			vo.id = null;
 			if (!string.IsNullOrEmpty(vo.CurrentSkinOld))
 			{
-				if (vo.CurrentSkin != 0)
+				if (vo.CurrentSkin == 0)
 				{
 					//convert from old id to our id
 					SkinConfig skinConfig = GameConfigHandler.Instance.GetSkinConfigByOldId(vo.CurrentSkinOld);
