@@ -9,6 +9,8 @@ public class AddImplementation_UnityAds : IAds
 
     private readonly Command<AdsType, AdsResult> _OnAdResult = new Command<AdsType, AdsResult>();
 
+    private AdsType _currentAdType = AdsType.RewardedVideo;
+
     public void Init(IPangolinCoroutineRunner coroutineRunner)
     {
         Advertisement.Initialize(GetGameId());
@@ -59,7 +61,8 @@ public class AddImplementation_UnityAds : IAds
             var zone = GetZoneForAdType(type);
             if (String.IsNullOrEmpty(zone) == false)
             {
-                PlayRewardedVideo(zone);
+                _currentAdType = type;
+                return PlayRewardedVideo(zone);
             }
             else
             {
@@ -94,7 +97,7 @@ public class AddImplementation_UnityAds : IAds
 
     private void OnShowAdResultCallback(ShowResult result)
     {
-        const AdsType type = AdsType.RewardedVideo;
+        var type = _currentAdType;
         switch (result)
         {
             case ShowResult.Failed:
