@@ -80,7 +80,7 @@ namespace pelvotro.pangolin.ui
 			}
 
 			foreach (var other in otherCards)
-				Destroy(other);
+				Destroy(other.gameObject);
 		}
 
 
