@@ -48,8 +48,8 @@ public class BaseDroneController : IController, ITickable {
 
 				float offsetAngle = (float) Model.DroneSlot / (float) Model.Owner.Drones.Length * Mathf.PI * 2;
 
-				Model.Runner.Distance = Mathf.SmoothDamp(Model.Runner.Distance, Model.Template.verticalOffset + Mathf.Cos(Time.time + offsetAngle) * Model.Template.horizontalOffset, ref currentDistanceVelocity, 0.01f);
-				Model.Runner.Position = Mathf.SmoothDamp(Model.Runner.Position, Mathf.Sin(Time.time + offsetAngle) * Model.Template.horizontalOffset, ref currentPositionVelocity, 0.01f);
+				Model.Runner.Distance = Mathf.SmoothDamp(Model.Runner.Distance, Model.OwnerRunner.Distance + Model.Template.verticalOffset + Mathf.Cos(Time.time + offsetAngle) * Model.Template.horizontalOffset, ref currentDistanceVelocity, 0.01f);
+				Model.Runner.Position = Mathf.SmoothDamp(Model.Runner.Position, Model.OwnerRunner.Position + Mathf.Sin(Time.time + offsetAngle) * Model.Template.horizontalOffset, ref currentPositionVelocity, 0.01f);
 				break;
 			}
 		}
