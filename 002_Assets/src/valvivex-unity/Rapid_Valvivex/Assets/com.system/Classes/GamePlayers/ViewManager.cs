@@ -111,7 +111,7 @@ public class ViewManager : MonoBehaviour, ITickable
         }
         foreach(VehicleTemplate configTemplate in GameConfigHandler.Instance.Data.NpcVehicleDatabase)
         {
-            if( configTemplate.level > 1.5f && configTemplate.level < vehicleTemplate.level-0.5f || configTemplate.level > vehicleTemplate.level+3.5f)
+            if( vehicleTemplate != null && (configTemplate.level > 1.5f && configTemplate.level < vehicleTemplate.level-0.5f || configTemplate.level > vehicleTemplate.level+3.5f))
             {
                 continue;
             }
@@ -307,9 +307,13 @@ public class ViewManager : MonoBehaviour, ITickable
     {
         GameSessionModel.OnRoadChunkCreated.RemoveListener(OnRoadChunkCreated);
         GameSessionModel.OnRoadChunkDestroyed.RemoveListener(OnRoadChunkDestroyed);
+        GameSessionModel.OnRoadOverlayCreated.RemoveListener(OnRoadChunkCreated);
+        GameSessionModel.OnRoadOverlayDestroyed.RemoveListener(OnRoadChunkDestroyed);
 
         GameSessionModel.OnVehicleCreated.RemoveListener(OnVehicleCreated);
         GameSessionModel.OnVehicleDestroyed.RemoveListener(OnVehicleDestroyed);
+        GameSessionModel.OnDroneCreated.RemoveListener(OnDroneCreated);
+        GameSessionModel.OnDroneDestroyed.RemoveListener(OnDroneDestroyed);
         GameSessionModel.OnProjectileCreated.RemoveListener(OnProjectileCreated);
         GameSessionModel.OnProjectileDestroyed.RemoveListener(OnProjectileDestroyed);
         GameSessionModel.OnPickupCreated.RemoveListener(OnPickupCreated);
