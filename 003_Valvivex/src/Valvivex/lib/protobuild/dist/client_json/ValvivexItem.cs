@@ -61,6 +61,8 @@ public abstract class ValvivexItem : ProtoItem {
     protected TKey[] _GetListIds<TValue, TKey>(TValue[] objs, Func<TValue, TKey> getId)
         where TKey:struct {
 
+        if(objs == null)
+            return new TKey[0];
         return objs.Where(c => c != null).Select(getId).ToArray();
     }
 
