@@ -191,7 +191,7 @@ namespace valvivex {
     }
 
     private FieldElement ReadField(string text) {
-      var m = Regex.Match(text, "(repeated|required|optional)\\s+(\\w+[\\w\\d.]*)\\s+(\\w+[\\w\\d]*)\\s*\\=\\s*([\\d]+)\\s*(\\[(.*?)\\])?\\s*;");
+      var m = Regex.Match(text, "^(repeated|required|optional)\\s+(\\w+[\\w\\d.]*)\\s+(\\w+[\\w\\d]*)\\s*\\=\\s*([\\d]+)\\s*(\\[(.*?)\\])?\\s*;");
       if (m == null || !m.Success) {
         Err("Failed to parse field " + text);
       }
