@@ -76,7 +76,8 @@ namespace valvivex {
 
         // Only non-proto schemas have cached content
         if (System.IO.Directory.Exists(path)) {
-          foreach (string f in System.IO.Directory.GetFiles(path, "*.json")) {
+          filesTime = 0L;
+          foreach (string f in System.IO.Directory.GetFiles(path).Where(f => f.EndsWith(".json") || f.EndsWith(".proto"))) {
             long previous = new System.IO.FileInfo(f).LastWriteTime.Ticks;
             if (previous > filesTime) {
               filesTime = previous;
@@ -84,7 +85,7 @@ namespace valvivex {
           }
           string cachedPath = GetCachedPath(System.IO.Path.GetFileNameWithoutExtension(path));
           if (System.IO.File.Exists(cachedPath)) {
-            cacheTime = Math.Max(cacheTime, new System.IO.FileInfo(cachedPath).LastWriteTime.Ticks);
+            cacheTime = new System.IO.FileInfo(cachedPath).LastWriteTime.Ticks;
             if (filesTime > cacheTime) {
               return true;
             }
