@@ -310,7 +310,7 @@ namespace valvivex {
 						if (field.type == FieldType.Reference) {
 							var packageName = field.tablePackage ?? field.schema.PackageName;
 							var otherSchema = Container.GetSchemaByPackage(packageName);
-							if (otherSchema == null) {
+							if (otherSchema == null || otherSchema.GetRootMessage() == null) {
 								problems.Add("Root not found for : " + field.table + " in " + packageName + " - referenced from " + PackageName + " -> " + element.message.name + " -> " + field.name);
 								continue;
 							}
