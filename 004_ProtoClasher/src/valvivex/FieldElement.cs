@@ -347,7 +347,7 @@ namespace valvivex
                 if (t.GetGenericTypeDefinition() == typeof(Nullable<>)) {
                     t = Nullable.GetUnderlyingType(t);
                 } else {
-                    t = t.GetElementType();
+                    t = t.GetGenericArguments()[0];
                 }
             }
             return t;
