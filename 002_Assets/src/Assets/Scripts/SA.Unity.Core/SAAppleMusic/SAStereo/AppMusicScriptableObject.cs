@@ -39,6 +39,7 @@ namespace SAStereoNS
                     return valid;
                 });
             }
+            Stations = Array.FindAll(Stations, station => station.Tracks.Length > 0);
         }
     }
 
