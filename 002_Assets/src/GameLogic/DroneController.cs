@@ -63,8 +63,8 @@ public class DroneController : IController, IPoolableModel, ITickableDestroyable
                 break;
             case DronePlacementType.Orbit:
                 float angle = (float)Model.DroneSlot / Model.Owner.Drones.Length * 3.1415927f * 2;
-                Model.Runner.Distance = Mathf.SmoothDamp(Model.Runner.Distance, Model.Template.verticalOffset + Mathf.Cos(Time.time + angle) * Model.Template.horizontalOffset, ref currentDistanceVelocity, 0.01f);
-                Model.Runner.Position = Mathf.SmoothDamp(Model.Runner.Position, Mathf.Sin(Time.time + angle) * Model.Template.horizontalOffset, ref currentPositionVelocity, 0.01f);
+                Model.Runner.Distance = Mathf.SmoothDamp(Model.Runner.Distance, Model.OwnerRunner.Distance + Model.Template.verticalOffset + Mathf.Cos(Time.time + angle) * Model.Template.horizontalOffset, ref currentDistanceVelocity, 0.01f);
+                Model.Runner.Position = Mathf.SmoothDamp(Model.Runner.Position, Model.OwnerRunner.Position + Mathf.Sin(Time.time + angle) * Model.Template.horizontalOffset, ref currentPositionVelocity, 0.01f);
                 break;
         }
 
