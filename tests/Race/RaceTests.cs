@@ -114,7 +114,7 @@ namespace Pangolin.Tests.Race
             Assert.True(race.Hunt(() => RaceDriver.Hud<StageClearedHUD>() != null, 1800), race.Why());
 
             Assert.True(game.Step(() => Session.State == GameSessionModel.GameState.Finished, 300));
-            Assert.Equal(1, Profile.Stats.Get(StatType.LeagueBossesKilled));
+            Assert.Equal((1L, 0L), (Profile.Stats.Get(StatType.LeagueBossesKilled), Profile.Stats.Get(StatType.TimesDied)));
             LeaveTheResults();
         }
 

@@ -4,6 +4,7 @@ using Fabric;
 using Pangolin.Tests.Support;
 using SAStereoNS;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Pangolin.Tests.Services
@@ -67,6 +68,19 @@ namespace Pangolin.Tests.Services
                     string after = EventManager.Instance.Posted.Last();
                     Assert.All(new[] { before, after }, played => Assert.StartsWith("PlaySound Music_", played));
                     Assert.NotEqual(before.Split('_')[1], after.Split('_')[1]); // the other station's
+
+                    // Paused on the stereo, then music switched off and on in the options: it plays again and skips.
+                    stereo.PlayPauseButtonPressed();
+                    ((MainMenu)game.App.RootUI.Dialogs.CurrentDialog).OnOptionsButtonPressed();
+                    game.Step(() => false, 30);
+                    var music = ((OptionsDialog)game.App.RootUI.Dialogs.CurrentDialog).MusicToggle;
+                    music.OnPointerClick(new PointerEventData(EventSystem.current));
+                    music.OnPointerClick(new PointerEventData(EventSystem.current));
+                    Assert.True(game.Step(() => game.App.Sound.MusicState == Sound.MusicStates.Play, 150));
+                    Assert.True(SAStereo.Instance.IsPlaying());
+                    string resumed = EventManager.Instance.Posted.Last();
+                    stereo.SkipNextButtonPressed();
+                    Assert.NotEqual(resumed, EventManager.Instance.Posted.Last());
                     NoExceptions(game);
                 }
             }
