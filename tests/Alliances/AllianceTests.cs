@@ -74,6 +74,7 @@ namespace Pangolin.Tests.Alliances
 
                 using (var applicant = new BootedGame("alliance-applicant", server, answers: "y\nBodhi\n"))
                 {
+                    var notIn = Shown<NotInAllianceDialog>(applicant, ((MainMenu)applicant.App.RootUI.Dialogs.CurrentDialog).OnAllianceButtonPressed);
                     Alliance[] found = null;
                     Alliance(applicant).StartFindAlliances("night", alliances => found = alliances, Fail);
                     Assert.True(applicant.Step(() => found != null, 200));
@@ -83,6 +84,15 @@ namespace Pangolin.Tests.Alliances
 
                     Assert.Equal(JoinAllianceResult.REQUESTED_TO_JOIN, results[0]);
                     Assert.Equal(found[0].Id, Alliance(applicant).RequestedAlliance.Id);
+
+                    // Cancelled and asked again: the alliance screen shows the one pending request.
+                    bool cancelled = false;
+                    Alliance(applicant).StartCancelAllianceRequest(found.Single(), () => cancelled = true, Fail);
+                    Assert.True(applicant.Step(() => cancelled, 200));
+                    Alliance(applicant).StartJoinAlliance(found.Single(), results.Add, Fail);
+                    Assert.True(applicant.Step(() => results.Count > 1, 200));
+                    applicant.Step(() => false, 10);
+                    Assert.Equal(1, notIn.transform.Find("pendingRequestContent").childCount);
                 }
 
                 // The leader's device, restarted: the sync gives back the alliance she leads.
