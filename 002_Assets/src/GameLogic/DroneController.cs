@@ -62,7 +62,7 @@ public class DroneController : IController, IPoolableModel, ITickableDestroyable
                 Model.Runner.Position = Mathf.SmoothDamp(Model.Runner.Position, Model.OwnerRunner.Position + offsetSign * offsetMagnitude * Model.Template.horizontalOffset, ref currentPositionVelocity, 0.01f);
                 break;
             case DronePlacementType.Orbit:
-                float angle = (float)Model.DroneSlot / Model.Owner.Drones.Length * 3.1415927f * 2;
+                float angle = (float)Model.DroneSlot / Model.Owner.Drones.Length * Mathf.PI * 2;
                 Model.Runner.Distance = Mathf.SmoothDamp(Model.Runner.Distance, Model.OwnerRunner.Distance + Model.Template.verticalOffset + Mathf.Cos(Time.time + angle) * Model.Template.horizontalOffset, ref currentDistanceVelocity, 0.01f);
                 Model.Runner.Position = Mathf.SmoothDamp(Model.Runner.Position, Model.OwnerRunner.Position + Mathf.Sin(Time.time + angle) * Model.Template.horizontalOffset, ref currentPositionVelocity, 0.01f);
                 break;

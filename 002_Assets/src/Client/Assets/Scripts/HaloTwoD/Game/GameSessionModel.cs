@@ -429,7 +429,7 @@ public class GameSessionModel
 		projectile.Runner.Position = position;
 		projectile.Runner.Distance = distance;
 		projectile.Direction = direction;
-		projectile.Angle = 57.2957795f * Mathf.Atan2(-direction.x, direction.y);
+		projectile.Angle = Mathf.Rad2Deg * Mathf.Atan2(-direction.x, direction.y);
 		controller.Init(this, projectile);
 		controller.InitModel(InputController);
 

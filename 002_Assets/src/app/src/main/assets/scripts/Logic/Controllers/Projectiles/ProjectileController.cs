@@ -55,7 +55,7 @@ public class ProjectileController : IPoolableModel, IController, ICollidable, II
 
 					this.Model.Direction = Vector3.SmoothDamp(this.Model.Direction, targetPosition.normalized, ref directionVelocity, 0.15f);
 
-					this.Model.Angle = 57.2957795f * Mathf.Atan2(-this.Model.Direction.x, this.Model.Direction.y);
+					this.Model.Angle = Mathf.Rad2Deg * Mathf.Atan2(-this.Model.Direction.x, this.Model.Direction.y);
 
 				} break;
 			case TargetType.HomingNearest:
@@ -82,7 +82,7 @@ public class ProjectileController : IPoolableModel, IController, ICollidable, II
 					
 					this.Model.Direction = Vector3.SmoothDamp(this.Model.Direction, targetPosition.normalized, ref directionVelocity, 0.15f);
 
-					this.Model.Angle = 57.2957795f * Mathf.Atan2(-this.Model.Direction.x, this.Model.Direction.y);
+					this.Model.Angle = Mathf.Rad2Deg * Mathf.Atan2(-this.Model.Direction.x, this.Model.Direction.y);
 				} break;
 		}
 		
@@ -94,7 +94,7 @@ public class ProjectileController : IPoolableModel, IController, ICollidable, II
 
 			this.Model.Direction = Vector3.SmoothDamp(this.Model.Direction, targetPosition.normalized, ref directionVelocity, 0.15f);
 
-			this.Model.Angle = 57.2957795f * Mathf.Atan2(-this.Model.Direction.x, this.Model.Direction.y);
+			this.Model.Angle = Mathf.Rad2Deg * Mathf.Atan2(-this.Model.Direction.x, this.Model.Direction.y);
 		}
 
 		this.Model.Runner.Position += this.Model.Direction.x * this.Model.Definition.speed * deltaTime;
