@@ -307,13 +307,13 @@ public static class ResourceCache
 				yield return new ResourceCacheLoadState(finished: false);
 			}
 			value = request.asset;
-			bool flag = resourceType == typeof(Sprite);
-			bool flag2 = resourceType == typeof(Texture2D);
-			if (!value && (flag || flag2))
+			bool isSprite = resourceType == typeof(Sprite);
+			bool isTexture = resourceType == typeof(Texture2D);
+			if (!value && (isSprite || isTexture))
 			{
 				Texture2D colour = null;
 				ResourceTypeMap.ResourceTypeCache textureMap = null;
-				if (flag)
+				if (isSprite)
 				{
 					textureMap = GetOrCreate(scope, typeof(Texture2D));
 					if (textureMap.TryGetValue(resourcePath, out var value2))
@@ -341,7 +341,7 @@ public static class ResourceCache
 							}
 						}
 					}
-					if (flag)
+					if (isSprite)
 					{
 						StoreValue(scope, resourcePath, colour, typeof(Texture2D));
 					}
@@ -349,7 +349,7 @@ public static class ResourceCache
 				if ((bool)colour)
 				{
 					colour.name = resourcePath;
-					if (flag)
+					if (isSprite)
 					{
 						value = Sprite.Create(colour, new Rect(0f, 0f, colour.width, colour.height), new Vector2(0.5f, 0.5f), 100f);
 						if (Application.isEditor && !Application.isPlaying)
@@ -387,13 +387,13 @@ public static class ResourceCache
 		if (!TryGetValue(resourcePath, resourceType, out value) || (!Application.isPlaying && !value))
 		{
 			value = Resources.Load(resourcePath, resourceType);
-			bool flag2 = resourceType == typeof(Sprite);
-			bool flag3 = resourceType == typeof(Texture2D);
-			if (!value && (flag2 || flag3))
+			bool isSprite = resourceType == typeof(Sprite);
+			bool isTexture = resourceType == typeof(Texture2D);
+			if (!value && (isSprite || isTexture))
 			{
 				Texture2D colour = null;
 				ResourceTypeMap.ResourceTypeCache textureMap = null;
-				if (flag2)
+				if (isSprite)
 				{
 					textureMap = GetOrCreate(scope, typeof(Texture2D));
 					if (textureMap.TryGetValue(resourcePath, out var value2))
@@ -419,7 +419,7 @@ public static class ResourceCache
 							}
 						}
 					}
-					if (flag2)
+					if (isSprite)
 					{
 						StoreValue(scope, resourcePath, colour, typeof(Texture2D));
 					}
@@ -427,7 +427,7 @@ public static class ResourceCache
 				if ((bool)colour)
 				{
 					colour.name = resourcePath;
-					if (flag2)
+					if (isSprite)
 					{
 						value = Sprite.Create(colour, new Rect(0f, 0f, colour.width, colour.height), new Vector2(0.5f, 0.5f), 100f);
 						if (Application.isEditor && !Application.isPlaying)
