@@ -145,18 +145,18 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 				AddLivery(vehicleTemplate, livery);
 			}
 		}
-		SkinConfig[] array = skins.UnlockedSkins.ToArray();
+		SkinConfig[] unlockedSkins = skins.UnlockedSkins.ToArray();
 		if ((bool)sprayCanPrefab && (bool)sprayCanSelector)
 		{
-			SortSkins(array);
-			int num = 0;
-			for (; num < array.Length; num++)
+			SortSkins(unlockedSkins);
+			int index = 0;
+			for (; index < unlockedSkins.Length; index++)
 			{
-				SkinConfig skin = array[num];
+				SkinConfig skin = unlockedSkins[index];
 				SprayCanItem sprayCanItem;
-				if (num < sprayCanUis.Count)
+				if (index < sprayCanUis.Count)
 				{
-					sprayCanItem = sprayCanUis[num];
+					sprayCanItem = sprayCanUis[index];
 				}
 				else
 				{
@@ -166,16 +166,16 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 				}
 				sprayCanItem.Setup(skin);
 			}
-			if (num >= sprayCanUis.Count)
+			if (index >= sprayCanUis.Count)
 			{
 				return;
 			}
-			int num2 = num;
-			for (; num < sprayCanUis.Count; num++)
+			int skinCount = index;
+			for (; index < sprayCanUis.Count; index++)
 			{
-				UnityEngine.Object.Destroy(sprayCanUis[num].gameObject);
+				UnityEngine.Object.Destroy(sprayCanUis[index].gameObject);
 			}
-			sprayCanUis.RemoveRange(num2, sprayCanUis.Count - num2);
+			sprayCanUis.RemoveRange(skinCount, sprayCanUis.Count - skinCount);
 		}
 	}
 
@@ -213,39 +213,39 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 	{
 		Array.Sort(allSkins, delegate(SkinConfig a, SkinConfig b)
 		{
-			int num = a.colours.Length - b.colours.Length;
-			if (num != 0)
+			int order = a.colours.Length - b.colours.Length;
+			if (order != 0)
 			{
-				return num;
+				return order;
 			}
 			SkinHues skinHue = GetSkinHue(a);
 			SkinHues skinHue2 = GetSkinHue(b);
 			if (0 < skinHue.numHues && 0 < skinHue2.numHues)
 			{
-				num = skinHue.h0.CompareTo(skinHue2.h0);
-				if (num != 0)
+				order = skinHue.h0.CompareTo(skinHue2.h0);
+				if (order != 0)
 				{
-					return num;
+					return order;
 				}
 			}
 			if (1 < skinHue.numHues && 1 < skinHue2.numHues)
 			{
-				num = skinHue.h1.CompareTo(skinHue2.h1);
-				if (num != 0)
+				order = skinHue.h1.CompareTo(skinHue2.h1);
+				if (order != 0)
 				{
-					return num;
+					return order;
 				}
 			}
 			if (2 < skinHue.numHues && 2 < skinHue2.numHues)
 			{
-				num = skinHue.h2.CompareTo(skinHue2.h2);
-				if (num != 0)
+				order = skinHue.h2.CompareTo(skinHue2.h2);
+				if (order != 0)
 				{
-					return num;
+					return order;
 				}
 			}
-			num = a.id.CompareTo(b.id);
-			return num;
+			order = a.id.CompareTo(b.id);
+			return order;
 		});
 	}
 
@@ -253,20 +253,20 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 	{
 		Array.Sort(allSkins, delegate(SkinConfig a, SkinConfig b)
 		{
-			int num = ArrayUtils.Contains(unlockedSkins, b).CompareTo(ArrayUtils.Contains(unlockedSkins, a));
-			for (int i = 0; num == 0 && i < a.colours.Length && i < b.colours.Length; i++)
+			int order = ArrayUtils.Contains(unlockedSkins, b).CompareTo(ArrayUtils.Contains(unlockedSkins, a));
+			for (int i = 0; order == 0 && i < a.colours.Length && i < b.colours.Length; i++)
 			{
 				Color colorFromHexString = a.colours[i].GetColorFromHexString();
 				Color colorFromHexString2 = b.colours[i].GetColorFromHexString();
 				Color.RGBToHSV(colorFromHexString, out var H, out var _, out var _);
 				Color.RGBToHSV(colorFromHexString2, out var H2, out var _, out var _);
-				num = H.CompareTo(H2);
+				order = H.CompareTo(H2);
 			}
-			if (num == 0)
+			if (order == 0)
 			{
-				num = a.id.CompareTo(b.id);
+				order = a.id.CompareTo(b.id);
 			}
-			return num;
+			return order;
 		});
 	}
 
@@ -314,7 +314,7 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 			liverySlot = currentVehicleTemplate.defaultLivery;
 		}
 		int unlockedLiveriesMask = profile.Skins.GetUnlockedLiveriesMask();
-		bool flag = true;
+		bool noneShown = true;
 		foreach (SprayCanItem sprayCanUi in sprayCanUis)
 		{
 			SprayCanItem.State state;
@@ -331,17 +331,17 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 				state = SprayCanItem.State.Locked;
 			}
 			sprayCanUi.SetState(state);
-			bool flag2 = (sprayCanUi.Skin.liveries & (1 << (int)activeLivery)) != 0;
-			if (sprayCanUi.gameObject.activeSelf != flag2)
+			bool showsActiveLivery = (sprayCanUi.Skin.liveries & (1 << (int)activeLivery)) != 0;
+			if (sprayCanUi.gameObject.activeSelf != showsActiveLivery)
 			{
-				sprayCanUi.gameObject.SetActive(flag2);
+				sprayCanUi.gameObject.SetActive(showsActiveLivery);
 			}
-			if (flag2)
+			if (showsActiveLivery)
 			{
-				flag = false;
+				noneShown = false;
 			}
 		}
-		allLockedObject.SetActiveIfExists(flag);
+		allLockedObject.SetActiveIfExists(noneShown);
 		foreach (DecalItem decalUi in decalUis)
 		{
 			DecalItem.State state2;
