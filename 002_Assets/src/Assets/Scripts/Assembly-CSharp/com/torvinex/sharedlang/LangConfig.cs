@@ -24,7 +24,7 @@ namespace pelvotro.sharedlang {
 
         public LanguageConfig GetLanguageById(string id)
         {
-            object obj2;
+            object found;
             if (id != null)
             {
                 if ((this.languagesById == null) || !this.languagesById.IsValidFor(this.languages))
@@ -38,13 +38,13 @@ namespace pelvotro.sharedlang {
                         }
                     }
                 }
-                this.languagesById.TryGetValue(id, out obj2);
+                this.languagesById.TryGetValue(id, out found);
             }
             else
             {
-                obj2 = null;
+                found = null;
             }
-            return (obj2 as LanguageConfig);
+            return (found as LanguageConfig);
         }
 
         public List<LanguageConfig> GetLanguagesGList(List<string> ids)
@@ -73,7 +73,7 @@ namespace pelvotro.sharedlang {
 
         public Translation GetTranslationById(string id)
         {
-            object obj2;
+            object found;
             if (id != null)
             {
                 if ((this.translationsById == null) || !this.translationsById.IsValidFor(this.translations))
@@ -87,13 +87,13 @@ namespace pelvotro.sharedlang {
                         }
                     }
                 }
-                this.translationsById.TryGetValue(id, out obj2);
+                this.translationsById.TryGetValue(id, out found);
             }
             else
             {
-                obj2 = null;
+                found = null;
             }
-            return (obj2 as Translation);
+            return (found as Translation);
         }
 
         public List<Translation> GetTranslationsGList(List<string> ids)
