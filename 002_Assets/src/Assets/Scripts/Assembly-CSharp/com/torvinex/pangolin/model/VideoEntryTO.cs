@@ -131,20 +131,20 @@ namespace pelvotro.pangolin.model {
 
         public void VideoEventTriggered(VideoEventTemplate template)
         {
-            int num = DateUtils.DateTimeToUnixSecs(DateTime.UtcNow.AddSeconds((double) template.EventCooldown));
-            foreach (VideoEntryEventCountTO nto in this.eventCounters)
+            int cooldownExpiry = DateUtils.DateTimeToUnixSecs(DateTime.UtcNow.AddSeconds(template.EventCooldown));
+            foreach (VideoEntryEventCountTO counter in this.eventCounters)
             {
-                if (string.Equals(nto.eventTemplate, template.id, StringComparison.Ordinal))
+                if (string.Equals(counter.eventTemplate, template.id, StringComparison.Ordinal))
                 {
-                    nto.dailyCount++;
-                    nto.cooldownExpiryUnixSecs = num;
+                    counter.dailyCount++;
+                    counter.cooldownExpiryUnixSecs = cooldownExpiry;
                     return;
                 }
             }
             ArrayUtils.AddToArray<VideoEntryEventCountTO>(ref this.eventCounters, new VideoEntryEventCountTO { 
                 eventTemplate = template.id,
                 dailyCount = 1,
-                cooldownExpiryUnixSecs = num
+                cooldownExpiryUnixSecs = cooldownExpiry
             });
         }
     }
