@@ -250,12 +250,12 @@ public static class ResourceCache
 
 	internal static bool TryGetValue(string resourcePath, Type resourceType, out UnityEngine.Object value)
 	{
-		bool num = TryGetValue(resourcePath, resourceType, Scope.Permanent, out value);
-		if (!num)
+		bool found = TryGetValue(resourcePath, resourceType, Scope.Permanent, out value);
+		if (!found)
 		{
-			num = TryGetValue(resourcePath, resourceType, Scope.Scene, out value);
+			found = TryGetValue(resourcePath, resourceType, Scope.Scene, out value);
 		}
-		return num;
+		return found;
 	}
 
 	private static bool TryGetValue(string resourcePath, Type resourceType, Scope scope, out UnityEngine.Object value)

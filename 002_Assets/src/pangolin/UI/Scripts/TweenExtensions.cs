@@ -9,10 +9,10 @@ public static class TweenExtensions
 	//-------------------------------------------------------------------
 	public static Tweener DoCountText( this Text text, long start, long target, float duration, string format = "{0}")
 	{
-		var num = start;
-		var tween = DOTween.To(() => num, a =>
+		var current = start;
+		var tween = DOTween.To(() => current, a =>
 		{
-			num = a;
+			current = a;
 			text.text = String.Format(format, a);
 		}, target, duration).SetEase(Ease.InQuad);
 		return tween;
@@ -21,11 +21,11 @@ public static class TweenExtensions
 	//-------------------------------------------------------------------
 	public static Tweener DoCountScore(this Text text, long start, long target, float duration, string format = "{0}", bool commas = false, Image fillImage = null, long fillCap = -1)
 	{
-		var num = start;
-		var tween = DOTween.To(() => num, a =>
+		var current = start;
+		var tween = DOTween.To(() => current, a =>
 		{
-			num = a;
-			text.text = String.Format(format, ScoreTracker.GetCommaShortenedScore(num, commas));
+			current = a;
+			text.text = String.Format(format, ScoreTracker.GetCommaShortenedScore(current, commas));
 			if (fillImage)
 			{
 				fillImage.fillAmount = fillCap != -1 ? Mathf.Clamp01((float)a / (float)fillCap) : 0;
@@ -37,11 +37,11 @@ public static class TweenExtensions
     //-------------------------------------------------------------------
     public static Tweener DoCountScoreExtra(this Text text, long start, long target, float duration, string format = "{0}", bool commas = false)
     {
-        long num = start;
-        Tweener tween = DOTween.To(() => num, delegate (long a)
+        long current = start;
+        Tweener tween = DOTween.To(() => current, delegate (long a)
         {
-            num = a;
-            text.text = string.Format(format, ScoreTracker.GetCommaShortenedScore(num, commas));
+            current = a;
+            text.text = string.Format(format, ScoreTracker.GetCommaShortenedScore(current, commas));
         }, target, duration).SetEase(Ease.InQuad).OnStart(delegate
         {
             UIAnimSequence.OnTriggerSequence(text.gameObject, "Tally");

@@ -91,8 +91,8 @@ public class UpgradePanel : MonoBehaviour
     {
         if (paintRooster)
         {
-            int num = App.Instance.Profile.Skins.UnseenSkins.Count();
-            paintRooster.Setup(num > 0, num);
+            int unseenSkins = App.Instance.Profile.Skins.UnseenSkins.Count();
+            paintRooster.Setup(unseenSkins > 0, unseenSkins);
         }
     }
 

@@ -94,9 +94,9 @@ public class DroneSelector : MonoBehaviour {
         if (Background != null) {
             float height = Background.rectTransform.rect.height;
             float width = Background.rectTransform.rect.width;
-            float num = BackgroundAspect * height;
-            float num2 = 0.5f * (width / num - 1f);
-            Background.uvRect = new Rect(0f - num2, 0f, 1f + num2, 1f);
+            float scaledWidth = BackgroundAspect * height;
+            float uvMargin = 0.5f * (width / scaledWidth - 1f);
+            Background.uvRect = new Rect(-uvMargin, 0f, 1f + uvMargin, 1f);
         }
         OnDroneFocused.Fire(Slot, FocusedDrone);
     }
