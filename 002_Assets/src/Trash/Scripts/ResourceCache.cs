@@ -324,11 +324,11 @@ public static class ResourceCache
 				if (!colour)
 				{
 					colour = LoadTextureFromBytes(resourcePath + ".jpg");
-					if ((bool)colour)
+					if (colour)
 					{
 						yield return new ResourceCacheLoadState(finished: false);
 						Texture2D alpha = LoadTextureFromBytes(resourcePath + ".alpha.jpg");
-						if ((bool)alpha)
+						if (alpha)
 						{
 							yield return new ResourceCacheLoadState(finished: false);
 							Texture2D texture2D = TextureUtils.CombineTexture2D(colour, alpha);
@@ -346,7 +346,7 @@ public static class ResourceCache
 						StoreValue(scope, resourcePath, colour, typeof(Texture2D));
 					}
 				}
-				if ((bool)colour)
+				if (colour)
 				{
 					colour.name = resourcePath;
 					if (isSprite)
@@ -404,10 +404,10 @@ public static class ResourceCache
 				if (!colour)
 				{
 					colour = LoadTextureFromBytes(resourcePath + ".jpg");
-					if ((bool)colour)
+					if (colour)
 					{
 						Texture2D alpha = LoadTextureFromBytes(resourcePath + ".alpha.jpg");
-						if ((bool)alpha)
+						if (alpha)
 						{
 							Texture2D texture2D = TextureUtils.CombineTexture2D(colour, alpha);
 							UnityEngine.Object.DestroyImmediate(colour);
@@ -424,7 +424,7 @@ public static class ResourceCache
 						StoreValue(scope, resourcePath, colour, typeof(Texture2D));
 					}
 				}
-				if ((bool)colour)
+				if (colour)
 				{
 					colour.name = resourcePath;
 					if (isSprite)
@@ -479,7 +479,7 @@ public static class ResourceCache
 		if (!texture2D)
 		{
 			TextAsset textAsset = Resources.Load<TextAsset>(resourcePath);
-			if ((bool)textAsset)
+			if (textAsset)
 			{
 				texture2D = new Texture2D(1, 1, TextureFormat.ARGB4444, mipmap: false, linear: false);
 				texture2D.LoadImage(textAsset.bytes, false);

@@ -10,7 +10,7 @@ public class RivalVehicleView : VehicleView
 	public override void Init(VehicleModel model, GameObjectPool pool)
 	{
 		base.Init(model, pool);
-		if ((bool)ProfilePicture)
+		if (ProfilePicture)
 		{
 			ProfilePicture.sprite = ResourceCache.Load<Sprite>(Model.GameSession.RivalTracking.LastRival.PortraitSprite);
 		}
@@ -29,13 +29,13 @@ public class RivalVehicleView : VehicleView
 		if (vehicleView != null)
 		{
 			SpriteRenderer sprite = vehicleView.Sprite;
-			if ((bool)sprite)
+			if (sprite)
 			{
 				Sprite.material = null;
 				Sprite.sharedMaterial = sprite.sharedMaterial;
 				Sprite.sprite = sprite.sprite;
 			}
-			if ((bool)ShadowSprite)
+			if (ShadowSprite)
 			{
 				ShadowSprite.sprite = sprite.sprite;
 			}
@@ -45,7 +45,7 @@ public class RivalVehicleView : VehicleView
 			if (vehicleBodyConfig.colours != null)
 			{
 				Material material = VehicleSpriteUtil.SetupColours(Sprite.sharedMaterial, vehicleBodyConfig);
-				if ((bool)material)
+				if (material)
 				{
 					Sprite.material = material;
 				}

@@ -135,7 +135,7 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 	private void Setup()
 	{
 		PlayerSkins skins = profile.Skins;
-		if ((bool)decalPrefab && (bool)decalSelector)
+		if (decalPrefab && decalSelector)
 		{
 			decalUis.Clear();
 			decalSelector.gameObject.DestroyChildren();
@@ -146,7 +146,7 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 			}
 		}
 		SkinConfig[] unlockedSkins = skins.UnlockedSkins.ToArray();
-		if ((bool)sprayCanPrefab && (bool)sprayCanSelector)
+		if (sprayCanPrefab && sprayCanSelector)
 		{
 			SortSkins(unlockedSkins);
 			int index = 0;
@@ -415,7 +415,7 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 			outAnimSequence = paintCansOutToRight;
 			inAnimSequence = paintCansInFromLeft;
 		}
-		if (rank != rank2 && (bool)outAnimSequence && outSequence == null && inSequence == null)
+		if (rank != rank2 && outAnimSequence && outSequence == null && inSequence == null)
 		{
 			outSequence = outAnimSequence.OnTriggerSequence();
 			Debug.Log("Started " + outAnimSequence.SequenceTag + " @" + Time.time);
@@ -432,7 +432,7 @@ public class PaintJobPanel : MonoBehaviour, ITabContent
 			outSequence = null;
 		}
 		UpdateStates();
-		if (shouldRunInSequence && (bool)inAnimSequence)
+		if (shouldRunInSequence && inAnimSequence)
 		{
 			inSequence = inAnimSequence.OnTriggerSequence();
 			Debug.Log("Started " + inAnimSequence.SequenceTag + " @" + Time.time);
