@@ -316,9 +316,9 @@ public static class ResourceCache
 				if (isSprite)
 				{
 					textureMap = GetOrCreate(scope, typeof(Texture2D));
-					if (textureMap.TryGetValue(resourcePath, out var value2))
+					if (textureMap.TryGetValue(resourcePath, out var cachedTexture))
 					{
-						colour = (Texture2D)value2;
+						colour = (Texture2D)cachedTexture;
 					}
 				}
 				if (!colour)
@@ -396,9 +396,9 @@ public static class ResourceCache
 				if (isSprite)
 				{
 					textureMap = GetOrCreate(scope, typeof(Texture2D));
-					if (textureMap.TryGetValue(resourcePath, out var value2))
+					if (textureMap.TryGetValue(resourcePath, out var cachedTexture))
 					{
-						colour = (Texture2D)value2;
+						colour = (Texture2D)cachedTexture;
 					}
 				}
 				if (!colour)
