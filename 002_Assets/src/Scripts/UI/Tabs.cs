@@ -96,13 +96,13 @@ namespace pelvotro.pangolin
 
             internal void Activate()
             {
+                if (currentSequence != null) 
+                {   //Make sure current sequence has finished 
+                    currentSequence.Complete(true);
+                }
+
                 if (!root.activeSelf)
                 {
-                    if (currentSequence != null) 
-                    {   //Make sure current sequence has finished 
-                        currentSequence.Complete(true);
-                    }
-
                     SetContentActive();
                     button.interactable = false;
 
