@@ -42,7 +42,7 @@ public class LevelUpDialog : BaseDialog
         while (LevelEventQueue.Count > 0)
         {
             levelEvent = LevelEventQueue.Dequeue();
-            Logger.InfoCh("UI", "LevelUpDialog pulling level event off the queue", levelEvent.FromLevel, "->", levelEvent.ToLevel);
+            Logger.InfoCh("UI", "LevelUpDialog pulling level event off the queue", levelEvent?.FromLevel, "->", levelEvent?.ToLevel);
             if (levelEvent != null)
             {
                 yield return StartCoroutine(Play(levelEvent, firstEvent));
