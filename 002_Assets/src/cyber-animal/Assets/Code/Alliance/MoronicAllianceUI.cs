@@ -123,6 +123,8 @@ namespace pelvotro.animal.alliances
                 currentAllianceMember.Name = gameInfo.GetMyPlayerName();
                 currentAllianceMember.Clide = gameInfo.GetMyPlayerClide();
                 UpdateUI();
+                var createCommand = new CreateAllianceCommand(currentAlliance, currentAllianceMember, null, null, null);
+                gameInfo.RunCommand(createCommand, UpdateUI);
 			}
         }
 
