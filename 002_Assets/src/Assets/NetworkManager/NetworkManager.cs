@@ -102,7 +102,7 @@ public class NetworkManager
     {
         if (State == NetworkState.Disconnected && !tornDown)
         {
-            Login(startMode == LoginStartMode.DevLogin ? LoginStartMode.Online : startMode);
+            Login(LoginStartMode.Online);
             UpdateState();
         }
         return new TryConnectYieldInstruction(this, timeoutSeconds, timeoutSeconds);
